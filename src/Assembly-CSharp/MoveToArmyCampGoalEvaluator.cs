@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class MoveToArmyCampGoalEvaluator : GoalEvaluator {
+
+	public MoveToArmyCampGoalEvaluator(float bias) : base(bias){
+	}
+
+	public override float calculateDesirability(Unit owner) {
+		if (!owner.isAtBuilding()) {
+	  		return 1;
+		}
+		return 0;
+	}
+
+	public override void setGoal(Unit owner) {
+		owner.getBrain().addGoalMoveToArmyCamp();
+	}
+
+	public override void renderInfo(Vector2 Position, Unit pUnit) {
+	}
+
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class RenderOrderModel : BaseModel<RenderOrderModel>
+{
+	public string Name;
+	public string GameObjectName;
+	public string LayerName;
+	public int OrderInLayer;
+	
+	
+}

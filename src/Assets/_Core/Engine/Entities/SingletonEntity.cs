@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class SingletonEntity<T> : BaseGameEntity where T : BaseGameEntity
+{
+	
+	protected static T instance;
+	private static bool bDebugLog;
+
+	public SingletonEntity() {}
+
+	// Use this for initialization
+	void Start ()
+	{
+		bDebugLog = false;
+	}
+	
+	public static T Instance
+	{
+		get
+		{
+			if(instance == null)
+			{
+				instance = (T) FindObjectOfType(typeof(T));
+				if (instance == null && !bDebugLog)
+				{
+					bDebugLog = true;
+				}
+			}
+			return instance;
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+/// <summary>
+/// NOT USED ANYMORE.
+/// Design gui.
+/// GUIElement attached to GUIBattleLogSpellUsed.
+/// </summary>
+public class GUIBattleLogSpellUsed : MonoBehaviour
+{
+	// Use this for initialization
+	void Start () {
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

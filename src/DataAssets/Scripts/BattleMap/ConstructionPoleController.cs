@@ -1,0 +1,104 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ConstructionPoleController : MonoBehaviour
+{
+	private List<Transform> _poles;
+	private BattleMapEntityController _battleMapEntityController;
+	
+	void Awake()
+	{
+		enabled = false;
+		_poles = new List<Transform>();
+	}
+	
+	public void initListeners( BattleMapEntityController battleMapEntityController )
+	{
+		_battleMapEntityController = battleMapEntityController;
+		_battleMapEntityController.getListeners().addCanBuildListener( moveBuilding );
+		_battleMapEntityController.getListeners().addStartUpgradeListener( startUpgrade );
+		_battleMapEntityController.getListeners().addFinishUpgradeListener( finishUpgrade );
+		
+		_battleMapEntityController.getListeners().addStartRemoveListener( startUpgrade );
+		_battleMapEntityController.getListeners().addFinishRemoveListener( finishRemove );
+	}
+	
+	void onBattleMapLoaded()
+	{
+		if( _battleMapEntityController != null )
+		{
+			if( _battleMapEntityController.isUpgrading() || _battleMapEntityController.isRemoving() )
+			{
+				startUpgrade();
+			}
+		}
+	}
+	
+	void startUpgrade()
+	{
+		loadPoles();
+	}
+	
+	void finishRemove()
+	{
+		finishUpgrade(true);
+	}
+	
+	void finishUpgrade( bool successful )
+	{
+		clearPoles();
+	}
+	
+	bool moveBuilding( bool canBuild )
+	{
+		if( _battleMapEntityController.isUpgrading() || _battleMapEntityController.isRemoving() )
+		{
+			if( _poles == null || _poles.Count == 0 )
+			{
+				this.loadPoles();
+			}
+		}
+		return true;
+	}
+	
+	public void addPole( Transform pole )
+	{
+		if( _poles == null )
+			_poles = new List<Transform>();
+		
+		_poles.Add( pole );
+	}
+	
+	void loadPoles()
+	{
+		Singleton<BattleMap>.Instance.getComplementFactory().setupConstructionPosts( _battleMapEntityController.getBattleMapGameEntity(), this );
+	}
+	
+	void clearPoles()
+	{
+		if( _poles != null )
+		{
+			for( int i = _poles.Count - 1; i >= 0 ; i --  )
+			{
+				_poles[i].setScale( 1.0f, 1.0f, 1.0f );
+				PoolSystem.buildingConstructionPolesPrefabPool.free( _poles[i].gameObject );
+			}
+			
+			_poles.Clear();
+		}
+	}
+
+	void OnDestroy()
+	{
+		if( GarnoVik.Loading.StartGameFlow.reLoading || GameApplication.quitting )
+			return;
+
+		clearPoles();	
+		_battleMapEntityController.getListeners().removeCanBuildListener( moveBuilding );
+		_battleMapEntityController.getListeners().removeStartUpgradeListener( startUpgrade );
+		_battleMapEntityController.getListeners().removeFinishUpgradeListener( finishUpgrade );
+		
+		_battleMapEntityController.getListeners().removeStartRemoveListener( startUpgrade );
+		_battleMapEntityController.getListeners().removeFinishRemoveListener( finishRemove );
+	}
+}

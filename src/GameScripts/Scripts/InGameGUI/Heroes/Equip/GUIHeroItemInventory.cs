@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using C5;
+
+public class GUIHeroItemInventory : MonoBehaviour {
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using C5;
+
+public class GUIHeroItemInventoryDialog : GUIElement
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using C5;
+
+
+public class GUIItemHero : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+
+public class GUIItemHeroEquip : MonoBehaviour
+{
+}

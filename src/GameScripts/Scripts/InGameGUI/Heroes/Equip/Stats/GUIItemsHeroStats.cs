@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using C5;
+
+public class GUIItemsHeroStats : MonoBehaviour
+{
+}

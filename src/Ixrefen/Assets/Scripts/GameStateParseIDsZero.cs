@@ -1,0 +1,12 @@
+using SimpleJSON;
+
+public class GameStateParseIDsZero
+{
+    public GameStateParseIDsZero(JSONNode mapNode)
+    {
+    }
+
+    public void parse(JSONNode mapNode)
+    {
+    }
+}

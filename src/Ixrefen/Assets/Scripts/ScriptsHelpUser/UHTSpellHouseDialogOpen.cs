@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class UHTSpellHouseDialogOpen : UserHelperTransition
+{
+    private GUIElement _spellHouseDialog;
+
+    public UHTSpellHouseDialogOpen(UserHelperStateMachine stateMachine)
+        : base(stateMachine)
+    {
+    }
+
+    public override bool checkChangeState()
+    {
+
+        if (_spellHouseDialog == null)
+        {
+            _spellHouseDialog = Singleton<GUIManager>.Instance.getGUIElementyByName(GUIManager.Dialogs.SpellDialog);
+        }
+
+        return _spellHouseDialog.isVisible();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GUIArrowScreen : GUIArrow
+{
+    public override void init()
+    {
+        base.init();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GUIArrowWorld : GUIArrow
+{
+    public override void init()
+    {
+        base.init();
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using CreativeSpore.SuperTilemapEditor;
+using TMPro;
+using Cocos2D;
+
+public class TutorialGUIText : TutorialGUI
+{
+    //////////////////////////////////////////////////////////////////////////
+    // VARIABLES
+    //////////////////////////////////////////////////////////////////////////
+    private TextMeshProUGUI _text;
+
+    //////////////////////////////////////////////////////////////////////////
+    // FUNCTIONS
+    //////////////////////////////////////////////////////////////////////////
+
+    public override void init()
+    {
+        base.init();
+        _text = GetComponent<TextMeshProUGUI>();
+    }
+
+    public override void setText(string text)
+    {
+        _text.text = text;
+    }
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Factory to create Treasures Chest
+/// </summary>
+public class TreasureChestFactory
+{
+	public TreasureChestFactory() {
+
+	}
+
+	public void createTreasureChest(TID TID, int level){
+
+	}
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class CharacterModel : BaseModel<CharacterModel>
+{
+	public CharacterModel () {}
+}

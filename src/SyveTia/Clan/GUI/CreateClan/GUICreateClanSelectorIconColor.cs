@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GUICreateClanSelectorIconColor : GUICreateClanSelector
+{
+	private int createdElements = 5;
+
+	//--------------------------------------------------
+	public override void initElements(int initialIndex = 1, bool disableButtons = false)
+    {
+		base.initElements(initialIndex, disableButtons);
+
+		_totalElements = ClanFlagModel.getAllColors().Count;
+
+		int index;
+		for (int i = 0; i < createdElements; i++)
+		{
+			index = (_currentIndex - 2 + i) % _totalElements;
+			index = index <= 0 ? _totalElements + index : index;
+			_listObjects.GetChild(i).GetComponent<Image>().color = ClanFlagModel.getColor(index);
+			_listObjects.GetChild(i).GetComponent<Image>().name = string.Empty + index;
+
+		}
+
+		transform.parent.Find("IconSelector").GetComponent<GUICreateClanSelector>().OnNewIndex += onChangeIcon;
+	}
+	//--------------------------------------------------
+	public override void newIndex(bool left)
+	{
+		int index;
+		if (left)
+		{
+			index = (_currentIndex - 2) % _totalElements;
+			index = index <= 0 ? _totalElements + index : index;
+			_listObjects.GetChild(createdElements - 1).GetComponent<Image>().color = ClanFlagModel.getColor(index);
+			_listObjects.GetChild(createdElements - 1).GetComponent<Image>().name = string.Empty + index;
+		}
+		else
+		{
+			index = (_currentIndex + 2) % _totalElements;
+			index = index == 0 ? _totalElements : index;
+			_listObjects.GetChild(0).GetComponent<Image>().color = ClanFlagModel.getColor(index);
+			_listObjects.GetChild(0).GetComponent<Image>().name = string.Empty + index;
+		}
+		base.newIndex(left);
+	}
+
+	//--------------------------------------------------
+	public void onChangeIcon(int currentIndex,int numElemnts)
+	{
+		Sprite sprite = ClanFlagModel.getIconUI(currentIndex);
+
+		for (int i = 0; i < createdElements; i++)
+		{
+			_listObjects.GetChild(i).GetComponent<Image>().sprite = sprite;
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using TexturePacker;
+
+public class EndDialogReplay : EndDialog
+{
+
+	
+	public EndDialogReplay()
+	{
+
+	}
+
+	public override void updateData()
+	{
+
+	}
+
+	protected override void onDisable()
+    {
+        base.onDisable();
+		_GUIManager.checkSomePopUpOpen (this);
+    }
+
+}
