@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Pathfinding;
-using Utils;
+using static Utils;
 using GarnoVik.Ai.TPS;
 using UnityEngine;
 

@@ -293,7 +293,7 @@ public class SceneManager : Singleton<SceneManager>
 
 	public void loadHomeThenBigMapScene()
 	{		
-		PlayerInfo p_info = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo();
+		Player.PlayerInfo p_info = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo();
 		new BattleMapThenBigMapLoader(this, new  BattleMapScene(p_info.getPlayerID(), EScene.Village ), new BigMapScene(curScene)).load(); 		
 	}
 

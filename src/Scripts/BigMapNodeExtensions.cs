@@ -6,13 +6,13 @@ using UnityEngine;
 /// </summary>
 public static class BigMapNodeExtensions {
 
-	public static float distance(Point origin, Point dest, float valueDone = 1) {
+	public static float distance(this Point origin, Point dest, float valueDone = 1) {
 		Vector2 originV = origin.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
 		Vector2 destV = dest.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
 		return (destV - originV).magnitude * valueDone;
 	}
 
-	public static Vector2 dir(Point origin, Point dest) {
+	public static Vector2 dir(this Point origin, Point dest) {
 		Vector2 originV = origin.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
 		Vector2 destV = dest.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
 		return (destV - originV).normalized;
@@ -39,7 +39,7 @@ public static class BigMapNodeExtensions {
 		return level;
 	}
 	
-	public static bool isThereAnyNeighbourNodeAt(Point cell) {
+	public static bool isThereAnyNeighbourNodeAt(this Point cell) {
 		Point[] neighbours = new[]{
 			//cross
 				new Point(cell.x + 1, cell.y)

@@ -3,8 +3,6 @@ using Framework.Logic.TileMapLogic;
 using TileMapLogic;
 using Cell2dCanvas;
 using UnityEngine;
-using Blizzard;
-using Blizzard.Utils;
 using Framework;
 using UnityEngine.UI;
 

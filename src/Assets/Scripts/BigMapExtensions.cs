@@ -74,7 +74,7 @@ public static class BigMapExtensions {
 		return gems;
 	}
 
-	public static void moveToCell(Point bmCell) {
+	public static void moveToCell(this Point bmCell) {
 		Singleton<BigMap>.Instance.getBigMapRefresh().goingToBigMapTargetCell(bmCell);
 
 		Vector3 worldPos = GridExtensions.gridSpaceToWorldSpace(bmCell, Constants.BIG_MAP_GRID_SPACE);

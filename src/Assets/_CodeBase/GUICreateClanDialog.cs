@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using HeavyDutyInspector;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

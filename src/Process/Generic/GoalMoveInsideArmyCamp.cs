@@ -1,5 +1,5 @@
 using System;
-using Utils;
+using static Utils;
 
 public class GoalMoveInsideArmyCamp : GoalComposite{
 	

@@ -1,4 +1,4 @@
-using Utils;
+using static Utils;
 
 public class GoalMoveToArmyCamp : GoalComposite{
 								

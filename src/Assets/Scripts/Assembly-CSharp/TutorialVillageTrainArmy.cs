@@ -158,7 +158,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
                     }
                 }
 
-                ProductionData pd = Singleton<UnitProductionManager>.Instance.getProduction(_barrack.getID());
+                Productions.Production pd = Singleton<UnitProductionManager>.Instance.getProduction(_barrack.getID());
                 Productions.UnitProduction unitProduction = (Productions.UnitProduction)pd;
 
                 barrackDialogHasUnitsProducing = unitProduction.remainingSec > 1f;
@@ -641,7 +641,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
                 }
             }
             
-            ProductionData pd = Singleton<UnitProductionManager>.Instance.getProduction(_barrack.getID());
+            Productions.Production pd = Singleton<UnitProductionManager>.Instance.getProduction(_barrack.getID());
             Productions.UnitProduction unitProduction = (Productions.UnitProduction)pd;
             
             workloadUnitProduction = unitProduction.getUnitPrototypes()[0].count;

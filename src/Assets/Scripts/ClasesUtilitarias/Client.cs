@@ -441,7 +441,7 @@ namespace GarnoVik.Game
         {
             
             sentReqTS = GlobalTimePlanner.Instance.nowSec();
-            client.GET ("http://203.0.113.10:18001/servertime", null, onRequestCompleteHandler);
+            client.GET ("http://" + GameClient.SERVER + "/servertime", null, onRequestCompleteHandler);
         }
 
         private void onRequestCompleteHandler (string resStatus, string responseStr)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameAnalyticsSDK.Setup;
 
 public class DebugSpells : Singleton<DebugSpells> {
   public int currentMana;

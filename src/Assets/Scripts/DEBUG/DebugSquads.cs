@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameAnalyticsSDK.Setup;
 
 public class DebugSquads : Singleton<DebugSquads> {
 

@@ -7,7 +7,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using GameEventGame;
-using SubjectNerd.Utilities; 
 
 public class GoogleSDKManager : Singleton<GoogleSDKManager>
 {

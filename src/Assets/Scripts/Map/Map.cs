@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Opencoding.CommandHandlerSystem;
-using Opencoding.CommandHandlerSystem.Commands;
 using System;
-using Cymera.Algorithms;
 
 /// <summary>
 /// = Map =================

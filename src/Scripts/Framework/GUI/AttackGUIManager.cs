@@ -1,8 +1,9 @@
 using UnityEngine;
-using Com.LuisPedroFonseca.ProCamera2D;
 using System;
 using TMPro;
 using UnityEngine.UI;
+using BaseGUI = GUIElement;
+using StarsCounter = EndDialogDamage;
 
 public class AttackGUIManager : Singleton<AttackGUIManager>
 {

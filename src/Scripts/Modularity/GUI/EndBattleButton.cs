@@ -1,4 +1,3 @@
-using Com.LuisPedroFonseca.ProCamera2D;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using TMPro;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Com.LuisPedroFonseca.ProCamera2D;
+using StarsCounter = EndDialogDamage;
 
 public class EndDialog : GUIBuildingDialog
 {

@@ -1,5 +1,4 @@
 using Cocos2D;
-using I2.Loc;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -608,7 +608,7 @@ namespace GarnoVik.Game
 				List<Item> invItems = null;
 				if (itemID != 0)
 				{
-					ItemInventory itemInventory = Singleton<DataPersistent>.Instance.getMainPlayer().getInventory();
+					ItemInventory itemInventory = Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory();
 					invItems = itemInventory.getItems();
 					foreach (Item itemp in invItems)
 					{

@@ -1,5 +1,4 @@
 using System;
-using pdollarunity;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -101,7 +101,7 @@ namespace GarnoVik.Replay {
 		}
 
 		public void playAgain() {
-			PVPReplaySys repSys = Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys();
+			ReplaySys repSys = Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys();
 			repSys.downloadAndPlayReplay(replayLog.getReplayID());
 		}
 

@@ -30,7 +30,7 @@ public class GUIQuestAvaliableHereBtn : GUIQuestBtn {
 	{
 		BigMapMoveInfo moveInfo = move.moveInfo;
 
-		if(Logic.BigMapSectorRulesModel.isMovingToDifferentAreaGroup(moveInfo.origin, moveInfo.dest))
+		if(BigMapSectorRulesModel.isMovingToDifferentAreaGroup(moveInfo.origin, moveInfo.dest))
 		{
 			move.OnBigMapMoveStarted += mainPlayerMoveBaseStarted;
 			move.OnBigMapMoveCanceled += mainPlayerMoveBaseFinish;
@@ -80,7 +80,7 @@ public class GUIQuestAvaliableHereBtn : GUIQuestBtn {
 
 				if(!moveBaseSys.isAtMyBase())
 				{
-					if(Logic.BigMapSectorRulesModel.isMovingToDifferentAreaGroup(moveBaseSys.getMoveInfo().origin,moveBaseSys.getMoveInfo().dest))
+					if(BigMapSectorRulesModel.isMovingToDifferentAreaGroup(moveBaseSys.getMoveInfo().origin,moveBaseSys.getMoveInfo().dest))
 					{
 						show = false;
 					}

@@ -39,7 +39,7 @@ public class GUIQuestButton : GUISceneActivation
 			return;
 		}
 		
-		Logic.QuestSys qSys = Singleton<DataPersistent>.Instance.getMainPlayer().getDailyQuestSys();
+		QuestSys qSys = Singleton<DataPersistent>.Instance.getMainPlayer().getDailyQuestSys();
 		
 		if(qSys.isDisabled())
 		{
@@ -68,7 +68,7 @@ public class GUIQuestButton : GUISceneActivation
 		}
 		else if(isDoing)
 		{
-			Logic.Quest quest = qSys.getCurQuest();
+			Quest quest = qSys.getCurQuest();
 			
 			int curVal = quest.getValue();
 			int target = quest.getQuestModel().ActionCount;
@@ -76,7 +76,7 @@ public class GUIQuestButton : GUISceneActivation
 			counterText.text = curVal+"/"+target;
 			bar.fillAmount = (float)curVal/(float)target;
 			
-			aditionalText.text = Logic.TextModel.findByNameAndReplaceLbs(Logic.TID.TID_DAILY_QUEST_ADITIONAL_TEXT);
+			aditionalText.text = TextModel.findByNameAndReplaceLbs(TID.TID_DAILY_QUEST_ADITIONAL_TEXT);
 		}
 		
 		
@@ -89,7 +89,7 @@ public class GUIQuestButton : GUISceneActivation
 	{
 		if(isMainP)
 		{
-			Logic.DailyQuestSys dQsys = p.getDailyQuestSys();
+			DailyQuestSys dQsys = p.getDailyQuestSys();
 			dQsys.OnQuestSysStateChanged+= handleOnQuestSysStateChanged;
 		}
 	}

@@ -52,7 +52,7 @@ public class GUIQuestButtonArrow : MonoBehaviour
 	{
 		if(string.IsNullOrEmpty(SaveSys.getString("CLICK_IN_QUEST_GUY", string.Empty)))
 		{
-			SaveSys.setString("CLICK_IN_QUEST_GUY", "1", Logic.SaveSys.Mode.LocalGoogleCloud);
+			SaveSys.setString("CLICK_IN_QUEST_GUY", "1", SaveSys.Mode.LocalGoogleCloud);
 			
 			hideArrow();
 		}

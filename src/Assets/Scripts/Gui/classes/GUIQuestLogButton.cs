@@ -30,7 +30,7 @@ public class GUIQuestLogButton : GUIQuestBtn {
 		
 		if(Singleton<SceneManager>.Instance.isBigMapScene() || Singleton<SceneManager>.Instance.isVillage())
 		{
-			Logic.QuestSys curQuestSys = this.chPerArea.getQuestSys();
+			QuestSys curQuestSys = this.chPerArea.getQuestSys();
 			bool isDoing = curQuestSys.isDoingAQuest();
 			
 			bool isThereClaimable = curQuestSys.isThereAnyQuestToClaim();
@@ -56,8 +56,8 @@ public class GUIQuestLogButton : GUIQuestBtn {
 			bool isClaimableButton = isQuestLogCompletedBtn && isThereClaimable;
 			if(isClaimableButton || (!isThereClaimable && !isQuestLogCompletedBtn))
 			{	
-				Logic.Quest quest = qSys.getCurQuest();
-				Logic.QuestModel qModel = quest.getQuestModel();
+				Quest quest = qSys.getCurQuest();
+				QuestModel qModel = quest.getQuestModel();
 				
 				int curVal = quest.getValue();
 				int target = quest.getQuestModel().ActionCount;
@@ -68,11 +68,11 @@ public class GUIQuestLogButton : GUIQuestBtn {
 				
 				if(isThereClaimable && isQuestLogCompletedBtn)
 				{
-					taskInfo = Logic.TextModel.findByNameAndReplaceLbs(Logic.TID.TID_RECLAIM_QUEST);
+					taskInfo = TextModel.findByNameAndReplaceLbs(TID.TID_RECLAIM_QUEST);
 				}
 				else
 				{
-					taskInfo = Logic.TextModel.findByNameAndReplaceLbs(qModel.TaskSummaryTID.ToString(), new KeyValuePair<string, string> ("<current>", quest.getValue().ToString()),
+					taskInfo = TextModel.findByNameAndReplaceLbs(qModel.TaskSummaryTID.ToString(), new KeyValuePair<string, string> ("<current>", quest.getValue().ToString()),
 				                                                   	new KeyValuePair<string, string> ("<count>", qModel.ActionCount.ToString()),
 				                                                   	new KeyValuePair<string, string> ("<level>", qModel.ActionDataFromLevel.ToString()));
 				}
@@ -91,8 +91,8 @@ public class GUIQuestLogButton : GUIQuestBtn {
 	{
 		if(this._targetButton != null)
 		{
-			Logic.QuestSys qSys = this.chPerArea.getQuestSys();
-			Logic.Quest quest = qSys.getCurQuest();
+			QuestSys qSys = this.chPerArea.getQuestSys();
+			Quest quest = qSys.getCurQuest();
 		
 			this._targetButton.gameObject.SetActive(quest.getQuestModel().FindTargetButton);
 

@@ -52,12 +52,12 @@ public class GUIShop : GUIElement
 		_canBuildAll = true;
 		_buildingsCanBuild = new HashSet<TID>();
 
-		PelriTor.Singleton<vg_IAPManagers>.instance.Init();
+		Singleton<vg_IAPManagers>.instance.Init();
 	}
 
 	private void debug()
 	{
-		PelriTor.Singleton<vg_IAPManagers>.instance.InitializePurchasing(true);
+		Singleton<vg_IAPManagers>.instance.InitializePurchasing(true);
 	}
 
 	private void loadSpritesResources()

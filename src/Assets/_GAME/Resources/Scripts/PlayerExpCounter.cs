@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cocos2D;
-using I2.Loc;
 using GarnoVik;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Player;
+using static Player;
 using TMPro;
 using UnityEngine;
 

@@ -121,7 +121,7 @@ public class BattleAttackMode: BattleScoutMode
 	
 	private void onUnitDiedHandler(Unit unit)
 	{
-		if(unit.getTeamAction() == TeamActionType.ENEMY)
+		if(unit.getTeamAction() == TeamAction.defender)
 		{
 			triggerSys.trigger((int)TAction.enemy_units_killed, nodeInfo.model.Name, nodeInfo.model.Level, 1);
 		}		

@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.norrobex.nodexgui;
-using DarkTonic.MasterAudio;
 using SimpleJSON;
 
 public class EnvironmentEntity : BattleMapGameEntity

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using GarnoVik.MemStream;
 using GarnoVik.Replay;
+using PelriTor.Framework.Condition;
 
 public class BattleMap : Singleton<BattleMap>, ITMemoryStream {
 

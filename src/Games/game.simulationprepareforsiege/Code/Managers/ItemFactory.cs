@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Opencoding.CommandHandlerSystem;
 
 public class ItemFactory {
 

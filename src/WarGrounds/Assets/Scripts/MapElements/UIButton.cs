@@ -1,7 +1,6 @@
 using UnityEngine;
 using Cocos2D;
 using UnityEngine.EventSystems;
-using AgilityAssets;
 using UnityEngine.UI;
 
 public class UIButton : Button{

@@ -10,6 +10,9 @@ namespace GarnoVik.Game
         private const short TIME_OUT_REQ_SEC = 5;
         private const short AUTO_DISCONECT_SEC = 5;
         private const short AUTO_ARE_YOU_HERE_SEC = 5;
+        // Game server (host:port) from the GAME_SERVER environment variable; this machine by default.
+        public static readonly string SERVER = System.Environment.GetEnvironmentVariable("GAME_SERVER") ?? "127.0.0.1:18001";
+        public static readonly string URI = "http://" + SERVER + "/api/v1";
         private enum State : byte
         {
             waitForReq,

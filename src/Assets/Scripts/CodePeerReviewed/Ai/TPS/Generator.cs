@@ -74,7 +74,7 @@ namespace GarnoVik.Ai.TPS
             float yMaxRange = (maxTiles / yInv);
             float modx = totalDiffPos.x / xMaxRange;
             float mody = totalDiffPos.y / yMaxRange;
-            float mod = Utils.fastSqrt(modx * modx + mody * mody);
+            float mod = global::Utils.fastSqrt(modx * modx + mody * mody);
             if (projModel.HeightMult != 0f)
             {
                 mod *= projModel.HeightMult;

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using TMPro;
 
 using SimpleJSON;
-using Opencoding.Console;
 
 public class GUIArmoryDialog : GUIBuildingDialog{
     ////////		EXPORTED		/////////

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using TMPro;
 
 using SimpleJSON;
-using Opencoding.Console;
 using GarnoVik.Game;
 
 public class GUIArmyCampDataDialog : GUIInfoDataDialog {

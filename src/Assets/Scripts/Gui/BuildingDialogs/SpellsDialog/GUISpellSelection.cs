@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using TMPro;
 
 using SimpleJSON;
-using Opencoding.Console;
 
 public class GUISpellSelection : MonoBehaviour{
 

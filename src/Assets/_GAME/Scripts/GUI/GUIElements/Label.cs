@@ -1,8 +1,6 @@
 using UnityEngine;
 using GarnoVik;
 using TMPro;
-using I2.Loc;
-using I2.Loc.SimpleJson;
 using Cocos2D;
 
 public class Label : MonoBehaviour

@@ -1,7 +1,6 @@
 using GarnoVik;
 using UnityEngine;
 using TMPro;
-using I2.Loc;
 using Cocos2D;
 
 public class GUIOldGuy : GUIElement

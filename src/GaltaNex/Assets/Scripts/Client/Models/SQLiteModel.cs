@@ -1,5 +1,4 @@
 using UnityEngine;
-using Opencoding.CommandHandlerSystem;
 using ModelsSystem;
 
 public class AreaQuestSys : QuestSys {

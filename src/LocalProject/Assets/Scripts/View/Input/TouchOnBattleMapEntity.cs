@@ -49,7 +49,7 @@ public class TouchOnBattleMapEntity : TouchDelegate
         base.init();
         _isScouting = SceneManager.Instance.isScout();
         _prototypeGame = BattleMap.Instance;
-        _buildingManager = GarnoVik.Game.BuildingManager.Instance;
+        _buildingManager = BuildingManager.Instance;
         _map = _prototypeGame.map;
         _buildingSelBlockedInMap = true;
 
@@ -70,10 +70,10 @@ public class TouchOnBattleMapEntity : TouchDelegate
         if (state == TouchController.TouchState.CREATING_BUILDING)
         {
 
-            if (checkClickInBattleMapEntity(GarnoVik.Game.BuildingManager.Instance.getCurrentBuilding()))
+            if (checkClickInBattleMapEntity(BuildingManager.Instance.getCurrentBuilding()))
             {
                 _moveBuilding = true;
-                _battleMapEntity = GarnoVik.Game.BuildingManager.Instance.getCurrentBuilding();
+                _battleMapEntity = BuildingManager.Instance.getCurrentBuilding();
                 _battleMapEntitySelected = _battleMapEntity;
                 
 

@@ -2,7 +2,7 @@ using GarnoVik.Loading;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Utils;
+using static Utils;
 using System;
 
 

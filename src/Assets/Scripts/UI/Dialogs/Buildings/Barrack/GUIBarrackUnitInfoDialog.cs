@@ -49,8 +49,8 @@ public class GUIBarrackUnitInfoDialog : GUIBuildingDialog
 
     public virtual void updateLeftTop(UnitModel infoUnit)
     {
-        SpriteInfo info = GarnoVik.Sprites.SpriteCache<GarnoVikSpriteCache>.Instance.spriteInfo("gui_all");
-        _image.sprite = GarnoVik.Sprites.SpriteCache<GarnoVikSpriteCache>.Instance.spriteFrameByName(infoUnit.IconExportName, info.fileName);
+        SpriteInfo info = SpriteCache<GarnoVikSpriteCache>.Instance.spriteInfo("gui_all");
+        _image.sprite = SpriteCache<GarnoVikSpriteCache>.Instance.spriteFrameByName(infoUnit.IconExportName, info.fileName);
     }
 
     public virtual void updateRightTop(UnitModel infoUnit, int level)

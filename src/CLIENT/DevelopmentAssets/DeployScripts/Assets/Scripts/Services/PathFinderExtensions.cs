@@ -33,7 +33,7 @@ public static class PathFinderExtensions
         return tidFound == TID.TID_NONE;
     }
 
-    public static bool isTid(TID tidImLooking, TID tidFound)
+    public static bool isTid(this TID tidImLooking, TID tidFound)
     {
         if (tidImLooking == TID.ANY_UNIT_STATIC)
             return tidFound == TID.ANY_UNIT_STATIC;
@@ -62,7 +62,7 @@ public static class PathFinderExtensions
         return tidImLooking == tidFound;
     }
 
-    public static bool isAnyResource(TID tidFound)
+    public static bool isAnyResource(this TID tidFound)
     {
         return tidFound == TID.TID_BUILDING_GOLD_MINE || tidFound == TID.TID_BUILDING_GOLD_STORAGE ||
             tidFound == TID.TID_BUILDING_FOOD_COLLECTOR || tidFound == TID.TID_BUILDING_FOOD_STORAGE ||
@@ -70,14 +70,14 @@ public static class PathFinderExtensions
             tidFound == TID.TID_BUILDING_ANCIENT_FOOD_COLLECTOR || tidFound == TID.TID_BUILDING_ANCIENT_GOLD_MINE || tidFound == TID.TID_BUILDING_MANA_STORAGE;
     }
 
-    public static bool isAnyDefense(TID tidFound)
+    public static bool isAnyDefense(this TID tidFound)
     {
         return tidFound == TID.TID_BUILDING_ANCIENT_ICE_TOWER || tidFound == TID.TID_BUILDING_ARCHER_TOWER || tidFound == TID.TID_BUILDING_WAVE_TOWER || tidFound == TID.TID_BUILDING_BALLISTA_TOWER ||
         tidFound == TID.TID_BUILDING_MORTAR || tidFound == TID.TID_BUILDING_CANNON || tidFound == TID.TID_BUILDING_PVE_DEFENSE_ARMY || tidFound == TID.TID_BUILDING_DEFENSE_ARMY ||
         tidFound == TID.TID_BUILDING_SUPPORT_ARMY || tidFound == TID.TID_BUILDING_ARCHER_TOWER_TUT || tidFound == TID.TID_BUILDING_ANCIENT_DART_TOWER || tidFound == TID.TID_BUILDING_MINI_ARCHER_TOWER;
     }
 
-    public static bool isAnyBuilding(TID tidFound)
+    public static bool isAnyBuilding(this TID tidFound)
     {
         return tidFound == TID.TID_BUILDING_ARMY_CAMP || tidFound == TID.TID_BUILDING_TOWN_HALL || tidFound == TID.TID_BUILDING_FOOD_COLLECTOR ||
                tidFound == TID.TID_BUILDING_FOOD_STORAGE || tidFound == TID.TID_BUILDING_STONE_STORAGE || tidFound == TID.TID_BUILDING_GOLD_MINE || tidFound == TID.TID_BUILDING_GOLD_STORAGE ||
@@ -96,14 +96,14 @@ public static class PathFinderExtensions
         return tidFound != TID.TID_BUILDING_WALL && isAnyBuilding(tidFound);
     }
 
-    public static bool isAnyEnvironment(TID tidFound)
+    public static bool isAnyEnvironment(this TID tidFound)
     {
         return tidFound == TID.TID_ENV_WATER || tidFound == TID.TID_ENV_FOREST_1 || tidFound == TID.TID_ENV_FOREST_2 || tidFound == TID.TID_ENV_FOREST_3 ||
                tidFound == TID.TID_ENV_TREE_BIG || tidFound == TID.TID_ENV_TREE_SMALL_1 || tidFound == TID.TID_ENV_TREE_SMALL_2 || tidFound == TID.TID_ENV_STONE_BIG_1 ||
                tidFound == TID.TID_ENV_STONE_BIG_2 || tidFound == TID.TID_ENV_EXTRA_PROTECTION_SPAWN_AREA || tidFound == TID.TID_ENV_STONE_SMALL_1 || tidFound == TID.TID_ENV_GOLD_ROCK || tidFound == TID.TID_ENV_FOOD_ROCK || tidFound == TID.TID_ENV_GOLDFOOD_ROCK;
     }
 
-    public static bool isAnyTrap(TID tidFound)
+    public static bool isAnyTrap(this TID tidFound)
     {
         return tidFound == TID.TID_TRAP_CHICKEN || tidFound == TID.TID_TRAP_MINE || tidFound == TID.TID_TRAP_EJECTOR ||
                tidFound == TID.TID_TRAP_SUPERBOMB || tidFound == TID.TID_TRAP_HALLOWEENBOMB || tidFound == TID.TID_TRAP_AIR || tidFound == TID.TID_TRAP_AIR_MEGA;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Cocos2D;
-using CocosDenshion;
  
 
 public class Building : BattleMapGameEntity {

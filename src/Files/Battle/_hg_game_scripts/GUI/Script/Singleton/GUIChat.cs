@@ -1,5 +1,4 @@
 using Cocos2D;
-using Com.LuisPedroFonseca.ProCamera2D;
 using GarnoVik.Loading;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CreativeSpore.SuperTilemapEditor;
 using Cocos2D;
 
 public class TutorialGUIHandSpellDialog : TutorialGUI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CreativeSpore.SuperTilemapEditor;
 using UnityEngine.UI;
 using Cocos2D;
 

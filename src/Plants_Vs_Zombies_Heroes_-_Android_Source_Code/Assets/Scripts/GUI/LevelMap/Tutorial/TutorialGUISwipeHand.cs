@@ -1,5 +1,4 @@
 using UnityEngine;
-using CreativeSpore.SuperTilemapEditor;
 using Cocos2D;
 
 public class TutorialGUISwipeHand : TutorialGUI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CreativeSpore.SuperTilemapEditor;
 using TMPro;
 using Cocos2D;
 

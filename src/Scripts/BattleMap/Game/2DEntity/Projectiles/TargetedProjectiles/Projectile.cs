@@ -113,7 +113,7 @@ public abstract class Projectile : BattleMapGameEntity, ITMemoryStream{
     {
         GameTrigger.TriggerProfile profile = new GameTrigger.TriggerProfile();
 
-        if (shooter.getTeamAction() == BattleMap.BattleTeamAction.ATTACKER)
+        if (shooter.getTeamAction() == TeamAction.attack)
         {
             profile.affectTeam = AffectToTeam.Attacker;
             profile.affectEntities = AffectToEntities.Unit;

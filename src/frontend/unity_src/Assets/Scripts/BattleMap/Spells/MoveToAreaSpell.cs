@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using _RalveVo.Utils.InputGesture.Detectors;
-using Utils;
+using static Utils;
 
 // Moves all units who cross the region of influence to the next position of the squad if
 // this position is inside the radius of influence

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Utils;
+using static Utils;
 using GarnoVik.Loading;
 using _RalveVo.Utils.SystemCheats;
 

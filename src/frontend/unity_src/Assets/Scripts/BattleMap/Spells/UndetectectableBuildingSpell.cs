@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
-using Utils;
+using static Utils;
 using UnityEngine;
 
 // Makes buildings inside its area of influence undetectable until the spell ends.

@@ -1,5 +1,3 @@
-using Coffee.UIExtensions;
-using Coffee.UIEffects;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Rendering;

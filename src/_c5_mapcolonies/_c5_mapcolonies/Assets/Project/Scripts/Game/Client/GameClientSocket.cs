@@ -20,7 +20,7 @@ namespace GarnoVik.Game{
             gcS.OnGameClientStatusChanged += onGameClientStatusChanged;
         }
         public void connectEvent(){
-            url = "ws://203.0.113.10:18001/socket.io/?EIO=4&transport=websocket";
+            url = "ws://" + GameClient.SERVER + "/socket.io/?EIO=4&transport=websocket";
 
             base.init();
             Connect();

@@ -1,0 +1,4 @@
+public enum ObjectEnumerations
+{
+    type_health
+}

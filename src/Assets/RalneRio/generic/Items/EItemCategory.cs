@@ -1,0 +1,7 @@
+// Categories of active items; SIZE is their count. The names are ItemModel.ItemCategory in capitals.
+public enum EItemCategory
+{
+    UNITS,
+    BUILDINGS,
+    SIZE,
+}

@@ -1,0 +1,10 @@
+// Colour helpers.
+using UnityEngine;
+
+public static class ColorExtensions
+{
+    public static Color getRandomColor()
+    {
+        return new Color(Random.value, Random.value, Random.value);
+    }
+}

@@ -1,0 +1,213 @@
+using UnityEngine;
+
+// Per-entity village state: selection, placement, and the timed upgrade/removal jobs with their listeners.
+public class BattleMapEntityController : MonoBehaviour
+{
+    private BattleMapGameEntity entity;
+    private BuildingControllerListeners listeners;
+    private BarHelper barHelper;
+    private RangeController attackRangeRef;
+
+    private bool selected;
+    private bool creating;
+    private bool preCreating;
+    private bool upgrading;
+    private bool removing;
+    private bool buildable = true;
+
+    public void init()
+    {
+        entity = GetComponent<BattleMapGameEntity>();
+        listeners = new BuildingControllerListeners(this);
+        barHelper = null;
+        selected = creating = preCreating = upgrading = removing = false;
+        buildable = true;
+    }
+
+    private void Update()
+    {
+        if (barHelper != null)
+        {
+            barHelper.update(Time.deltaTime);
+        }
+    }
+
+    public BattleMapGameEntity getBattleMapGameEntity()
+    {
+        return entity;
+    }
+
+    public BuildingControllerListeners getListeners()
+    {
+        return listeners;
+    }
+
+    public BarHelper getBarHelper()
+    {
+        return barHelper;
+    }
+
+    public RangeController getAttackRangeRef()
+    {
+        return attackRangeRef;
+    }
+
+    public void setAttackRangeRef(RangeController range)
+    {
+        attackRangeRef = range;
+    }
+
+    public bool isSelected()
+    {
+        return selected;
+    }
+
+    public bool setSelected(bool selected, int priority = 0)
+    {
+        this.selected = selected;
+        return listeners.executeSelectedListeners(selected);
+    }
+
+    public bool canBuild()
+    {
+        return buildable;
+    }
+
+    public void setCanBuild(bool canBuild, int priority = 0)
+    {
+        buildable = canBuild;
+        listeners.executeCanBuildListeners(canBuild);
+    }
+
+    public bool isCreating()
+    {
+        return creating;
+    }
+
+    public void setCreating(bool creating)
+    {
+        this.creating = creating;
+    }
+
+    public bool isPreCreating()
+    {
+        return preCreating;
+    }
+
+    public void setPreCreating(bool preCreating)
+    {
+        this.preCreating = preCreating;
+    }
+
+    public bool isUpgrading()
+    {
+        return upgrading;
+    }
+
+    public void setUpgrading(bool upgrading)
+    {
+        this.upgrading = upgrading;
+    }
+
+    public bool isRemoving()
+    {
+        return removing;
+    }
+
+    public void beginUpgrade(bool creating)
+    {
+        int totalSec = entity.getCommonModel().getTotalUpgradeInSec();
+        continueToUpgrade(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + totalSec, creating);
+    }
+
+    public void continueToUpgrade(double completeTimeSec, bool startToConstruct)
+    {
+        upgrading = true;
+        creating = startToConstruct;
+        barHelper = new BarHelper(finishUpgrade, completeTimeSec, entity.getCommonModel().getTotalUpgradeInSec());
+        barHelper.setCreating(startToConstruct);
+        listeners.executeStartUpgradeListener();
+    }
+
+    public void cancelUpgrade()
+    {
+        if (!upgrading)
+        {
+            return;
+        }
+        barHelper = null;
+        upgrading = false;
+        creating = false;
+        listeners.executeFinishUpgradeListener(false);
+    }
+
+    private void finishUpgrade()
+    {
+        barHelper = null;
+        upgrading = false;
+        creating = false;
+        listeners.executeFinishUpgradeListener(true);
+    }
+
+    public void beginRemove()
+    {
+        int totalSec = entity.getCommonModel().getTotalRemoveInSec();
+        continueToRemove(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + totalSec);
+    }
+
+    public void continueToRemove(double completeTimeSec)
+    {
+        removing = true;
+        barHelper = new BarHelper(finishRemove, completeTimeSec, entity.getCommonModel().getTotalRemoveInSec());
+        listeners.executeStartRemoveListener();
+    }
+
+    public void cancelRemove()
+    {
+        barHelper = null;
+        removing = false;
+    }
+
+    private void finishRemove()
+    {
+        barHelper = null;
+        removing = false;
+        listeners.executeFinishRemoveListener();
+    }
+
+    public void finishNow()
+    {
+        if (barHelper != null)
+        {
+            barHelper.finishNow();
+            barHelper.setCompleteTimeSec(SingletonEntity<GlobalTimePlanner>.Instance.nowSec());
+            barHelper.update(0f);
+        }
+    }
+
+    public float getRemainingTime()
+    {
+        return barHelper != null ? barHelper.getRemainingTime() : 0f;
+    }
+
+    public int getCostToFinishNow()
+    {
+        return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime(getRemainingTime());
+    }
+
+    public void finishLoadFromServer()
+    {
+        listeners.executeFinishLoadListener(true);
+    }
+
+    public void destroy()
+    {
+        selected = false;
+        barHelper = null;
+        if (entity != null)
+        {
+            entity.destroy();
+        }
+        Destroy(gameObject);
+    }
+}

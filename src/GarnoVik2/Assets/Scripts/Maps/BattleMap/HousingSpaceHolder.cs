@@ -1,0 +1,6 @@
+public interface HousingSpaceHolder
+{
+    void addHousingSpace(int hs);
+
+    int getHousingSpaceAvaliable();
+}

@@ -1,0 +1,7 @@
+// How a measured value is compared with a limit.
+public enum Comparation
+{
+    equal,
+    greater,
+    lessOrEqual
+}

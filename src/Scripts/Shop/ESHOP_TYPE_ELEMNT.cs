@@ -1,0 +1,7 @@
+public enum ESHOP_TYPE_ELEMNT
+{
+	BILLING,
+	BUILDING,
+	RESOURCE,
+	SHIELD,
+}

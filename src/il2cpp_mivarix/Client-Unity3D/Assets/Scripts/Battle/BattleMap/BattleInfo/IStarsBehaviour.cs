@@ -1,0 +1,6 @@
+public interface IStarsBehaviour
+{
+    int incTotalStars(Building building);
+
+    bool incCurStars(float currentPercentage);
+}

@@ -1,0 +1,4 @@
+// Game namespace (tile map logic) that ComplementFactory imports with `using`; its types live in Framework.Logic.TileMapLogic.
+namespace TileMapLogic
+{
+}
