@@ -25,7 +25,8 @@ public class MessageDispatcher : Singleton<MessageDispatcher> {
 		this.dispatchDelayedMessages(this.priorityQBattle, this.golbalTime.battleNowSec());
 	}
 
-	public IPriorityQueueHandle<Telegram> DispatchMsg(double delay, int sender, int receiver, MessageType msg, object additionalInfo, bool battleMsg = true, bool reciverExtensMonoBeh = true) {
+	public IPriorityQueueHandle<Telegram> DispatchMsg(double delay, int sender, int receiver, MessageType msg, object additionalInfo, bool battleMsg = true, bool reciverExtensMonoBeh = true, bool shouldLog = false, bool force = false) {
+		if (shouldLog) Debug.Log("DispatchMsg " + msg + " to " + receiver + " in " + delay + "s");
 	  	bool sendImmediately = delay <= SEND_MSG_IMMEDIATELY;
 		Telegram telegram;
 		

@@ -21,7 +21,7 @@ public class PathSearch
 
     const int ORTHOGONAL_COST = 10;
     const int DIAGONAL_COST = 14;
-    const int HRCH_BLOCKED = 1;
+    const int HRCH_BLOCKED = (int)TID.TID_BLOCKED;
     const int MAX_BLOCKED_POINTS = 512;
 
     static readonly int[] DX = { 1, -1, 0, 0, 1, 1, -1, -1 };

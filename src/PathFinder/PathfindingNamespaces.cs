@@ -10,7 +10,3 @@ namespace GarnoVik.Common.Pathfinding.map.entity.mask
 namespace GarnoVik.Common.Pathfinding.map.grid.pathfinders
 {
 }
-
-namespace Pathfinding.loom2
-{
-}

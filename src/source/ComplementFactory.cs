@@ -1,9 +1,5 @@
 using System;
-using Framework.Logic.TileMapLogic;
-using TileMapLogic;
-using Cell2dCanvas;
 using UnityEngine;
-using Framework;
 using UnityEngine.UI;
 
 public class ComplementFactory

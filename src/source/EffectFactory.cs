@@ -1,5 +1,4 @@
 using UnityEngine;
-using Cell2dCanvas;
 using System.Collections.Generic;
 
 public class EffectFactory

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Cell2dCanvas;
 using System;
 using System.Collections.Generic;
 

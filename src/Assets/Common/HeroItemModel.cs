@@ -63,6 +63,16 @@ public class HeroItemModel : BaseModel<HeroItemModel>
 		Necklace = 4,
 		Gloves = 5,
 		Ring = 6,
-		Size =7
+		Size =7,
+
+		// The hero equipment's slots, by the same positions.
+		EMPTY = 0,
+		WAR_AXE = 1,
+		ROUND_SHIELD = 2,
+		WALL_STRUCTURE = 3,
+		DEFENCE_TOWER = 4,
+		VEHICLE = 5,
+		PLANE = 6,
+		NUM_SLOT_NAMES = 7
 	}
 }

@@ -643,7 +643,7 @@ using UnityEngine.UI;
             b.onClick = click;
         }
 
-        public void setupWith(BattleMapGameEntity battleMapEntity, bool selected)
+        public void setupWith(BattleMapGameEntity battleMapEntity, bool selected = false)
         {
             _bmEntity = battleMapEntity;
             if (selected)

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public static class BigMapExtensions {
 
-	public static float getDuration(TID moveTID, Point origin, Point dest, int hs) {
+	public static float getDuration(TID moveTID, Point origin, Point dest, int hs = 0) {
 
 		int move_level = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(moveTID);
 		ResearchesMiscModel rm = BaseModel<ResearchesMiscModel>.FindByName(moveTID.ToString(), move_level);
@@ -36,7 +36,7 @@ public static class BigMapExtensions {
 		return getNormalizedDone(moveInfo);
 	}
 
-	public static int getBigMapMoveInfoCost(BigMapMoveInfo moveInfo) {
+	public static int getBigMapMoveInfoCost(this BigMapMoveInfo moveInfo) {
 		int gems = 0;
 		bool comingBack = moveInfo.comingBack;
 		switch (moveInfo.moveTID) {
@@ -82,7 +82,7 @@ public static class BigMapExtensions {
 		Camera.main.GetComponent<TouchCameraInertiaTest>().transitionMoveToPosIn(worldPos, 0.5f, 0f);
 	}
 
-	public static void idToCellThenMove(string id, params Action<Point>[] callBack) {
+	public static void idToCellThenMove(this string id, params Action<Point>[] callBack) {
 		Action<Point>[] callBackWithMove = new Action<Point>[callBack.Length + 1];
 		if (callBack.Length > 0) {
 			Array.Copy(callBack, callBackWithMove, callBack.Length);

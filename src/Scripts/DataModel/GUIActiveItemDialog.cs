@@ -1,4 +1,3 @@
-using GarnoVik.GameFlow.Playable;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;

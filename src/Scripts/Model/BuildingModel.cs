@@ -7,6 +7,20 @@ public interface ICommonModel
 {
     string getName();
 
+    string getNameTID();
+
+    string getDescription();
+
+    int getHitPoints();
+
+    int getHousingSpace();
+
+    EResource getResourceProduced();
+
+    int getResourcePerHour();
+
+    string getResourceCostStr();
+
     TID getTID();
 
     int getLevel();

@@ -252,4 +252,30 @@ public class EnvironmentModel : BaseModel<EnvironmentModel>, ICommonEffectModel,
     {
         return EnvironmentNameTID;
     }
+
+    // Obstacles have no description, hit points, housing or production.
+    public string getDescription()
+    {
+        return string.Empty;
+    }
+
+    public int getHitPoints()
+    {
+        return 0;
+    }
+
+    public int getHousingSpace()
+    {
+        return 0;
+    }
+
+    public EResource getResourceProduced()
+    {
+        return EResource.NONE;
+    }
+
+    public int getResourcePerHour()
+    {
+        return 0;
+    }
 }

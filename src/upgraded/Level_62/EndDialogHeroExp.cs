@@ -1,5 +1,4 @@
 using UnityEngine;
-using TexturePacker;
 using UnityEngine.UI;
 
 using TMPro;

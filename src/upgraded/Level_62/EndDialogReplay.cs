@@ -1,5 +1,4 @@
 using UnityEngine;
-using TexturePacker;
 
 public class EndDialogReplay : EndDialog
 {

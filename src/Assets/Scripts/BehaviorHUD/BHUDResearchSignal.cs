@@ -27,7 +27,7 @@ public class BHUDResearchSignal : BHUD {
 		
 		ResearchLab library = (ResearchLab) _bmEntity;
 		
-		BuildingControllerListeners listeners = _bmEntity.getListenersInterface();
+		IListener listeners = _bmEntity.getListenersInterface();
 		listeners.addSelectedListener(setSelected, 1);
 		listeners.addStartUpgradeListener(new BuildingControllerListeners.StartUpgradeListener(startUpgrade));
 		listeners.addFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener(finishUpgrade));
@@ -46,7 +46,7 @@ public class BHUDResearchSignal : BHUD {
 	{
 		ResearchLab library = (ResearchLab) _bmEntity;
 	
-		BuildingControllerListeners listeners = _bmEntity.getListenersInterface();
+		IListener listeners = _bmEntity.getListenersInterface();
 		listeners.removeSelectedListener(setSelected);
 		listeners.removeStartUpgradeListener(new BuildingControllerListeners.StartUpgradeListener(startUpgrade));
 		listeners.removeFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener(finishUpgrade));

@@ -30,7 +30,7 @@ public class BHUDSignalStorage : BHUD {
 		BuildingResource resource = (BuildingResource) _bmEntity;
 		resource.OnCollectorFull += setFull;
 		
-		BuildingControllerListeners listeners = _bmEntity.getListenersInterface();
+		IListener listeners = _bmEntity.getListenersInterface();
 		listeners.addSelectedListener(setSelected, 1);
 		listeners.addStartUpgradeListener(new BuildingControllerListeners.StartUpgradeListener(startUpgrade));
 		listeners.addFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener(finishUpgrade));
@@ -41,7 +41,7 @@ public class BHUDSignalStorage : BHUD {
 		BuildingResource resource = (BuildingResource) _bmEntity;
 		resource.OnCollectorFull -= setFull;
 		
-		BuildingControllerListeners listeners = _bmEntity.getListenersInterface();
+		IListener listeners = _bmEntity.getListenersInterface();
 		listeners.removeSelectedListener(setSelected);
 		listeners.removeStartUpgradeListener(new BuildingControllerListeners.StartUpgradeListener(startUpgrade));
 		listeners.removeFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener(finishUpgrade));

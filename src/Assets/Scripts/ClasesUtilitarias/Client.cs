@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
+using GarnoVik.Replay;
 
 namespace GarnoVik.Game
 {
@@ -925,7 +926,7 @@ namespace GarnoVik.Game
 
 			BigMapNodeInfo bmNI = BigMap.Instance.getGraph().getNodeInfo (cell);
 			if (bmNI != null) {
-				bool removed = BigMap.Instance.getGraph().removeRepresentationOrDestroyNode (bmNI.ID, true);
+				BigMap.Instance.getGraph().removeRepresentationOrDestroyNode (bmNI.ID, true);
 			}
 		}
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GarnoVik; using GarnoVik.Game;
-using GarnoVik.UI;
 using SimpleJSON;
 using System.Text;
 
@@ -42,7 +41,7 @@ public class BigMapRefresh
 		camera = Camera.main.GetComponent<TouchCameraInertiaTest>();
 	}
 
-	public bool areTheseCellsLoaded(int[] cellsIds)
+	public bool areTheseCellsLoaded(params int[] cellsIds)
 	{
 		int count = cellsIds.Length;
 		for(int i = 0; i < cellsIds.Length; ++i)

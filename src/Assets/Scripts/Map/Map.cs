@@ -208,7 +208,7 @@ public class Map
     /// <summary>
     /// Unblocks on the nav grid by center. If the unblock is successful other unblockings can happen.
     /// </summary>
-    public void unblockFromCenter(BattleMapGameEntity entity, bool spawnProcArea)
+    public void unblockFromCenter(BattleMapGameEntity entity, bool spawnProcArea = true)
     {
       // Passable entity. Not interested in those like pickups.
       if (entity.getCommonModel().isPassable())
@@ -270,7 +270,7 @@ public class Map
     /// <summary>
     /// Blocks on nav grid by center.
     /// </summary>
-    public void blockFromCenter(BattleMapGameEntity entity, bool spawnProcArea)
+    public void blockFromCenter(BattleMapGameEntity entity, bool spawnProcArea = true)
     {
       // Passable entity like pickups. Not interested.
       if (entity.getCommonModel().isPassable())

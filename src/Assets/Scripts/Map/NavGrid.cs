@@ -69,8 +69,8 @@ public class NavGrid : Grid
         int dy = (ty + tHeight / 2) - (cy + height / 2);
         int x = dx > 0 ? tx + tWidth : (dx < 0 ? tx - width : cx);
         int y = dy > 0 ? ty + tHeight : (dy < 0 ? ty - height : cy);
-        x = UnityEngine.Mathf.Clamp(x, 0, nCols - width);
-        y = UnityEngine.Mathf.Clamp(y, 0, nRows - height);
+        x = System.Math.Max(0, System.Math.Min(x, nCols - width));
+        y = System.Math.Max(0, System.Math.Min(y, nRows - height));
         return new Point(x, y);
     }
 

@@ -225,6 +225,10 @@ public class Caravan : BattleMapGameEntity {
         return _moving;
     }
 
+    public Status getStatus() {
+        return state;
+    }
+
     public void setTimeMoving(float timeMoving) {
         _timeMoving = timeMoving;
     }

@@ -205,7 +205,7 @@ public class TouchCameraInertiaTest : TouchDelegate
         }
         else if (numberTouches == 1)
         {
-            if (touch[0].phase == TouchData.TouchPhase.Begin || oldTouchPositions[0] == null || oldTouchPositions[1] != null)
+            if (touch[0].phase == TouchData.TouchPhase.Began || oldTouchPositions[0] == null || oldTouchPositions[1] != null)
             {
                 for (int i = 0; i < _inertiaMax; i++)
                 {
@@ -305,7 +305,7 @@ public class TouchCameraInertiaTest : TouchDelegate
             else
             {
                 // primero el 2do para q no salte el detect del movimiento
-                if (oldTouchPositions[1] == null || touch[0].phase == TouchData.TouchPhase.Begin || touch[1].phase == TouchData.TouchPhase.Begin)
+                if (oldTouchPositions[1] == null || touch[0].phase == TouchData.TouchPhase.Began || touch[1].phase == TouchData.TouchPhase.Began)
                 {
                     oldTouchPositions[0] = touch[0].position;
                     oldTouchPositions[1] = touch[1].position;

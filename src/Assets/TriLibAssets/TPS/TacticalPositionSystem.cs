@@ -361,7 +361,7 @@ namespace GarnoVik.Ai.TPS //TacticalPositionsSystem
         }
 
 
-        public void setPointStateOfTarget(Unit entity, BattleMapGameEntity target, byte state, PointMetadata pointMTD = null)
+        public void setPointStateOfTarget(Unit entity, BattleMapGameEntity target, byte state = 0, PointMetadata pointMTD = null)
         {
             int ownerIndx = entity.cell.cellToIndx(Constants.BATTLE_MAP_GRID_SPACE);
             int targetIndx = 0;

@@ -67,7 +67,7 @@ public class GUIResearchLabProduction : MonoBehaviour
 
     int getGems()
     {
-        return DataPersistent.Instance.getMainPlayer().getResourceM().gemsForTime(_timePlanner.remainingTotalTimeSec);
+        return DataPersistent.Instance.getMainPlayer().getResourceM().gemsForTime((float)_timePlanner.remainingTotalTimeSec);
     }
 
     public void clickInFinishNow()

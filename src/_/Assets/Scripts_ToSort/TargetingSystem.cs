@@ -242,7 +242,7 @@ public class UnitTargetingSystem : TargetingSystem
         return res;
     }
 
-    public bool setTargetABuildingBeforeIfNot( bool targetedNow)
+    public bool setTargetABuildingBeforeIfNot( bool targetedNow = true)
     {
         if (!targetedABuildingBefore)
         {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using GarnoVik.Game;
-using Elnevan.Debugger;
 using PelriTor.Framework.Condition;
 using PelriTor.Framework.Misc;
 

@@ -3,6 +3,7 @@ using UnityEngine;
 public partial class EffectParticle
 {
     private Effect _effect;
+    private bool _isFinish;
 
     public EffectParticle(Effect effect)
     {
@@ -11,12 +12,19 @@ public partial class EffectParticle
 
     public void playParticle(float time = 0)
     {
+        _isFinish = false;
 
     }
 
     public void finish(bool checkIfFinish = true)
     {
+        _isFinish = true;
         if (checkIfFinish)
             _effect.checkIfFinish();
+    }
+
+    public bool isFinish()
+    {
+        return _isFinish;
     }
 }

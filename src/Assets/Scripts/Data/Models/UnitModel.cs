@@ -245,6 +245,15 @@ public partial class UnitModel : BaseModel<UnitModel>, ICommonEffectModel, IComm
         return HousingSpace;
     }
 
+    // Units produce no resource.
+    public EResource getResourceProduced() {
+        return EResource.NONE;
+    }
+
+    public int getResourcePerHour() {
+        return 0;
+    }
+
     /*
      * Gets the icon export name for the unit
      */

@@ -24,8 +24,8 @@ public class QuestGuy : MonoBehaviour {
                                      mapSectorIndx.y * 37);
 
         // mid point of sector cell
-        sectorCell.set(sectorCell.x + 18f,
-                       sectorCell.y + 18.5f);
+        sectorCell.set(sectorCell.x + 18,
+                       sectorCell.y + 18);
 
         return sectorCell;
     }

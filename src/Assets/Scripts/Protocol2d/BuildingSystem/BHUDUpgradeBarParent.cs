@@ -5,7 +5,7 @@ public class BHUDUpgradeBarParent : BHUD {
     public BHUDUpgradeBarTimeText _upgradeBarTimeText;
     private BattleMapGameEntity _battleMapEntity;
 
-    public void setupWith(BattleMapGameEntity battleMapEntity, bool selected) {
+    public void setupWith(BattleMapGameEntity battleMapEntity, bool selected = false) {
         if (selected) {
             _battleMapEntity = battleMapEntity;
             _upgradeBar.setBuildingAndRegisterListeners(battleMapEntity);

@@ -5,7 +5,7 @@ public class MoveArrowParent : MonoBehaviour {
     public BHUDMoveArrow[] fourArrows;
 
 
-    public void setupWith(BattleMapGameEntity battleMapEntity, bool selected) {
+    public void setupWith(BattleMapGameEntity battleMapEntity, bool selected = false) {
         if (selected) {
             for (int i = 0; i < fourArrows.Length; i++) {
                 fourArrows[i].setBuildingAndRegisterListeners(battleMapEntity);

@@ -1,4 +1,3 @@
-using UALoader;
 using Cocos2D;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BW;
 using Cocos2D;
 
 public class UHSpellHouseArrowOnButton : UserHelperState {

@@ -131,9 +131,9 @@ public class ClanSys
 		}
 	}
 
-	public void setLeavingClan(bool leavingClan)
+	public void setLeavingClan(bool leaving)
 	{
-		_leavingClan = leavingClan;
+		_leavingClan = leaving;
 	}
 
 	public void dispose(){

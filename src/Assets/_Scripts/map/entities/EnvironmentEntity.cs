@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.norrobex.nodexgui;
 using SimpleJSON;
 
 public class EnvironmentEntity : BattleMapGameEntity

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using com.norrobex.nodexgui;
 
 public class EnvironmentSpawner
 {

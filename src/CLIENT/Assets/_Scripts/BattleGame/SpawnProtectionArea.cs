@@ -22,6 +22,16 @@ public class SpawnProtectionArea : MonoBehaviour
         permanentCells.Add(hrchCell);
     }
 
+    public bool isPermanentProtection(Point hrchCell)
+    {
+        return permanentCells.Contains(hrchCell);
+    }
+
+    public bool isProtectionAtGrid(Point hrchCell)
+    {
+        return protectedCells.Contains(hrchCell);
+    }
+
     public bool removePermanentProtection(Point hrchCell)
     {
         return permanentCells.Remove(hrchCell);

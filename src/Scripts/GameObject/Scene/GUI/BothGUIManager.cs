@@ -83,7 +83,7 @@ public class BothGUIManager : Singleton<BothGUIManager>
         }
     }
 
-    public void showOtherGUIByName(string name, bool show)
+    public void showOtherGUIByName(string name, bool show = true)
     {
         for (int i = 0; i < _otherGui.Count; i++)
         {

@@ -59,7 +59,7 @@ public class UnitProfiles
         unitPrototypes[indx].count += numUnits;
     }
     
-    public void addUnits(TID tid, int unitLevel, int numUnits)
+    public void addUnits(TID tid, int unitLevel, int numUnits = 1)
     {
         if(getUnitPrototypeIndx(tid, unitLevel) != -1)
         {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GarnoVik.Debug;
+using GarnoVik.Game;
 using System.Collections.Generic;
 
 public class ClaimQuestReward

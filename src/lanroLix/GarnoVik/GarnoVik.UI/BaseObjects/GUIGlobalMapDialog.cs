@@ -1,6 +1,3 @@
-using Academy;
-using Prot;
-using Prot.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = System.Random;

@@ -1,8 +1,5 @@
 using System;
 using UnityEngine.UI;
-using Academy;
-using Prot;
-using Prot.Interface;
 using UnityEngine;
 using TMPro;
 using Random = UnityEngine.Random;
@@ -105,7 +102,7 @@ public class GUIGlobalMapGenerator : MonoBehaviour
 	public void goToSelectedSector()
 	{
 		Debug.Log("go to " + _sectorWorldPos);
-		Camera.main.GetComponent<TouchCameraInertiaTest>().transitionMoveToPosIn(_sectorWorldPos);
+		Camera.main.GetComponent<TouchCameraInertiaTest>().transitionMoveToPosIn(_sectorWorldPos, 0.5f);
 		_parent.hide();
 	}
 

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Security.Principal;
-using Academy;
-using Prot;
-using Prot.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

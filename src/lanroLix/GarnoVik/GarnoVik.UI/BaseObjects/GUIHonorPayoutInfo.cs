@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Academy;
 using TMPro;
 
 public class GUIHonorPayoutInfo : MonoBehaviour

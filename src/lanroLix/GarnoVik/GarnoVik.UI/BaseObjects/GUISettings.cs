@@ -5,7 +5,6 @@ using System.Runtime;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
-using Prot.Achievements;
 using GarnoVik.Game;
 using GarnoVik.Loading;
 

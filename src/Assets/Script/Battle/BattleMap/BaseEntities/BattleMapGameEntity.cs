@@ -316,7 +316,7 @@ public class BattleMapGameEntity : MapGameEntity
         OnCustomizationTintByColor(name, sec, startColor, endColor);
     }
 
-    public void setCustommizationBlinkBy(string name, float startDelay, float blinkTime, int nTimes, bool isVisible, float minAlpha = 0, float maxAlpha = 1)
+    public void setCustommizationBlinkBy(string name, float startDelay, float blinkTime, int nTimes, bool isVisible = true, float minAlpha = 0, float maxAlpha = 1)
     {
         //Event that notify that a specific customization element should blink.
         OnCustomizationBlinkBy(name, startDelay, blinkTime, nTimes, isVisible, minAlpha, maxAlpha);

@@ -296,7 +296,7 @@ public class GUISpellSelection : MonoBehaviour{
 					SpellModel spellNew = BaseModel<SpellModel>.getByTID(tidInNewIndex, level);
 					_equipElements[_indexMoving].updateData(_spellHouse, spellNew);
 					_equipElements[_indexMoving].setSelection(false);
-				}else if (_currSelected.getSlot() == GUISpellSlot.SlotType.ALL_SPELLS){ //delete the spell if outside
+				}else if (_currSelected.getSlot() == GUISpellSlot.SlotType.SPELL_BOOK){ //delete the spell if outside
 					_spellEquiped.unEquipSpell(_indexMoving);
 					_equipElements[_indexMoving].updateData(_spellHouse, null); //clean it
 					//update the others

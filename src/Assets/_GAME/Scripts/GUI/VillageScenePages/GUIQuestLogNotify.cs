@@ -1,7 +1,6 @@
 using Cocos2D;
 using GarnoVik;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

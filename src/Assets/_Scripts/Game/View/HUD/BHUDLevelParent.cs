@@ -9,7 +9,7 @@ public class BHUDLevelParent : MonoBehaviour {
 
 	}
 
-	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected){
+	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected = false){
 		if (selected) {
 			_battleMapEntity = battleMapEntity;
 			_bHUDLevel.setBuildingAndRegisterListeners (battleMapEntity);

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
  
 [Serializable]
-public class TrapModel : BaseModel<TrapModel>, ICommonEffectModel, IUnitTransform
+public class TrapModel : BaseModel<TrapModel>, ICommonEffectModel, ICommonModel, IUnitTransform
 {
     public String Name;
     public TID TID;

@@ -42,7 +42,7 @@ public static class TIDExtensions
 		return rangeCodeFound % 100;
 	}
 	
-	public static TID buildingClassToTID(string buildingClass) {
+	public static TID buildingClassToTID(this string buildingClass) {
 		TID tid = TID.TID_NONE;
 		if (string.IsNullOrEmpty(buildingClass) || !buildingClassToTIDCache.TryGetValue(buildingClass, out tid)) {
 			tid = TID.ANY_BUILDING;
@@ -50,28 +50,32 @@ public static class TIDExtensions
 		return tid;
 	}
 	
-	public static bool isBuildingTid(TID tid) {
+	public static bool isBuildingTid(this TID tid) {
 		var tidInt = (int)tid;
 		return tidInt >= 10000
 			&& tidInt <= 19999;
 	}
 	
-	public static bool isUnitTid(TID tid) {
+	public static bool isUnitTid(this TID tid) {
 		var tidInt = (int)tid;
 		return tidInt >= 90000
 			&& tidInt <= 99999;
 	}
 	
-	public static bool isSpellTid(TID tid) {
+	public static bool isSpellTid(this TID tid) {
 		var tidInt = (int)tid;
 		return tidInt >= 30000
 			&& tidInt <= 39999;
 	}
 	
-	public static bool isTrapTid(TID tid) {
+	public static bool isTrapTid(this TID tid) {
 		var tidInt = (int)tid;
 		return tidInt >= 210000
 			&& tidInt <= 219999;
+	}
+	
+	public static string findByNameAndReplaceLbs(this string tidName, params KeyValuePair<string, string>[] replaceLbs) {
+		return TextModel.findByNameAndReplaceLbs(tidName, replaceLbs);
 	}
 	
 	public static string ToStringAsInt(this TID tid) {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using Pathfinding.loom2;
 
 public class BattleController
 {
@@ -298,7 +297,7 @@ public class BattleController
 			
 			if (buildResource.getLootyCanBeStolen() != buildResource.getTotalAcumulativeLooty())
 			{
-				int resourceToExtract = Mathf.CeilToInt(buildResource.getLootyCanBeStolen() - buildResource.getTotalAcumulativeLooty());
+				int resourceToExtract = Mathf.CeilToInt((float)(buildResource.getLootyCanBeStolen() - buildResource.getTotalAcumulativeLooty()));
 				battleInfo.addCurResourceReward(buildResource.getResource(), resourceToExtract);
 				if (OnCurResourceChanged != null)
 				{

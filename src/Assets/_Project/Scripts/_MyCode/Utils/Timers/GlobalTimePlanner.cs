@@ -49,6 +49,11 @@ public class GlobalTimePlanner : SingletonEntity<GlobalTimePlanner> {
 		return createAndRegisterTimePlanner(id, totalTimeSec, nowSec() + totalTimeSec, timePlannerComplete, oneSecElapsedSec);
 	}
 
+	// Callers hand a plain method or lambda; it is wrapped as the planner's completion.
+	public TimePlanner createAndRegisterTimePlanerNow(int id, double totalTimeSec, Battle timePlannerComplete, float oneSecElapsedSec = 1) {
+		return createAndRegisterTimePlanerNow(id, totalTimeSec, new InvokeTimeFinish(timePlannerComplete), oneSecElapsedSec);
+	}
+
 	public TimePlanner findTimePlanner(int id) {
 		TimePlanner result = null;
 		for (int i = 0; i < this.timePlanners.Count; ++i) {
@@ -165,5 +170,10 @@ public class GlobalTimePlanner : SingletonEntity<GlobalTimePlanner> {
 
 	public void onGameClose() {
 		Awake();
+	}
+
+	// Callers name the top-level InvokeTimeFinish through this class.
+	public class InvokeTimeFinish : global::InvokeTimeFinish {
+		public InvokeTimeFinish(Battle functionToCall) : base(functionToCall) {}
 	}
 }

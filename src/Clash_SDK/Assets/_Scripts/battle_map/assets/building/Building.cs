@@ -82,7 +82,7 @@ public class Building : BattleMapGameEntity {
 		this.team = team;
 		this.buildingModel = buildingModel;
 		
-		initTriggers(team.action == TeamAction.defender);
+		initTriggers(team.action == TeamAction.defender, true);
 		
 		setCell(cell);
 		updatePosFromCell(Constants.BATTLE_MAP_GRID_SPACE);
@@ -128,6 +128,12 @@ public class Building : BattleMapGameEntity {
 	
 	public Point getOffsetFromPivotCell() {
 		return _offsetFromPivotCell;
+	}
+
+	// A unit reaches a building by its blocking cells, not by the whole footprint.
+	public bool isBuildingAttackable(CombatRangeBehavior range, Unit attacker) {
+		Point block = getBlockingPivotCell();
+		return range.isTargetAttackable(attacker.cell.x, attacker.cell.y, attacker.cellsCollW, attacker.cellsCollH, block.x, block.y, cellsCollW, cellsCollH);
 	}
 	
 

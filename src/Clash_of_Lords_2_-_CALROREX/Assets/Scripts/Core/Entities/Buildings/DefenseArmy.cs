@@ -1,3 +1,4 @@
+using GarnoVik.Game;
 namespace CoL.Entities
 {
     public class DefenseArmy : HouseBuilding, IUnitHolder

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using _RalveVo.Utils.InputGesture.Detectors;
 using static Utils;
 
 // Moves all units who cross the region of influence to the next position of the squad if

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using static Utils;
 using GarnoVik.Loading;
-using _RalveVo.Utils.SystemCheats;
 
 // General class that holds Spell's information.
 // It only declares base functions and variables.

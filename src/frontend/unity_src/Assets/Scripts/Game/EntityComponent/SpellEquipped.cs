@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using _RalveVo.Utils;
 using GarnoVik.Game;
 
 public class SpellEquipped 

@@ -9,7 +9,7 @@ public class BHUDNameParent : MonoBehaviour
 	{
 	}
 	
-	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected)
+	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected = false)
 	{
 		if (selected)
 		{

@@ -13,7 +13,7 @@ public class BHUDRemoveBarParent : BHUD
 		base.init ();
 	}
 	
-	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected)
+	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected = false)
 	{
 		if (selected)
 		{

@@ -1,6 +1,5 @@
 using GarnoVik.LeaderBoard;
 using System.Collections.Generic;
-using GarnoVik.Numerical;
 using Cocos2D;
 using TMPro;
 using UnityEngine;

@@ -61,6 +61,17 @@ public static class Constants
     public const float TILES_PER_UNITY_UNIT_X = 1 / BATTLE_MAP_TILE_SIZE_X;
     public const float TILES_PER_UNITY_UNIT_Y = 1 / BATTLE_MAP_TILE_SIZE_Y;
 
+    // Big map cells stored one file per cell: /level/bigmap/bm_cell_id00042.json
+    public const string BIG_MAP_CELL_ID_DATA_FOLDER = StreamingAssetsPaths.BigMapsFolderPath;
+    public const string BIG_MAP_CELL_ID_PATH = "bm_cell_id";
+    public const string BIG_MAP_FORMAT = BigMapRefresh.CELL_IDS_TOSTRING_FORMAT;
+
+    // Where SaveLoadBattleMapsHelper saves the debug battle maps.
+    public static string BattleMaps_SAVED_DIR
+    {
+        get { return Application.streamingAssetsPath + "/Levels/BattleMaps/"; }
+    }
+
     public const int QUEST_GUY_OFFSET_BMCELL_FROM_SECTOR_X = 9;
     public const int QUEST_GUY_OFFSET_BMCELL_FROM_SECTOR_Y = 7;
     public const int QUEST_GUY_QUEST_ROUND_COUNT = 1;

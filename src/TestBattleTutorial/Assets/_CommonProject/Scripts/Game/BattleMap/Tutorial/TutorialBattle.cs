@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GarnoVik.BattleMap;
+using IUnitProfiles = UnitProfiles;
 
 public class TutorialBattle : MonoBehaviour {
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using SocketIO;
+using GarnoVik.Loading;
 using C5;
 
 namespace GarnoVik.Game{

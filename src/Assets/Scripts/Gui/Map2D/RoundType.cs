@@ -1,0 +1,6 @@
+// How a shown value is rounded.
+public enum RoundType
+{
+    UP,
+    DOWN
+}

@@ -1,0 +1,4 @@
+// Marks an object that receives touches through a TouchHandler.
+public interface ITouchDelegate
+{
+}
