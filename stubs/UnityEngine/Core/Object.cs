@@ -213,7 +213,7 @@ namespace UnityEngine
                 }
                 foreach (Component c in go.components)
                 {
-                    if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled))
+                    if (type.IsInstanceOfType(c))
                     {
                         found.Add(c);
                     }

@@ -79,7 +79,8 @@ namespace GarnoVik.Loading
         private static void loadTable(Type model)
         {
             string fileName = CSV_FOLDER + model.Name + ".csv";
-            string text = InputOutputString.readFile(fileName);
+            TextAsset asset = Resources.Load<TextAsset>(CSV_FOLDER + model.Name);
+            string text = asset == null ? null : asset.text;
             if (string.IsNullOrEmpty(text))
             {
                 Debug.LogWarning("CSV table not found: " + fileName);

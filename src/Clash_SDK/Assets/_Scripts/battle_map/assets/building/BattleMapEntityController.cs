@@ -15,10 +15,15 @@ public class BattleMapEntityController : MonoBehaviour
     private bool removing;
     private bool buildable = true;
 
+    private void Awake()
+    {
+        listeners = new BuildingControllerListeners(this);
+    }
+
     public void init()
     {
         entity = GetComponent<BattleMapGameEntity>();
-        listeners = new BuildingControllerListeners(this);
+        listeners = listeners ?? new BuildingControllerListeners(this);
         barHelper = null;
         selected = creating = preCreating = upgrading = removing = false;
         buildable = true;

@@ -1,0 +1,199 @@
+// Stand-in for the game's server: the /cmd commands, answered from and applied to the player's game state held in memory.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public static class Commands
+    {
+        // The client posts {"cmd":{"c":"<(int)CMD>","a":"<args joined by ','>"}} (SendCmd in Client.cs).
+        // This table holds the names of GarnoVik.Game.CMD (src/Assets/Scripts/ClasesUtilitarias/CMD.cs) in the same order,
+        // so that the number maps to the name; keep both in step. A name sent instead of a number is taken as it is.
+        static readonly string[] Names =
+        {
+            "GetPlayerGameState", "GetGameStateByTypeAndLevel", "GetBigMapCellState", "IdToCell", "NodeUpdate", "NodeRemoved",
+            "Notification", "ChangeName", "AddResource", "BuyResources", "BuyShield", "RemoveShield", "CollectHonor",
+            "MoveBuilding", "UnlockBuilding", "CollectResources", "BoostBuilding", "ChangeDefenseArmyTid",
+            "TrainUnit", "CancelUnitProduction", "FinishNowTrainUnit", "RemoveUnit", "TrainMana", "CancelManaProduction",
+            "FinishNowTrainMana", "UpgradeUnit", "FinishNowUpgradeUnit", "UpgradeSpell", "FinishNowUpgradeSpell", "SetSpell",
+            "AllMoves", "CreateMove", "CancelMove", "RecallMove", "BoostMove", "FinishNowMove", "FinishNowMoveBaseColdDownTime",
+            "CaravanCreated", "CollectCaravan",
+            "StartScout", "EndScout", "StartBattle", "SpawnUnit", "CastSpell", "EndBattle", "GetReplay", "SetReplaysState",
+            "CreateClan", "CheckTagAvailable", "ChangeClanInfo", "RequestClanInfo", "JoinClan", "LeaveClan", "ChangeClanRole",
+            "ChatConnection", "ChatOpened", "ChatMessage",
+            "DebugCreateMove", "DebugQuestStatus", "DebugAreaQuestStatus"
+        };
+
+        // Resource TIDs (TID_GEMS, TID_GOLD, TID_MANA, TID_FOOD) and their keys in the player info.
+        static readonly (int Tid, string Key)[] ResourceKeys = { (60000, "ge"), (60001, "g"), (60002, "ma"), (60003, "f") };
+
+        public static string NameOf(string c)
+        {
+            int n;
+            if (int.TryParse(c, out n))
+            {
+                return n >= 0 && n < Names.Length ? Names[n] : c;
+            }
+            return c;
+        }
+
+        public static JsonNode Run(World world, Player player, string name, string argsStr, out int status)
+        {
+            string[] args = argsStr.Split(',');
+            status = 200;
+            lock (world.Sync)
+            {
+                JsonObject state = player.State;
+                JsonObject pi = state["pi"].AsObject();
+                switch (name)
+                {
+                    case "GetPlayerGameState":
+                    {
+                        if (argsStr == "" || argsStr == player.Id)
+                        {
+                            return world.GameStateOf(state);
+                        }
+                        Player other = world.Find(argsStr);
+                        if (other == null)
+                        {
+                            status = 404;
+                            return new JsonObject { ["error"] = "no player " + argsStr };
+                        }
+                        return world.GameStateOf(other.State);
+                    }
+                    case "GetGameStateByTypeAndLevel":
+                        return world.GameStateByTypeAndLevel(player, args[0], args.Length > 1 ? args[1] : "1");
+                    case "IdToCell":
+                    {
+                        Player other = world.Find(argsStr);
+                        JsonNode m = other?.Node["m"];
+                        return new JsonObject { ["x"] = m?["x"]?.ToString() ?? "-1", ["y"] = m?["y"]?.ToString() ?? "-1" };
+                    }
+                    case "ChangeName":
+                        pi["pn"] = argsStr;
+                        player.Node["n"] = argsStr;
+                        return new JsonObject { ["pn"] = argsStr };
+                    case "AddResource":
+                        Add(pi, "g", Int(args, 0));
+                        Add(pi, "f", Int(args, 1));
+                        Add(pi, "ge", Int(args, 2));
+                        return Resources(pi);
+                    case "BuyResources":
+                    {
+                        int tid = Int(args, 0);
+                        string key = ResourceKeys.FirstOrDefault(r => r.Tid == tid).Key;
+                        if (key != null)
+                        {
+                            Add(pi, key, Int(args, 1));
+                        }
+                        return Resources(pi);
+                    }
+                    case "RemoveShield":
+                        pi["sct"] = "0";
+                        player.Node["sct"] = "0";
+                        return Resources(pi);
+                    case "MoveBuilding":
+                    {
+                        JsonObject building = Building(state, args[0]);
+                        if (building == null)
+                        {
+                            status = 404;
+                            return new JsonObject { ["error"] = "no building " + args[0] };
+                        }
+                        building["x"] = Int(args, 1).ToString();
+                        building["y"] = Int(args, 2).ToString();
+                        return new JsonObject { ["b"] = building.DeepClone() };
+                    }
+                    case "CollectResources":
+                    {
+                        JsonObject building = Building(state, args[0]);
+                        if (building == null)
+                        {
+                            status = 404;
+                            return new JsonObject { ["error"] = "no building " + args[0] };
+                        }
+                        building["v"] = "0";
+                        JsonObject answer = Resources(pi);
+                        answer["b"] = building.DeepClone();
+                        return answer;
+                    }
+                    case "ChangeDefenseArmyTid":
+                    {
+                        JsonArray du = state["bm"]["du"] as JsonArray ?? new JsonArray();
+                        state["bm"]["du"] = du;
+                        JsonObject entry = du.OfType<JsonObject>().FirstOrDefault(d => d["i"]?.ToString() == args[0]);
+                        if (entry == null)
+                        {
+                            entry = new JsonObject { ["i"] = args[0] };
+                            du.Add(entry);
+                        }
+                        entry["t"] = args.Length > 1 ? args[1] : "0";
+                        return new JsonObject { ["du"] = du.DeepClone() };
+                    }
+                    case "SetSpell":
+                        state["se"] = new JsonArray(args.Where(a => a != "").Select(a => (JsonNode)Int(new[] { a }, 0)).ToArray());
+                        return new JsonObject { ["se"] = state["se"].DeepClone() };
+                    case "SetReplaysState":
+                        return new JsonObject { ["ry"] = (state["ry"] ?? new JsonArray()).DeepClone() };
+                    case "DebugQuestStatus":
+                    case "DebugAreaQuestStatus":
+                    {
+                        JsonNode quests = ParseOrNull(argsStr);
+                        if (quests != null)
+                        {
+                            state[name == "DebugQuestStatus" ? "qst" : "aqst"] = quests;
+                        }
+                        return Resources(pi);
+                    }
+                    case "GetReplay":
+                        status = 404;
+                        return new JsonObject { ["error"] = "no replay " + argsStr };
+                    default:
+                        return Resources(pi);
+                }
+            }
+        }
+
+        // The player's resources as the command answers carry them: {"r":{"g","f","ge","ma","b"}}.
+        static JsonObject Resources(JsonObject pi)
+        {
+            var r = new JsonObject();
+            foreach (string key in new[] { "g", "f", "ge", "ma", "b" })
+            {
+                r[key] = pi[key]?.ToString() ?? "0";
+            }
+            return new JsonObject { ["r"] = r };
+        }
+
+        static JsonObject Building(JsonObject state, string id)
+        {
+            return (state["bm"]?["b"] as JsonArray)?.OfType<JsonObject>().FirstOrDefault(b => b["i"]?.ToString() == id);
+        }
+
+        static void Add(JsonObject pi, string key, int amount)
+        {
+            long value;
+            long.TryParse(pi[key]?.ToString(), out value);
+            pi[key] = Math.Max(0, value + amount).ToString();
+        }
+
+        static int Int(string[] args, int index)
+        {
+            int value;
+            return index < args.Length && int.TryParse(args[index], out value) ? value : 0;
+        }
+
+        static JsonNode ParseOrNull(string json)
+        {
+            try
+            {
+                return JsonNode.Parse(json);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,222 @@
+// Stand-in for the game's server: the players it knows (credentials, game state, world-map node) and the world-map moves, kept in memory.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public class Player
+    {
+        public string Id;
+        public string Token;
+        public string Session;
+        public JsonObject State;
+        public JsonObject Node;
+    }
+
+    public class World
+    {
+        // TID_BIG_MAP_NODE_PVP: the world-map node of a player's village.
+        public const int PlayerNodeTid = 70000;
+        // TID_BIG_MAP_NODE_PVE_TUTORIAL.
+        public const int TutorialNodeTid = 70030;
+
+        public readonly object Sync = new object();
+        readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
+        readonly Dictionary<string, JsonObject> moves = new Dictionary<string, JsonObject>();
+        readonly string dataDir;
+        readonly string newPlayerJson;
+        int nextId = 1001;
+
+        public World(string dataDir)
+        {
+            this.dataDir = dataDir;
+            newPlayerJson = File.ReadAllText(Path.Combine(dataDir, "new_player.json"));
+        }
+
+        public static long NowSec()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        }
+
+        public Player SignUp()
+        {
+            lock (Sync)
+            {
+                int n = nextId++ - 1001;
+                var player = new Player
+                {
+                    Id = (n + 1001).ToString(),
+                    Token = Guid.NewGuid().ToString("N"),
+                    State = JsonNode.Parse(newPlayerJson).AsObject()
+                };
+                JsonObject pi = player.State["pi"].AsObject();
+                pi["pid"] = player.Id;
+                pi["pn"] = "Player" + player.Id;
+                // New villages are spread on the world map around its middle.
+                pi["m"] = new JsonObject { ["x"] = (680 + 6 * (n % 20)).ToString(), ["y"] = (680 + 6 * (n / 20)).ToString() };
+                player.Node = new JsonObject
+                {
+                    ["_id"] = player.Id,
+                    ["t"] = PlayerNodeTid.ToString(),
+                    ["l"] = pi["l"]?.ToString() ?? "1",
+                    ["m"] = pi["m"].DeepClone(),
+                    ["n"] = pi["pn"].ToString(),
+                    ["o"] = "0"
+                };
+                players[player.Id] = player;
+                return player;
+            }
+        }
+
+        public Player Authenticate(string uid, string token, out int status)
+        {
+            lock (Sync)
+            {
+                Player player;
+                if (string.IsNullOrEmpty(uid) || !players.TryGetValue(uid, out player))
+                {
+                    status = 404;
+                    return null;
+                }
+                if (player.Token != token)
+                {
+                    status = 403;
+                    return null;
+                }
+                status = 200;
+                return player;
+            }
+        }
+
+        public Player Find(string id)
+        {
+            lock (Sync)
+            {
+                Player player;
+                return players.TryGetValue(id ?? "", out player) ? player : null;
+            }
+        }
+
+        // A copy of a game state as the client loads it, with the server time in meta.s.
+        public JsonObject GameStateOf(JsonObject state)
+        {
+            lock (Sync)
+            {
+                JsonObject copy = state.DeepClone().AsObject();
+                if (copy["meta"] is not JsonObject)
+                {
+                    copy["meta"] = new JsonObject { ["vp"] = "4.00" };
+                }
+                copy["meta"]["s"] = NowSec().ToString();
+                return copy;
+            }
+        }
+
+        // The state of a non-player node by its TID and level: data/gamestates/<tid>_<level>.json if there is one; else the
+        // tutorial's (TID_BIG_MAP_NODE_PVE_TUTORIAL, loaded as the player's own village) is the asking player's state,
+        // and any other is the starting village under the node's id.
+        public JsonObject GameStateByTypeAndLevel(Player asking, string tid, string level)
+        {
+            string file = Path.Combine(dataDir, "gamestates", tid + "_" + level + ".json");
+            if (!File.Exists(file) && tid == TutorialNodeTid.ToString())
+            {
+                return GameStateOf(asking.State);
+            }
+            JsonObject state = JsonNode.Parse(File.Exists(file) ? File.ReadAllText(file) : newPlayerJson).AsObject();
+            JsonObject pi = state["pi"].AsObject();
+            if (string.IsNullOrEmpty(pi["pid"]?.ToString()))
+            {
+                pi["pid"] = "npc_" + tid + "_" + level;
+                pi["pn"] = "";
+                pi["t"] = tid;
+                pi["l"] = level;
+            }
+            return GameStateOf(state);
+        }
+
+        public IList<JsonObject> Nodes()
+        {
+            lock (Sync)
+            {
+                return players.Values.Select(p => p.Node.DeepClone().AsObject()).ToList();
+            }
+        }
+
+        public void UpdateNode(Player player, JsonObject update)
+        {
+            lock (Sync)
+            {
+                JsonObject m = update["m"] as JsonObject;
+                if (m != null)
+                {
+                    player.Node["m"] = m.DeepClone();
+                    player.State["pi"]["m"] = m.DeepClone();
+                }
+                JsonObject props = update["n"] as JsonObject;
+                if (props != null)
+                {
+                    foreach (KeyValuePair<string, JsonNode> prop in props)
+                    {
+                        player.Node[prop.Key] = prop.Value?.DeepClone();
+                    }
+                    if (props["l"] != null)
+                    {
+                        player.State["pi"]["l"] = props["l"].ToString();
+                    }
+                }
+            }
+        }
+
+        public IList<JsonObject> Moves()
+        {
+            lock (Sync)
+            {
+                return moves.Values.Select(m => m.DeepClone().AsObject()).ToList();
+            }
+        }
+
+        public void PutMove(JsonObject move)
+        {
+            lock (Sync)
+            {
+                string id = move["i"]?.ToString() ?? "";
+                JsonObject old;
+                if (moves.TryGetValue(id, out old))
+                {
+                    foreach (KeyValuePair<string, JsonNode> prop in move)
+                    {
+                        old[prop.Key] = prop.Value?.DeepClone();
+                    }
+                }
+                else
+                {
+                    moves[id] = move.DeepClone().AsObject();
+                }
+            }
+        }
+
+        public void RemoveMove(string id)
+        {
+            lock (Sync)
+            {
+                moves.Remove(id ?? "");
+            }
+        }
+
+        // Moves whose complete time has passed are over: the world forgets them.
+        public void ForgetFinishedMoves()
+        {
+            lock (Sync)
+            {
+                long now = NowSec();
+                foreach (string id in moves.Where(m => double.TryParse(m.Value["ct"]?.ToString(), out double ct) && ct > 0 && ct < now).Select(m => m.Key).ToList())
+                {
+                    moves.Remove(id);
+                }
+            }
+        }
+    }
+}
