@@ -25,14 +25,15 @@ namespace GameServer
 
         public static string Address { get; private set; }
 
-        public static int Start(int port = 0, string dataDir = null)
+        // saveFile: where the players are kept between starts (null: in memory only).
+        public static int Start(int port = 0, string dataDir = null, string saveFile = null)
         {
             if (app != null)
             {
                 Stop();
             }
             dataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "GameServerData");
-            world = new World(dataDir);
+            world = new World(dataDir, saveFile);
             bigMapTemplate = File.ReadAllText(Path.Combine(dataDir, "bigmap_tmpl.csv")).Replace("\r", "").TrimEnd('\n');
 
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
@@ -127,6 +128,7 @@ namespace GameServer
                     string name = Commands.NameOf(cmd?["c"]?.ToString() ?? "");
                     string args = cmd?["a"]?.ToString() ?? "";
                     JsonNode answer = Commands.Run(world, player, name, args, out status);
+                    world.Save();
                     await Reply(context, status, answer);
                     return;
                 }

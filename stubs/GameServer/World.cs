@@ -28,12 +28,49 @@ namespace GameServer
         readonly Dictionary<string, JsonObject> moves = new Dictionary<string, JsonObject>();
         readonly string dataDir;
         readonly string newPlayerJson;
+        readonly string saveFile;
         int nextId = 1001;
 
-        public World(string dataDir)
+        // saveFile (or null: in memory only) keeps the players from one start of the server to the next.
+        public World(string dataDir, string saveFile)
         {
             this.dataDir = dataDir;
+            this.saveFile = saveFile;
             newPlayerJson = File.ReadAllText(Path.Combine(dataDir, "new_player.json"));
+            if (saveFile != null && File.Exists(saveFile))
+            {
+                JsonObject saved = JsonNode.Parse(File.ReadAllText(saveFile)).AsObject();
+                nextId = (int)saved["next"];
+                foreach (JsonObject p in saved["players"].AsArray().OfType<JsonObject>())
+                {
+                    var player = new Player
+                    {
+                        Id = p["id"].ToString(),
+                        Token = p["token"].ToString(),
+                        State = p["state"].DeepClone().AsObject(),
+                        Node = p["node"].DeepClone().AsObject()
+                    };
+                    players[player.Id] = player;
+                }
+            }
+        }
+
+        public void Save()
+        {
+            if (saveFile == null)
+            {
+                return;
+            }
+            lock (Sync)
+            {
+                var all = new JsonArray();
+                foreach (Player p in players.Values)
+                {
+                    all.Add(new JsonObject { ["id"] = p.Id, ["token"] = p.Token, ["state"] = p.State.DeepClone(), ["node"] = p.Node.DeepClone() });
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(saveFile)));
+                File.WriteAllText(saveFile, new JsonObject { ["next"] = nextId, ["players"] = all }.ToJsonString());
+            }
         }
 
         public static long NowSec()
@@ -67,6 +104,7 @@ namespace GameServer
                     ["o"] = "0"
                 };
                 players[player.Id] = player;
+                Save();
                 return player;
             }
         }
@@ -167,6 +205,7 @@ namespace GameServer
                         player.State["pi"]["l"] = props["l"].ToString();
                     }
                 }
+                Save();
             }
         }
 

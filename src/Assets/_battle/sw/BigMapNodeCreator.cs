@@ -222,7 +222,7 @@ public class BigMapNodeCreator : Singleton<BigMapNodeCreator>
 				{
 					{ "Content-Type", "application/json" },
 				};
-				GarnoVik.Game.Client.getClientSingleton().POST("http://203.0.113.10:18001/api/v1/users/remove", headers, remove4, null);
+				GarnoVik.Game.Client.getClientSingleton().POST(GarnoVik.Game.GameClient.URI + "/users/remove", headers, remove4, null);
 			}
 		}
 	}

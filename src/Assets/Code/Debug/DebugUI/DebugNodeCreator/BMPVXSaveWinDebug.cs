@@ -184,7 +184,7 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug
 		string nodeJson = "{" +
 			"\"" + "a" + "\"" + ":" + "\"" + npcModels [mapIndx].Name + ".json," + bMNInfo.playerName + "," + bMNInfo.model.TID.ToStringAsInt() + "," + bMNInfo.model.Level.ToString() + "," + bMNInfo.cell.x.ToString() + "," + bMNInfo.cell.y.ToString() + "," + bMNInfo.area + "\"" + "}";
 		UnityEngine.Debug.Log ("XXX " + bMNInfo.cell.x + "YYY  " + bMNInfo.cell.y);
-		Client.getClientSingleton().POST("http://203.0.113.10:18001/api/v1/users/create", new Dictionary<string, string> { { "Content-Type", "application/json" } }, nodeJson, onPlayerCreated);
+		Client.getClientSingleton().POST(GarnoVik.Game.GameClient.URI + "/users/create", new Dictionary<string, string> { { "Content-Type", "application/json" } }, nodeJson, onPlayerCreated);
 	}
 		
 	void onPlayerCreated (string httpStatus, string responseData)

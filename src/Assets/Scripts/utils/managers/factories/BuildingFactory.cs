@@ -189,6 +189,9 @@ public class BuildingFactory
 			case TID.TID_BUILDING_SUPPORT_ARMY:
 				behaviour = typeof(SupportArmy);
 				break;
+			case TID.TID_BUILDING_BARRACK:
+				behaviour = typeof(Barrack);
+				break;
 			case TID.TID_BUILDING_ARCHER_TOWER:
 			case TID.TID_BUILDING_WAVE_TOWER:
 			case TID.TID_BUILDING_MORTAR:

@@ -1,0 +1,145 @@
+// Stand-in for the Unity scenes of the game (Z.LogoScene, LoadingScene, StartScene, BattleMapScene, BigMapScene, VillageScene): their root objects in plainest form.
+using System;
+using GarnoVik.Game;
+using GarnoVik.Loading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class StartScenes
+{
+    public const string FirstScene = "Z.LogoScene";
+
+    public static readonly string[] Names = { FirstScene, "LoadingScene", "StartScene", "BattleMapScene", "BigMapScene", "VillageScene", "TutorialScene" };
+
+    public static void Build(string scene)
+    {
+        switch (scene)
+        {
+            case FirstScene:
+                buildLogoScene();
+                break;
+            case "LoadingScene":
+                obj("LoadingScreen", null);
+                break;
+            case "StartScene":
+                obj("StartObjects", null);
+                break;
+            case "BattleMapScene":
+                buildBattleMapScene();
+                break;
+            case "BigMapScene":
+                buildBigMapScene();
+                break;
+            case "VillageScene":
+                buildVillageScene();
+                break;
+            default:
+                obj(scene + "Objects", null);
+                break;
+        }
+    }
+
+    static void buildLogoScene()
+    {
+        CamLimit limits = obj("Limits", null, typeof(CamLimit)).GetComponent<CamLimit>();
+        limits._limitBotLeft = new Vector2(-30f, -10f);
+        limits._limitTopRight = new Vector2(30f, 40f);
+        GameObject touch = obj("TouchController", null, typeof(TouchController));
+        obj("TouchOnBattleMapEntity", touch, typeof(TouchOnBattleMapEntity));
+        obj("TouchOnBigMap", touch, typeof(TouchOnBigMap));
+        obj("Pools", null);
+        GameObject camera = obj("Main Camera", null, typeof(Camera), typeof(TouchCameraInertiaTest));
+        camera.tag = "MainCamera";
+        GameObject eventSystem = obj("EventSystem", null, typeof(EventSystem));
+
+        obj("GarnoVikGameClientStatus", null, typeof(GameClientStatus));
+        obj("GarnoVikGameClient", null, typeof(GameClient));
+        obj("GarnoVikGameSocketIOClient", null, typeof(GameClientSocket));
+
+        obj("Managers", null, typeof(GlobalTimePlanner), typeof(EntityManager), typeof(MessageDispatcher), typeof(DataPersistent),
+            typeof(SceneManager), typeof(GameInfo), typeof(GoogleSDKManager), typeof(Cocos2D.CCActionManager), typeof(BattleBatchUpdate),
+            typeof(AudioManager), typeof(DebugConstants), typeof(JSONManager), typeof(Requirements), typeof(BuildingManager),
+            typeof(UnitProductionManager), typeof(LoadPoolsAsync));
+
+        CloudsController clouds = obj("CloudsController", null, typeof(CloudsController)).GetComponent<CloudsController>();
+        clouds._left = obj("Left", clouds.gameObject).transform;
+        clouds._right = obj("Right", clouds.gameObject).transform;
+        clouds._timeToRemove = 1f;
+        clouds._limitX = 10f;
+        GameObject transition = obj("SceneTransition", null, typeof(ScenesTransition));
+        obj("LoadingImage", transition, typeof(LoadingImg));
+
+        buildModalPanel();
+
+        GameObject flowGo = obj("StartGameFlow", null);
+        StartGameFlow flow = flowGo.AddComponent<StartGameFlow>();
+        flow.eventSystemGo = eventSystem;
+        flow._playTutorialIfNecesary = false;
+        flow.logoAndLoadingScreenCamera = obj("LogoAndLoadingScreenCamera", null, typeof(Camera));
+    }
+
+    static void buildModalPanel()
+    {
+        GameObject canvas = obj("ModalCanvas", null, typeof(Canvas));
+        ModalPanel panel = canvas.AddComponent<ModalPanel>();
+        panel.modalPanelObject = obj("ModalPanel", canvas);
+        panel.titleText = obj("Title", panel.modalPanelObject, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        panel.bodyText = obj("Body", panel.modalPanelObject, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        GameObject yes = obj("YesButton", panel.modalPanelObject, typeof(Button));
+        panel.yesButton = yes.GetComponent<Button>();
+        panel.yesText = obj("Text", yes, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        GameObject no = obj("NoButton", panel.modalPanelObject, typeof(Button));
+        panel.noButton = no.GetComponent<Button>();
+        panel.noText = obj("Text", no, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        panel.modalPanelObject.SetActive(false);
+    }
+
+    static void buildBattleMapScene()
+    {
+        GameObject root = obj("BattleMap", null);
+        obj("BuildingTargetCrossPool", root);
+        obj("BuildingPoolUtils", root);
+        obj("SpawnProtectionArea", root, typeof(SpawnProtectionArea));
+        GameObject pools = obj("Pools", obj("SwapActive", root));
+        foreach (string pool in new[] { "UnitsPool", "EnvPool", "SpellsPool", "TrapsPool", "ProjectilesPool", "BuildingsPool", "FloatingElementPool" })
+        {
+            obj(pool, pools);
+        }
+        BattleMap map = root.AddComponent<BattleMap>();
+        map.grids = new[]
+        {
+            obj("Grid1", root, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(),
+            obj("Grid2", root, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>()
+        };
+    }
+
+    static void buildBigMapScene()
+    {
+        GameObject root = obj("BigMap", null, typeof(BigMap));
+        obj("BigMapGraphics", root);
+        obj("MovableItemsContainer", obj("WorldGUI", null));
+        obj("BigMapNodes", root);
+    }
+
+    static void buildVillageScene()
+    {
+        obj("VillageObjects", null);
+    }
+
+    // A GameObject with the given components, under parent (or at the scene's root).
+    static GameObject obj(string name, GameObject parent, params Type[] components)
+    {
+        var go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+        }
+        foreach (Type t in components)
+        {
+            go.AddComponent(t);
+        }
+        return go;
+    }
+}

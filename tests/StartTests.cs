@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using GarnoVik.Loading;
+using Xunit;
+
+// The game's start, driven through StartGameFlow as the host does it: against the server stand-in, and with no server.
+public class StartTests
+{
+    static readonly int port;
+
+    static StartTests()
+    {
+        port = GameServer.Server.Start(0, null);
+        StartRun.PointAtServer(GameServer.Server.Address);
+    }
+
+    static string tempDataDir()
+    {
+        return Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+    }
+
+    [Fact]
+    public void NewPlayerSignsUpAndTheVillageIsLoaded()
+    {
+        string dir = tempDataDir();
+        try
+        {
+            var run = new StartRun(dir);
+            Assert.True(run.Run(1500), string.Join("\n", run.Lines));
+            Assert.False(run.Failed, string.Join("\n", run.Lines));
+            Assert.True(Singleton<SceneManager>.Instance.isVillage());
+            Assert.NotNull(Singleton<DataPersistent>.Instance.getMainPlayer());
+            Assert.Contains(run.Buildings(), b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
+    public void ReturningPlayerLogsInAndDownloadsTheMoves()
+    {
+        string dir = tempDataDir();
+        try
+        {
+            var first = new StartRun(dir);
+            Assert.True(first.Run(1500), string.Join("\n", first.Lines));
+            var second = new StartRun(dir);
+            Assert.True(second.Run(1500), string.Join("\n", second.Lines));
+            Assert.True(second.Tasks.All(t => t.isCompleted()), string.Join("\n", second.Lines));
+            Assert.DoesNotContain(second.Tasks, t => t.id == TaskState.SignUp);
+            Assert.Contains(second.Tasks, t => t.id == TaskState.Login);
+            Assert.Contains(second.Tasks, t => t.id == TaskState.DownloadMoves);
+            Assert.True(Singleton<SceneManager>.Instance.isVillage());
+            Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("LoadingScene").isLoaded);
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
+    public void StartWithNoServerEndsInTheGamesFailurePanel()
+    {
+        string dir = tempDataDir();
+        GameServer.Server.Stop();
+        try
+        {
+            var run = new StartRun(dir);
+            Assert.True(run.Run(600), string.Join("\n", run.Lines));
+            Assert.True(run.Failed);
+            Assert.True(run.ModalShown);
+        }
+        finally
+        {
+            GameServer.Server.Start(port, null);
+            Directory.Delete(dir, true);
+        }
+    }
+}
