@@ -7,17 +7,16 @@ using Xunit;
 // The game's start, driven through StartGameFlow as the host does it: against the server stand-in, and with no server.
 public class StartTests
 {
-    static readonly int port;
-
     static StartTests()
     {
-        port = GameServer.Server.Start(0, null);
-        StartRun.PointAtServer(GameServer.Server.Address);
+        port = Village.Port;
     }
+
+    static readonly int port;
 
     static string tempDataDir()
     {
-        return Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+        return Village.TempDataDir();
     }
 
     [Fact]
