@@ -120,12 +120,21 @@ public static class StartScenes
         GameObject root = obj("BigMap", null, typeof(BigMap));
         obj("BigMapGraphics", root);
         obj("MovableItemsContainer", obj("WorldGUI", null));
-        obj("BigMapNodes", root);
+        GameObject nodes = obj("BigMapNodes", root);
+        for (int i = 0; i < 4; i++)
+        {
+            // BigMapNodeFactory spreads the nodes over these children.
+            obj("Nodes" + i, nodes);
+        }
     }
 
     static void buildVillageScene()
     {
         obj("VillageObjects", null);
+        GameObject marchButtons = obj("GUIMarchButtonsDispatcher", null, typeof(GUIMarchButtonsDispatcher));
+        obj("BtnsContainer", marchButtons);
+        obj("BottomLeft", marchButtons);
+        obj("TopRight", marchButtons);
     }
 
     // A GameObject with the given components, under parent (or at the scene's root).

@@ -7,6 +7,11 @@ public static class Village
 {
     public static readonly int Port = StartServer();
 
+    // An explicit static constructor, so that the server is started before any member is used, Start() included.
+    static Village()
+    {
+    }
+
     static int StartServer()
     {
         int port = GameServer.Server.Start(0, null);

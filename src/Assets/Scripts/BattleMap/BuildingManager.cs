@@ -157,7 +157,9 @@ public class BuildingManager : Singleton<BuildingManager> {
             return false;
         }
 
-
+        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        rm.modifyCurrentValue(entity.getCommonModel().getResourceCost(), -(creating ? entity.getCommonModel().getCost() : entity.getCommonModel().getUpgradeCost()));
+        if (unitCost > 0) rm.modifyCurrentValue(entity.getCommonModel().getResourceCost2(), -unitCost);
         startUpgrade(entity, creating);
         return true;
     }

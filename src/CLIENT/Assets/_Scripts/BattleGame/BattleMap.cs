@@ -937,6 +937,7 @@ public class BattleMap : Singleton<BattleMap>, ITMemoryStream {
 
         defenderTeam.onGameOpen();
         attackerTeam.onGameOpen();
+        Singleton<BuildingManager>.Instance.init(Singleton<SceneManager>.Instance.isVillage());
     }
 
 	public void onGameClose()

@@ -121,16 +121,32 @@ public class BattleMapEntityController : MonoBehaviour
 
     public void beginUpgrade(bool creating)
     {
-        int totalSec = entity.getCommonModel().getTotalUpgradeInSec();
-        continueToUpgrade(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + totalSec, creating);
+        continueToUpgrade(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + upgradeSec(creating), creating);
+    }
+
+    // A new building takes its own level's time; an upgrade takes the next level's.
+    private int upgradeSec(bool creating)
+    {
+        return creating ? entity.getCommonModel().getTotalUpgradeInSec() : entity.getCommonModel().getNextLevel().getTotalUpgradeInSec();
+    }
+
+    // The village's builders: one works on each upgrading entity of the main player's village.
+    private void builder(bool toWork)
+    {
+        if (Singleton<SceneManager>.Instance.isVillage())
+        {
+            WorkersManager workers = Singleton<BuildingManager>.Instance.getWorkersManager();
+            if (toWork) workers.sentBuilderToWork(entity); else workers.stopBuilderFromWork(entity);
+        }
     }
 
     public void continueToUpgrade(double completeTimeSec, bool startToConstruct)
     {
         upgrading = true;
         creating = startToConstruct;
-        barHelper = new BarHelper(finishUpgrade, completeTimeSec, entity.getCommonModel().getTotalUpgradeInSec());
+        barHelper = new BarHelper(finishUpgrade, completeTimeSec, upgradeSec(startToConstruct));
         barHelper.setCreating(startToConstruct);
+        builder(true);
         listeners.executeStartUpgradeListener();
     }
 
@@ -143,11 +159,17 @@ public class BattleMapEntityController : MonoBehaviour
         barHelper = null;
         upgrading = false;
         creating = false;
+        builder(false);
         listeners.executeFinishUpgradeListener(false);
     }
 
     private void finishUpgrade()
     {
+        if (!creating)
+        {
+            entity.entityLevelUp();
+        }
+        builder(false);
         barHelper = null;
         upgrading = false;
         creating = false;

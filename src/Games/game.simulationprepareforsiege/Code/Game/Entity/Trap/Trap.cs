@@ -34,6 +34,11 @@ public class Trap : BattleMapGameEntity
         return trapModel;
     }
 
+    public override void entityLevelUp()
+    {
+        trapModel = (TrapModel)trapModel.getNextLevel();
+    }
+
     public override void destroy()
     {
         state = Status.destroyed;
