@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GarnoVik.Loading;
 using UnityEngine;
 
@@ -54,6 +55,12 @@ public class StartRun
         BattleMapGameEntity.resetListeners();
         PoolSystem.clear();
         AdminID.resetNextValidID();
+        // What a fresh app starts with: the GUI pools are made anew from the village scene's prefabs, and no button was clicked yet.
+        PoolSystem.guiInventoryItemPrefabPool = PoolSystem.guiInventoryActiveItemPrefabPool = PoolSystem.guiRouletteInventoryItemPrefabPool = null;
+        PoolSystem.guiMessagesPrefabPool = PoolSystem.guiChatMessagesPrefabPool = PoolSystem.guiGUIChatPosButtonPrefabPool = null;
+        PoolSystem.guiGUIShopBuildingPrefabPool = PoolSystem.guiGUIShopResourcePrefabPool = null;
+        PoolSystem.guiGUIShopBillingPrefabPool = PoolSystem.guiGUIShopShieldPrefabPool = null;
+        typeof(UIButton).GetField("doubleClickTimer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0.0);
         Directory.CreateDirectory(dataDir);
         Application.persistentDataPath = dataDir;
         UnityEngine.SceneManagement.SceneManager.ScenesInBuild = StartScenes.Names.ToList();

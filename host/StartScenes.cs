@@ -25,6 +25,7 @@ public static class StartScenes
                 break;
             case "StartScene":
                 obj("StartObjects", null);
+                VillageGUI.BuildShared();
                 break;
             case "BattleMapScene":
                 buildBattleMapScene();
@@ -131,6 +132,7 @@ public static class StartScenes
     static void buildVillageScene()
     {
         obj("VillageObjects", null);
+        VillageGUI.Build();
         GameObject marchButtons = obj("GUIMarchButtonsDispatcher", null, typeof(GUIMarchButtonsDispatcher));
         obj("BtnsContainer", marchButtons);
         obj("BottomLeft", marchButtons);

@@ -36,7 +36,7 @@ public abstract class TargetingSystem
     public void setTarget(BattleMapGameEntity target, bool isBuilding = false)
     {
         this.target = target;
-        targetingABuilding = isBuilding;
+        targetingABuilding = isBuilding || target is Building;
     }
 
     public bool isTargetWithinFOV() { return false; }

@@ -173,6 +173,11 @@ public class BattleMapEntityController : MonoBehaviour
         barHelper = null;
         upgrading = false;
         creating = false;
+        // The built level's experience, as the upgrade dialog shows it and the load grants it for upgrades done away.
+        if (Singleton<SceneManager>.Instance.isVillage())
+        {
+            Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(EResource.EXPERIENCE, entity.getCommonModel().getConstructionXP(), entity);
+        }
         listeners.executeFinishUpgradeListener(true);
     }
 
