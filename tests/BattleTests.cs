@@ -2,8 +2,8 @@ using System.Linq;
 using Xunit;
 
 // A battle: from the village the player attacks another player's base with the game's test attack (BattleMapScenesFlow.goTo),
-// deploys footmen through BattleMap.tryToSpawnUnit and lets the battle run until the BattleController ends it.
-// The troops do not yet move or hit (see the note at the end), so the destroyed share is not asserted.
+// deploys footmen through BattleMap.tryToSpawnUnit and lets the battle run until the BattleController ends it:
+// buildings are destroyed, the destroyed share is above zero and the stars follow it by the game's rule.
 public class BattleTests
 {
     static BattleTests()
@@ -27,7 +27,7 @@ public class BattleTests
         {
             if (t != UnityEngine.LogType.Log && !m.StartsWith("CSV table not found"))
             {
-                errors.Add(t + ": " + m + " " + string.Join(" | ", (st ?? "").Split('\n').Take(12)));
+                errors.Add(t + ": " + m + " " + string.Join(" | ", (st ?? "").Split('\n').Take(4)));
             }
         };
         Village.Start();
@@ -69,20 +69,14 @@ public class BattleTests
         Assert.Equal(20, map.getAttackerTeam().getUnits().Count);
         BattleController battle = map.getAttackManager().getBattleController();
         Assert.True(battle.isBattleStarted(), Log);
-        for (int k = 0; k < 20; k++)
-        {
-            UnityEngine.Host.RunFrames(30, StartRun.FrameTime);
-            Unit u = map.getAttackerTeam().getUnits()[0];
-            System.Console.WriteLine("JB3 f" + k + " state=" + u.state + " pos=" + u.getPos() + " cell=" + u.getCell() + " fsm=" + u.FSM.getCurrentState()
-                + " brain=" + u.getBrain().isBrainActive() + " sub=" + typeof(GoalComposite).GetField("subGoal", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(u.getBrain()) + " sens=" + u.getSensorMem().isActive() + " tgt=" + u.getTargetSys().getTarget()
-                + " tcell=" + u.getTargetSys().getTarget()?.getCell() + " sub2=" + (typeof(GoalComposite).GetField("subGoal", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(u.getBrain()) is GoalComposite gc ? typeof(GoalComposite).GetField("subGoal", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(gc) : null) + " tstate=" + u.getTargetSys().getTarget()?.state + " present=" + u.getTargetSys().isTargetPresent() + " fov=" + u.getSensorMem().getUnitsFieldOfViewCount() + " destroyed=" + map.getDefenderTeam().getBuildings().Count(b => b.isDestroyed()) + " tab=" + u.getTargetSys().isTargetingABuilding() + " hp=" + map.getDefenderTeam().getBuildings().Sum(b => b.getHitPoints()) + " pct=" + battle.getBattleInfo().getCurPercentageDestroyed() + " sec=" + battle.getBattleInfo().getCurSec() + " stars=" + battle.getBattleInfo().getCurStars() + " ended=" + battle.isBattleEnded());
-        }
-        System.Console.WriteLine("JB3 errors: " + Log);
 
         Assert.True(UnityEngine.Host.RunUntil(() => battle.isBattleEnded(), 30 * 240, StartRun.FrameTime), Log);
-        // Where it stops: the footmen stay in UnitNormalState at their spawn cells (no goal takes them to the buildings), so no
-        // building is hit and the battle ends on its clock with 0% destroyed. Once troops move and hit, assert destroyed buildings here.
+        // The footmen walk to the buildings (building detection, path, steering) and their swords bring them down.
+        var defenders = map.getDefenderTeam().getBuildings();
+        Assert.True(defenders.Count(b => b.getHitPoints() == 0) > 0, Log);
         BattleInfo info = battle.getBattleInfo();
+        Assert.True(info.getCurPercentageDestroyed() > 0, Log);
         Assert.Equal(BattleUtils.pertentageDestroyedToStars(info.getCurPercentageDestroyed()), info.getCurStars());
+        Assert.True(errors.Count == 0, Log);
     }
 }

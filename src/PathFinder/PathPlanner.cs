@@ -123,7 +123,7 @@ public class PathPlanner
     private bool acceptItemAt(Point cell)
     {
         Building building = owner.battleMap.getBuildingAtCell(cell);
-        if (building == null || building.isDestroyed())
+        if (building == null || building.isDestroyed() || building.isDisabled())
         {
             return false;
         }
@@ -241,7 +241,7 @@ public class PathPlanner
         for (int i = 1; i < hrchCells.Count; i++)
         {
             Building building;
-            if (cellToBuilding != null && cellToBuilding.TryGetValue(hrchCells[i], out building) && !building.isDestroyed())
+            if (cellToBuilding != null && cellToBuilding.TryGetValue(hrchCells[i], out building) && !building.isDestroyed() && !building.isDisabled())
             {
                 return building;
             }

@@ -319,13 +319,11 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 	
 	public override bool handleMessage(Telegram msg)
 	{
-		if(msg.msg==MessageType.Msg_YouKillMe||msg.msg==MessageType.Msg_BuildingRemoved) System.Console.WriteLine("JB3DBG " + getID() + " " + msg.msg + " from " + msg.sender + " brainSub=" + getBrain().GetType() + " fsm=" + stateMachine.getCurrentState());
 		if(base.handleMessage(msg))
 			return true;
 		
 		if(getBrain().handleMessage(msg))
-		{ if(msg.msg==MessageType.Msg_YouKillMe||msg.msg==MessageType.Msg_BuildingRemoved) System.Console.WriteLine("JB3DBG brain handled " + new System.Diagnostics.StackTrace()); 
-			return true; }
+			return true;
 		
 		if(stateMachine.handleMessage(msg))
 			return true;
