@@ -48,8 +48,8 @@ public static class StartScenes
         limits._limitBotLeft = new Vector2(-30f, -10f);
         limits._limitTopRight = new Vector2(30f, 40f);
         GameObject touch = obj("TouchController", null, typeof(TouchController));
-        obj("TouchOnBattleMapEntity", touch, typeof(TouchOnBattleMapEntity));
-        obj("TouchOnBigMap", touch, typeof(TouchOnBigMap));
+        obj("TouchOnBattleMapEntity", touch, typeof(TouchOnBattleMapEntity)).GetComponent<TouchDelegate>()._always = true;
+        obj("TouchOnBigMap", touch, typeof(TouchOnBigMap)).GetComponent<TouchDelegate>()._always = true;
         obj("Pools", null);
         GameObject camera = obj("Main Camera", null, typeof(Camera), typeof(TouchCameraInertiaTest));
         camera.tag = "MainCamera";

@@ -43,7 +43,7 @@ public static class VillageGUI
         manager._prefabInventoryItemActive = ui("InventoryItemActive", prefabs);
         manager._prefabRouletteInventoryItem = ui("RouletteInventoryItem", prefabs);
         manager._prefabChatMessage = ui("ChatMessage", prefabs);
-        manager._prefabShopBuildingElemnt = shopCell<GUIShopBuildingElement>(prefabs, false);
+        manager._prefabShopBuildingElemnt = buildingCell(shopCell<GUIShopBuildingElement>(prefabs, false));
         manager._prefabShopResourceElemnt = shopCell<GUIShopResourceElement>(prefabs, true);
         manager._prefabShopBillingElemnt = shopCell<GUIShopBillingElement>(prefabs, true);
         manager._prefabShopShieldElemnt = shopCell<GUIShopShieldElement>(prefabs, false);
@@ -51,7 +51,7 @@ public static class VillageGUI
         manager._sharedBuildingArrow = ui("MoveArrow", guiManager, typeof(MoveArrowParent)).GetComponent<MoveArrowParent>();
         manager._sharedBuildingArrow.fourArrows = new BHUDMoveArrow[0];
         GameObject construction = ui("Construction", guiManager);
-        ui("ConstructionAcceptSprite", construction, typeof(Button));
+        ui("Button", ui("ConstructionAcceptSprite", construction, typeof(Button)), typeof(Image));
         ui("ConstructionDeclineSprite", construction, typeof(Button));
         manager._sharedConstructionButtons = construction.AddComponent<BHUDConstruction>();
         manager._sharedUpgradeBar = new BHUDUpgradeBarParent[0];
@@ -113,6 +113,22 @@ public static class VillageGUI
             ui("RewardImage", ui("Reward", path(cell, "Content"), typeof(TextMeshProUGUI)), typeof(Image));
         }
         return cell.AddComponent<T>();
+    }
+
+    // A building's cell also shows its build time, how many are built, its experience, a second price, an info side and storage/collector images.
+    static GUIShopBuildingElement buildingCell(GUIShopBuildingElement cell)
+    {
+        GameObject go = cell.gameObject;
+        ui("Time", path(go, "Footer"), typeof(TextMeshProUGUI));
+        ui("Amount", path(go, "Footer/Available"), typeof(TextMeshProUGUI));
+        ui("ExpText", path(go, "Footer/Exp"), typeof(TextMeshProUGUI));
+        ui("Price2", path(go, "Footer/Resources"), typeof(TextMeshProUGUI));
+        ui("ResourceImage2", path(go, "Footer/Resources"), typeof(Image));
+        ui("Name", path(go, "Info"), typeof(TextMeshProUGUI));
+        ui("Description", path(go, "Info"), typeof(TextMeshProUGUI));
+        cell._storageImage = ui("StorageImage", path(go, "Content"), typeof(Image), typeof(GUIShopStorageImage)).GetComponent<GUIShopStorageImage>();
+        cell._collectorImage = ui("CollectorImage", path(go, "Content"), typeof(Image), typeof(GUIShopStorageImage)).GetComponent<GUIShopStorageImage>();
+        return cell;
     }
 
     // The object at the given path under root, made if missing.

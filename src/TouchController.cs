@@ -93,6 +93,7 @@ public class TouchController : Singleton<TouchController>
 
 	private void onSceneMapSceneWasLoaded()
 	{
+		init();
 		enabled = true;
 	}
 

@@ -53,6 +53,7 @@ public class BuildingManager : Singleton<BuildingManager> {
         if (PathFinderExtensions.isAnyBuilding(commonModel.getTID())) _currentEntity = Singleton<BattleMap>.Instance.createBuilding (commonModel.getTID (), commonModel.getLevel (), worldPosition, Singleton<BattleMap>.Instance.getDefenderTeam(), AdminID.getNextValidID());            
         else if (PathFinderExtensions.isAnyTrap(commonModel.getTID())) _currentEntity = Singleton<BattleMap>.Instance.createTrap (BaseModel<TrapModel>.getByTID(commonModel.getTID(), commonModel.getLevel ()), worldPosition, Singleton<BattleMap>.Instance.getDefenderTeam(), AdminID.getNextValidID(), false);
 
+        _currentEntity.getController().setPreCreating(true);
         Singleton<GUIManager>.instance.showSharedConfirmationButtons(_currentEntity, true);
         _currentEntity.getController().setCanBuild(checkIfCanBuild(_currentEntity), 0);
         _touchOnEntity.setEntitySelect (_currentEntity);
@@ -67,6 +68,7 @@ public class BuildingManager : Singleton<BuildingManager> {
      
         if(fromItem || checkUpgradeEntity(_currentEntity, true))
         {
+            _currentEntity.getController().setPreCreating(false);
             if(fromItem)
                 startUpgrade(_currentEntity, true);
 
