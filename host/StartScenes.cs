@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public static class StartScenes
+public static partial class StartScenes
 {
     public const string FirstScene = "Z.LogoScene";
 
@@ -40,6 +40,7 @@ public static class StartScenes
                 obj(scene + "Objects", null);
                 break;
         }
+        VillageGUI.BuildFeatures(scene);
     }
 
     static void buildLogoScene()
@@ -140,7 +141,7 @@ public static class StartScenes
     }
 
     // A GameObject with the given components, under parent (or at the scene's root).
-    static GameObject obj(string name, GameObject parent, params Type[] components)
+    internal static GameObject obj(string name, GameObject parent, params Type[] components)
     {
         var go = new GameObject(name);
         if (parent != null)

@@ -7,8 +7,36 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
-public static class VillageGUI
+public static partial class VillageGUI
 {
+    // Each feature's GUI objects, built into the scene that holds them (host/VillageGUI.<Feature>.cs); called once a scene's own root objects stand.
+    public static void BuildFeatures(string scene)
+    {
+        buildArmyGUI(scene);
+        buildBattleGUI(scene);
+        buildReplayGUI(scene);
+        buildWorldMapGUI(scene);
+        buildQuestGUI(scene);
+        buildTutorialGUI(scene);
+        buildClanGUI(scene);
+        buildChatGUI(scene);
+        buildRankingGUI(scene);
+        buildItemGUI(scene);
+        buildSettingsGUI(scene);
+    }
+
+    static partial void buildArmyGUI(string scene);
+    static partial void buildBattleGUI(string scene);
+    static partial void buildReplayGUI(string scene);
+    static partial void buildWorldMapGUI(string scene);
+    static partial void buildQuestGUI(string scene);
+    static partial void buildTutorialGUI(string scene);
+    static partial void buildClanGUI(string scene);
+    static partial void buildChatGUI(string scene);
+    static partial void buildRankingGUI(string scene);
+    static partial void buildItemGUI(string scene);
+    static partial void buildSettingsGUI(string scene);
+
     // StartScene: BothGUIManager with the GUI pools' container, the alert messages and the confirmation dialog; GUIManager finds "BothGUIManager/PoolsContainer".
     public static void BuildShared()
     {

@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-    public static class Commands
+    public static partial class Commands
     {
         // The client posts {"cmd":{"c":"<(int)CMD>","a":"<args joined by ','>"}} (SendCmd in Client.cs).
         // This table holds the names of GarnoVik.Game.CMD (src/Assets/Scripts/ClasesUtilitarias/CMD.cs) in the same order,
@@ -46,6 +46,23 @@ namespace GameServer
             {
                 JsonObject state = player.State;
                 JsonObject pi = state["pi"].AsObject();
+                // Each feature's commands (stubs/GameServer/<Feature>.cs) answer first where they know the command.
+                JsonNode answer = null;
+                runBuildings(world, player, name, args, argsStr, ref answer, ref status);
+                runArmy(world, player, name, args, argsStr, ref answer, ref status);
+                runBattle(world, player, name, args, argsStr, ref answer, ref status);
+                runReplays(world, player, name, args, argsStr, ref answer, ref status);
+                runWorldMap(world, player, name, args, argsStr, ref answer, ref status);
+                runQuests(world, player, name, args, argsStr, ref answer, ref status);
+                runTutorial(world, player, name, args, argsStr, ref answer, ref status);
+                runClans(world, player, name, args, argsStr, ref answer, ref status);
+                runRanking(world, player, name, args, argsStr, ref answer, ref status);
+                runItems(world, player, name, args, argsStr, ref answer, ref status);
+                runSettings(world, player, name, args, argsStr, ref answer, ref status);
+                if (answer != null)
+                {
+                    return answer;
+                }
                 switch (name)
                 {
                     case "GetPlayerGameState":
@@ -114,9 +131,9 @@ namespace GameServer
                             return new JsonObject { ["error"] = "no building " + args[0] };
                         }
                         building["v"] = "0";
-                        JsonObject answer = Resources(pi);
-                        answer["b"] = building.DeepClone();
-                        return answer;
+                        JsonObject collected = Resources(pi);
+                        collected["b"] = building.DeepClone();
+                        return collected;
                     }
                     case "ChangeDefenseArmyTid":
                     {
@@ -154,6 +171,18 @@ namespace GameServer
                 }
             }
         }
+
+        static partial void runBuildings(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runArmy(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runBattle(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runReplays(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runWorldMap(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runQuests(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runTutorial(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runClans(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runRanking(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runItems(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
+        static partial void runSettings(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status);
 
         // The player's resources as the command answers carry them: {"r":{"g","f","ge","ma","b"}}.
         static JsonObject Resources(JsonObject pi)
