@@ -93,6 +93,9 @@ namespace GameServer
                     context.Response.ContentType = "text/csv";
                     await context.Response.WriteAsync(bigMapTemplate);
                     return;
+                case "/api/v1/leaderboard/clans":
+                    await Reply(context, 200, Commands.ClanBoard(world));
+                    return;
                 case "/api/v1/users/signup":
                     Player created = world.SignUp();
                     await Reply(context, 200, new JsonObject { ["uid"] = created.Id, ["token"] = created.Token });

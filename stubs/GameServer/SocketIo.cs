@@ -12,7 +12,7 @@ using Microsoft.AspNetCore.Http;
 
 namespace GameServer
 {
-    public class SocketIo
+    public partial class SocketIo
     {
         const int PingIntervalMs = 25000;
         const int PingTimeoutMs = 20000;

@@ -26,6 +26,8 @@ namespace GameServer
         public readonly object Sync = new object();
         readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
         readonly Dictionary<string, JsonObject> moves = new Dictionary<string, JsonObject>();
+        // The clans by id (stubs/GameServer/Clans.cs), kept with the players.
+        public JsonObject Clans = new JsonObject();
         readonly string dataDir;
         readonly string newPlayerJson;
         readonly string saveFile;
@@ -41,6 +43,7 @@ namespace GameServer
             {
                 JsonObject saved = JsonNode.Parse(File.ReadAllText(saveFile)).AsObject();
                 nextId = (int)saved["next"];
+                Clans = saved["clans"]?.DeepClone().AsObject() ?? Clans;
                 foreach (JsonObject p in saved["players"].AsArray().OfType<JsonObject>())
                 {
                     var player = new Player
@@ -69,7 +72,7 @@ namespace GameServer
                     all.Add(new JsonObject { ["id"] = p.Id, ["token"] = p.Token, ["state"] = p.State.DeepClone(), ["node"] = p.Node.DeepClone() });
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(saveFile)));
-                File.WriteAllText(saveFile, new JsonObject { ["next"] = nextId, ["players"] = all }.ToJsonString());
+                File.WriteAllText(saveFile, new JsonObject { ["next"] = nextId, ["players"] = all, ["clans"] = Clans.DeepClone() }.ToJsonString());
             }
         }
 

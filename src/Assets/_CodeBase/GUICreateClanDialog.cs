@@ -50,6 +50,7 @@ public class GUICreateClanDialog : GUIDialog {
 
     protected override void Awake() {
         base.Awake();
+        _GUIManager.addGUIElement( this );
 
         // find the input fields
         _clanNameInput = transform.Find( "Dialog/Content/LeftContent/ClanNameInput" ).GetComponent<TMP_InputField>();
@@ -106,7 +107,7 @@ public class GUICreateClanDialog : GUIDialog {
         // set the first crown
         GameObject testElem = contentParent.GetChild( 0 ).gameObject;
         List<LeaguesModel> allLeagues = LeaguesModel.getAllExcelRows();
-        testElem.GetComponentInChildren<TextMeshProUGUI>().text = allLeagues[0].MinCrownReq.ToString();
+        testElem.GetComponentInChildren<TextMeshProUGUI>( true ).text = allLeagues[0].MinCrownReq.ToString();
 
         // rest of crown requireds
         GameObject item;
@@ -116,7 +117,7 @@ public class GUICreateClanDialog : GUIDialog {
             item.transform.SetParent( contentParent );
             item.transform.localScale = Vector3.one;
 
-            item.GetComponentInChildren<TextMeshProUGUI>().text = allLeagues[i].MinCrownReq.ToString();
+            item.GetComponentInChildren<TextMeshProUGUI>( true ).text = allLeagues[i].MinCrownReq.ToString();
         }
     }
 
@@ -129,7 +130,7 @@ public class GUICreateClanDialog : GUIDialog {
         GameObject elem;
         for ( int i = 0; i < contentParent.childCount; i++ ) {
             elem = contentParent.GetChild( i ).gameObject;
-            elem.GetComponentInChildren<TextMeshProUGUI>().text = countries[i];
+            elem.GetComponentInChildren<TextMeshProUGUI>( true ).text = countries[i];
         }
 
         _selectionCountry.Find( "Dialog/Mask" ).GetComponent<UIInfiniteScroll>().SetNumElements( numElem + 1/*adiciona o blank*/);
@@ -142,6 +143,11 @@ public class GUICreateClanDialog : GUIDialog {
         transform.Find( "Dialog/Content/RightContent/IconSelector/IconColorSelector" ).GetComponent<GUICreateClanSelector>().OnNewIndex += selectIconColor;
     }
 
+
+    public override void show( bool addToPopUpOpen = true ) {
+        updateData();
+        base.show( addToPopUpOpen );
+    }
 
     public override void updateData() {
         if ( !_changingSettings ) {
@@ -517,7 +523,7 @@ public class GUICreateClanDialog : GUIDialog {
 
     public void onNewCountryElemntInScroll( GameObject button, int index ) {
         Transform contentParent = _selectionCountry.Find( "Dialog/Mask/AllButtons" );
-        button.GetComponentInChildren<TextMeshProUGUI>().text = _countries.getCountries() [ index ];
+        button.GetComponentInChildren<TextMeshProUGUI>( true ).text = _countries.getCountries() [ index ];
     }
 
     public void setChangeSetting( bool settings ) {

@@ -1,0 +1,269 @@
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Clans, driven through the clan button, the clan dialog's tabs and the create-clan dialog as a player drives them.
+public class ClanTests
+{
+    static ClanTests()
+    {
+        Assert.True(Village.Port > 0);
+    }
+
+    readonly List<string> errors = new List<string>();
+
+    public ClanTests()
+    {
+        Application.logMessageReceived += (m, st, t) =>
+        {
+            if (t != LogType.Log && !m.StartsWith("CSV table not found") || m.StartsWith("Check failed"))
+            {
+                errors.Add(t + ": " + m + " " + string.Join(" | ", (st ?? "").Split('\n').Take(4)));
+            }
+        };
+    }
+
+    [Fact]
+    public void APlayerCreatesAClanFromTheDialogsAndAnotherFindsItInTheSearchAndJoins()
+    {
+        start();
+        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        int gold = rm.getCurrentValue(EResource.GOLD);
+        openClanDialog();
+        Assert.True(tab("TabSearchClan").activeSelf);
+        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        Assert.True(find("CreateClanDialog").activeSelf);
+
+        // An empty name: the game's message, and nothing is created.
+        press("CreateClanDialog/Dialog/Content/CreateClanButton");
+        Assert.Contains("The clan name must have 3 to 20 letters", messages());
+        Assert.False(clanSys().hasClan());
+
+        createClan("Wolves", "WLF");
+        Assert.True(clanSys().hasClan(), log());
+        Assert.Equal(gold - 500, rm.getCurrentValue(EResource.GOLD));
+        Assert.Contains("Clan Wolves created", messages());
+        // The clan dialog comes back on its info tab.
+        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount") == "1/50"), log());
+        Assert.Contains("Wolves", text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName"));
+
+        start();
+        join("Wolves");
+        Assert.Equal("WLF", clanSys().getClanInfo().tag);
+        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount") == "2/50"), log());
+        Assert.True(errors.Count == 0, log());
+    }
+
+    [Fact]
+    public void TheLeaderPromotesDemotesAndKicksOutAMemberThenLeavesAndEachStartShowsTheClanAsLeft()
+    {
+        start();
+        string leader = Application.persistentDataPath;
+        openClanDialog();
+        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        createClan("Bears", "BRS");
+        start();
+        string member = Application.persistentDataPath;
+        string memberName = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName();
+        join("Bears");
+
+        // The leader's second start: his clan is kept and its info tab lists the new member as initiate.
+        restart(leader);
+        Assert.Equal("BRS", clanSys().getClanInfo().tag);
+        openClanDialog();
+        Assert.Equal("Initiate", role(memberName));
+        pressMemberMenu(memberName, "PromoteButton");
+        reopenClanDialog();
+        Assert.Equal("Member", role(memberName));
+        pressMemberMenu(memberName, "DemoteButton");
+        reopenClanDialog();
+        Assert.Equal("Initiate", role(memberName));
+
+        pressMemberMenu(memberName, "KickOutButton");
+        Singleton<BothGUIManager>.Instance.getConfirmationDialog().clickInAccept();
+        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount") == "1/50"), log());
+
+        press("ClanDialog/Dialog/TabMyClan/Top/Data/DescAndButtons/LeaveButton");
+        Singleton<BothGUIManager>.Instance.getConfirmationDialog().clickInAccept();
+        Assert.True(run(() => !clanSys().hasClan()), log());
+        Assert.Contains("You left Bears", messages());
+
+        restart(member);
+        Assert.False(clanSys().hasClan());
+        restart(leader);
+        Assert.False(clanSys().hasClan());
+        Assert.True(errors.Count == 0, log());
+    }
+
+    [Fact]
+    public void AMemberKickedOutWhilePlayingIsToldAndIsOutAndATakenTagIsRefused()
+    {
+        start();
+        Dictionary<string, string> leader = new Dictionary<string, string>(GarnoVik.Game.Client.getClientSingleton().headers);
+        openClanDialog();
+        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        createClan("Foxes", "FOX");
+        string clanId = clanSys().getClanInfo().id;
+
+        start();
+        openClanDialog();
+        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        typeTag("fox");
+        Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag not available"), log());
+        press("CreateClanDialog/Dialog/Header/CloseButton");
+        join("Foxes");
+
+        // The leader kicks him out from his own device while he plays: the game's LeaveClan command with the leader's credentials.
+        string me = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://" + GameServer.Server.Address + "/api/v1/cmd");
+        request.Headers.Add("uid", leader["uid"]);
+        request.Headers.Add("token", leader["token"]);
+        request.Content = new System.Net.Http.StringContent("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.LeaveClan + "\",\"a\":\"" + clanId + "," + me + "\"}}");
+        Assert.True(new System.Net.Http.HttpClient().Send(request).IsSuccessStatusCode);
+        Assert.True(run(() => !clanSys().hasClan()), log());
+        Assert.Contains("You were kicked out of Foxes", messages());
+        Assert.True(errors.Count == 0, log());
+    }
+
+    // A new player in the village (the last one's objects gone), with the experience finished buildings give, up to the level that opens clans.
+    void start()
+    {
+        Village.Start();
+        errors.Clear();
+        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        rm.modifyCurrentValue(EResource.EXPERIENCE, 30);
+        rm.modifyCurrentValue(EResource.EXPERIENCE, 120);
+        Assert.Equal(3, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel());
+    }
+
+    void restart(string dataDir)
+    {
+        var run = new StartRun(dataDir);
+        Assert.True(run.Run(1500), string.Join("\n", run.Lines));
+        errors.Clear();
+    }
+
+    // The clan found in the search tab, its info opened, and its join button pressed.
+    void join(string clanName)
+    {
+        openClanDialog();
+        searchRow(clanName).GetComponent<Button>().onClick.Invoke();
+        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName").Contains(clanName)), log());
+        press("ClanDialog/Dialog/TabMyClan/Top/Data/DescAndButtons/JoinButton");
+        Assert.True(run(() => clanSys().hasClan()), log());
+    }
+
+    static void reopenClanDialog()
+    {
+        press("ClanDialog/Dialog/Header/CloseButton");
+        Assert.True(run(() => !find("ClanDialog").activeSelf));
+        openClanDialog();
+    }
+
+    static GameObject memberRow(string playerName)
+    {
+        GameObject content = find("ClanDialog/Dialog/TabMyClan/Bot/Scroll/Content");
+        GameObject row = null;
+        Assert.True(run(() => (row = content.GetComponentsInChildren<GUIClanUserInfo>().Select(e => e.gameObject)
+            .FirstOrDefault(r => r.transform.Find("Player/PlayerName").GetComponent<TextMeshProUGUI>().text == playerName)) != null));
+        return row;
+    }
+
+    static string role(string playerName)
+    {
+        return memberRow(playerName).transform.Find("ClanRole/ClanRoleText").GetComponent<TextMeshProUGUI>().text;
+    }
+
+    // The member's row pressed, and a button of the menu it opens.
+    static void pressMemberMenu(string playerName, string button)
+    {
+        memberRow(playerName).GetComponent<Button>().onClick.Invoke();
+        GameObject menuButton = find("ClanDialog/Dialog/TabMyClan/Bot/PlayerInfoMenu/Bg/" + button);
+        Assert.True(menuButton.activeInHierarchy, button);
+        menuButton.GetComponent<Button>().onClick.Invoke();
+    }
+
+    static void openClanDialog()
+    {
+        Assert.True(find("ClanButton").activeSelf);
+        press("ClanButton");
+        Assert.True(run(() => find("ClanDialog").activeSelf));
+    }
+
+    // The name and tag typed (the tag field checked when left), the flag's colour turned once, and the create button pressed.
+    void createClan(string name, string tag)
+    {
+        GameObject left = find("CreateClanDialog/Dialog/Content/LeftContent");
+        left.transform.Find("ClanNameInput").GetComponent<TMP_InputField>().text = name;
+        typeTag(tag);
+        Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag available"), log());
+        press("CreateClanDialog/Dialog/Content/RightContent/IconSelector/FlagColorSelector/RightButton");
+        press("CreateClanDialog/Dialog/Content/CreateClanButton");
+        Assert.True(run(() => !find("CreateClanDialog").activeSelf), log());
+    }
+
+    // The tag typed, and the field left (its end of edit checks the tag with the server).
+    static void typeTag(string tag)
+    {
+        find("CreateClanDialog/Dialog/Content/LeftContent/ClanTagInput").GetComponent<TMP_InputField>().text = tag;
+        find("CreateClanDialog").GetComponent<GUICreateClanDialog>().onFinishWriteClanTag(tag);
+    }
+
+    static GameObject searchRow(string clanName)
+    {
+        GameObject content = find("ClanDialog/Dialog/TabSearchClan/Bot/Scroll/Content");
+        GameObject row = null;
+        Assert.True(run(() => (row = content.GetComponentsInChildren<GUIClanInfoElement>().Select(e => e.gameObject)
+            .FirstOrDefault(r => r.activeSelf && r.transform.Find("ClanData/ClanNameAndTag").GetComponent<TextMeshProUGUI>().text.Contains(clanName))) != null));
+        return row;
+    }
+
+    static ClanSys clanSys()
+    {
+        return Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys();
+    }
+
+    static GameObject tab(string name)
+    {
+        return find("ClanDialog/Dialog/" + name);
+    }
+
+    static GameObject find(string path)
+    {
+        Transform t = GameObject.Find("ClanCanvas").transform.Find(path);
+        Assert.True(t != null, path);
+        return t.gameObject;
+    }
+
+    static void press(string path)
+    {
+        find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static string text(string path)
+    {
+        return find(path).GetComponent<TextMeshProUGUI>().text;
+    }
+
+    static List<string> messages()
+    {
+        return GameObject.Find("BothGUIManager/AlertMessages").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToList();
+    }
+
+    // Frames in real time (server answers come back) until the condition holds.
+    static bool run(System.Func<bool> until)
+    {
+        Host.PaceInRealTime = true;
+        bool done = Host.RunUntil(until, 300, StartRun.FrameTime);
+        Host.PaceInRealTime = false;
+        return done;
+    }
+
+    string log()
+    {
+        return string.Join("\n", errors.Take(20));
+    }
+}
