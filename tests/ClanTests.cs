@@ -32,10 +32,7 @@ public class ClanTests
         start();
         ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
         int gold = rm.getCurrentValue(EResource.GOLD);
-        openClanDialog();
-        Assert.True(tab("TabSearchClan").activeSelf);
-        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
-        Assert.True(find("CreateClanDialog").activeSelf);
+        openCreateDialog();
 
         // An empty name: the game's message, and nothing is created.
         press("CreateClanDialog/Dialog/Content/CreateClanButton");
@@ -43,17 +40,16 @@ public class ClanTests
         Assert.False(clanSys().hasClan());
 
         createClan("Wolves", "WLF");
-        Assert.True(clanSys().hasClan(), log());
         Assert.Equal(gold - 500, rm.getCurrentValue(EResource.GOLD));
         Assert.Contains("Clan Wolves created", messages());
         // The clan dialog comes back on its info tab.
-        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount") == "1/50"), log());
+        Assert.True(run(() => text(Members) == "1/50"), log());
         Assert.Contains("Wolves", text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName"));
 
         start();
         join("Wolves");
         Assert.Equal("WLF", clanSys().getClanInfo().tag);
-        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount") == "2/50"), log());
+        Assert.True(run(() => text(Members) == "2/50"), log());
         Assert.True(errors.Count == 0, log());
     }
 
@@ -62,15 +58,14 @@ public class ClanTests
     {
         start();
         string leader = Application.persistentDataPath;
-        openClanDialog();
-        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        openCreateDialog();
         createClan("Bears", "BRS");
         start();
         string member = Application.persistentDataPath;
         string memberName = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName();
         join("Bears");
 
-        // The leader's second start: his clan is kept and its info tab lists the new member as initiate.
+        // The leader's second start: his clan is kept, and the info tab lists the new member as initiate; each role change is the server's.
         restart(leader);
         Assert.Equal("BRS", clanSys().getClanInfo().tag);
         openClanDialog();
@@ -84,8 +79,7 @@ public class ClanTests
 
         pressMemberMenu(memberName, "KickOutButton");
         Singleton<BothGUIManager>.Instance.getConfirmationDialog().clickInAccept();
-        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount") == "1/50"), log());
-
+        Assert.True(run(() => text(Members) == "1/50"), log());
         press("ClanDialog/Dialog/TabMyClan/Top/Data/DescAndButtons/LeaveButton");
         Singleton<BothGUIManager>.Instance.getConfirmationDialog().clickInAccept();
         Assert.True(run(() => !clanSys().hasClan()), log());
@@ -102,15 +96,13 @@ public class ClanTests
     public void AMemberKickedOutWhilePlayingIsToldAndIsOutAndATakenTagIsRefused()
     {
         start();
-        Dictionary<string, string> leader = new Dictionary<string, string>(GarnoVik.Game.Client.getClientSingleton().headers);
-        openClanDialog();
-        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        var leader = new Dictionary<string, string>(GarnoVik.Game.Client.getClientSingleton().headers);
+        openCreateDialog();
         createClan("Foxes", "FOX");
         string clanId = clanSys().getClanInfo().id;
 
         start();
-        openClanDialog();
-        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        openCreateDialog();
         typeTag("fox");
         Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag not available"), log());
         press("CreateClanDialog/Dialog/Header/CloseButton");
@@ -128,15 +120,14 @@ public class ClanTests
         Assert.True(errors.Count == 0, log());
     }
 
+    const string Members = "ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount";
+
     // A new player in the village (the last one's objects gone), with the experience finished buildings give, up to the level that opens clans.
     void start()
     {
         Village.Start();
         errors.Clear();
-        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        rm.modifyCurrentValue(EResource.EXPERIENCE, 30);
-        rm.modifyCurrentValue(EResource.EXPERIENCE, 120);
-        Assert.Equal(3, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel());
+        reachClanLevel();
     }
 
     void restart(string dataDir)
@@ -146,14 +137,19 @@ public class ClanTests
         errors.Clear();
     }
 
-    // The clan found in the search tab, its info opened, and its join button pressed.
-    void join(string clanName)
+    internal static void reachClanLevel()
     {
-        openClanDialog();
-        searchRow(clanName).GetComponent<Button>().onClick.Invoke();
-        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName").Contains(clanName)), log());
-        press("ClanDialog/Dialog/TabMyClan/Top/Data/DescAndButtons/JoinButton");
-        Assert.True(run(() => clanSys().hasClan()), log());
+        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        rm.modifyCurrentValue(EResource.EXPERIENCE, 30);
+        rm.modifyCurrentValue(EResource.EXPERIENCE, 120);
+        Assert.Equal(3, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel());
+    }
+
+    static void openClanDialog()
+    {
+        Assert.True(find("ClanButton").activeSelf);
+        press("ClanButton");
+        Assert.True(run(() => find("ClanDialog").activeSelf));
     }
 
     static void reopenClanDialog()
@@ -161,6 +157,47 @@ public class ClanTests
         press("ClanDialog/Dialog/Header/CloseButton");
         Assert.True(run(() => !find("ClanDialog").activeSelf));
         openClanDialog();
+    }
+
+    // With no clan the dialog opens on its search tab, whose button opens the create-clan dialog.
+    internal static void openCreateDialog()
+    {
+        openClanDialog();
+        Assert.True(find("ClanDialog/Dialog/TabSearchClan").activeSelf);
+        press("ClanDialog/Dialog/TabSearchClan/Top/CreateClanButton");
+        Assert.True(find("CreateClanDialog").activeSelf);
+    }
+
+    // The name and tag typed, the flag's colour turned once, and the create button pressed.
+    internal static void createClan(string name, string tag)
+    {
+        find("CreateClanDialog/Dialog/Content/LeftContent/ClanNameInput").GetComponent<TMP_InputField>().text = name;
+        typeTag(tag);
+        Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag available"));
+        press("CreateClanDialog/Dialog/Content/RightContent/IconSelector/FlagColorSelector/RightButton");
+        press("CreateClanDialog/Dialog/Content/CreateClanButton");
+        Assert.True(run(() => !find("CreateClanDialog").activeSelf && clanSys().hasClan()));
+    }
+
+    // The tag typed, and the field left (its end of edit checks the tag with the server).
+    static void typeTag(string tag)
+    {
+        find("CreateClanDialog/Dialog/Content/LeftContent/ClanTagInput").GetComponent<TMP_InputField>().text = tag;
+        find("CreateClanDialog").GetComponent<GUICreateClanDialog>().onFinishWriteClanTag(tag);
+    }
+
+    // The clan found in the search tab, its info opened, and its join button pressed.
+    internal static void join(string clanName)
+    {
+        openClanDialog();
+        GameObject content = find("ClanDialog/Dialog/TabSearchClan/Bot/Scroll/Content");
+        GameObject row = null;
+        Assert.True(run(() => (row = content.GetComponentsInChildren<GUIClanInfoElement>().Select(e => e.gameObject)
+            .FirstOrDefault(r => r.transform.Find("ClanData/ClanNameAndTag").GetComponent<TextMeshProUGUI>().text.Contains(clanName))) != null));
+        row.GetComponent<Button>().onClick.Invoke();
+        Assert.True(run(() => text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName").Contains(clanName)));
+        press("ClanDialog/Dialog/TabMyClan/Top/Data/DescAndButtons/JoinButton");
+        Assert.True(run(() => clanSys().hasClan()));
     }
 
     static GameObject memberRow(string playerName)
@@ -186,49 +223,9 @@ public class ClanTests
         menuButton.GetComponent<Button>().onClick.Invoke();
     }
 
-    static void openClanDialog()
-    {
-        Assert.True(find("ClanButton").activeSelf);
-        press("ClanButton");
-        Assert.True(run(() => find("ClanDialog").activeSelf));
-    }
-
-    // The name and tag typed (the tag field checked when left), the flag's colour turned once, and the create button pressed.
-    void createClan(string name, string tag)
-    {
-        GameObject left = find("CreateClanDialog/Dialog/Content/LeftContent");
-        left.transform.Find("ClanNameInput").GetComponent<TMP_InputField>().text = name;
-        typeTag(tag);
-        Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag available"), log());
-        press("CreateClanDialog/Dialog/Content/RightContent/IconSelector/FlagColorSelector/RightButton");
-        press("CreateClanDialog/Dialog/Content/CreateClanButton");
-        Assert.True(run(() => !find("CreateClanDialog").activeSelf), log());
-    }
-
-    // The tag typed, and the field left (its end of edit checks the tag with the server).
-    static void typeTag(string tag)
-    {
-        find("CreateClanDialog/Dialog/Content/LeftContent/ClanTagInput").GetComponent<TMP_InputField>().text = tag;
-        find("CreateClanDialog").GetComponent<GUICreateClanDialog>().onFinishWriteClanTag(tag);
-    }
-
-    static GameObject searchRow(string clanName)
-    {
-        GameObject content = find("ClanDialog/Dialog/TabSearchClan/Bot/Scroll/Content");
-        GameObject row = null;
-        Assert.True(run(() => (row = content.GetComponentsInChildren<GUIClanInfoElement>().Select(e => e.gameObject)
-            .FirstOrDefault(r => r.activeSelf && r.transform.Find("ClanData/ClanNameAndTag").GetComponent<TextMeshProUGUI>().text.Contains(clanName))) != null));
-        return row;
-    }
-
     static ClanSys clanSys()
     {
         return Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys();
-    }
-
-    static GameObject tab(string name)
-    {
-        return find("ClanDialog/Dialog/" + name);
     }
 
     static GameObject find(string path)
@@ -248,13 +245,13 @@ public class ClanTests
         return find(path).GetComponent<TextMeshProUGUI>().text;
     }
 
-    static List<string> messages()
+    internal static List<string> messages()
     {
         return GameObject.Find("BothGUIManager/AlertMessages").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToList();
     }
 
     // Frames in real time (server answers come back) until the condition holds.
-    static bool run(System.Func<bool> until)
+    internal static bool run(System.Func<bool> until)
     {
         Host.PaceInRealTime = true;
         bool done = Host.RunUntil(until, 300, StartRun.FrameTime);

@@ -204,13 +204,13 @@ namespace GameServer
 
     public partial class SocketIo
     {
-        // To the authenticated clients of the given players.
+        // To the authenticated clients of the given players (of every player: null).
         public static void EmitTo(ICollection<string> playerIds, string name, JsonNode data)
         {
             List<SocketIo> to;
             lock (connections)
             {
-                to = connections.Where(c => c.player != null && playerIds.Contains(c.player.Id)).ToList();
+                to = connections.Where(c => c.player != null && (playerIds == null || playerIds.Contains(c.player.Id))).ToList();
             }
             foreach (SocketIo c in to)
             {

@@ -241,6 +241,10 @@ namespace GameServer
                         await Broadcast(name, move);
                     }
                     break;
+                case "ChatOpened":
+                case "ChatMessage":
+                    await OnChat(name, data as JsonObject);
+                    break;
                 case "CancelMove":
                 case "FinishNowMove":
                     if (data is JsonObject gone)
