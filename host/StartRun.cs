@@ -47,9 +47,14 @@ public class StartRun
         return "127.0.0.1:" + port;
     }
 
+    // The server in this process and the game share one world's time, the frames the host runs (Host.Clock); the game takes the
+    // server's time once as it starts, to the second, and the server keeps to the game's reading of it from then on.
+    static double clockLag;
+
     public StartRun(string dataDir)
     {
         Host.Reset();
+        GameServer.World.Clock = () => Host.Clock - clockLag;
         // What the game's own reload clears (StartGameFlow.clearAndReload), for a second start in the same process.
         BattleController.BATTLE_STARTED = false;
         BattleMapGameEntity.resetListeners();
@@ -96,6 +101,10 @@ public class StartRun
             Frames++;
         }
         Host.PaceInRealTime = false;
+        if (Ended && !Failed)
+        {
+            clockLag = Host.Clock - SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
+        }
         foreach (Task t in Tasks.Where(t => t.isFail()))
         {
             Lines.Add("task failed:    " + t.id);

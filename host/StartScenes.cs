@@ -49,11 +49,22 @@ public static partial class StartScenes
         limits._limitBotLeft = new Vector2(-30f, -10f);
         limits._limitTopRight = new Vector2(30f, 40f);
         GameObject touch = obj("TouchController", null, typeof(TouchController));
-        obj("TouchOnBattleMapEntity", touch, typeof(TouchOnBattleMapEntity)).GetComponent<TouchDelegate>()._always = true;
-        obj("TouchOnBigMap", touch, typeof(TouchOnBigMap)).GetComponent<TouchDelegate>()._always = true;
+        touchDelegate(obj("TouchOnBattleMapEntity", touch, typeof(TouchOnBattleMapEntity)), TouchController.Priority.BUILDING);
+        touchDelegate(obj("TouchOnBigMap", touch, typeof(TouchOnBigMap)), TouchController.Priority.MAP);
         obj("Pools", null);
-        GameObject camera = obj("Main Camera", null, typeof(Camera), typeof(TouchCameraInertiaTest));
+        GameObject camera = obj("Main Camera", null, typeof(Camera));
         camera.tag = "MainCamera";
+        // The camera's inspector values: orthographic sizes between which the player zooms (village, world map), and how far a finger moves before the view pans.
+        TouchCameraInertiaTest cameraTouch = camera.AddComponent<TouchCameraInertiaTest>();
+        touchDelegate(camera, TouchController.Priority.CAMERA);
+        cameraTouch._minZoomVillage = 12f;
+        cameraTouch._minZoomBigMap = 12f;
+        cameraTouch._maxZoom = 4f;
+        cameraTouch._zoomMod = 1f;
+        cameraTouch._sensibilityMovement = 0.05f;
+        cameraTouch._timeToDetectTouchInVillage = cameraTouch._timeToDetectTouchInBattle = 0.1f;
+        cameraTouch._distanceToDetechTouchInVillage = cameraTouch._distanceToDetechTouchInBattle = 0.3f;
+        touch.GetComponent<TouchController>()._cameraObject = cameraTouch;
         GameObject eventSystem = obj("EventSystem", null, typeof(EventSystem));
 
         obj("GarnoVikGameClientStatus", null, typeof(GameClientStatus));
@@ -138,6 +149,13 @@ public static partial class StartScenes
         obj("BtnsContainer", marchButtons);
         obj("BottomLeft", marchButtons);
         obj("TopRight", marchButtons);
+    }
+
+    static void touchDelegate(GameObject go, TouchController.Priority priority)
+    {
+        TouchDelegate touch = go.GetComponent<TouchDelegate>();
+        touch._always = true;
+        touch._priority = priority;
     }
 
     // A GameObject with the given components, under parent (or at the scene's root).

@@ -1,6 +1,7 @@
 // Stand-in for the GUI objects of the Unity scenes: BothGUIManager (StartScene, shared by the village and the battle GUI) and the village's GUI (VillageScene).
 using System;
 using System.Collections.Generic;
+using GarnoVik.Game;
 using PelriTor.IAP;
 using TMPro;
 using UnityEngine;
@@ -55,8 +56,13 @@ public static partial class VillageGUI
         GameObject dialog = ui("Dialog", confirmation);
         ui("Text", path(dialog, "Header/Text"), typeof(TextMeshProUGUI));
         ui("MainText", dialog, typeof(TextMeshProUGUI));
-        ui("Amount", ui("AcceptButton", dialog, typeof(Button)), typeof(TextMeshProUGUI));
-        confirmation.AddComponent<GUIConfirmationDialog>();
+        GameObject accept = ui("AcceptButton", dialog, typeof(Button));
+        ui("Amount", accept, typeof(TextMeshProUGUI));
+        GameObject cancel = ui("CancelButton", dialog, typeof(Button));
+        GUIConfirmationDialog confirmationDialog = confirmation.AddComponent<GUIConfirmationDialog>();
+        onClick(accept, confirmationDialog.clickInAccept);
+        onClick(cancel, confirmationDialog.clickInCancel);
+        onClick(ui("CloseButton", path(dialog, "Header"), typeof(Button)), confirmationDialog.clickInCancel);
     }
 
     // VillageScene: GUIManager with the pools' prefabs and the shared building HUD its Awake sets up, the IAP objects, and the shop.
@@ -88,17 +94,9 @@ public static partial class VillageGUI
         manager._sharedBHUDLevelText = new BHUDLevelParent[0];
         guiManager.SetActive(true);
 
-        // The buttons over a selected building; they join GUIManager in their Awake.
-        GameObject buttons = ui("GUIBuildingButtons", null);
-        buttons.SetActive(false);
-        ui("BackGroundButton", buttons, typeof(Image));
-        ui("Buttons", buttons);
-        GUIBuildingButtonsManager buttonsManager = buttons.AddComponent<GUIBuildingButtonsManager>();
-        buttonsManager._buttonsPerBuildings = new List<GUIBuildingButtonsINFO>();
-        buttonsManager._standarsButtons = new List<GUIBuildingButtonsManager.TYPE_BUTTON>();
-        buttonsManager._upgradeButtons = new List<GUIBuildingButtonsManager.TYPE_BUTTON>();
-        buttonsManager._removeButtons = new List<GUIBuildingButtonsManager.TYPE_BUTTON>();
-        buttons.SetActive(true);
+        buildHUD();
+        buildBuildingButtons();
+        buildBuildingDialogs();
 
         vg_IAPManagers iap = ui("vg_IAPManagers", null).AddComponent<vg_IAPManagers>();
         foreach (BillingShopModel b in BaseModel<BillingShopModel>.getAllExcelRows())
@@ -126,6 +124,192 @@ public static partial class VillageGUI
         handler._shop = shop;
         shop._iapHandler = handler;
         canvas.SetActive(true);
+    }
+
+    // The village HUD: the shop, map and home buttons, the resource, builder, experience and crown counters, each shown in the scenes it names.
+    static void buildHUD()
+    {
+        GameObject hud = ui("HUD", null);
+        hud.SetActive(false);
+        GameObject shop = ui("ShopButton", hud, typeof(Button));
+        ui("NotificationBadge", shop);
+        ui("NotificationText", shop, typeof(TextMeshProUGUI));
+        shownIn(shop.AddComponent<GUIShopButton>(), EScene.Village);
+        onClick(shop, () => GUIManager.Instance.showShop());
+        GameObject map = ui("MapButton", hud, typeof(Button));
+        shownIn(map.AddComponent<GUISceneActivation>(), EScene.Village);
+        onClick(map, () => GUIManager.Instance.clickInMapButton());
+        GameObject home = ui("HomeButton", hud, typeof(Button));
+        shownIn(home.AddComponent<GUISceneActivation>(), EScene.BigMap);
+        onClick(home, () => GUIManager.Instance.clickInHomekbutton());
+
+        counter<ResourceCounter>(hud, "GoldCounter", EResource.GOLD);
+        counter<ResourceCounter>(hud, "FoodCounter", EResource.FOOD);
+        counter<ManaResourceCounter>(hud, "ManaCounter", EResource.MANA);
+        counter<ResourceCounter>(hud, "GemsCounter", EResource.GEMS);
+        GameObject builders = ui("BuilderCounter", hud);
+        ui("NotificationBadge", ui("AddBuilderSignal", builders));
+        counter<GUIBuilderCounter>(hud, "BuilderCounter", EResource.BUILDER);
+
+        GameObject exp = ui("ExpCounter", hud);
+        foreach (string text in new[] { "Level", "PlayerName", "Title", "ClanName" })
+        {
+            ui(text, exp, typeof(TextMeshProUGUI));
+        }
+        ui("Symbol", exp, typeof(Image));
+        GameObject info = ui("AditionalInfo", exp, typeof(CanvasGroup));
+        foreach (string text in new[] { "Level", "Exp", "nextLevelText" })
+        {
+            ui(text, path(info, "BG"), typeof(TextMeshProUGUI));
+        }
+        info.AddComponent<PlayerExperienceAditionalInfo>();
+        foreach (string image in new[] { "ClanHonor", "BgFlag", "Symbol" })
+        {
+            ui(image, path(exp, "ClanIcon"), typeof(Image));
+        }
+        counter<PlayerExpCounter>(hud, "ExpCounter", EResource.EXPERIENCE);
+
+        GameObject crowns = ui("CrownsCounter", hud);
+        ui("Text", path(crowns, "Text"), typeof(TextMeshProUGUI));
+        ui("Symbol", crowns, typeof(Image));
+        ui("NotificationBadgeText", path(ui("RankingButton", crowns, typeof(Button)), "NotificationBadge"), typeof(TextMeshProUGUI));
+        GUICrownCounter crownCounter = crowns.AddComponent<GUICrownCounter>();
+        onClick(path(crowns, "RankingButton"), crownCounter.clickInRankingButton);
+        hud.SetActive(true);
+    }
+
+    // A counter's bar, current and maximum texts (ResourceCounter.Awake), on the object of that name under the HUD.
+    static T counter<T>(GameObject hud, string name, EResource resource) where T : ResourceCounter
+    {
+        GameObject go = path(hud, name);
+        ui("bar", go, typeof(Image));
+        ui("Text", path(go, "Text"), typeof(TextMeshProUGUI));
+        ui("Text", path(go, "MaxValue"), typeof(TextMeshProUGUI));
+        T counter = go.AddComponent<T>();
+        counter._resource = resource;
+        return counter;
+    }
+
+    static void shownIn(GUISceneActivation activation, params EScene[] scenes)
+    {
+        activation._whereActive = new List<EScene>(scenes);
+    }
+
+    static void onClick(GameObject button, UnityEngine.Events.UnityAction handler)
+    {
+        button.GetComponent<Button>().onClick.AddListener(handler);
+    }
+
+    // The buttons over a selected building (GUIBuildingButtonsManager, found by the tutorials as "BuildingsButtons"): one GUIBuildingButton a type,
+    // the standard ones (info, upgrade), those of a building at work (info, cancel, finish now) or being removed, and each building's own.
+    static void buildBuildingButtons()
+    {
+        GameObject buttons = ui("BuildingsButtons", null);
+        buttons.SetActive(false);
+        ui("BackGroundButton", buttons, typeof(Image));
+        foreach (GUIBuildingButtonsManager.TYPE_BUTTON type in Enum.GetValues(typeof(GUIBuildingButtonsManager.TYPE_BUTTON)))
+        {
+            GameObject button = ui(type.ToString(), path(buttons, "Buttons"), typeof(Image), typeof(Button), typeof(CanvasGroup));
+            button.GetComponent<RectTransform>().sizeDelta = new Vector2(1f, 1f);
+            ui("Symbol", ui("ButtonPriceText", path(button, "ButtonPriceBG"), typeof(TextMeshProUGUI)), typeof(Image));
+            ui("Symbol", ui("ButtonPriceText2", path(button, "ButtonPriceBG"), typeof(TextMeshProUGUI)), typeof(Image));
+            button.AddComponent<GUIBuildingButton>()._type = type;
+        }
+        GUIBuildingButtonsManager manager = buttons.AddComponent<GUIBuildingButtonsManager>();
+        manager._standarsButtons = types(GUIBuildingButtonsManager.TYPE_BUTTON.INFO, GUIBuildingButtonsManager.TYPE_BUTTON.UPGRADE);
+        manager._upgradeButtons = types(GUIBuildingButtonsManager.TYPE_BUTTON.INFO, GUIBuildingButtonsManager.TYPE_BUTTON.CANCEL, GUIBuildingButtonsManager.TYPE_BUTTON.FINISH_NOW);
+        manager._removeButtons = types(GUIBuildingButtonsManager.TYPE_BUTTON.CANCEL, GUIBuildingButtonsManager.TYPE_BUTTON.FINISH_NOW);
+        manager._buttonsPerBuildings = new List<GUIBuildingButtonsINFO>
+        {
+            perBuilding(TID.TID_BUILDING_GOLD_MINE, GUIBuildingButtonsManager.TYPE_BUTTON.COLLECT_GOLD),
+            perBuilding(TID.TID_BUILDING_FOOD_COLLECTOR, GUIBuildingButtonsManager.TYPE_BUTTON.COLLECT_FOOD),
+            perBuilding(TID.TID_BUILDING_BARRACK, GUIBuildingButtonsManager.TYPE_BUTTON.BARRACK_TROOPS),
+            perBuilding(TID.TID_BUILDING_SPELL_HOUSE, GUIBuildingButtonsManager.TYPE_BUTTON.SPELLS),
+            perBuilding(TID.TID_BUILDING_RESEARCH_LAB, GUIBuildingButtonsManager.TYPE_BUTTON.RESEARCH),
+            perBuilding(TID.TID_BUILDING_DEFENSE_ARMY, GUIBuildingButtonsManager.TYPE_BUTTON.TROOPS)
+        };
+        buttons.SetActive(true);
+    }
+
+    static List<GUIBuildingButtonsManager.TYPE_BUTTON> types(params GUIBuildingButtonsManager.TYPE_BUTTON[] types)
+    {
+        return new List<GUIBuildingButtonsManager.TYPE_BUTTON>(types);
+    }
+
+    static GUIBuildingButtonsINFO perBuilding(TID building, params GUIBuildingButtonsManager.TYPE_BUTTON[] buttons)
+    {
+        return new GUIBuildingButtonsINFO { typeBuilding = building, buttons = types(buttons) };
+    }
+
+    // The dialogs a building's buttons open: GUIBuildingDialogManager with the building dialogs under it (each button type mapped to its dialog type),
+    // the info and upgrade dialogs that GUIManager.openDialog finds by name, and the not-enough-gems dialog.
+    static void buildBuildingDialogs()
+    {
+        GameObject dialogs = ui("BuildingDialogs", null);
+        dialogs.SetActive(false);
+        GameObject manager = ui("GUIBuildingDialogManager", dialogs);
+        buildArmyDialogs(manager);
+        manager.AddComponent<GUIBuildingDialogManager>()._dialogPerButton = new List<GUIBuildingDialogINFO>
+        {
+            dialogFor(GUIBuildingButtonsManager.TYPE_BUTTON.BARRACK_TROOPS, GUIBuildingDialog.DIALOG_TYPE.BARRACK),
+            dialogFor(GUIBuildingButtonsManager.TYPE_BUTTON.SPELLS, GUIBuildingDialog.DIALOG_TYPE.SPELL),
+            dialogFor(GUIBuildingButtonsManager.TYPE_BUTTON.RESEARCH, GUIBuildingDialog.DIALOG_TYPE.RESEARCH_LAB),
+            dialogFor(GUIBuildingButtonsManager.TYPE_BUTTON.TROOPS, GUIBuildingDialog.DIALOG_TYPE.DEFENSE_ARMY)
+        };
+        GameObject fieldPrefab = ui("InfoDataField", dialogs);
+        foreach (string text in new[] { "FieldText", "FieldAmount", "FieldAmount/FieldUpgradeAmount" })
+        {
+            path(fieldPrefab, text).AddComponent<TextMeshProUGUI>();
+        }
+        ui("FieldImage", fieldPrefab, typeof(Image));
+        GUIInfoDataField field = fieldPrefab.AddComponent<GUIInfoDataField>();
+        fieldPrefab.SetActive(false);
+        infoDialog<GUIInfoDataDialog>(dialogs, "InfoDataDialog", field);
+        GameObject upgrade = infoDialog<GUIUpgradeDataDialog>(dialogs, "UpgradeDataDialog", field).gameObject;
+        GameObject upgradeButton = path(upgrade, "Dialog/Footer/Button");
+        upgradeButton.AddComponent<Image>();
+        upgradeButton.AddComponent<Button>();
+        foreach (string cost in new[] { "Resources01", "Resources02" })
+        {
+            ui("Text", path(upgradeButton, cost), typeof(TextMeshProUGUI));
+            ui("Image", path(upgradeButton, cost), typeof(Image));
+        }
+        ui("TimeText", path(upgrade, "Dialog/Footer"), typeof(TextMeshProUGUI));
+        ui("ExpAmount", path(upgrade, "Dialog/Footer/Experience"), typeof(TextMeshProUGUI));
+        ui("List", path(upgrade, "Dialog/Content/Bot/UnlocksElements/Scroll"), typeof(UIList)).transform.parent.gameObject.AddComponent<ScrollRect>();
+        onClick(upgradeButton, upgrade.GetComponent<GUIUpgradeDataDialog>().clickInUpgradeButton);
+        buildArmyCampDialog(dialogs);
+
+        GameObject gems = ui("GUIGemsDialog", dialogs, typeof(CanvasGroup));
+        GUIGemsDialog gemsDialog = gems.AddComponent<GUIGemsDialog>();
+        onClick(ui("GoToShopButton", path(gems, "Dialog"), typeof(Button)), gemsDialog.clickInGoToShop);
+        onClick(ui("CloseButton", path(gems, "Dialog"), typeof(Button)), gemsDialog.clickInClose);
+        dialogs.SetActive(true);
+    }
+
+    static partial void buildArmyDialogs(GameObject buildingDialogManager);
+    static partial void buildArmyCampDialog(GameObject dialogs);
+
+    static GUIBuildingDialogINFO dialogFor(GUIBuildingButtonsManager.TYPE_BUTTON button, GUIBuildingDialog.DIALOG_TYPE dialog)
+    {
+        return new GUIBuildingDialogINFO { buttonType = button, dialogType = dialog };
+    }
+
+    // An info dialog's header, picture, fields list, description, back button, and the storage and collector pictures (GUIInfoDataDialog.Awake).
+    static T infoDialog<T>(GameObject parent, string name, GUIInfoDataField fieldPrefab) where T : GUIInfoDataDialog
+    {
+        GameObject go = ui("GUI" + name, parent, typeof(CanvasGroup));
+        ui("Text", path(go, "Dialog/Header/Text"), typeof(TextMeshProUGUI));
+        ui("BackButton", path(go, "Dialog/Header"), typeof(Button));
+        ui("Description", path(go, "Dialog/Content/Bot"), typeof(TextMeshProUGUI));
+        ui("Image", path(go, "Dialog/Content/LeftTop"), typeof(Image));
+        ui("List", path(go, "Dialog/Content/RightTop"), typeof(UIList));
+        T dialog = go.AddComponent<T>();
+        dialog._fieldPrefab = fieldPrefab;
+        dialog._storageImage = ui("StorageImage", path(go, "Dialog/Content/LeftTop"), typeof(Image), typeof(GUIInfoStorageImage)).GetComponent<GUIInfoStorageImage>();
+        dialog._collectorImage = ui("CollectorImage", path(go, "Dialog/Content/LeftTop"), typeof(Image), typeof(GUIInfoStorageImage)).GetComponent<GUIInfoStorageImage>();
+        onClick(ui("CloseButton", path(go, "Dialog/Header"), typeof(Button)), dialog.hide);
+        return dialog;
     }
 
     // A shop cell's prefab: header, graphic, reward and price, and its button.

@@ -3,78 +3,145 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Building in the village: an upgrade started as the upgrade dialog's button starts it (BuildingManager.checkUpgradeEntity).
+// Building in the village as the player does it: a tap on a building, the buttons over it, the upgrade dialog, the shop,
+// the confirmation dialogs; and what the server keeps for the next start.
 public class BuildTests
 {
+    const string Buttons = "BuildingsButtons/Buttons/";
+    const string Confirmation = "BothGUIManager/GUIConfirmationDialog";
+
     static BuildTests()
     {
         Assert.True(Village.Port > 0);
     }
 
-    [Fact]
-    public void UpgradingTheTownHallPaysTakesABuilderAndEndsAtLevelTwo()
+    static ResourceManager resources()
     {
-        StartRun run = Village.Start();
-        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        Building townHall = run.Buildings().First(b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
-        int cost = townHall.getCommonModel().getUpgradeCost();
-        int gold = rm.getCurrentValue(EResource.GOLD);
-        int builders = rm.getCurrentValue(EResource.BUILDER);
+        return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+    }
 
-        Assert.True(Singleton<BuildingManager>.Instance.checkUpgradeEntity(townHall));
-
-        Assert.True(townHall.getController().isUpgrading());
-        Assert.Equal(gold - cost, rm.getCurrentValue(EResource.GOLD));
-        Assert.Equal(builders - 1, rm.getCurrentValue(EResource.BUILDER));
-        Assert.Equal(1, townHall.getCommonModel().getLevel());
-
-        // Five minutes of game time (level 2's build time), frames of a third of a second.
-        Assert.True(Host.RunUntil(() => !townHall.getController().isUpgrading(), 1200, 1f / 3f));
-
-        Assert.Equal(2, townHall.getCommonModel().getLevel());
-        Assert.Equal(2, Singleton<BuildingManager>.Instance.getMainBaseLevel());
-        Assert.Equal(builders, rm.getCurrentValue(EResource.BUILDER));
-        Assert.Equal(gold - cost, rm.getCurrentValue(EResource.GOLD));
+    static Building building(StartRun run, TID tid)
+    {
+        return run.Buildings().First(b => b.getCommonModel().getTID() == tid);
     }
 
     [Fact]
-    public void ASecondGoldMinePlacedFromTheShopIsPaidBuiltByABuilderAndLimitedByTheTownHall()
+    public void UpgradeFromTheBuildingsButtonsIsPaidFinishedNowForGemsAndKept()
     {
-        StartRun run = Village.Start();
-        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        BuildingManager bm = Singleton<BuildingManager>.Instance;
-        BuildingModel model = BaseModel<BuildingModel>.getByTID(TID.TID_BUILDING_GOLD_MINE, 1);
+        string data = Village.TempDataDir();
+        StartRun run = Village.Start(data);
+        Building townHall = building(run, TID.TID_BUILDING_TOWN_HALL);
+        int cost = townHall.getCommonModel().getUpgradeCost();
+        int gold = resources().getCurrentValue(EResource.GOLD);
+        int gems = resources().getCurrentValue(EResource.GEMS);
+
+        Village.Tap(townHall);
+        Village.Press(Buttons + "INFO");
+        Assert.Equal("Town Hall (Level 1)", GameObject.Find("BuildingDialogs/GUIInfoDataDialog/Dialog/Header/Text/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Village.Press("BuildingDialogs/GUIInfoDataDialog/Dialog/Header/CloseButton");
+        Village.Press(Buttons + "UPGRADE");
+        Assert.True(Village.Shown("BuildingDialogs/GUIUpgradeDataDialog"));
+        Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
+
+        Assert.True(townHall.getController().isUpgrading());
+        Assert.Equal(gold - cost, resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(1, resources().getCurrentValue(EResource.BUILDER));
+        int finishCost = townHall.getController().getCostToFinishNow();
+        Village.Press(Buttons + "FINISH_NOW");
+        Assert.Contains(finishCost + " gems", GameObject.Find(Confirmation + "/Dialog/MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Village.Press(Confirmation + "/Dialog/AcceptButton");
+
+        Assert.Equal(2, townHall.getCommonModel().getLevel());
+        Assert.Equal(gems - finishCost, resources().getCurrentValue(EResource.GEMS));
+        Assert.Equal(2, resources().getCurrentValue(EResource.BUILDER));
+        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
+
+        run = Village.Start(data);
+        Assert.Equal(2, building(run, TID.TID_BUILDING_TOWN_HALL).getCommonModel().getLevel());
+        Assert.Equal(gold - cost, resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(gems - finishCost, resources().getCurrentValue(EResource.GEMS));
+    }
+
+    [Fact]
+    public void TwoKindsBuiltFromTheShopBusyBuildersAndMissingGoldAreAnsweredByTheirDialogs()
+    {
+        string data = Village.TempDataDir();
+        StartRun run = Village.Start(data);
         int count = run.Buildings().Count;
-        int food = rm.getCurrentValue(EResource.FOOD);
-        int builders = rm.getCurrentValue(EResource.BUILDER);
+        int food = resources().getCurrentValue(EResource.FOOD);
+        int gold = resources().getCurrentValue(EResource.GOLD);
 
-        // The shop's cell puts the mine at a free cell; the construction HUD's accept pays it and sends a builder.
-        clickShopCell("Resource", TID.TID_BUILDING_GOLD_MINE);
-        BattleMapGameEntity mine = bm.getCurrentBuilding();
-        Assert.True(mine.getController().isPreCreating());
-        Assert.True(mine.getController().canBuild());
-        GameObject.Find("GUIManager/Construction/ConstructionAcceptSprite").GetComponent<Button>().onClick.Invoke();
+        // The shop's cell puts the building near the view's centre; where that is taken the player drags it to a free place.
+        // The construction HUD's accept pays it and sends a builder.
+        foreach (TID tid in new[] { TID.TID_BUILDING_GOLD_MINE, TID.TID_BUILDING_FOOD_COLLECTOR })
+        {
+            clickShopCell("Resource", tid);
+            BattleMapGameEntity placed = Singleton<BuildingManager>.Instance.getCurrentBuilding();
+            if (tid == TID.TID_BUILDING_FOOD_COLLECTOR)
+            {
+                Assert.False(placed.getController().canBuild());
+                Village.Drag(placed, new Vector2(-3.6f, 4.3f));
+            }
+            Assert.True(placed.getController().canBuild());
+            Village.Press("GUIManager/Construction/ConstructionAcceptSprite");
+        }
+        Assert.Equal(count + 2, run.Buildings().Count);
+        Assert.Equal(food - 150, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(gold - 150, resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(0, resources().getCurrentValue(EResource.BUILDER));
 
-        Assert.Equal(count + 1, run.Buildings().Count);
-        Assert.Contains(mine, run.Buildings());
-        Assert.True(mine.getController().isCreating());
-        Assert.Equal(food - model.BuildCost, rm.getCurrentValue(EResource.FOOD));
-        Assert.Equal(builders - 1, rm.getCurrentValue(EResource.BUILDER));
-        Assert.Equal(2, bm.getAmountBuilt(TID.TID_BUILDING_GOLD_MINE));
+        // A third job with both builders busy: the builder-busy dialog.
+        Village.Tap(building(run, TID.TID_BUILDING_GOLD_STORAGE));
+        Village.Press(Buttons + "UPGRADE");
+        Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
+        Assert.Equal("All builders are busy", GameObject.Find(Confirmation + "/Dialog/Header/Text/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Village.Press(Confirmation + "/Dialog/CancelButton");
 
-        // Its build time (ten seconds), frames of a third of a second.
-        Assert.True(Host.RunUntil(() => !mine.getController().isUpgrading(), 90, 1f / 3f));
-        Assert.False(mine.getController().isCreating());
-        Assert.Equal(1, mine.getCommonModel().getLevel());
-        Assert.Equal(2, run.Buildings().Count(b => b.getCommonModel().getTID() == TID.TID_BUILDING_GOLD_MINE));
-        Assert.Equal(builders, rm.getCurrentValue(EResource.BUILDER));
-        Assert.Equal(food - model.BuildCost, rm.getCurrentValue(EResource.FOOD));
+        // The new mine is built in its ten seconds; the town hall's upgrade then wants more gold than there is: buy it or close.
+        Host.RunFrames(40, 1f / 3f);
+        Assert.Equal(2, run.Buildings().Count(b => b.getCommonModel().getTID() == TID.TID_BUILDING_GOLD_MINE && !b.getController().isCreating()));
+        Village.Tap(building(run, TID.TID_BUILDING_TOWN_HALL));
+        Village.Press(Buttons + "UPGRADE");
+        Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
+        Assert.Equal("Not enough GOLD", GameObject.Find(Confirmation + "/Dialog/Header/Text/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Village.Press(Confirmation + "/Dialog/Header/CloseButton");
+        Assert.False(Village.Shown(Confirmation));
+        Assert.False(building(run, TID.TID_BUILDING_TOWN_HALL).getController().isUpgrading());
+        Assert.Equal(gold - 150, resources().getCurrentValue(EResource.GOLD));
+        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
 
-        // Town hall level 1 allows two gold mines: a third is not placed.
-        Singleton<GUIManager>.Instance.closeAllGUI();
-        clickShopCell("Resource", TID.TID_BUILDING_GOLD_MINE);
-        Assert.Null(bm.getCurrentBuilding());
-        Assert.Equal(count + 1, run.Buildings().Count);
+        run = Village.Start(data);
+        Assert.Equal(count + 2, run.Buildings().Count);
+        Assert.Equal(food - 150, resources().getCurrentValue(EResource.FOOD));
+    }
+
+    [Fact]
+    public void ABuildingDraggedToAFreeCellAndAnObstacleClearedAreKept()
+    {
+        string data = Village.TempDataDir();
+        StartRun run = Village.Start(data);
+        Building mine = building(run, TID.TID_BUILDING_GOLD_MINE);
+        Point from = mine.getCell();
+
+        Village.Tap(mine);
+        Village.Drag(mine, new Vector2(-3f, -3f));
+        Point to = mine.getCell();
+        Assert.NotEqual(from, to);
+
+        BattleMapGameEntity tree = BattleMapGameEntity.getAllEntities().First(e => e.getCommonModel().getTID() == TID.TID_ENV_TREE_BIG);
+        int gold = resources().getCurrentValue(EResource.GOLD);
+        Village.Tap(tree);
+        Village.Press(Buttons + "REMOVE");
+        Assert.True(tree.getController().isRemoving());
+        Assert.Equal(gold - 100, resources().getCurrentValue(EResource.GOLD));
+        Host.RunFrames(70, 1f / 3f);
+        Assert.DoesNotContain(BattleMapGameEntity.getAllEntities(), e => e.getCommonModel().getTID() == TID.TID_ENV_TREE_BIG);
+        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
+
+        run = Village.Start(data);
+        Assert.Equal(to, building(run, TID.TID_BUILDING_GOLD_MINE).getCell());
+        Assert.DoesNotContain(BattleMapGameEntity.getAllEntities(), e => e.getCommonModel().getTID() == TID.TID_ENV_TREE_BIG);
+        Assert.Equal(gold - 100, resources().getCurrentValue(EResource.GOLD));
     }
 
     // The shop button opens the category; the building's cell is clicked.

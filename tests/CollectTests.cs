@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Production of the village's collectors over the game's time, and collecting by a tap on the collector's signal.
+// Production of the village's collectors over the game's time, and collecting by a tap on the collector, as the player does it.
 public class CollectTests : System.IDisposable
 {
     // Unity's longest frame (1/3 s) at 15 times the speed, as the game's debug TimeScale sets it: five game seconds a frame,
@@ -12,10 +12,10 @@ public class CollectTests : System.IDisposable
     const int FramesPerHour = 3600 / 5;
 
     // Village.Port starts the server stand-in (a static field: read it before Village.Start).
-    static StartRun start()
+    static StartRun start(string data)
     {
         Assert.True(Village.Port > 0);
-        StartRun run = Village.Start();
+        StartRun run = Village.Start(data);
         Time.timeScale = Speed;
         return run;
     }
@@ -35,24 +35,11 @@ public class CollectTests : System.IDisposable
         return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
     }
 
-    // The player taps the signal over the collector: shown and clickable, it runs its click (BuildingFactory's listener selects the building).
-    // The click is the button's onClick: UIButton's double-click guard keeps a static server time, which the sped clock would leave hours ahead for later tests.
-    static void tapSignal(BuildingResource building)
-    {
-        UIButton signal = building.transform.Search("CollectorSignalSprite").GetComponent<UIButton>();
-        Assert.True(signal.IsActive() && signal.IsInteractable(), "the collector's signal is not shown");
-        signal.onClick.Invoke();
-        Time.timeScale = 1f;
-        Host.PaceInRealTime = true;
-        Host.RunFrames(10, StartRun.FrameTime);
-        Host.PaceInRealTime = false;
-        Time.timeScale = Speed;
-    }
-
     [Fact]
-    public void GoldMineProducesAndTappingItsSignalMovesTheGoldToThePlayer()
+    public void AGoldMineTappedAfterAnHourGivesItsGoldToThePlayerAndTheServerKeepsIt()
     {
-        StartRun run = start();
+        string data = Village.TempDataDir();
+        StartRun run = start(data);
         BuildingResource mine = collector(run, TID.TID_BUILDING_GOLD_MINE);
         int before = mine.getCollector().getAmount();
 
@@ -61,23 +48,24 @@ public class CollectTests : System.IDisposable
         int produced = mine.getCollector().getAmount();
         Assert.InRange(produced - before, 195, 200);
         int gold = resources().getCurrentValue(EResource.GOLD);
-        Assert.True(gold + produced <= resources().getMaxValue(EResource.GOLD));
-
-        tapSignal(mine);
+        Village.Tap(mine);
 
         Assert.Equal(gold + produced, resources().getCurrentValue(EResource.GOLD));
         Assert.Equal(0, mine.getCollector().getAmount());
+
+        start(data);
+        Assert.InRange(resources().getCurrentValue(EResource.GOLD), gold + produced - 1, gold + produced + 1);
     }
 
     [Fact]
-    public void CollectingIntoAFullStorageLeavesTheRestInTheCollector()
+    public void AFullStorageLeavesTheRestInTheCollectorAndTellsThePlayer()
     {
-        StartRun run = start();
+        StartRun run = start(null);
         BuildingResource farm = collector(run, TID.TID_BUILDING_FOOD_COLLECTOR);
         int max = resources().getMaxValue(EResource.FOOD);
 
         Host.RunFrames(FramesPerHour * 5 / 4, Frame);
-        tapSignal(farm);
+        Village.Tap(farm);
         int food = resources().getCurrentValue(EResource.FOOD);
         Assert.True(food < max);
 
@@ -86,9 +74,14 @@ public class CollectTests : System.IDisposable
         int produced = farm.getCollector().getAmount();
         Assert.True(food + produced > max);
 
-        tapSignal(farm);
-
+        Village.Tap(farm);
         Assert.Equal(max, resources().getCurrentValue(EResource.FOOD));
-        Assert.Equal(produced - (max - food), farm.getCollector().getAmount());
+        int rest = produced - (max - food);
+        Assert.Equal(rest, farm.getCollector().getAmount());
+
+        Village.Tap(farm);
+        Assert.Contains("Your storage is full", Village.Messages());
+        Assert.Equal(rest, farm.getCollector().getAmount());
+        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
     }
 }

@@ -1,11 +1,17 @@
 using System;
 using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The game started to the village against the server stand-in, as the host starts it; for the tests of the village's jobs.
 public static class Village
 {
     public static readonly int Port = StartServer();
+
+    // What the game logged above plain messages since the last Village.Start (a CMDCheck mismatch logs "Check failed for …").
+    public static readonly System.Collections.Generic.List<string> Warnings = new System.Collections.Generic.List<string>();
 
     // An explicit static constructor, so that the server is started before any member is used, Start() included.
     static Village()
@@ -14,6 +20,16 @@ public static class Village
 
     static int StartServer()
     {
+        Application.logMessageReceived += (message, stack, type) =>
+        {
+            if (type != LogType.Log && !message.StartsWith("CSV table not found"))
+            {
+                lock (Warnings)
+                {
+                    Warnings.Add(type + ": " + message);
+                }
+            }
+        };
         int port = GameServer.Server.Start(0, null);
         StartRun.PointAtServer(GameServer.Server.Address);
         return port;
@@ -24,12 +40,69 @@ public static class Village
         return Path.Combine(Path.GetTempPath(), "village-test-" + Guid.NewGuid().ToString("N"));
     }
 
-    // Signs up a new player and runs the start until the village is shown.
-    public static StartRun Start()
+    // Signs up a new player (or, with the data folder of an earlier start, logs him in) and runs the start until the village is shown.
+    public static StartRun Start(string dataDir = null)
     {
-        var run = new StartRun(TempDataDir());
+        Warnings.Clear();
+        var run = new StartRun(dataDir ?? TempDataDir());
         Assert.True(run.Run(1500), string.Join("\n", run.Lines));
         Assert.False(run.Failed, string.Join("\n", run.Lines));
         return run;
+    }
+
+    // A finger down and up on the screen point under the entity's centre, as TouchController reads the touches.
+    public static void Tap(BattleMapGameEntity entity)
+    {
+        Drag(entity, Vector2.zero);
+    }
+
+    // A finger down on the entity, moved by the given world distance, and up.
+    public static void Drag(BattleMapGameEntity entity, Vector2 by)
+    {
+        Vector3 from = Camera.main.WorldToScreenPoint(entity.getCenter());
+        Vector3 to = Camera.main.WorldToScreenPoint(entity.getCenter() + by);
+        touch(from, TouchPhase.Began);
+        for (int i = 1; by != Vector2.zero && i <= 5; i++)
+        {
+            touch(Vector3.Lerp(from, to, i / 5f), TouchPhase.Moved);
+        }
+        touch(to, TouchPhase.Ended);
+        Input.SetTouches();
+        Host.RunFrames(10, StartRun.FrameTime);
+    }
+
+    static void touch(Vector3 at, TouchPhase phase)
+    {
+        Input.SetTouches(new Touch { fingerId = 0, position = at, phase = phase });
+        Host.RunFrames(1, StartRun.FrameTime);
+    }
+
+    // The texts of the game's alert messages on screen.
+    public static string[] Messages()
+    {
+        return GameObject.Find("BothGUIManager/AlertMessages").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToArray();
+    }
+
+    public static bool ChecksFailed()
+    {
+        lock (Warnings)
+        {
+            return Warnings.Any(w => w.Contains("Check failed"));
+        }
+    }
+
+    // The button at that path, shown and pressed; then the frames of its dialog's fade.
+    public static void Press(string button)
+    {
+        GameObject go = GameObject.Find(button);
+        Assert.True(go != null && go.activeInHierarchy, button + " is not shown");
+        go.GetComponent<Button>().onClick.Invoke();
+        Host.RunFrames(10, StartRun.FrameTime);
+    }
+
+    public static bool Shown(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        return go != null && go.activeInHierarchy;
     }
 }

@@ -1,7 +1,7 @@
-// Resource kinds a player holds; ResourceManager walks them from GEMS up to SIZE; NONE is also what an unreadable name parses to.
+// Resource kinds a player holds, GEMS first (the game indexes arrays of them from 0 and loops over the first eight);
+// ResourceManager walks them from GEMS up to SIZE; NONE, past SIZE, is what an unreadable name parses to.
 public enum EResource
 {
-    NONE,
     GEMS,
     GOLD,
     FOOD,
@@ -11,5 +11,6 @@ public enum EResource
     EXPERIENCE,
     POBLATION,
     BUILDER,
-    SIZE
+    SIZE,
+    NONE
 }

@@ -22,11 +22,10 @@ namespace GameServer
             "StartScout", "EndScout", "StartBattle", "SpawnUnit", "CastSpell", "EndBattle", "GetReplay", "SetReplaysState",
             "CreateClan", "CheckTagAvailable", "ChangeClanInfo", "RequestClanInfo", "JoinClan", "LeaveClan", "ChangeClanRole",
             "ChatConnection", "ChatOpened", "ChatMessage",
-            "DebugCreateMove", "DebugQuestStatus", "DebugAreaQuestStatus"
+            "DebugCreateMove", "DebugQuestStatus", "DebugAreaQuestStatus",
+            "BuyBuilding", "UpgradeBuilding", "CancelConstruction", "FinishNowBuilding", "ClearObstacle", "CancelClearing", "FinishNowClearing"
         };
 
-        // Resource TIDs (TID_GEMS, TID_GOLD, TID_MANA, TID_FOOD) and their keys in the player info.
-        static readonly (int Tid, string Key)[] ResourceKeys = { (60000, "ge"), (60001, "g"), (60002, "ma"), (60003, "f") };
 
         public static string NameOf(string c)
         {
@@ -96,45 +95,10 @@ namespace GameServer
                         Add(pi, "f", Int(args, 1));
                         Add(pi, "ge", Int(args, 2));
                         return Resources(pi);
-                    case "BuyResources":
-                    {
-                        int tid = Int(args, 0);
-                        string key = ResourceKeys.FirstOrDefault(r => r.Tid == tid).Key;
-                        if (key != null)
-                        {
-                            Add(pi, key, Int(args, 1));
-                        }
-                        return Resources(pi);
-                    }
                     case "RemoveShield":
                         pi["sct"] = "0";
                         player.Node["sct"] = "0";
                         return Resources(pi);
-                    case "MoveBuilding":
-                    {
-                        JsonObject building = Building(state, args[0]);
-                        if (building == null)
-                        {
-                            status = 404;
-                            return new JsonObject { ["error"] = "no building " + args[0] };
-                        }
-                        building["x"] = Int(args, 1).ToString();
-                        building["y"] = Int(args, 2).ToString();
-                        return new JsonObject { ["b"] = building.DeepClone() };
-                    }
-                    case "CollectResources":
-                    {
-                        JsonObject building = Building(state, args[0]);
-                        if (building == null)
-                        {
-                            status = 404;
-                            return new JsonObject { ["error"] = "no building " + args[0] };
-                        }
-                        building["v"] = "0";
-                        JsonObject collected = Resources(pi);
-                        collected["b"] = building.DeepClone();
-                        return collected;
-                    }
                     case "ChangeDefenseArmyTid":
                     {
                         JsonArray du = state["bm"]["du"] as JsonArray ?? new JsonArray();

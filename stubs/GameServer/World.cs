@@ -73,9 +73,12 @@ namespace GameServer
             }
         }
 
-        public static long NowSec()
+        // The server's clock in Unix seconds: the wall clock, unless whoever runs the server shares its world's clock with it.
+        public static Func<double> Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+
+        public static double NowSec()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return Clock();
         }
 
         public Player SignUp()
@@ -148,7 +151,7 @@ namespace GameServer
                 {
                     copy["meta"] = new JsonObject { ["vp"] = "4.00" };
                 }
-                copy["meta"]["s"] = NowSec().ToString();
+                copy["meta"]["s"] = NowSec().ToString("R", System.Globalization.CultureInfo.InvariantCulture);
                 return copy;
             }
         }
@@ -250,7 +253,7 @@ namespace GameServer
         {
             lock (Sync)
             {
-                long now = NowSec();
+                double now = NowSec();
                 foreach (string id in moves.Where(m => double.TryParse(m.Value["ct"]?.ToString(), out double ct) && ct > 0 && ct < now).Select(m => m.Key).ToList())
                 {
                     moves.Remove(id);

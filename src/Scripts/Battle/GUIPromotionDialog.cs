@@ -7,12 +7,6 @@ public class GUIPromotionDialog : GUIDialog
 
     public event Action onPressOk;
 
-    public override void show(bool addToPopUpOpen = true)
-    {
-        updateData();
-        base.show(addToPopUpOpen);
-    }
-
     public override void updateData()
     {
         if (_leagueInfo != null)

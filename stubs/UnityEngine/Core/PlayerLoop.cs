@@ -14,6 +14,12 @@ namespace UnityEngine
 
         public static bool PaceInRealTime { get; set; }
 
+        // The time of the world the game runs in (Unix seconds): a server that shares this world reads its clock here.
+        public static double Clock
+        {
+            get { return Time.Clock; }
+        }
+
         public static void RunFrames(int frames, float frameTime)
         {
             for (int i = 0; i < frames; i++)

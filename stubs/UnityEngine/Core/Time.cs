@@ -4,6 +4,13 @@ namespace UnityEngine
     public static class Time
     {
         static float scale = 1f;
+        // The world's clock in Unix seconds: the wall time when the process began, advanced by each frame's game time and kept across resets.
+        static double clockBase = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalSeconds;
+
+        internal static double Clock
+        {
+            get { return clockBase + time; }
+        }
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
@@ -38,6 +45,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            clockBase += time;
             time = 0f;
             deltaTime = 0f;
             unscaledTime = 0f;

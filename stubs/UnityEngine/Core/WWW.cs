@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.WWW/WWWForm): real HTTP requests through HttpClient on a background task.
+// Stand-in for the Unity engine (UnityEngine.WWW/WWWForm): real HTTP requests through HttpClient. The exchange is made while the frame that
+// sends it runs (a loopback server answers at once; a slow one is waited for a few seconds, then goes on in the background), and the
+// answer is seen from the next frame on, as Unity never completes a request in the frame that starts it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +46,7 @@ namespace UnityEngine
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly Dictionary<string, string> received = new Dictionary<string, string>();
         volatile bool done;
+        readonly int frame = Time.frameCount;
         byte[] body = new byte[0];
         string failure;
 
@@ -83,7 +86,7 @@ namespace UnityEngine
                 request.Content = new ByteArrayContent(postData);
                 request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
             }
-            Task.Run(() => Send(request));
+            Task.Run(() => Send(request)).Wait(TimeSpan.FromSeconds(5));
         }
 
         async Task Send(HttpRequestMessage request)
@@ -121,27 +124,27 @@ namespace UnityEngine
 
         public bool isDone
         {
-            get { return done; }
+            get { return done && Time.frameCount > frame; }
         }
 
         public float progress
         {
-            get { return done ? 1f : 0f; }
+            get { return isDone ? 1f : 0f; }
         }
 
         public string error
         {
-            get { return done ? failure : null; }
+            get { return isDone ? failure : null; }
         }
 
         public byte[] bytes
         {
-            get { return done ? body : new byte[0]; }
+            get { return isDone ? body : new byte[0]; }
         }
 
         public string text
         {
-            get { return done ? Encoding.UTF8.GetString(body) : ""; }
+            get { return isDone ? Encoding.UTF8.GetString(body) : ""; }
         }
 
         public Dictionary<string, string> responseHeaders
@@ -150,14 +153,14 @@ namespace UnityEngine
             {
                 lock (received)
                 {
-                    return done ? new Dictionary<string, string>(received) : new Dictionary<string, string>();
+                    return isDone ? new Dictionary<string, string>(received) : new Dictionary<string, string>();
                 }
             }
         }
 
         public override bool keepWaiting
         {
-            get { return !done; }
+            get { return !isDone; }
         }
 
         public void Dispose()

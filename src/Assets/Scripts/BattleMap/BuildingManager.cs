@@ -163,6 +163,8 @@ public class BuildingManager : Singleton<BuildingManager> {
         rm.modifyCurrentValue(entity.getCommonModel().getResourceCost(), -(creating ? entity.getCommonModel().getCost() : entity.getCommonModel().getUpgradeCost()));
         if (unitCost > 0) rm.modifyCurrentValue(entity.getCommonModel().getResourceCost2(), -unitCost);
         startUpgrade(entity, creating);
+        if (creating) Client.sendCmd(CMD.BuyBuilding, entity, ((int)entity.getCommonModel().getTID()).ToString(), entity.cell.x.ToString(), entity.cell.y.ToString());
+        else Client.sendCmd(CMD.UpgradeBuilding, entity, entity.getID().ToString());
         return true;
     }
 
@@ -206,7 +208,9 @@ public class BuildingManager : Singleton<BuildingManager> {
             return false;
         }
 
+        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resourceCost, -unitCost);
         entity.getController().beginRemove();
+        Client.sendCmd(CMD.ClearObstacle, entity, entity.getID().ToString());
         return true;
     }
 

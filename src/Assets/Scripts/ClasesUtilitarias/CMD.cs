@@ -75,6 +75,15 @@ namespace GarnoVik.Game
         // debug
         DebugCreateMove,
         DebugQuestStatus,
-        DebugAreaQuestStatus
+        DebugAreaQuestStatus,
+
+        // village buildings and obstacles
+        BuyBuilding,
+        UpgradeBuilding,
+        CancelConstruction,
+        FinishNowBuilding,
+        ClearObstacle,
+        CancelClearing,
+        FinishNowClearing
     }
 }

@@ -504,7 +504,7 @@ namespace GarnoVik.Game
 		private void ClearObstacle(JSONNode response)
 		{
 			equalResources(response, Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM());
-			BuildingResource entity = (BuildingResource)obj;
+			BattleMapGameEntity entity = (BattleMapGameEntity)obj;
 			if (!equalID(response, entity.getID()))
 			{
 				return;
@@ -681,7 +681,7 @@ namespace GarnoVik.Game
 
 		private void FinishNowBuilding(JSONNode response)
 		{
-			ResearchLab entity = (ResearchLab)obj;
+			BattleMapGameEntity entity = (BattleMapGameEntity)obj;
 			if (!equalID(response, entity.getID()))
 			{
 				return;

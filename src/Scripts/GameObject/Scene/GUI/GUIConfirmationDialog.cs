@@ -44,7 +44,6 @@ public class GUIConfirmationDialog : GUIDialog
         {
             _cancelButton.SetActive(!info.oneButton);
         }
-        updateData();
         show(true);
     }
 

@@ -1,3 +1,4 @@
+using GarnoVik.Game;
 using UnityEngine;
 
 // Per-entity village state: selection, placement, and the timed upgrade/removal jobs with their listeners.
@@ -150,17 +151,24 @@ public class BattleMapEntityController : MonoBehaviour
         listeners.executeStartUpgradeListener();
     }
 
+    // The player stops the work: an upgrade keeps its level, a building not yet built is taken down.
     public void cancelUpgrade()
     {
         if (!upgrading)
         {
             return;
         }
+        bool wasCreating = creating;
         barHelper = null;
         upgrading = false;
         creating = false;
         builder(false);
         listeners.executeFinishUpgradeListener(false);
+        Client.sendCmd(CMD.CancelConstruction, wasCreating ? null : entity, entity.getID().ToString());
+        if (wasCreating)
+        {
+            Singleton<BuildingManager>.Instance.destroyEntity(entity);
+        }
     }
 
     private void finishUpgrade()
@@ -187,10 +195,12 @@ public class BattleMapEntityController : MonoBehaviour
         continueToRemove(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + totalSec);
     }
 
+    // Clearing an obstacle takes a builder, as the building manager asks for a free one before it starts.
     public void continueToRemove(double completeTimeSec)
     {
         removing = true;
         barHelper = new BarHelper(finishRemove, completeTimeSec, entity.getCommonModel().getTotalRemoveInSec());
+        builder(true);
         listeners.executeStartRemoveListener();
     }
 
@@ -198,22 +208,30 @@ public class BattleMapEntityController : MonoBehaviour
     {
         barHelper = null;
         removing = false;
+        builder(false);
+        Client.sendCmd(CMD.CancelClearing, entity, entity.getID().ToString());
     }
 
+    // The obstacle is cleared: it leaves the village.
     private void finishRemove()
     {
         barHelper = null;
         removing = false;
+        builder(false);
         listeners.executeFinishRemoveListener();
+        Singleton<BuildingManager>.Instance.destroyEntity(entity);
     }
 
+    // Finished now for gems (the caller has taken them); the server is told which work ended.
     public void finishNow()
     {
         if (barHelper != null)
         {
+            CMD finished = removing ? CMD.FinishNowClearing : CMD.FinishNowBuilding;
             barHelper.finishNow();
             barHelper.setCompleteTimeSec(SingletonEntity<GlobalTimePlanner>.Instance.nowSec());
             barHelper.update(0f);
+            Client.sendCmd(finished, finished == CMD.FinishNowBuilding ? entity : null, entity.getID().ToString());
         }
     }
 
