@@ -1,4 +1,4 @@
-// Stand-in for the chat panel of the village's HUD (GUIManager/HUD/Chat, the object the tutorial finds as "Chat"): GUIChat with its
+// Stand-in for the chat panel of the village's HUD (HUD/Chat, the object the tutorial finds as "Chat"): GUIChat with its
 // input field and send button, the small and full message views, the message bubble and the global and clan tabs.
 using TMPro;
 using UnityEngine;
@@ -12,7 +12,7 @@ public static partial class VillageGUI
         {
             return;
         }
-        GameObject go = ui("Chat", path(GameObject.Find("GUIManager"), "HUD"));
+        GameObject go = ui("Chat", GameObject.Find("HUD"));
         go.SetActive(false);
         GUIChat chat = go.AddComponent<GUIChat>();
         chat._fullSize = 800;
@@ -20,15 +20,15 @@ public static partial class VillageGUI
         ui("BG", go);
         GameObject content = ui("Content", go);
         GameObject bg = ui("ChatBg", content, typeof(Image));
-        click(ui("ReduceChat", bg, typeof(Button)), chat.clickInDownArrowButton);
+        onClick(ui("ReduceChat", bg, typeof(Button)), chat.clickInDownArrowButton);
         path(bg, "ReduceChat/ReduceChatGraphic/Arrow").AddComponent<Image>();
-        click(ui("GlobalChat", bg, typeof(Button)), () => chat.clickInGlobalChat());
+        onClick(ui("GlobalChat", bg, typeof(Button)), () => chat.clickInGlobalChat());
         ui("Graphic", path(bg, "GlobalChat"), typeof(Image), typeof(CanvasGroup));
-        click(ui("ClanChat", bg, typeof(Button)), () => chat.clickInClanChat());
+        onClick(ui("ClanChat", bg, typeof(Button)), () => chat.clickInClanChat());
         ui("Graphic", path(bg, "ClanChat"), typeof(Image), typeof(CanvasGroup));
         ui("InputField", content, typeof(InputField), typeof(CanvasGroup));
-        click(ui("SendButton", content, typeof(Image), typeof(Button), typeof(CanvasGroup)), chat.clickInSend);
-        click(ui("EnableArea", content, typeof(Button)), chat.clickInHalfArea);
+        onClick(ui("SendButton", content, typeof(Image), typeof(Button), typeof(CanvasGroup)), chat.clickInSend);
+        onClick(ui("EnableArea", content, typeof(Button)), chat.clickInHalfArea);
 
         // The small view: the last lines of the room; the full view: a row per message, which opens the bubble when pressed.
         foreach (GameObject row in chatRows(content, "ChatContentSmall", 8, null))
@@ -49,18 +49,19 @@ public static partial class VillageGUI
                 path(row, text).AddComponent<TextMeshProUGUI>();
             }
             GUIChatFullMessage message = row.AddComponent<GUIChatFullMessage>();
-            click(row.AddComponent<Button>(), () => chat.clickInChatElement(message));
+            row.AddComponent<Button>();
+            onClick(row, () => chat.clickInChatElement(message));
         }
 
         GUIChatBubble bubble = ui("GUIChatBubble", content, typeof(CanvasGroup), typeof(GUIChatBubble)).GetComponent<GUIChatBubble>();
-        click(ui("ViewInMap", bubble.gameObject, typeof(Button)), bubble.clickInViewInMap);
-        click(ui("ViewClan", bubble.gameObject, typeof(Button)), bubble.clickInViewClan);
+        onClick(ui("ViewInMap", bubble.gameObject, typeof(Button)), bubble.clickInViewInMap);
+        onClick(ui("ViewClan", bubble.gameObject, typeof(Button)), bubble.clickInViewClan);
         for (int i = 1; i <= 3; i++)
         {
             int pos = i - 1;
             GameObject button = ui("Position" + i, bubble.gameObject, typeof(Button));
             ui("Text", button, typeof(TextMeshProUGUI));
-            click(button, () => bubble.clickInPos(pos));
+            onClick(button, () => bubble.clickInPos(pos));
         }
         go.SetActive(true);
     }

@@ -1,4 +1,4 @@
-// Stand-in for the clan GUI of the village scene: the clan button, the clan dialog (GUIClanDialog, in GUIMyClan.cs, with its info
+// Stand-in for the clan GUI of the village scene: the HUD's clan button, the clan dialog (GUIClanDialog, in GUIMyClan.cs, with its info
 // and search tabs) and the create-clan dialog, with the child paths their code looks up and each button wired to its handler.
 using System.Collections.Generic;
 using TMPro;
@@ -16,16 +16,16 @@ public static partial class VillageGUI
         }
         GameObject canvas = ui("ClanCanvas", null);
         canvas.SetActive(false);
-        GUIClanDialog clanDialog = buildClanDialog(canvas);
+        buildClanDialog(canvas);
         buildCreateClanDialog(canvas);
-        GameObject button = ui("ClanButton", canvas, typeof(Image), typeof(Button));
-        GUIClanButton clanButton = button.AddComponent<GUIClanButton>();
-        clanButton._whereActive = new List<EScene> { EScene.Village };
-        click(button, clanButton.onClick);
         canvas.SetActive(true);
+        GameObject button = ui("ClanButton", GameObject.Find("HUD"), typeof(Image), typeof(Button));
+        GUIClanButton clanButton = button.AddComponent<GUIClanButton>();
+        shownIn(clanButton, EScene.Village);
+        onClick(button, clanButton.onClick);
     }
 
-    static GUIClanDialog buildClanDialog(GameObject canvas)
+    static void buildClanDialog(GameObject canvas)
     {
         GameObject go = ui("ClanDialog", canvas, typeof(CanvasGroup));
         GameObject header = path(go, "Dialog/Header");
@@ -50,9 +50,9 @@ public static partial class VillageGUI
         }
         GameObject buttons = path(data, "DescAndButtons");
         ui("Description", buttons, typeof(TextMeshProUGUI));
-        click(ui("ClanSettingButton", buttons, typeof(Button)), info.clickInClanSettings);
-        click(ui("JoinButton", buttons, typeof(Image), typeof(UIButton)), info.clickInJoinClan);
-        click(ui("LeaveButton", buttons, typeof(Image), typeof(Button)), info.clickInLeaveClan);
+        onClick(ui("ClanSettingButton", buttons, typeof(Button)), info.clickInClanSettings);
+        onClick(ui("JoinButton", buttons, typeof(Image), typeof(UIButton)), info.clickInJoinClan);
+        onClick(ui("LeaveButton", buttons, typeof(Image), typeof(Button)), info.clickInLeaveClan);
         ui("NoData", path(info.gameObject, "Top"), typeof(Image), typeof(LoadingImg));
         GameObject bot = path(info.gameObject, "Bot");
         foreach (GameObject row in scrollRows(bot, 8, info.updateUserInfo))
@@ -65,19 +65,19 @@ public static partial class VillageGUI
             {
                 path(row, image).AddComponent<Image>();
             }
-            click(row, row.AddComponent<GUIClanUserInfo>().click);
+            onClick(row, row.AddComponent<GUIClanUserInfo>().click);
         }
         GUIPlayerInfoMenu menu = ui("PlayerInfoMenu", bot, typeof(CanvasGroup), typeof(GUIPlayerInfoMenu)).GetComponent<GUIPlayerInfoMenu>();
-        click(path(menu.gameObject, "Bg/ViewInMapButton").AddComponent<Button>(), menu.clickInViewInMap);
-        click(path(menu.gameObject, "Bg/PromoteButton").AddComponent<Button>(), menu.clickInPromote);
-        click(path(menu.gameObject, "Bg/DemoteButton").AddComponent<Button>(), menu.clickInDemote);
-        click(path(menu.gameObject, "Bg/KickOutButton").AddComponent<Button>(), menu.clickInKickOut);
+        onClick(ui("ViewInMapButton", path(menu.gameObject, "Bg"), typeof(Button)), menu.clickInViewInMap);
+        onClick(ui("PromoteButton", path(menu.gameObject, "Bg"), typeof(Button)), menu.clickInPromote);
+        onClick(ui("DemoteButton", path(menu.gameObject, "Bg"), typeof(Button)), menu.clickInDemote);
+        onClick(ui("KickOutButton", path(menu.gameObject, "Bg"), typeof(Button)), menu.clickInKickOut);
 
         // The search tab: the search field and the clans found, and the way to create one.
         GUISearchClanTab search = ui("TabSearchClan", path(go, "Dialog"), typeof(GUISearchClanTab)).GetComponent<GUISearchClanTab>();
         GameObject top = path(search.gameObject, "Top");
         ui("SearchInput", top, typeof(TMP_InputField));
-        click(ui("SearchButton", top, typeof(Button)), search.clickInSearch);
+        onClick(ui("SearchButton", top, typeof(Button)), search.clickInSearch);
         ui("NoData", top, typeof(Image), typeof(LoadingImg));
         foreach (GameObject row in scrollRows(path(search.gameObject, "Bot"), 8, search.updateClanInfo))
         {
@@ -89,16 +89,15 @@ public static partial class VillageGUI
             {
                 path(row, text).AddComponent<TextMeshProUGUI>();
             }
-            click(row, row.AddComponent<GUIClanInfoElement>().click);
+            onClick(row, row.AddComponent<GUIClanInfoElement>().click);
         }
 
         GUIClanDialog dialog = go.AddComponent<GUIClanDialog>();
-        click(ui("CreateClanButton", top, typeof(Button)), dialog.clickInCreateClan);
-        click(back, dialog.clickInBack);
-        click(tabMyClan, () => dialog.clickMyClanTab());
-        click(tabSearch, () => dialog.clickSearchClan());
-        click(close, dialog.hide);
-        return dialog;
+        onClick(ui("CreateClanButton", top, typeof(Button)), dialog.clickInCreateClan);
+        onClick(back, dialog.clickInBack);
+        onClick(tabMyClan, () => dialog.clickMyClanTab());
+        onClick(tabSearch, () => dialog.clickSearchClan());
+        onClick(close, dialog.hide);
     }
 
     static void buildCreateClanDialog(GameObject canvas)
@@ -134,8 +133,8 @@ public static partial class VillageGUI
             {
                 ui("Flag" + i, objects, typeof(Image));
             }
-            click(ui("LeftButton", carousel.gameObject, typeof(UIButton)), carousel.clickInLeftButton);
-            click(ui("RightButton", carousel.gameObject, typeof(UIButton)), carousel.clickInRightButton);
+            onClick(ui("LeftButton", carousel.gameObject, typeof(UIButton)), carousel.clickInLeftButton);
+            onClick(ui("RightButton", carousel.gameObject, typeof(UIButton)), carousel.clickInRightButton);
         }
 
         ui("Text", ui("Crowns", path(content, "CownRequiredSelection/AllButtons"), typeof(Button)), typeof(TextMeshProUGUI));
@@ -158,15 +157,15 @@ public static partial class VillageGUI
         foreach (Transform country in countries.transform)
         {
             TextMeshProUGUI text = country.GetComponentInChildren<TextMeshProUGUI>();
-            click(country.gameObject, () => dialog.selectCountry(text));
+            onClick(country.gameObject, () => dialog.selectCountry(text));
         }
         TextMeshProUGUI crowns = path(content, "CownRequiredSelection/AllButtons/Crowns/Text").GetComponent<TextMeshProUGUI>();
-        click(crowns.transform.parent.gameObject, () => dialog.selectMinCrowns(crowns));
-        click(crownButton, () => dialog.clickInRequiredCrown(true));
-        click(countryButton, () => dialog.clickInCountry(true));
-        click(createButton, dialog.clickInCreateClan);
-        click(settingButton, dialog.clickInSettingClan);
-        click(path(go, "Dialog/Header/CloseButton").AddComponent<Button>(), dialog.hide);
+        onClick(crowns.transform.parent.gameObject, () => dialog.selectMinCrowns(crowns));
+        onClick(crownButton, () => dialog.clickInRequiredCrown(true));
+        onClick(countryButton, () => dialog.clickInCountry(true));
+        onClick(createButton, dialog.clickInCreateClan);
+        onClick(settingButton, dialog.clickInSettingClan);
+        onClick(ui("CloseButton", path(go, "Dialog/Header"), typeof(Button)), dialog.hide);
     }
 
     // A vertical infinite scroll under parent ("Scroll" and its "Content"), with its rows; onNewIndex fills a row for a list position.
@@ -183,15 +182,5 @@ public static partial class VillageGUI
             list.Add(ui("Row" + i, scroll.content.gameObject, typeof(Button)));
         }
         return list;
-    }
-
-    static void click(GameObject button, UnityAction handler)
-    {
-        button.GetComponent<Button>().onClick.AddListener(handler);
-    }
-
-    static void click(Button button, UnityAction handler)
-    {
-        button.onClick.AddListener(handler);
     }
 }

@@ -14,23 +14,10 @@ public class ChatTests
         Assert.True(Village.Port > 0);
     }
 
-    readonly List<string> errors = new List<string>();
-
-    public ChatTests()
-    {
-        Application.logMessageReceived += (m, st, t) =>
-        {
-            if (t != LogType.Log && !m.StartsWith("CSV table not found"))
-            {
-                errors.Add(t + ": " + m + " " + string.Join(" | ", (st ?? "").Split('\n').Take(4)));
-            }
-        };
-    }
-
     [Fact]
     public void TwoPlayersSeeEachOthersGlobalMessagesAndAListedWordIsMasked()
     {
-        start();
+        ClanTests.restart(null);
         string first = Application.persistentDataPath;
         string firstId = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
         openFullChat();
@@ -40,31 +27,31 @@ public class ChatTests
         // The empty one was never sent.
         Assert.Single(chat().getChatSys().getAllMessages(), m => m.playerId == firstId);
 
-        start();
+        ClanTests.restart(null);
         openFullChat();
         Assert.True(ClanTests.run(() => shown().Contains("hello from the first")));
         send("what the heck");
         Assert.True(ClanTests.run(() => shown().Contains("what the ****")));
 
         // Opening the chat later shows the room's history.
-        start(first);
+        ClanTests.restart(first);
         openFullChat();
         Assert.True(ClanTests.run(() => shown().Contains("hello from the first") && shown().Contains("what the ****")));
-        Assert.True(errors.Count == 0, string.Join("\n", errors.Take(20)));
+        Assert.True(Village.Warnings.Count == 0, ClanTests.log());
     }
 
     [Fact]
     public void ClanMessagesReachTheClansMembersOnlyAndOpeningTheChatLaterShowsThem()
     {
-        start();
+        ClanTests.restart(null);
         var outsider = credentials();
-        start();
+        ClanTests.restart(null);
         string leaderDir = Application.persistentDataPath;
         var leader = credentials();
         ClanTests.reachClanLevel();
         ClanTests.openCreateDialog();
         ClanTests.createClan("Owls", "OWL");
-        start();
+        ClanTests.restart(null);
         ClanTests.reachClanLevel();
         ClanTests.join("Owls");
 
@@ -85,23 +72,15 @@ public class ChatTests
         Assert.DoesNotContain("let me in", shown());
         Assert.DoesNotContain("owls meet at dawn", outsiderGot);
 
-        start(leaderDir);
+        ClanTests.restart(leaderDir);
         openFullChat();
         Assert.True(ClanTests.run(() => shown().Contains("owls meet at dawn") && shown().Contains("see you there")));
-        Assert.True(errors.Count == 0, string.Join("\n", errors.Take(20)));
-    }
-
-    // A player's start (a new one, or a second one from his data folder); what the last one's objects said as they went is left out.
-    void start(string dataDir = null)
-    {
-        var run = new StartRun(dataDir ?? Village.TempDataDir());
-        Assert.True(run.Run(1500) && !run.Failed, string.Join("\n", run.Lines));
-        errors.Clear();
+        Assert.True(Village.Warnings.Count == 0, ClanTests.log());
     }
 
     static GUIChat chat()
     {
-        return GameObject.Find("GUIManager/HUD/Chat").GetComponent<GUIChat>();
+        return GameObject.Find("HUD/Chat").GetComponent<GUIChat>();
     }
 
     // Once the panel has gone down (as it does at the start), its arrow opens it to half, and its area to full; each takes a moment.

@@ -13,19 +13,6 @@ public class ClanTests
         Assert.True(Village.Port > 0);
     }
 
-    readonly List<string> errors = new List<string>();
-
-    public ClanTests()
-    {
-        Application.logMessageReceived += (m, st, t) =>
-        {
-            if (t != LogType.Log && !m.StartsWith("CSV table not found") || m.StartsWith("Check failed"))
-            {
-                errors.Add(t + ": " + m + " " + string.Join(" | ", (st ?? "").Split('\n').Take(4)));
-            }
-        };
-    }
-
     [Fact]
     public void APlayerCreatesAClanFromTheDialogsAndAnotherFindsItInTheSearchAndJoins()
     {
@@ -36,12 +23,12 @@ public class ClanTests
 
         // An empty name: the game's message, and nothing is created.
         press("CreateClanDialog/Dialog/Content/CreateClanButton");
-        Assert.Contains("The clan name must have 3 to 20 letters", messages());
+        Assert.Contains("The clan name must have 3 to 20 letters", Village.Messages());
         Assert.False(clanSys().hasClan());
 
         createClan("Wolves", "WLF");
         Assert.Equal(gold - 500, rm.getCurrentValue(EResource.GOLD));
-        Assert.Contains("Clan Wolves created", messages());
+        Assert.Contains("Clan Wolves created", Village.Messages());
         // The clan dialog comes back on its info tab.
         Assert.True(run(() => text(Members) == "1/50"), log());
         Assert.Contains("Wolves", text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName"));
@@ -50,7 +37,7 @@ public class ClanTests
         join("Wolves");
         Assert.Equal("WLF", clanSys().getClanInfo().tag);
         Assert.True(run(() => text(Members) == "2/50"), log());
-        Assert.True(errors.Count == 0, log());
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 
     [Fact]
@@ -83,13 +70,13 @@ public class ClanTests
         press("ClanDialog/Dialog/TabMyClan/Top/Data/DescAndButtons/LeaveButton");
         Singleton<BothGUIManager>.Instance.getConfirmationDialog().clickInAccept();
         Assert.True(run(() => !clanSys().hasClan()), log());
-        Assert.Contains("You left Bears", messages());
+        Assert.Contains("You left Bears", Village.Messages());
 
         restart(member);
         Assert.False(clanSys().hasClan());
         restart(leader);
         Assert.False(clanSys().hasClan());
-        Assert.True(errors.Count == 0, log());
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 
     [Fact]
@@ -116,25 +103,24 @@ public class ClanTests
         request.Content = new System.Net.Http.StringContent("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.LeaveClan + "\",\"a\":\"" + clanId + "," + me + "\"}}");
         Assert.True(new System.Net.Http.HttpClient().Send(request).IsSuccessStatusCode);
         Assert.True(run(() => !clanSys().hasClan()), log());
-        Assert.Contains("You were kicked out of Foxes", messages());
-        Assert.True(errors.Count == 0, log());
+        Assert.Contains("You were kicked out of Foxes", Village.Messages());
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 
     const string Members = "ClanDialog/Dialog/TabMyClan/Top/Data/Rank/Members/MembersAmount";
 
-    // A new player in the village (the last one's objects gone), with the experience finished buildings give, up to the level that opens clans.
-    void start()
+    // A new player in the village, with the experience finished buildings give, up to the level that opens clans.
+    static void start()
     {
-        Village.Start();
-        errors.Clear();
+        restart(null);
         reachClanLevel();
     }
 
-    void restart(string dataDir)
+    // A player's start (his second, with his data folder); what the last one's objects said as they went is left out.
+    internal static void restart(string dataDir)
     {
-        var run = new StartRun(dataDir);
-        Assert.True(run.Run(1500), string.Join("\n", run.Lines));
-        errors.Clear();
+        Village.Start(dataDir);
+        Village.Warnings.Clear();
     }
 
     internal static void reachClanLevel()
@@ -147,8 +133,7 @@ public class ClanTests
 
     static void openClanDialog()
     {
-        Assert.True(find("ClanButton").activeSelf);
-        press("ClanButton");
+        Village.Press("HUD/ClanButton");
         Assert.True(run(() => find("ClanDialog").activeSelf));
     }
 
@@ -245,11 +230,6 @@ public class ClanTests
         return find(path).GetComponent<TextMeshProUGUI>().text;
     }
 
-    internal static List<string> messages()
-    {
-        return GameObject.Find("BothGUIManager/AlertMessages").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToList();
-    }
-
     // Frames in real time (server answers come back) until the condition holds.
     internal static bool run(System.Func<bool> until)
     {
@@ -259,8 +239,8 @@ public class ClanTests
         return done;
     }
 
-    string log()
+    internal static string log()
     {
-        return string.Join("\n", errors.Take(20));
+        return string.Join("\n", Village.Warnings.Take(20));
     }
 }
