@@ -330,11 +330,15 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in GameObject.LiveObjects())
+            // What is torn down may make objects as it goes (an OnDisable that reaches a singleton): those go too.
+            for (int pass = 0; pass < 10 && GameObject.LiveObjects().Any(go => go.transform.parent == null); pass++)
             {
-                if (go.transform.parent == null)
+                foreach (GameObject go in GameObject.LiveObjects())
                 {
-                    Object.DestroyNow(go);
+                    if (go.transform.parent == null)
+                    {
+                        Object.DestroyNow(go);
+                    }
                 }
             }
             GameObject.ClearLive();
