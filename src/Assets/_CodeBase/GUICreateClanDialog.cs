@@ -50,7 +50,6 @@ public class GUICreateClanDialog : GUIDialog {
 
     protected override void Awake() {
         base.Awake();
-        _GUIManager.addGUIElement( this );
 
         // find the input fields
         _clanNameInput = transform.Find( "Dialog/Content/LeftContent/ClanNameInput" ).GetComponent<TMP_InputField>();
@@ -143,11 +142,6 @@ public class GUICreateClanDialog : GUIDialog {
         transform.Find( "Dialog/Content/RightContent/IconSelector/IconColorSelector" ).GetComponent<GUICreateClanSelector>().OnNewIndex += selectIconColor;
     }
 
-
-    public override void show( bool addToPopUpOpen = true ) {
-        updateData();
-        base.show( addToPopUpOpen );
-    }
 
     public override void updateData() {
         if ( !_changingSettings ) {

@@ -38,13 +38,6 @@ public class GUIClanDialog : GUIDialog
 
 		_tabMyClanOpen = true;
 		base.Awake();
-		_GUIManager.addGUIElement(this);
-	}
-
-	public override void show(bool addToPopUpOpen = true)
-	{
-		updateData();
-		base.show(addToPopUpOpen);
 	}
 	//--------------------------------------------------
 	public override void updateData()
