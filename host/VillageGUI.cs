@@ -94,7 +94,7 @@ public static partial class VillageGUI
         manager._sharedBHUDLevelText = new BHUDLevelParent[0];
         guiManager.SetActive(true);
 
-        buildHUD();
+        buildHUD(guiManager);
         buildBuildingButtons();
         buildBuildingDialogs();
 
@@ -126,10 +126,10 @@ public static partial class VillageGUI
         canvas.SetActive(true);
     }
 
-    // The village HUD: the shop, map and home buttons, the resource, builder, experience and crown counters, each shown in the scenes it names.
-    static void buildHUD()
+    // The village HUD under GUIManager: the shop, map and home buttons, the resource, builder, experience and crown counters, each shown in the scenes it names.
+    static void buildHUD(GameObject guiManager)
     {
-        GameObject hud = ui("HUD", null);
+        GameObject hud = ui("HUD", guiManager);
         hud.SetActive(false);
         GameObject shop = ui("ShopButton", hud, typeof(Button));
         ui("NotificationBadge", shop);
@@ -139,7 +139,7 @@ public static partial class VillageGUI
         GameObject map = ui("MapButton", hud, typeof(Button));
         shownIn(map.AddComponent<GUISceneActivation>(), EScene.Village);
         onClick(map, () => GUIManager.Instance.clickInMapButton());
-        GameObject home = ui("HomeButton", hud, typeof(Button));
+        GameObject home = ui("HomeButton", path(hud, "Buttons"), typeof(Button));
         shownIn(home.AddComponent<GUISceneActivation>(), EScene.BigMap);
         onClick(home, () => GUIManager.Instance.clickInHomekbutton());
 

@@ -276,12 +276,14 @@ namespace UnityEngine
         {
             if (name.Contains('/'))
             {
+                // A leading slash starts the path at a scene's root; without one the path may start at any object.
+                bool fromRoot = name.StartsWith("/");
                 string path = name.TrimStart('/');
                 int slash = path.IndexOf('/');
                 string first = slash < 0 ? path : path.Substring(0, slash);
                 foreach (GameObject root in LiveObjects())
                 {
-                    if (root.transform.parent == null && root.name == first && root.activeInHierarchy)
+                    if ((root.transform.parent == null || !fromRoot) && root.name == first && root.activeInHierarchy)
                     {
                         if (slash < 0)
                         {
