@@ -31,6 +31,8 @@ namespace GameServer
         readonly string dataDir;
         readonly string newPlayerJson;
         readonly string saveFile;
+        // The PVE bases standing on the world map (data/pve_nodes.json); each one's village is data/gamestates/<tid>_<level>.json.
+        readonly List<JsonObject> pveNodes;
         int nextId = 1001;
 
         // saveFile (or null: in memory only) keeps the players from one start of the server to the next.
@@ -39,6 +41,7 @@ namespace GameServer
             this.dataDir = dataDir;
             this.saveFile = saveFile;
             newPlayerJson = File.ReadAllText(Path.Combine(dataDir, "new_player.json"));
+            pveNodes = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "pve_nodes.json"))).AsArray().OfType<JsonObject>().ToList();
             if (saveFile != null && File.Exists(saveFile))
             {
                 JsonObject saved = JsonNode.Parse(File.ReadAllText(saveFile)).AsObject();
@@ -185,8 +188,13 @@ namespace GameServer
         {
             lock (Sync)
             {
-                return players.Values.Select(p => p.Node.DeepClone().AsObject()).ToList();
+                return players.Values.Select(p => p.Node).Concat(pveNodes).Select(n => n.DeepClone().AsObject()).ToList();
             }
+        }
+
+        public JsonObject PveNode(string id)
+        {
+            return pveNodes.FirstOrDefault(n => n["_id"]?.ToString() == id);
         }
 
         public void UpdateNode(Player player, JsonObject update)

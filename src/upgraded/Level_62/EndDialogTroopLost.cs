@@ -16,7 +16,7 @@ public class EndDialogTroopLost : MonoBehaviour
 	
 	public void init()
 	{
-		_list = GetComponentInChildren<UIList>();
+		_list = GetComponentInChildren<UIList>(true);
 	}
 
 	public void updateData(BattleManager attackMan)

@@ -30,6 +30,10 @@ namespace UnityEngine
     {
         private readonly List<Keyframe> _keys = new List<Keyframe>();
 
+        public AnimationCurve()
+        {
+        }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;

@@ -30,6 +30,8 @@ public class AttackGUIManager : Singleton<AttackGUIManager>
 		_attackingObjects = transform.Find("AttackingHUD").gameObject;
 		_timeCounter = _attackingObjects.GetComponentInChildren<TimeCounter> ();
 		_timeCounter.init();
+		_starCounter = transform.Search<StarsCounter>("StarCounter");
+		_starCounter.init();
         _attackingObjects.SetActive(false);
 
         _playerNameText = transform.Find("HUD/Texts/Defender/NamePlayerText").GetComponent<GUIStandardText>();

@@ -23,13 +23,13 @@ public class EndDialog : GUIBuildingDialog
             _damageAndStars = damabeAndStarsTransform.GetComponent<StarsCounter>();
             _damageAndStars.init();
 
-            _loot = GetComponentInChildren<EndDialogLoot>();
+            _loot = GetComponentInChildren<EndDialogLoot>(true);
             _loot.init();
 
-            _troop = GetComponentInChildren<EndDialogTroopLost>();
+            _troop = GetComponentInChildren<EndDialogTroopLost>(true);
             _troop.init();
 
-            _loot = GetComponentInChildren<EndDialogLoot>();
+            _loot = GetComponentInChildren<EndDialogLoot>(true);
             _loot.init();
         }
         

@@ -123,7 +123,7 @@ public class PrepareForBattle
         for (int j = 0; j < allTraps.Count; j++)
         {
             UnitModel umodel = BaseModel<UnitModel>.FindByName(allTraps[j].trapModel.Unit);
-            if (!unitModels.Contains(umodel))
+            if (umodel != null && !unitModels.Contains(umodel))
             {
                 unitModels.Add(umodel);
             }
