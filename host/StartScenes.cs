@@ -11,7 +11,7 @@ public static partial class StartScenes
 {
     public const string FirstScene = "Z.LogoScene";
 
-    public static readonly string[] Names = { FirstScene, "LoadingScene", "StartScene", "BattleMapScene", "BigMapScene", "VillageScene", "TutorialScene" };
+    public static readonly string[] Names = { FirstScene, "LoadingScene", "StartScene", "BattleMapScene", "BigMapScene", "VillageScene", "TutorialScene", "QuestGuyScene" };
 
     public static void Build(string scene)
     {

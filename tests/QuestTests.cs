@@ -1,61 +1,171 @@
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-// The area chapter's first quest (Start Forest, CH001): accepted, completed by the levels the village's upgrades bring, and claimed,
-// through the steps of the quest dialog's button (GUIQuestInfo: confirmAcceptTheQuest, then claimQuestReward).
+// Quests as the player does them from the village: the quest giver's button and the chapter dialog (accept, the quest in
+// progress, claim), the quest log's button to the quest giver on the world map and its scene; the daily quest unlocked at
+// its level, its dialog's claim refused and then paid by the reward march; and what the server keeps for the next start.
 public class QuestTests
 {
+    const string Buttons = "HUD/QuestButtons/";
+    const string Info = "QuestDialogs/GUIChapterInfoDialog/Dialog/Content/QuestInfoGUI/";
+    const string Daily = "QuestDialogs/GUIDailyBountyDialog/Dialog/";
+
     static QuestTests()
     {
         Assert.True(Village.Port > 0);
     }
 
-    static void upgrade(StartRun run, TID tid)
+    static Player player()
     {
-        Building building = run.Buildings().Single(b => b.getCommonModel().getTID() == tid);
-        Assert.True(Singleton<BuildingManager>.Instance.checkUpgradeEntity(building));
+        return Singleton<DataPersistent>.Instance.getMainPlayer();
+    }
+
+    static string text(string path)
+    {
+        return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text;
+    }
+
+    // Shown as the quest code shows and hides its parts (SwapVisibilityHelper: the UI components enabled).
+    static bool visible(string path)
+    {
+        return Village.Shown(path) && GameObject.Find(path).GetComponent<Graphic>().enabled;
+    }
+
+    // Upgrades of a minute each through the building's buttons and the upgrade dialog: 20 + 20 experience, level 1 holds 30.
+    static void upgradeToLevelTwo(StartRun run)
+    {
+        foreach (TID tid in new[] { TID.TID_BUILDING_GOLD_MINE, TID.TID_BUILDING_FOOD_COLLECTOR })
+        {
+            Village.Tap(run.Buildings().Single(b => b.getCommonModel().getTID() == tid));
+            Village.Press("BuildingsButtons/Buttons/UPGRADE");
+            Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
+        }
+        Assert.True(Host.RunUntil(() => !run.Buildings().Any(b => b.getController().isUpgrading()), 600, 1f / 3f));
+        Assert.Equal(2, player().getPlayerInfo().getPlayerLevel());
+    }
+
+    // A start (sign-up, or a login with the data of an earlier one); what the last test's teardown logged is not this test's.
+    static StartRun start(string data)
+    {
+        StartRun run = Village.Start(data);
+        Village.Warnings.Clear();
+        return run;
+    }
+
+    static void runUntil(System.Func<SceneManager, bool> scene)
+    {
+        Host.PaceInRealTime = true;
+        Assert.True(Host.RunUntil(() => scene(Singleton<SceneManager>.Instance) && !Singleton<SceneManager>.Instance.isLoadingScene(), 900, StartRun.FrameTime));
+        Host.PaceInRealTime = false;
     }
 
     [Fact]
-    public void ReachingLevelTwoByUpgradesCompletesTheFirstQuestAndClaimingPaysGemsAndOpensTheNext()
+    public void TheQuestGiversFirstQuestIsCompletedByUpgradesClaimedForGemsAndTheNextLeadsToTheQuestGiverOnTheMap()
     {
-        StartRun run = Village.Start();
-        Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
-        ResourceManager rm = player.getResourceM();
-        ChapterPerArea chapters = player.getChapterPerArea();
-        QuestSys questSys = chapters.getQuestSys();
-        Chapter chapter = chapters.getChapter();
-        Assert.Equal("CH001", chapter.getChModel().Name);
+        string data = Village.TempDataDir();
+        StartRun run = start(data);
+        int gems = player().getResourceM().getCurrentValue(EResource.GEMS);
 
-        // The dialog's accept: the selected quest becomes the player's quest.
-        Quest quest = chapter.getQuestSel();
-        Assert.Equal("CH001_REACH_LEVEL", quest.getName());
-        Assert.Equal(QuestGraphNode.State.Available, chapter.getQuestNodeSelected().getState());
-        questSys.acceptQuest(quest);
-        chapter.acceptQuest();
-        chapters.sendCmd();
-        Assert.True(questSys.isDoingAQuest());
-        Assert.Equal(1, player.getPlayerInfo().getPlayerLevel());
+        Village.Press(Buttons + "QuestGuyButton");
+        Assert.Equal("The Starting Forest", text("QuestDialogs/GUIChapterInfoDialog/Dialog/Header/Text/Text"));
+        Assert.Equal("Reach level 2.", text(Info + "TaskText"));
+        Assert.Equal("Accept", text(Info + "AcceptQuestButton/Text"));
+        Village.Press(Info + "AcceptQuestButton");
+        Assert.False(Village.Shown("QuestDialogs/GUIChapterInfoDialog"));
+        Assert.True(visible(Buttons + "QuestLogButton"));
 
-        // Two upgrades of a minute each: 20 + 20 experience, over level 1's 30.
-        upgrade(run, TID.TID_BUILDING_GOLD_MINE);
-        upgrade(run, TID.TID_BUILDING_FOOD_COLLECTOR);
-        Assert.True(Host.RunUntil(() => !run.Buildings().Any(b => b.getController().isUpgrading()), 600, 1f / 3f));
+        // Before it is complete the dialog shows the quest in progress in place of the claim, which gives nothing.
+        Village.Press(Buttons + "QuestLogButton");
+        Assert.True(visible(Info + "QuestMessageText"));
+        Assert.Equal("Quest in progress", text(Info + "QuestMessageText"));
+        Assert.False(visible(Info + "AcceptQuestButton"));
+        Village.Press(Info + "AcceptQuestButton");
+        Assert.True(player().getChapterPerArea().getQuestSys().isDoingAQuest());
+        Village.Press("QuestDialogs/GUIChapterInfoDialog/Dialog/Header/CloseButton");
 
-        Assert.Equal(2, player.getPlayerInfo().getPlayerLevel());
-        Assert.True(questSys.isThereAnyQuestToClaim());
+        upgradeToLevelTwo(run);
+        Assert.False(visible(Buttons + "QuestLogButton"));
+        Village.Press(Buttons + "QuestCompletedLogButton");
+        Assert.Equal("Claim reward", text(Info + "AcceptQuestButton/Text"));
+        Village.Press(Info + "AcceptQuestButton");
+        Assert.Contains("Reward claimed: 5 gems", Village.Messages());
+        Assert.Equal(gems + 5, player().getResourceM().getCurrentValue(EResource.GEMS));
+        Assert.Equal("Scout a village on the world map.", text(Info + "TaskText"));
+        Village.Press(Info + "AcceptQuestButton");
 
-        // The dialog's claim.
-        int gems = rm.getCurrentValue(EResource.GEMS);
-        chapter.setQuestReclaimed();
-        questSys.claimQuestReward();
+        // The quest log's button takes the player to the quest giver of his sector on the world map, selected.
+        Village.Press(Buttons + "QuestLogButton/TargetButton");
+        Point cell = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
+        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNode(cell) != null);
+        BigMapGraphNode node = Singleton<BigMap>.Instance.getGraph().getNode(cell);
+        Assert.True(node.getBigMapNodeInfo().model.isQuestGuy());
+        Assert.Equal("Quest giver", node.getBigMapNodeInfo().playerName);
+        Host.RunFrames(10, StartRun.FrameTime);
+        Assert.True(node.isSelected());
 
-        Assert.True(quest.isRewardClaimed());
-        Assert.False(questSys.isThereAnyQuestToClaim());
-        Assert.Equal(gems + quest.getQuestModel().GemsReward, rm.getCurrentValue(EResource.GEMS));
-        Assert.Equal(QuestGraphNode.State.Complete, chapter.getGraph().getNodes().Single(n => n.getQuest() == quest).getState());
-        Assert.Equal("CH001_SCOUT", chapter.getQuestSel().getName());
-        Assert.Equal(QuestGraphNode.State.Available, chapter.getQuestNodeSelected().getState());
+        // Its scout (the node panel's button) opens the quest giver's scene, out of the clouds; the map button goes back.
+        new PVEBigMapNodeSelected(node).scoutHandler();
+        runUntil(s => s.isQuestGuy());
+        Assert.NotNull(Object.FindObjectOfType<QuestGuy>());
+        Host.RunFrames(60, StartRun.FrameTime);
+        Assert.Null(Object.FindObjectOfType<CloudsController>());
+        Village.Press("HUD/MapButton");
+        runUntil(s => s.isBigMapScene());
+        Assert.Null(Object.FindObjectOfType<QuestGuy>());
+        Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
+
+        start(data);
+        Assert.Equal(gems + 5, player().getResourceM().getCurrentValue(EResource.GEMS));
+        Assert.Equal("Scout a village on the world map.", text(Buttons + "QuestLogButton/TaskInfoText"));
+        Village.Press(Buttons + "QuestGuyButton");
+        Assert.Equal("Quest in progress", text(Info + "QuestMessageText"));
+        Assert.False(Village.ChecksFailed());
+    }
+
+    [Fact]
+    public void TheDailyQuestUnlockedAtLevelTwoIsClaimedOnceCompleteAndItsRewardMarchesFromTheQuestGiver()
+    {
+        string data = Village.TempDataDir();
+        StartRun run = start(data);
+        Assert.False(Village.Shown(Buttons + "DailyQuestButton"));
+        upgradeToLevelTwo(run);
+        DailyQuestSys daily = player().getDailyQuestSys();
+        Assert.True(Village.Shown(Buttons + "DailyQuestButton"));
+        Assert.Equal("0/2", text(Buttons + "DailyQuestButton/Counter/CounterText"));
+
+        // Its claim before it is complete: the game's message, and the quest goes on.
+        Village.Press(Buttons + "DailyQuestButton");
+        Village.Press(Daily + "Content/Footer/ClaimButton");
+        Assert.Contains("Finish the quest to claim its reward", Village.Messages());
+        Assert.True(daily.isDoingAQuest());
+        Village.Press(Daily + "Header/CloseButton");
+
+        // Its rule, a level reached, is counted again as a quest of that rule starts: the chapter's first.
+        Village.Press(Buttons + "QuestGuyButton");
+        Village.Press(Info + "AcceptQuestButton");
+        Assert.True(daily.isThereAnyQuestToClaim());
+        Village.Press(Buttons + "DailyQuestButton/ClaimRewardButton");
+        Village.Press(Daily + "Content/Footer/ClaimButton");
+
+        // The reward is the league's: a march from the quest giver to the village, watched on the world map.
+        Assert.True(daily.isWaitingForAnyQuestAvaliable());
+        Assert.True(Village.Shown("ModalCanvas/ModalPanel"));
+        runUntil(s => s.isBigMapScene());
+        BigMapResourceMoveInfo reward = (BigMapResourceMoveInfo)Singleton<BigMap>.Instance.getMoveController().getMoves().Single().getMoveInfo();
+        Assert.Equal(QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell()), reward.origin);
+        Assert.Equal(player().getPlayerInfo().getMapCell(), reward.dest);
+        Assert.Equal(200, reward.goldReward);
+        Assert.Equal(200, reward.foodReward);
+        Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
+
+        start(data);
+        Assert.True(player().getDailyQuestSys().isWaitingForAnyQuestAvaliable());
+        Assert.True(Village.Shown(Buttons + "DailyQuestButton/NextAvaliableText"));
+        Assert.True(visible(Buttons + "QuestCompletedLogButton"));
+        Assert.Equal(reward.moveID, Singleton<BigMap>.Instance.getMoveController().getMoves().Single().getMoveInfo().moveID);
+        Assert.False(Village.ChecksFailed());
     }
 }

@@ -241,6 +241,14 @@ namespace GameServer
                         await Broadcast(name, move);
                     }
                     break;
+                case "DebugCreateMove":
+                    // A march the client makes itself, as the daily quest's reward from the quest giver (ClaimQuestReward).
+                    if (data is JsonObject made)
+                    {
+                        world.PutMove(made);
+                        await Broadcast("CreateMove", made);
+                    }
+                    break;
                 case "CancelMove":
                 case "FinishNowMove":
                     if (data is JsonObject gone)
@@ -264,7 +272,7 @@ namespace GameServer
                 {
                     continue;
                 }
-                var inCell = nodes.Where(n => SectorOf(n) == id).Select(n => (JsonNode)n.DeepClone()).ToArray();
+                var inCell = nodes.Where(n => SectorOf(n) == id).Select(n => (JsonNode)n.DeepClone()).Append(Commands.QuestGuyNode(id)).ToArray();
                 cells.Add(new JsonObject { ["i"] = id, ["t"] = SectorTid, ["n"] = new JsonArray(inCell) });
             }
             return new JsonObject { ["c"] = cells };

@@ -58,6 +58,7 @@ public class ScenesTransition : BaseGameEntity
 		
 		sceneManager.OnBattleMapSceneWasLoaded += onBattleMapSceneWasLoaded;
 		sceneManager.OnMapSceneWasLoaded += onMapSceneWasLoaded;
+		sceneManager.OnQuestGuySceneWasLoaded += onQuestGuySceneWasLoaded;
 	}
 
 	public void unRegister()

@@ -12,6 +12,7 @@ public class ClaimQuestReward
     QuestHistory questHis = questSys.getQuestGuyHistory();                
     questHis.setSelected(-1);
     questHis.setupNextTimeAvaliable();
+    getQuestReward(questSys, quest);
   }
 
   private void getQuestReward(QuestSys questSys, Quest quest)

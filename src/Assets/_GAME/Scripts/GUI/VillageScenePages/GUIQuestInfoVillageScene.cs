@@ -70,6 +70,7 @@ public class GUIQuestInfoVillageScene : GUIDialog
 
             if (SceneManager.Instance.isVillage())
             {
+                Singleton<BigMap>.Instance.gotoCellWhenBigMapOpens(Singleton<BigMap>.Instance.getNodeCellToGoTo());
                 SceneManager.Instance.loadBigMapScene();
             }
 
