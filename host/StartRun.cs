@@ -53,7 +53,10 @@ public class StartRun
 
     public StartRun(string dataDir)
     {
+        // A new start in this process is a new run of the app: the last one quits (its objects go without their scene's teardown work).
+        Host.SendApplicationQuit();
         Host.Reset();
+        GameApplication.quitting = false;
         GameServer.World.Clock = () => Host.Clock - clockLag;
         // What the game's own reload clears (StartGameFlow.clearAndReload), for a second start in the same process.
         BattleController.BATTLE_STARTED = false;

@@ -74,7 +74,7 @@ public static partial class StartScenes
         obj("Managers", null, typeof(GlobalTimePlanner), typeof(EntityManager), typeof(MessageDispatcher), typeof(DataPersistent),
             typeof(SceneManager), typeof(GameInfo), typeof(GoogleSDKManager), typeof(Cocos2D.CCActionManager), typeof(BattleBatchUpdate),
             typeof(AudioManager), typeof(DebugConstants), typeof(JSONManager), typeof(Requirements), typeof(BuildingManager),
-            typeof(UnitProductionManager), typeof(LoadPoolsAsync));
+            typeof(UnitProductionManager), typeof(LoadPoolsAsync), typeof(GameApplication));
 
         CloudsController clouds = obj("CloudsController", null, typeof(CloudsController)).GetComponent<CloudsController>();
         clouds._left = obj("Left", clouds.gameObject).transform;
