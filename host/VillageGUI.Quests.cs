@@ -24,11 +24,10 @@ public static partial class VillageGUI
 
     // The quest giver's button and the "quest available here" button open the chapter dialog; the quest log (the quest in progress,
     // with its button to the quest giver on the world map) and the completed quest's log; the daily quest's button, which opens
-    // the daily quest's dialog, as its claim button does once the quest is complete.
+    // the daily quest's dialog, as its claim button does once the quest is complete. In HUD/Buttons, where the tutorial finds them.
     static void buildQuestButtons(GameObject hud)
     {
-        GameObject buttons = ui("QuestButtons", hud);
-        buttons.SetActive(false);
+        GameObject buttons = path(hud, "Buttons");
         GameObject guy = ui("QuestGuyButton", buttons, typeof(Image), typeof(Button));
         shownIn(guy.AddComponent<GUISceneActivation>(), EScene.Village, EScene.BigMap);
         onClick(guy, () => GUIManager.Instance.showQuestDialog());
@@ -60,7 +59,6 @@ public static partial class VillageGUI
         dailyButton.claimRewardGO = ui("ClaimRewardButton", daily, typeof(Image), typeof(Button));
         onClick(dailyButton.claimRewardGO, dailyButton.clickInClaimRewardButton);
         dailyButton.goldFoodGemsImgs = new[] { dailyButton.symbol };
-        buttons.SetActive(true);
     }
 
     // The chapter dialog (the chapter's quest graph and the selected quest with its accept/claim button) and the daily quest's

@@ -9,7 +9,7 @@ using Xunit;
 // its level, its dialog's claim refused and then paid by the reward march; and what the server keeps for the next start.
 public class QuestTests
 {
-    const string Buttons = "HUD/QuestButtons/";
+    const string Buttons = "HUD/Buttons/";
     const string Info = "QuestDialogs/GUIChapterInfoDialog/Dialog/Content/QuestInfoGUI/";
     const string Daily = "QuestDialogs/GUIDailyBountyDialog/Dialog/";
 
@@ -47,14 +47,6 @@ public class QuestTests
         Assert.Equal(2, player().getPlayerInfo().getPlayerLevel());
     }
 
-    // A start (sign-up, or a login with the data of an earlier one); what the last test's teardown logged is not this test's.
-    static StartRun start(string data)
-    {
-        StartRun run = Village.Start(data);
-        Village.Warnings.Clear();
-        return run;
-    }
-
     static void runUntil(System.Func<SceneManager, bool> scene)
     {
         Host.PaceInRealTime = true;
@@ -66,7 +58,7 @@ public class QuestTests
     public void TheQuestGiversFirstQuestIsCompletedByUpgradesClaimedForGemsAndTheNextLeadsToTheQuestGiverOnTheMap()
     {
         string data = Village.TempDataDir();
-        StartRun run = start(data);
+        StartRun run = Village.Start(data);
         int gems = player().getResourceM().getCurrentValue(EResource.GEMS);
 
         Village.Press(Buttons + "QuestGuyButton");
@@ -117,19 +109,19 @@ public class QuestTests
         Assert.Null(Object.FindObjectOfType<QuestGuy>());
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
 
-        start(data);
+        Village.Start(data);
         Assert.Equal(gems + 5, player().getResourceM().getCurrentValue(EResource.GEMS));
         Assert.Equal("Scout a village on the world map.", text(Buttons + "QuestLogButton/TaskInfoText"));
         Village.Press(Buttons + "QuestGuyButton");
         Assert.Equal("Quest in progress", text(Info + "QuestMessageText"));
-        Assert.False(Village.ChecksFailed());
+        Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
     }
 
     [Fact]
     public void TheDailyQuestUnlockedAtLevelTwoIsClaimedOnceCompleteAndItsRewardMarchesFromTheQuestGiver()
     {
         string data = Village.TempDataDir();
-        StartRun run = start(data);
+        StartRun run = Village.Start(data);
         Assert.False(Village.Shown(Buttons + "DailyQuestButton"));
         upgradeToLevelTwo(run);
         DailyQuestSys daily = player().getDailyQuestSys();
@@ -161,11 +153,11 @@ public class QuestTests
         Assert.Equal(200, reward.foodReward);
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
 
-        start(data);
+        Village.Start(data);
         Assert.True(player().getDailyQuestSys().isWaitingForAnyQuestAvaliable());
         Assert.True(Village.Shown(Buttons + "DailyQuestButton/NextAvaliableText"));
         Assert.True(visible(Buttons + "QuestCompletedLogButton"));
         Assert.Equal(reward.moveID, Singleton<BigMap>.Instance.getMoveController().getMoves().Single().getMoveInfo().moveID);
-        Assert.False(Village.ChecksFailed());
+        Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
     }
 }

@@ -12,7 +12,7 @@ using Microsoft.AspNetCore.Http;
 
 namespace GameServer
 {
-    public class SocketIo
+    public partial class SocketIo
     {
         const int PingIntervalMs = 25000;
         const int PingTimeoutMs = 20000;
@@ -240,6 +240,10 @@ namespace GameServer
                         world.PutMove(move);
                         await Broadcast(name, move);
                     }
+                    break;
+                case "ChatOpened":
+                case "ChatMessage":
+                    await OnChat(name, data as JsonObject);
                     break;
                 case "DebugCreateMove":
                     // A march the client makes itself, as the daily quest's reward from the quest giver (ClaimQuestReward).
