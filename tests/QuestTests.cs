@@ -47,6 +47,7 @@ public class QuestTests
         Assert.Equal(2, player().getPlayerInfo().getPlayerLevel());
     }
 
+    // Frames in real time, for the server's answers, until the scene is loaded.
     static void runUntil(System.Func<SceneManager, bool> scene)
     {
         Host.PaceInRealTime = true;
@@ -86,7 +87,9 @@ public class QuestTests
         Assert.Contains("Reward claimed: 5 gems", Village.Messages());
         Assert.Equal(gems + 5, player().getResourceM().getCurrentValue(EResource.GEMS));
         Assert.Equal("Scout a village on the world map.", text(Info + "TaskText"));
+        Assert.True(Village.Shown(Buttons + "QuestAvaliableButton"));
         Village.Press(Info + "AcceptQuestButton");
+        Assert.False(Village.Shown(Buttons + "QuestAvaliableButton"));
 
         // The quest log's button takes the player to the quest giver of his sector on the world map, selected.
         Village.Press(Buttons + "QuestLogButton/TargetButton");
