@@ -32,6 +32,11 @@ namespace GameServer
         int nextId = 1001;
 
         // saveFile (or null: in memory only) keeps the players from one start of the server to the next.
+        public string DataDir
+        {
+            get { return dataDir; }
+        }
+
         public World(string dataDir, string saveFile)
         {
             this.dataDir = dataDir;

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (immediate-mode GUI: GUI, GUILayout, GUIStyle, GUIContent, GUISkin...): no screen and no input, so controls return what they were given.
+// Stand-in for the Unity engine (immediate-mode GUI: GUI, GUILayout, GUIStyle, GUIContent, GUISkin...): no screen, so controls return what they
+// were given, but for the control a caller pressed by its text (GUI.Press).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -175,6 +176,25 @@ namespace UnityEngine
         public static bool changed { get; set; }
         public static int depth { get; set; }
 
+        private static string pressed;
+
+        // Not in Unity: nothing here draws or clicks, so the host (or a test) presses a control by its text; the next button
+        // (or selection grid entry) that OnGUI draws with that text takes the click.
+        public static void Press(string text)
+        {
+            pressed = text;
+        }
+
+        internal static bool Clicked(string text)
+        {
+            if (pressed == null || pressed != text)
+            {
+                return false;
+            }
+            pressed = null;
+            return true;
+        }
+
         public static void Label(Rect position, string text)
         {
         }
@@ -193,12 +213,13 @@ namespace UnityEngine
 
         public static bool Button(Rect position, string text)
         {
-            return false;
+            return Clicked(text);
         }
 
         public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount)
         {
-            return selected;
+            int index = pressed == null ? -1 : System.Array.IndexOf(texts, pressed);
+            return index >= 0 && Clicked(pressed) ? index : selected;
         }
 
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
@@ -246,7 +267,7 @@ namespace UnityEngine
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            return false;
+            return GUI.Clicked(text);
         }
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the player loop (Start/Update/LateUpdate, coroutines, Invoke, end-of-frame destroys) and the Host entry that drives it.
+// Stand-in for the Unity engine: the player loop (Start/Update/LateUpdate/OnGUI, coroutines, Invoke, end-of-frame destroys) and the Host entry that drives it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -162,6 +162,13 @@ namespace UnityEngine
                     if (Runs(mb) && started.Contains(mb))
                     {
                         Lifecycle.Call(mb, "LateUpdate");
+                    }
+                }
+                foreach (MonoBehaviour mb in behaviours.ToArray())
+                {
+                    if (Runs(mb) && started.Contains(mb))
+                    {
+                        Lifecycle.Call(mb, "OnGUI");
                     }
                 }
                 ResumeCoroutines(true);
@@ -346,6 +353,7 @@ namespace UnityEngine
             Resources.ClearCache();
             PlayerPrefs.ClearCache();
             Application.ResetState();
+            GUI.Press(null);
         }
     }
 

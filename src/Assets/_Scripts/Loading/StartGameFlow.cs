@@ -70,6 +70,7 @@ namespace GarnoVik.Loading {
 
             var loadAssetsTask = new LoadAssetsTask( loadCSVAssetsTask );
             var loadScenesTask = new LoadScenesTask( loadAssetsTask );      
+            tasks.Add( new PostDebugTask( loadScenesTask ) );
 
             var downloadBigMapTmplTask = new DownloadBigMapTmplTask( getServerStatusTask, loadScenesTask );
             var socketConnectionTask = new ConnectSocketTask( loginTask, loadScenesTask );

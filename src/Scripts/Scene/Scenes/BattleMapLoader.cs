@@ -1,10 +1,28 @@
 // Opens a battle map: waits for its game state (requested by BattleMapRefresh), rebuilds the map unless cached, then its GUI.
+// A state that did not come (the request failed) leaves the map as it is: the player goes home and the message shows.
 using System.Collections;
+using UnityEngine;
 
 public class BattleMapLoader : SceneLoader
 {
+    private bool arrived;
+
     public BattleMapLoader(SceneManager sceneManager, IScene scene) : base(sceneManager, scene)
     {
+        Singleton<BattleMap>.Instance.getBattleMapRefresh().OnReqArrived += onReqArrived;
+    }
+
+    // BattleMapRefresh raises it only for a request that succeeded.
+    private void onReqArrived(SimpleJSON.JSONNode gameState)
+    {
+        arrived = true;
+    }
+
+    // Shown once home, as loading a map clears the messages.
+    private void onBackHome(IScene home)
+    {
+        sceneManager.OnPostLoadingScene -= onBackHome;
+        Singleton<BothGUIManager>.Instance.showMessage(TID.TID_NOTIFICATION_USER_NOT_FOUND_TITLE_TEXT, Color.red);
     }
 
     public override void load()
@@ -22,6 +40,13 @@ public class BattleMapLoader : SceneLoader
         while (!cached && !refresh.reqArrived())
         {
             yield return null;
+        }
+        refresh.OnReqArrived -= onReqArrived;
+        if (!cached && !arrived)
+        {
+            sceneManager.OnPostLoadingScene += onBackHome;
+            sceneManager.loadMainPlayerGameState();
+            yield break;
         }
 
         sceneManager.onBattleMapSceneStartLoading(scene);

@@ -24,6 +24,7 @@ public class BattleMapRefresh
 			bool cached = sceneMgr.isBattleMapSceneCached (scene) && sceneMgr.isBattleMapSceneCachedOpenMode (scene.getOpenMode());
 			string nodeID = scene.getPlayerID ();
 			if (!cached) {
+				clientAction = null;
 				bool isReplay = scene.getOpenMode () == EScene.Replay;
 				bool isAMainPlayerQuest = Singleton<DataPersistent>.Instance.getMainPlayer() == null ? false : Singleton<DataPersistent>.Instance.getMainPlayer().getChapterPerArea().getQuestSys().isDoingAQuest();
 				bool isTutorial = Singleton<GameInfo>.Instance.playingTutorial && !tutDownloaded;

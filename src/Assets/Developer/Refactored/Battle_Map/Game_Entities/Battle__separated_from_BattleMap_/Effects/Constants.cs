@@ -66,10 +66,10 @@ public static class Constants
     public const string BIG_MAP_CELL_ID_PATH = "bm_cell_id";
     public const string BIG_MAP_FORMAT = BigMapRefresh.CELL_IDS_TOSTRING_FORMAT;
 
-    // Where SaveLoadBattleMapsHelper saves the debug battle maps.
+    // Where the map editor (GUIDebugSaveMapWin.saveAs) saves the debug battle maps that SaveLoadBattleMapsHelper reads.
     public static string BattleMaps_SAVED_DIR
     {
-        get { return Application.streamingAssetsPath + "/Levels/BattleMaps/"; }
+        get { return Application.dataPath + "/_maps/recently_saved/"; }
     }
 
     public const int QUEST_GUY_OFFSET_BMCELL_FROM_SECTOR_X = 9;
