@@ -77,6 +77,6 @@ public static partial class VillageGUI
         menuGo.AddComponent<GUIDebugMenu>().debugEditingStyle = new GUIStyle();
         menuGo.SetActive(true);
         // The Unity project's folder where the map editor saves its maps (Assets/_maps/recently_saved).
-        Directory.CreateDirectory(Application.dataPath + "/_maps/recently_saved");
+        Directory.CreateDirectory(Constants.BattleMaps_SAVED_DIR);
     }
 }

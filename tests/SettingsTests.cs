@@ -113,9 +113,12 @@ public class SettingsTests
         start(Village.TempDataDir());
         GUISettings settings = openSettings();
 
-        // The language button shows the scroll of languages; one chosen asks first, and accepting changes the texts' column.
+        // The language button shows the scroll of languages; one chosen asks first: cancelling keeps the language, accepting changes the texts' column.
         click(settings, "TopButtons/Language/Button");
         Assert.True(child(settings, "TopButtons/Language/Scroll").gameObject.activeSelf);
+        click(settings, "TopButtons/Language/Scroll/DE");
+        Object.FindObjectOfType<GUIConfirmationDialog>().clickInCancel();
+        Assert.Equal(GameInfo.Language.EN, Singleton<GameInfo>.Instance.gameLanguage);
         click(settings, "TopButtons/Language/Scroll/FR");
         Object.FindObjectOfType<GUIConfirmationDialog>().clickInAccept();
         Assert.Equal(GameInfo.Language.FR, Singleton<GameInfo>.Instance.gameLanguage);

@@ -31,12 +31,12 @@ namespace GameServer
         readonly string saveFile;
         int nextId = 1001;
 
-        // saveFile (or null: in memory only) keeps the players from one start of the server to the next.
         public string DataDir
         {
             get { return dataDir; }
         }
 
+        // saveFile (or null: in memory only) keeps the players from one start of the server to the next.
         public World(string dataDir, string saveFile)
         {
             this.dataDir = dataDir;

@@ -178,8 +178,8 @@ namespace UnityEngine
 
         private static string pressed;
 
-        // Not in Unity: nothing here draws or clicks, so the host (or a test) presses a control by its text; the next button
-        // (or selection grid entry) that OnGUI draws with that text takes the click.
+        // Not in Unity: nothing here draws or clicks, so the host (or a test) presses a control by its text; the first button
+        // (or selection grid entry) that the next frame's OnGUI draws with that text takes the click.
         public static void Press(string text)
         {
             pressed = text;

@@ -171,6 +171,7 @@ namespace UnityEngine
                         Lifecycle.Call(mb, "OnGUI");
                     }
                 }
+                GUI.Press(null);
                 ResumeCoroutines(true);
                 ProcessDestroys();
                 SceneManager.ProcessPending();
@@ -353,7 +354,6 @@ namespace UnityEngine
             Resources.ClearCache();
             PlayerPrefs.ClearCache();
             Application.ResetState();
-            GUI.Press(null);
         }
     }
 
