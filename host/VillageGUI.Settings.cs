@@ -21,7 +21,7 @@ public static partial class VillageGUI
         }
     }
 
-    // The settings button opens GUISettings through GUIManager.openDialog("Settings"), the dialog's contents refreshed by its updateData.
+    // The settings button opens GUISettings through GUIManager.openDialog("Settings").
     static void buildSettings()
     {
         GameObject canvas = ui("SettingsCanvas", null);
@@ -43,7 +43,7 @@ public static partial class VillageGUI
         settingsButton(content, "BotButtons/CustomerService", settings.openCustomerService);
         settingsButton(content, "BotButtons/PrivacyPolicy", settings.openPrivacyPolicy);
         settingsButton(go, "Dialog/Header/Close", settings.hide);
-        settingsButton(canvas, "SettingsButton", () => GUIManager.Instance.openDialog("Settings"), settings.updateData);
+        settingsButton(canvas, "SettingsButton", () => GUIManager.Instance.openDialog("Settings"));
         canvas.SetActive(true);
     }
 

@@ -226,7 +226,8 @@ public class SettingsTests
             Host.PaceInRealTime = true;
             Host.RunFrames(15, StartRun.FrameTime);
             Host.PaceInRealTime = false;
-            Assert.DoesNotContain(errors, e => e.Contains("Check failed"));
+            Assert.Equal("Debugger", GameObject.Find("PlayerName").GetComponent<TextMeshProUGUI>().text);
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
 
             start(dir);
             Player player = Singleton<DataPersistent>.Instance.getMainPlayer();

@@ -91,10 +91,14 @@ namespace GameServer
                         player.Node["n"] = argsStr;
                         return new JsonObject { ["pn"] = argsStr };
                     case "AddResource":
-                        Add(pi, "g", Int(args, 0));
-                        Add(pi, "f", Int(args, 1));
-                        Add(pi, "ge", Int(args, 2));
-                        return Resources(pi);
+                    {
+                        // As the client adds them: up to what the storages hold.
+                        var village = new Village(state);
+                        village.Add(EResource.GOLD, Int(args, 0));
+                        village.Add(EResource.FOOD, Int(args, 1));
+                        village.Add(EResource.GEMS, Int(args, 2));
+                        return new JsonObject { ["r"] = village.Resources() };
+                    }
                     case "RemoveShield":
                         pi["sct"] = "0";
                         player.Node["sct"] = "0";

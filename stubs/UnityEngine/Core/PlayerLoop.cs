@@ -338,9 +338,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in GameObject.LiveObjects())
+            // What the objects make while they are destroyed (a manager made on demand in an OnDestroy) is destroyed too.
+            List<GameObject> roots;
+            while ((roots = GameObject.LiveObjects().Where(go => go.transform.parent == null).ToList()).Count > 0)
             {
-                if (go.transform.parent == null)
+                foreach (GameObject go in roots)
                 {
                     Object.DestroyNow(go);
                 }

@@ -38,7 +38,6 @@ public class GUISettings : GUIDialog
 		_eventSystem = EventSystem.current;
 		_notificationButton = this.transform.Find("Dialog/Content/BotButtons/Notifications").gameObject;
 		_googleButton = this.transform.Find("Dialog/Content/MiddleButtons/GooglePlay/Button").gameObject;
-		_GUIManager.addGUIElement(this);
 	}
 
 	public override void updateData( )

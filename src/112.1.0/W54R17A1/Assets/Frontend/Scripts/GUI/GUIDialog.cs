@@ -1,4 +1,4 @@
-// A popup dialog: a GUIElement whose contents are refreshed by updateData() before it shows.
+// A popup dialog: a GUIElement whose contents are refreshed by updateData() as it shows.
 public class GUIDialog : GUIElement
 {
     // A dialog of the village joins its GUI manager as it wakes, so that GUIManager.openDialog finds it by its type.
@@ -11,10 +11,11 @@ public class GUIDialog : GUIElement
         }
     }
 
+    // Refreshed once active, so that it finds the components of its children.
     public override void show(bool addToPopUpOpen = true)
     {
-        updateData();
         base.show(addToPopUpOpen);
+        updateData();
     }
 
     public virtual void updateData()
