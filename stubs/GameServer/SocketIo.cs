@@ -12,7 +12,7 @@ using Microsoft.AspNetCore.Http;
 
 namespace GameServer
 {
-    public class SocketIo
+    public partial class SocketIo
     {
         const int PingIntervalMs = 25000;
         const int PingTimeoutMs = 20000;
@@ -241,6 +241,18 @@ namespace GameServer
                         await Broadcast(name, move);
                     }
                     break;
+                case "ChatOpened":
+                case "ChatMessage":
+                    await OnChat(name, data as JsonObject);
+                    break;
+                case "DebugCreateMove":
+                    // A march the client makes itself, as the daily quest's reward from the quest giver (ClaimQuestReward).
+                    if (data is JsonObject made)
+                    {
+                        world.PutMove(made);
+                        await Broadcast("CreateMove", made);
+                    }
+                    break;
                 case "CancelMove":
                 case "FinishNowMove":
                     if (data is JsonObject gone)
@@ -264,7 +276,7 @@ namespace GameServer
                 {
                     continue;
                 }
-                var inCell = nodes.Where(n => SectorOf(n) == id).Select(n => (JsonNode)n.DeepClone()).ToArray();
+                var inCell = nodes.Where(n => SectorOf(n) == id).Select(n => (JsonNode)n.DeepClone()).Append(Commands.QuestGuyNode(id)).ToArray();
                 cells.Add(new JsonObject { ["i"] = id, ["t"] = SectorTid, ["n"] = new JsonArray(inCell) });
             }
             return new JsonObject { ["c"] = cells };

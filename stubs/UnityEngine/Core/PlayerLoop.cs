@@ -338,13 +338,15 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            // What the objects make while they are destroyed (a manager made on demand in an OnDestroy) is destroyed too.
-            List<GameObject> roots;
-            while ((roots = GameObject.LiveObjects().Where(go => go.transform.parent == null).ToList()).Count > 0)
+            // What is torn down may make objects as it goes (an OnDisable that reaches a singleton): those go too.
+            for (int pass = 0; pass < 10 && GameObject.LiveObjects().Any(go => go.transform.parent == null); pass++)
             {
-                foreach (GameObject go in roots)
+                foreach (GameObject go in GameObject.LiveObjects())
                 {
-                    Object.DestroyNow(go);
+                    if (go.transform.parent == null)
+                    {
+                        Object.DestroyNow(go);
+                    }
                 }
             }
             GameObject.ClearLive();
