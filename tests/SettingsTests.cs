@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -9,52 +8,16 @@ using Xunit;
 // The settings dialog from the village's settings button, and the game's debug tools: DebugInput's keys and the IMGUI debug menu.
 public class SettingsTests
 {
-    static SettingsTests()
+    const string Content = "SettingsCanvas/GUISettings/Dialog/Content/";
+
+    static string label(string button)
     {
-        Assert.True(Village.Port > 0);
+        return GameObject.Find(Content + button).GetComponentInChildren<TextMeshProUGUI>().text;
     }
 
-    readonly List<string> errors = new List<string>();
-
-    public SettingsTests()
+    static void click(string button)
     {
-        Application.logMessageReceived += (m, st, t) =>
-        {
-            if (t != LogType.Log && !m.StartsWith("CSV table not found"))
-            {
-                errors.Add(t + ": " + m + " " + string.Join(" | ", (st ?? "").Split('\n').Take(3)));
-            }
-        };
-    }
-
-    // A start in the data folder; what the previous start's objects log as they are torn down is not this start's.
-    StartRun start(string dir)
-    {
-        var run = new StartRun(dir);
-        errors.Clear();
-        Assert.True(run.Run(1500) && !run.Failed, string.Join("\n", run.Lines));
-        return run;
-    }
-
-    static GUISettings openSettings()
-    {
-        GameObject.Find("SettingsButton").GetComponent<Button>().onClick.Invoke();
-        return Object.FindObjectOfType<GUISettings>();
-    }
-
-    static Transform child(GUISettings settings, string path)
-    {
-        return settings.transform.Find("Dialog/Content/" + path);
-    }
-
-    static string label(GUISettings settings, string path)
-    {
-        return child(settings, path).GetComponentInChildren<TextMeshProUGUI>().text;
-    }
-
-    static void click(GUISettings settings, string path)
-    {
-        child(settings, path).GetComponent<Button>().onClick.Invoke();
+        GameObject.Find(Content + button).GetComponent<Button>().onClick.Invoke();
     }
 
     static void key(KeyCode key)
@@ -65,6 +28,7 @@ public class SettingsTests
         Host.RunFrames(1, StartRun.FrameTime);
     }
 
+    // A click on the debug menu's IMGUI button (or list entry) of that text, as its next OnGUI draws it.
     static void press(string text)
     {
         GUI.Press(text);
@@ -79,27 +43,32 @@ public class SettingsTests
         return ok;
     }
 
+    static string warnings()
+    {
+        return string.Join("\n", Village.Warnings);
+    }
+
     [Fact]
     public void MusicAndNotificationsSwitchedOffStaySoAtTheNextStart()
     {
         string dir = Village.TempDataDir();
         try
         {
-            start(dir);
-            GUISettings settings = openSettings();
-            Assert.True(settings.isVisible());
-            Assert.Equal("On", label(settings, "TopButtons/Music/Button"));
-            click(settings, "TopButtons/Music/Button");
-            click(settings, "BotButtons/Notifications");
-            Assert.Equal("Off", label(settings, "TopButtons/Music/Button"));
-            Assert.Equal("Off", label(settings, "BotButtons/Notifications"));
+            Village.Start(dir);
+            Village.Press("SettingsCanvas/SettingsButton");
+            Assert.True(Village.Shown("SettingsCanvas/GUISettings"));
+            Assert.Equal("On", label("TopButtons/Music/Button"));
+            click("TopButtons/Music/Button");
+            click("BotButtons/Notifications");
+            Assert.Equal("Off", label("TopButtons/Music/Button"));
+            Assert.Equal("Off", label("BotButtons/Notifications"));
 
-            start(dir);
-            settings = openSettings();
-            Assert.Equal("Off", label(settings, "TopButtons/Music/Button"));
-            Assert.Equal("On", label(settings, "TopButtons/SoundEffect/Button"));
-            Assert.Equal("Off", label(settings, "BotButtons/Notifications"));
-            Assert.True(errors.Count == 0, string.Join("\n", errors));
+            Village.Start(dir);
+            Village.Press("SettingsCanvas/SettingsButton");
+            Assert.Equal("Off", label("TopButtons/Music/Button"));
+            Assert.Equal("On", label("TopButtons/SoundEffect/Button"));
+            Assert.Equal("Off", label("BotButtons/Notifications"));
+            Assert.True(Village.Warnings.Count == 0, warnings());
         }
         finally
         {
@@ -110,38 +79,39 @@ public class SettingsTests
     [Fact]
     public void LanguageIsChangedGooglePlaySignsOutAndALinkOpens()
     {
-        start(Village.TempDataDir());
-        GUISettings settings = openSettings();
+        Village.Start();
+        Village.Press("SettingsCanvas/SettingsButton");
 
         // The language button shows the scroll of languages; one chosen asks first: cancelling keeps the language, accepting changes the texts' column.
-        click(settings, "TopButtons/Language/Button");
-        Assert.True(child(settings, "TopButtons/Language/Scroll").gameObject.activeSelf);
-        click(settings, "TopButtons/Language/Scroll/DE");
+        click("TopButtons/Language/Button");
+        Assert.True(Village.Shown(Content + "TopButtons/Language/Scroll"));
+        click("TopButtons/Language/Scroll/DE");
         Object.FindObjectOfType<GUIConfirmationDialog>().clickInCancel();
         Assert.Equal(GameInfo.Language.EN, Singleton<GameInfo>.Instance.gameLanguage);
-        click(settings, "TopButtons/Language/Scroll/FR");
+        click("TopButtons/Language/Scroll/FR");
         Object.FindObjectOfType<GUIConfirmationDialog>().clickInAccept();
         Assert.Equal(GameInfo.Language.FR, Singleton<GameInfo>.Instance.gameLanguage);
-        Assert.False(child(settings, "TopButtons/Language/Scroll").gameObject.activeSelf);
-        Assert.Equal(BaseModel<TextModel>.FindByName("TID_WORD_ON").FR, label(settings, "TopButtons/Music/Button"));
+        Assert.False(Village.Shown(Content + "TopButtons/Language/Scroll"));
+        click("TopButtons/Music/Button");
+        Assert.Equal(BaseModel<TextModel>.FindByName("TID_WORD_OFF").FR, label("TopButtons/Music/Button"));
 
         // No Google account here: the sign-in fails, the button says so and the GUI takes input again.
-        click(settings, "MiddleButtons/GooglePlay/Button");
+        click("MiddleButtons/GooglePlay/Button");
         Host.RunFrames(15, StartRun.FrameTime);
-        Assert.Equal("Disconnected", label(settings, "MiddleButtons/GooglePlay/Button"));
+        Assert.Equal("Disconnected", label("MiddleButtons/GooglePlay/Button"));
         Assert.True(UnityEngine.EventSystems.EventSystem.current.isActiveAndEnabled);
 
-        click(settings, "BotButtons/PrivacyPolicy");
+        click("BotButtons/PrivacyPolicy");
         Host.RunFrames(15, StartRun.FrameTime);
         Assert.Equal("http://www.gamestudio.example/#!privacy-policy/rvrrn", Application.LastOpenedUrl);
         Assert.True(UnityEngine.EventSystems.EventSystem.current.isActiveAndEnabled);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
+        Assert.True(Village.Warnings.Count == 0, warnings());
     }
 
     [Fact]
     public void DebugMenusTestAttackRunsABattleOnAListedMap()
     {
-        start(Village.TempDataDir());
+        Village.Start();
         SceneManager scenes = Singleton<SceneManager>.Instance;
         try
         {
@@ -171,7 +141,7 @@ public class SettingsTests
             Assert.True(Host.RunUntil(() => battle.isBattleEnded(), 30 * 240, StartRun.FrameTime));
             Assert.True(battle.getBattleInfo().getCurPercentageDestroyed() > 0);
             // The map editor is switched off (it destroys itself in Awake), so loading a map ends in its activateAllStaff throwing.
-            Assert.True(errors.All(e => e.Contains("BattleMapEditor.activateAllStaff")), string.Join("\n", errors));
+            Assert.True(Village.Warnings.All(w => w.Contains("BattleMapEditor.activateAllStaff")), warnings());
         }
         finally
         {
@@ -188,7 +158,7 @@ public class SettingsTests
         File.WriteAllText(saved, "{}");
         try
         {
-            StartRun run = start(Village.TempDataDir());
+            StartRun run = Village.Start();
             SceneManager scenes = Singleton<SceneManager>.Instance;
             int buildings = run.Buildings().Count;
             key(KeyCode.Y);
@@ -200,8 +170,7 @@ public class SettingsTests
             Assert.True(runPaced(() => !scenes.isLoadingScene()));
             Assert.True(scenes.isVillage());
             Assert.Equal(buildings, run.Buildings().Count);
-            string shown = string.Join("|", Object.FindObjectOfType<GUIAlertMessageManager>().GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
-            Assert.Equal("Player not found", shown);
+            Assert.Equal(new[] { "Player not found" }, Village.Messages());
         }
         finally
         {
@@ -216,20 +185,20 @@ public class SettingsTests
         string dir = Village.TempDataDir();
         try
         {
-            start(dir);
+            Village.Start(dir);
             ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
             int gold = rm.getCurrentValue(EResource.GOLD);
             int gems = rm.getCurrentValue(EResource.GEMS);
             key(KeyCode.Z);
             Assert.Equal(gold + 100, rm.getCurrentValue(EResource.GOLD));
             key(KeyCode.C);
+            Assert.Equal("Debugger", GameObject.Find("PlayerName").GetComponent<TextMeshProUGUI>().text);
             Host.PaceInRealTime = true;
             Host.RunFrames(15, StartRun.FrameTime);
             Host.PaceInRealTime = false;
-            Assert.Equal("Debugger", GameObject.Find("PlayerName").GetComponent<TextMeshProUGUI>().text);
-            Assert.True(errors.Count == 0, string.Join("\n", errors));
+            Assert.True(Village.Warnings.Count == 0, warnings());
 
-            start(dir);
+            Village.Start(dir);
             Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
             Assert.Equal(gold + 100, player.getResourceM().getCurrentValue(EResource.GOLD));
             Assert.Equal(gems + 100, player.getResourceM().getCurrentValue(EResource.GEMS));
