@@ -109,6 +109,7 @@ namespace Productions
 
 				if (removed) {
 					unitPrototypeChangedThisFrame = true;
+					timePrototypeHelper.removeAt (indx);
 					time = 0;
 					if (!unitProfiles.isCompleted ()) {
 						TimePrototypeHelper.TimePrototype proto = timePrototypeHelper.getPrototypeAt (0);

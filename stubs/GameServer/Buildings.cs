@@ -36,7 +36,7 @@ namespace GameServer
                     };
                     village.Buildings.Add(building);
                     village.Settle(now);
-                    answer = new JsonObject { ["b"] = building.DeepClone(), ["r"] = village.Resources() };
+                    answer = village.BuildingAnswer(building, new JsonObject { ["b"] = building.DeepClone(), ["r"] = village.Resources() });
                     return;
                 }
                 case "UpgradeBuilding":
@@ -329,11 +329,18 @@ namespace GameServer
             return r;
         }
 
-        // What CMDCheck also compares for some buildings: the barrack's army queue and the research queue.
+        // What CMDCheck also compares for some buildings: the barrack's army queue, the research queue and the defence army's troops.
         public JsonObject BuildingAnswer(JsonObject building, JsonObject answer)
         {
-            answer["aq"] = (state["pq"]?["aq"] ?? new JsonArray()).DeepClone();
+            foreach (var queues in new Army(state).ArmyAnswer(building["i"].ToString(), World.NowSec()))
+            {
+                answer[queues.Key] = queues.Value.DeepClone();
+            }
             answer["rq"] = (state["rq"] ?? new JsonArray()).DeepClone();
+            if (Number(building["t"]) == (int)TID.TID_BUILDING_DEFENSE_ARMY)
+            {
+                answer["du"] = new Army(state).DefenseAnswer(building);
+            }
             return answer;
         }
 
@@ -354,9 +361,14 @@ namespace GameServer
                 building["lc"] = Commands.Time(ended);
                 building["v"] = building["v"] ?? "0";
             }
+            AddExperience(model.ConstructionXP);
+        }
+
+        public void AddExperience(int experience)
+        {
             int level;
             int xp;
-            PowerLevelExperienceModel.getLevelAndRemainingXP(PowerLevelExperienceModel.getAcumXP(Get("l") - 1) + Get("xp") + model.ConstructionXP, out level, out xp);
+            PowerLevelExperienceModel.getLevelAndRemainingXP(PowerLevelExperienceModel.getAcumXP(Get("l") - 1) + Get("xp") + experience, out level, out xp);
             pi["l"] = Math.Max(level, Get("l")).ToString();
             pi["xp"] = xp.ToString();
         }

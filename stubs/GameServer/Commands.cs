@@ -99,22 +99,6 @@ namespace GameServer
                         pi["sct"] = "0";
                         player.Node["sct"] = "0";
                         return Resources(pi);
-                    case "ChangeDefenseArmyTid":
-                    {
-                        JsonArray du = state["bm"]["du"] as JsonArray ?? new JsonArray();
-                        state["bm"]["du"] = du;
-                        JsonObject entry = du.OfType<JsonObject>().FirstOrDefault(d => d["i"]?.ToString() == args[0]);
-                        if (entry == null)
-                        {
-                            entry = new JsonObject { ["i"] = args[0] };
-                            du.Add(entry);
-                        }
-                        entry["t"] = args.Length > 1 ? args[1] : "0";
-                        return new JsonObject { ["du"] = du.DeepClone() };
-                    }
-                    case "SetSpell":
-                        state["se"] = new JsonArray(args.Where(a => a != "").Select(a => (JsonNode)Int(new[] { a }, 0)).ToArray());
-                        return new JsonObject { ["se"] = state["se"].DeepClone() };
                     case "SetReplaysState":
                         return new JsonObject { ["ry"] = (state["ry"] ?? new JsonArray()).DeepClone() };
                     case "DebugQuestStatus":

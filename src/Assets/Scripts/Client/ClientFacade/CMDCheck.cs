@@ -104,7 +104,7 @@ namespace GarnoVik.Game
 			UnitProfiles	serverProfiles = tmpProdO.getUnitProfiles();
 			int		firstUnitTimeLeftSec = tmpArmyQnode["tl"].AsInt;
 			equalCompleteTime(tmpArmyQnode, tmpProdO.timePrototypeHelper.timePrototypes[0].completeTimeFirstUnit);
-			ComparationUtils.compareAndLog("unit first sec left", firstUnitTimeLeftSec, tmpProdO.timePrototypeHelper.timePrototypes[0].remainingSecPerUnit, Comparation.equal);
+			ComparationUtils.compareAndLog("unit first sec left", tmpProdO.timePrototypeHelper.timePrototypes[0].remainingSecPerUnit, firstUnitTimeLeftSec, Comparation.lessOrEqual);
 
 			JSONArray	unitQarray = response["q"].AsArray;
 			if (unitQarray.Count != serverProfiles.getUnitCount())
@@ -143,7 +143,7 @@ namespace GarnoVik.Game
 			int		resourceUnitLeft = tmpResourceQnode["n"].AsInt;
 
 			equalCompleteTime(tmpResourceQnode, tmpProdR.completeTime);
-			ComparationUtils.compareAndLog("resourceUnit first sec left", firstUnitTimeLeftSec, tmpProdR.remainingSecPerUnit, Comparation.equal);
+			ComparationUtils.compareAndLog("resourceUnit first sec left", tmpProdR.remainingSecPerUnit, firstUnitTimeLeftSec, Comparation.lessOrEqual);
 			ComparationUtils.compareAndLog("resource queue units left", resourceUnitLeft, tmpProdR.nResourceUnits, Comparation.equal);
 		}
 

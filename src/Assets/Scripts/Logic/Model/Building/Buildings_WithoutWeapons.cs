@@ -213,12 +213,14 @@ public class ResearchLab : Building {
 	public void setUnitResearching(UnitModel unitInfo) {
 		_researching = true;
 		_unitResearching = unitInfo;
+		_elemntResearching = unitInfo;
 		
 	}
 	//////////////////////////////////////////////////////////////////////////////////
 	public void setSpellResearching(SpellModel spellInfo) {
 		_researching = true;
 		_spellResearching = spellInfo;
+		_elemntResearching = spellInfo;
 	}
 	//////////////////////////////////////////////////////////////////////////////////
 	public bool isResearchPaused()

@@ -69,7 +69,7 @@ public class BuildingResource : Building, HousingSpaceHolder
 			else
 				addListeners();
 			
-			if(!battleMapEntityController.isPreCreating())
+			if(Singleton<SceneManager>.Instance.isLoadingScene())
 				_collector = new Collector(getMaxModelStorage());
 			else
 				_collector = new Collector(0);
@@ -235,7 +235,7 @@ public class BuildingResource : Building, HousingSpaceHolder
 		_collector.setMaxCapacity(maxValue);
 	}
 	
-	public void addToCollector(int amount, bool checkMana = true)
+	public void addToCollector(int amount, bool checkMana = false)
 	{
 		_collector.add(amount);
 		
