@@ -90,7 +90,7 @@ public class ArmyTests : System.IDisposable
         Village.Tap(barrack);
         Village.Press(Buttons + "BARRACK_TROOPS");
 
-        // The archer wants a level 2 barrack; the queue holds 20 troops; one taken out is paid back.
+        // The archer wants a level 2 barrack; the queue holds 20 troops; those taken out are paid back.
         tap(units + "Unit Archer");
         Assert.Contains("Barrack level 2 required", Village.Messages());
         for (int i = 0; i < 21; i++)
@@ -128,8 +128,7 @@ public class ArmyTests : System.IDisposable
         Assert.Equal(1, resources().getCurrentValue(EResource.POBLATION));
         Village.Press(camp + "Header/CloseButton");
 
-        // With a food pack from the shop the barrack's upgrade is paid, and in a quarter of an hour the archer can join the queue; with
-        // no food left its tap asks for gems, and cancelled nothing changes.
+        // With a food pack from the shop the barrack's upgrade is paid, and in a quarter of an hour the archer can join the queue.
         shopCell("Treasure", TID.TID_RESOURCE_PACK_FOOD_10);
         Village.Press(Confirmation + "AcceptButton");
         Assert.Equal(1100, resources().getCurrentValue(EResource.FOOD));
@@ -143,9 +142,16 @@ public class ArmyTests : System.IDisposable
         Village.Tap(barrack);
         Village.Tap(barrack);
         Village.Press(Buttons + "BARRACK_TROOPS");
+
+        // A footman then an archer; the footman in training taken out, the archer trains in his place in its own time.
+        tap(units + "Unit Footman");
         tap(units + "Unit Archer");
+        tap(queue + "UnitList/Unit Footman/Remove");
+        var training = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(barrack.getID());
+        Assert.InRange(training.getTimeProtoypeInProgress().remainingSecPerUnit, 24f, 25f);
         tap(units + "Unit Archer");
         Assert.Equal("2/25", text(queue + "TrainingQueue"));
+        // With no food left the archer's tap asks for gems; cancelled, nothing changes.
         int gems = resources().getCurrentValue(EResource.GEMS);
         tap(units + "Unit Archer");
         Assert.Equal("Not enough food", text(Confirmation + "Header/Text/Text"));
@@ -157,10 +163,13 @@ public class ArmyTests : System.IDisposable
 
         run = Village.Start(data);
         Assert.Equal(TID.TID_FOOTMAN, army().Single().unitModel.TID);
-        var production = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(building(run, TID.TID_BUILDING_BARRACK).getID());
-        Assert.Equal(2, production.getUnitProfiles().getUnitCount());
-        Assert.Equal(TID.TID_ARCHER, production.getUnitProtoypeInProgress().tid);
+        training = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(building(run, TID.TID_BUILDING_BARRACK).getID());
+        Assert.Equal(2, training.getUnitProfiles().getUnitCount());
+        Assert.Equal(TID.TID_ARCHER, training.getUnitProtoypeInProgress().tid);
         Assert.Equal(2, building(run, TID.TID_BUILDING_BARRACK).getCommonModel().getLevel());
+
+        // The archers, trained after the start, join the army.
+        Assert.True(Host.RunUntil(() => army().Any(u => u.unitModel.TID == TID.TID_ARCHER), 30 * 30, StartRun.FrameTime));
     }
 
     [Fact]
@@ -238,6 +247,15 @@ public class ArmyTests : System.IDisposable
         Village.Press(Confirmation + "AcceptButton");
         Assert.Equal(2, Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(TID.TID_FOOTMAN));
         Assert.True(resources().getCurrentValue(EResource.GEMS) < gems);
+
+        // The barrack trains footmen of level 2 now, at their price.
+        Village.Press(lab.Replace("Content/", "Header/CloseButton"));
+        Village.Tap(building(run, TID.TID_BUILDING_BARRACK));
+        Village.Press(Buttons + "BARRACK_TROOPS");
+        food = resources().getCurrentValue(EResource.FOOD);
+        tap(Dialogs + "BarrackDialog/Dialog/Content/UnitButtons/UnitList/Unit Footman");
+        Assert.Equal(food - 40, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(2, ((Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(building(run, TID.TID_BUILDING_BARRACK).getID())).getUnitProtoypeInProgress().level);
         Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
     }
 

@@ -15,6 +15,11 @@ namespace GameServer
             double now = World.NowSec();
             var army = new Army(player.State);
             army.Settle(now);
+            Player other = name == "GetPlayerGameState" ? world.Find(argsStr) : null;
+            if (other != null && other != player)
+            {
+                new Army(other.State).Settle(now);
+            }
             Village village = army.Village;
             switch (name)
             {
@@ -203,9 +208,9 @@ namespace GameServer
                 while (q.Count > 0 && (only != null || Number(queue["ct"]) < now))
                 {
                     UnitModel unit = Unit(q[0]);
-                    if (Room() < unit.HousingSpace)
+                    if (Room() < unit.HousingSpace || Number(Village.Find(Village.Buildings, queue["i"].ToString())?["ct"]) > 0)
                     {
-                        // The barrack waits for room: the troop is trained as soon as there is some, as the client unpauses it.
+                        // The barrack waits for room, or for its own upgrade: the troop is trained as soon as it may, as the client unpauses it.
                         queue["w"] = "1";
                         break;
                     }

@@ -45,6 +45,9 @@ public class GUIBarrackDialogElemnt : MonoBehaviour {
 
 	public void updateData(int barrackLevel, bool clickable)
 	{ 
+		int researched = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(_info.TID);
+		if (researched != _info.Level)
+			init(_barrackDialog, BaseModel<UnitModel>.getByTID(_info.TID, researched));
 		if(_info.BuildingUnlockLevel > barrackLevel)
 		{
 			block();
