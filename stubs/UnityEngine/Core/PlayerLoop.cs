@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the player loop (Start/Update/LateUpdate, coroutines, Invoke, end-of-frame destroys) and the Host entry that drives it.
+// Stand-in for the Unity engine: the player loop (Start/Update/LateUpdate/OnGUI, coroutines, Invoke, end-of-frame destroys) and the Host entry that drives it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -170,6 +170,14 @@ namespace UnityEngine
                         Lifecycle.Call(mb, "LateUpdate");
                     }
                 }
+                foreach (MonoBehaviour mb in behaviours.ToArray())
+                {
+                    if (Runs(mb) && started.Contains(mb))
+                    {
+                        Lifecycle.Call(mb, "OnGUI");
+                    }
+                }
+                GUI.Press(null);
                 ResumeCoroutines(true);
                 ProcessDestroys();
                 SceneManager.ProcessPending();
