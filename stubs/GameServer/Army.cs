@@ -311,26 +311,22 @@ namespace GameServer
             }
         }
 
-        // The barracks' queues as the commands answer them (CMDCheck.equalArmyQueue): each with the first troop's time left, and the
-        // troops of the barrack asked about in "q".
+        // The barracks' queues as the commands answer them (CMDCheck.equalArmyQueue), and the troops of the barrack asked about in "q".
         public JsonObject ArmyAnswer(string barrack, double now)
         {
-            var queues = new JsonArray();
-            foreach (JsonObject queue in Queues.OfType<JsonObject>())
-            {
-                JsonObject answer = queue.DeepClone().AsObject();
-                answer.Remove("w");
-                answer["ct"] = Commands.Time(Math.Floor(Number(queue["ct"])));
-                answer["tl"] = TimeLeft(Number(queue["ct"]) - now);
-                queues.Add(answer);
-            }
+            var queues = new JsonArray(Queues.OfType<JsonObject>().Select(queue => (JsonNode)Answered(queue, now)).ToArray());
             return new JsonObject { ["aq"] = queues, ["q"] = (Queue(barrack)?["q"] ?? new JsonArray()).DeepClone() };
         }
 
-        // The whole seconds left of a troop or a mana in the making, rounded up: the client checks its own time left against them a frame later.
-        static string TimeLeft(double seconds)
+        // A queue as the commands answer it: its complete time floored, as the client's is compared, and the whole seconds left of its
+        // first troop or mana rounded up, as the client checks its own time left against them a frame later.
+        static JsonObject Answered(JsonObject queue, double now)
         {
-            return ((int)Math.Ceiling(Math.Max(0, seconds))).ToString();
+            JsonObject answer = queue.DeepClone().AsObject();
+            answer.Remove("w");
+            answer["ct"] = Commands.Time(Math.Floor(Number(queue["ct"])));
+            answer["tl"] = ((int)Math.Ceiling(Math.Max(0, Number(queue["ct"]) - now))).ToString();
+            return answer;
         }
 
         // The spell house's recharge {i,n,ct}: n mana still to make, ct when the next one is made.
@@ -387,18 +383,10 @@ namespace GameServer
             }
         }
 
-        // The recharge as TrainMana answers it (CMDCheck.equalResourceQueue): a list of the spell house's queue with its time left.
+        // The recharge as TrainMana answers it (CMDCheck.equalResourceQueue): a list of the spell house's queue.
         public JsonArray ManaQueues(double now)
         {
-            JsonObject queue = ManaQueue;
-            if (queue == null)
-            {
-                return new JsonArray();
-            }
-            JsonObject answer = queue.DeepClone().AsObject();
-            answer["ct"] = Commands.Time(Math.Floor(Number(queue["ct"])));
-            answer["tl"] = TimeLeft(Number(queue["ct"]) - now);
-            return new JsonArray(answer);
+            return ManaQueue != null ? new JsonArray(Answered(ManaQueue, now)) : new JsonArray();
         }
 
         // A research ends: the troop or spell is a level up, the troops of that kind in the camps with it, and its experience is the player's.
