@@ -1,6 +1,7 @@
 // Stand-in for the battle's GUI objects of the Unity scenes: on the world map (BigMapScene) the panels over a selected node and a
 // selected march; the attack GUI scene (AttackScene, which SceneManager.loadAttackGUI loads for a battle) with AttackGUIManager, its HUD
-// counters, the deploy bar, the end-battle button and the end dialog; and under the touch controller (Z.LogoScene) the deploy and spell touches.
+// counters, the deploy bar, the end-battle button and the end dialog; under the touch controller (Z.LogoScene) the deploy and spell touches;
+// and on the battle map (BattleMapScene) the point where troops back from a march come in.
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -18,6 +19,10 @@ public static partial class VillageGUI
                 break;
             case "AttackScene":
                 buildAttackGUI();
+                break;
+            case "BattleMapScene":
+                // Where troops coming home from a march walk into the village (EntityLocalArea.getOutsideCell): its western edge.
+                StartScenes.obj("OutSide", GameObject.Find("BattleMap")).transform.position = GridExtensions.gridSpaceToWorldSpace(30, 80, Constants.BATTLE_MAP_GRID_SPACE);
                 break;
             case StartScenes.FirstScene:
                 buildBattleTouches(GameObject.Find("TouchController"));

@@ -52,43 +52,79 @@ public class BattleTests
         Assert.True(Host.RunUntil(() => mainPlayer().getAttackSys().getUnitsCount() >= count, (model.TrainingTime * count + 5) * 30, StartRun.FrameTime), log(run));
     }
 
+    // The spell house bought from the shop and built where the shop puts it, and the heal spell taken to battle (as in ArmyTests).
+    static void takeHealToBattle()
+    {
+        Singleton<GUIManager>.Instance.showShop("Army");
+        Host.RunFrames(30, StartRun.FrameTime);
+        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>()
+            .First(e => e.getData().getTID() == TID.TID_BUILDING_SPELL_HOUSE).click();
+        Host.RunFrames(30, StartRun.FrameTime);
+        var spellHouse = (Building)Singleton<BuildingManager>.Instance.getCurrentBuilding();
+        Village.Press("GUIManager/Construction/ConstructionAcceptSprite");
+        Assert.True(Host.RunUntil(() => !spellHouse.getController().isCreating(), 15 * 30, StartRun.FrameTime));
+        mainPlayer().getSpellEquipped().equipSpell(TID.TID_SPELL_HEAL, 0);
+    }
+
     [Fact]
-    public void DefencesAndATrapOfAPveBaseDownTheTroopsAndTheBattleEnds()
+    public void AtAPveBaseTwoTroopKindsAndASpellMeetDefencesATrapAndDefendersTillNoneIsLeft()
     {
         StartRun run = Village.Start();
+        takeHealToBattle();
         SceneManager scenes = Singleton<SceneManager>.Instance;
         Func<BigMapNodeInfo> pve = () => Singleton<BigMap>.Instance.getGraph().getNodesInfos().FirstOrDefault(n => n.model.isPVE());
         Village.Press("GUIManager/HUD/MapButton");
         Host.PaceInRealTime = true;
         Assert.True(Host.RunUntil(() => scenes.isBigMapScene() && !scenes.isLoadingScene() && pve() != null, 900, StartRun.FrameTime), log(run));
         Host.PaceInRealTime = false;
-        // The game's test attack (GUIDebugMenu) on the nearest PVE base, with an army of footmen.
+        // The game's test attack (GUIDebugMenu) on the nearest PVE base, with footmen, archers and five mana.
         Singleton<BigMap>.Instance.setLastVisitedNodeInfo(pve());
         var army = new UnitProfiles();
         army.addUnits(TID.TID_FOOTMAN, 1, 6);
-        new BattleMapScenesFlow().goTo(pve().ID, mainPlayer().getPlayerInfo().getPlayerID(), army, 0);
+        army.addUnits(TID.TID_ARCHER, 1, 4);
+        new BattleMapScenesFlow().goTo(pve().ID, mainPlayer().getPlayerInfo().getPlayerID(), army, 5);
         Host.PaceInRealTime = true;
         Assert.True(Host.RunUntil(() => scenes.isAttack() && !scenes.isLoadingScene(), 900, StartRun.FrameTime), log(run));
         Host.PaceInRealTime = false;
         Host.RunFrames(60, StartRun.FrameTime);
         Village.Warnings.Clear();
 
+        // The deploy bar: the footmen, the archers and the heal spell at its mana cost.
+        SpawnButton[] bar = GameObject.Find("AttackGUIManager/UnitsButtonsManager").GetComponentsInChildren<SpawnButton>();
+        Assert.Equal(new[] { "6", "4", "1" }, bar.Select(b => b.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text));
+        Assert.Equal("5/5", text("AttackGUIManager/HUD/ManaCounter/Text"));
         BattleMap map = Singleton<BattleMap>.Instance;
         Trap trap = map.getAllTraps().Single();
         Assert.True(trap.isAlive());
+        Assert.Equal(3, map.getDefenderTeam().getUnits().Count);
+
+        // The footmen that walk past the mine set it off and lose its damage.
         for (int i = 0; i < 6; i++)
         {
             tapAt(GridExtensions.gridSpaceToWorldSpace(54, 84 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
         }
-        // The troops that walk past the mine set it off and lose its damage; the archer tower's arrows finish them; none left, the battle ends.
         Host.RunFrames(30, StartRun.FrameTime);
         Assert.True(trap.isTriggered());
         int health = BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 1).Hitpoints;
         Assert.Contains(map.getAttackerTeam().getUnits(), u => u.getHealth() == health - trap.trapModel.Damage);
+
+        // The archers chosen on the bar and deployed; the heal chosen and cast on the troops for one mana.
+        bar[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        for (int i = 0; i < 4; i++)
+        {
+            tapAt(GridExtensions.gridSpaceToWorldSpace(50, 84 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+        }
+        Assert.Equal(new[] { 6, 4 }, map.getAttackManager().getAttackItems().getItems().Take(2).Select(item => item.getSpawnCount()));
+        bar[2].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        tapAt(GridExtensions.gridSpaceToWorldSpace(60, 88, Constants.BATTLE_MAP_GRID_SPACE));
+        Assert.Equal("4/5", text("AttackGUIManager/HUD/ManaCounter/Text"));
+
+        // The archer tower, the mortar and the guardians bring every troop down (the loot numbers rising and fading on the way); the battle ends.
         BattleController battle = map.getAttackManager().getBattleController();
-        Assert.True(Host.RunUntil(() => battle.isBattleEnded(), 60 * 30, StartRun.FrameTime), log(run));
+        Assert.True(Host.RunUntil(() => battle.isBattleEnded(), 90 * 30, StartRun.FrameTime), log(run));
         Assert.True(map.getAttackerTeam().getUnits().All(u => u.getHealth() <= 0));
-        Assert.True(map.getDefenderTeam().getBuildings().Any(b => b.buildingModel.TID == TID.TID_BUILDING_ARCHER_TOWER && b.isAlive()));
+        Host.RunFrames(90, StartRun.FrameTime);
+        Assert.Empty(GameObject.Find("BattleMap/SwapActive/Pools/FloatingElementPool").GetComponentsInChildren<FloatingElement>());
         Assert.Empty(Village.Warnings);
     }
 
@@ -160,11 +196,14 @@ public class BattleTests
         Assert.True(Host.RunUntil(() => scenes.isBigMapScene() && !scenes.isLoadingScene(), 900, StartRun.FrameTime), log(run));
         Host.PaceInRealTime = false;
         Assert.Equal(myGold + gold, mainPlayer().getResourceM().getCurrentValue(EResource.GOLD));
+        // The two footmen not deployed march home and join the army again.
+        Assert.True(Host.RunUntil(() => mainPlayer().getAttackSys().getUnitsCount() == 2, 30 * 30, StartRun.FrameTime), log(run));
         Assert.False(Village.ChecksFailed(), log(run));
         Assert.Empty(Village.Warnings);
 
         Village.Start(data);
         Assert.Equal(myGold + gold, mainPlayer().getResourceM().getCurrentValue(EResource.GOLD));
+        Assert.Equal(2, mainPlayer().getAttackSys().getUnitsCount());
         Village.Start(defenderData);
         Assert.Equal(defenderGold - (gold - fromMines), mainPlayer().getResourceM().getCurrentValue(EResource.GOLD));
     }

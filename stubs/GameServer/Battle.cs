@@ -1,7 +1,6 @@
 // Stand-in for the game's server: the PVE bases' villages, and a battle as the attacker's client reports it. Each troop deployed leaves the
 // attacker's army, each spell cast takes its mana, and the end of the battle (one JSON text, BattleAttackMode.generateBigMapBattleInfo) brings
 // the loot home within the attacker's storages, takes it from the defender's storages and collectors, and sets both players' crowns.
-using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -27,14 +26,9 @@ namespace GameServer
                     return;
                 }
                 case "SpawnUnit":
-                {
-                    JsonArray army = player.State["au"] as JsonArray ?? new JsonArray();
-                    JsonNode used = army.FirstOrDefault(u => System.Enum.TryParse(u?["t"]?.ToString(), out TID tid)
-                        && (int)tid == Int(args, 0) && Num(u["l"]) == Int(args, 1));
-                    army.Remove(used);
+                    new Army(player.State).Remove(args[0], args[1], 1);
                     answer = new JsonObject { ["r"] = village.Resources() };
                     return;
-                }
                 case "CastSpell":
                     village.Pay(EResource.MANA, BaseModel<SpellModel>.getByTID((TID)Int(args, 0), Int(args, 1)).ManaCost);
                     answer = new JsonObject { ["r"] = village.Resources() };
@@ -45,7 +39,9 @@ namespace GameServer
                     JsonNode loot = report["r"];
                     village.Add(EResource.GOLD, Num(loot["l"]["g"]));
                     village.Add(EResource.FOOD, Num(loot["l"]["f"]));
-                    player.State["pi"]["ma"] = report["ma"]?.ToString() ?? "0";
+                    // The mana left after the battle, within the mana storages.
+                    village.Pay(EResource.MANA, village.Current(EResource.MANA));
+                    village.Add(EResource.MANA, Num(report["ma"]));
                     setCrowns(player, report["acr"]);
                     Player defender = world.Find(report["di"]?.ToString());
                     if (defender != null && defender != player)
