@@ -32,11 +32,11 @@ namespace GameServer
                     {
                         ["i"] = village.NextId().ToString(), ["t"] = ((int)tid).ToString(), ["l"] = "0",
                         ["x"] = Int(args, 1).ToString(), ["y"] = Int(args, 2).ToString(), ["u"] = "0",
-                        ["ct"] = Time(Math.Floor(now + model.getTotalUpgradeInSec()))
+                        ["ct"] = Time(now + model.getTotalUpgradeInSec())
                     };
                     village.Buildings.Add(building);
                     village.Settle(now);
-                    answer = village.BuildingAnswer(building, new JsonObject { ["b"] = building.DeepClone(), ["r"] = village.Resources() });
+                    answer = village.BuildingAnswer(building, new JsonObject { ["b"] = Floored(building), ["r"] = village.Resources() });
                     return;
                 }
                 case "UpgradeBuilding":
@@ -50,8 +50,8 @@ namespace GameServer
                     BuildingModel model = Village.Model(building);
                     village.Pay(model.getResourceCost(), model.getUpgradeCost());
                     village.Pay(model.getResourceCost2(), model.getUpgradeCost2());
-                    building["ct"] = Time(Math.Floor(now + model.getNextLevel().getTotalUpgradeInSec()));
-                    answer = village.BuildingAnswer(building, new JsonObject { ["b"] = building.DeepClone(), ["r"] = village.Resources() });
+                    building["ct"] = Time(now + model.getNextLevel().getTotalUpgradeInSec());
+                    answer = village.BuildingAnswer(building, new JsonObject { ["b"] = Floored(building), ["r"] = village.Resources() });
                     return;
                 }
                 case "CancelConstruction":
@@ -98,10 +98,10 @@ namespace GameServer
                     }
                     EnvironmentModel model = Village.ObstacleModel(obstacle);
                     village.Pay(model.getResourceCost(), model.getCost());
-                    obstacle["ct"] = Time(Math.Floor(now + model.getTotalRemoveInSec()));
+                    obstacle["ct"] = Time(now + model.getTotalRemoveInSec());
                     JsonObject cleared = village.Resources();
                     cleared["i"] = obstacle["i"].ToString();
-                    cleared["e"] = obstacle.DeepClone();
+                    cleared["e"] = Floored(obstacle);
                     answer = cleared;
                     return;
                 }
@@ -174,6 +174,15 @@ namespace GameServer
         {
             status = 404;
             return new JsonObject { ["error"] = "no entity " + id };
+        }
+
+        // The server keeps a work's exact complete time (its finish-now price is the client's); an answer carries it to the
+        // second, as CMDCheck compares it with the client's floored time.
+        static JsonObject Floored(JsonObject entity)
+        {
+            JsonObject copy = entity.DeepClone().AsObject();
+            copy["ct"] = Time(Math.Floor(double.Parse(entity["ct"].ToString(), CultureInfo.InvariantCulture)));
+            return copy;
         }
 
         internal static string Time(double seconds)
