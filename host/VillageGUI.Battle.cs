@@ -21,7 +21,7 @@ public static partial class VillageGUI
                 buildAttackGUI();
                 break;
             case "BattleMapScene":
-                // Where troops coming home from a march walk into the village (EntityLocalArea.getOutsideCell): its western edge.
+                // Where troops coming home from a march walk into the village (EntityLocalArea.getOutsideCell), a cell clear of its buildings.
                 StartScenes.obj("OutSide", GameObject.Find("BattleMap")).transform.position = GridExtensions.gridSpaceToWorldSpace(30, 80, Constants.BATTLE_MAP_GRID_SPACE);
                 break;
             case StartScenes.FirstScene:

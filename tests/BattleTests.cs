@@ -6,7 +6,8 @@ using Xunit;
 
 // A battle as the player fights it: from the village the map button, a tap on another player's node, its attack button, the march
 // that arrives and its battle button; the deploy bar, taps that deploy troops or are refused, the end-battle button, the end dialog and
-// its button home; the loot kept by the server for the attacker and taken from the defender.
+// its button home; the loot kept by the server for the attacker and taken from the defender. And at a PVE base, entered by the game's test
+// attack, two troop kinds and a spell against its defences, its trap and its guardians.
 public class BattleTests
 {
     static BattleTests()
@@ -41,6 +42,7 @@ public class BattleTests
         return GameObject.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
     }
 
+    // Troops queued in the barrack (as its dialog's createUnit does) and trained into the army.
     static void train(StartRun run, TID tid, int count)
     {
         Barrack barrack = run.Buildings().OfType<Barrack>().First();
@@ -71,6 +73,7 @@ public class BattleTests
     {
         StartRun run = Village.Start();
         takeHealToBattle();
+        Village.Warnings.Clear();
         SceneManager scenes = Singleton<SceneManager>.Instance;
         Func<BigMapNodeInfo> pve = () => Singleton<BigMap>.Instance.getGraph().getNodesInfos().FirstOrDefault(n => n.model.isPVE());
         Village.Press("GUIManager/HUD/MapButton");
@@ -87,7 +90,6 @@ public class BattleTests
         Assert.True(Host.RunUntil(() => scenes.isAttack() && !scenes.isLoadingScene(), 900, StartRun.FrameTime), log(run));
         Host.PaceInRealTime = false;
         Host.RunFrames(60, StartRun.FrameTime);
-        Village.Warnings.Clear();
 
         // The deploy bar: the footmen, the archers and the heal spell at its mana cost.
         SpawnButton[] bar = GameObject.Find("AttackGUIManager/UnitsButtonsManager").GetComponentsInChildren<SpawnButton>();
@@ -131,14 +133,21 @@ public class BattleTests
     [Fact]
     public void AttackFromTheWorldMapDeploysTroopsEndsAndBringsTheLootHome()
     {
-        string defenderData = Village.TempDataDir();
-        Village.Start(defenderData);
+        // A defender whose village stands beside the attacker's (new villages stand in rows of twenty, the next one six cells east).
+        string defenderData;
+        do
+        {
+            defenderData = Village.TempDataDir();
+            Village.Start(defenderData);
+        }
+        while (mainPlayer().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
         string defenderID = mainPlayer().getPlayerInfo().getPlayerID();
         int defenderGold = mainPlayer().getResourceM().getCurrentValue(EResource.GOLD);
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
         SceneManager scenes = Singleton<SceneManager>.Instance;
         train(run, TID.TID_FOOTMAN, 5);
+        Village.Warnings.Clear();
 
         Village.Press("GUIManager/HUD/MapButton");
         Host.PaceInRealTime = true;
@@ -158,7 +167,6 @@ public class BattleTests
         Assert.True(Host.RunUntil(() => scenes.isAttack() && !scenes.isLoadingScene(), 900, StartRun.FrameTime), log(run));
         Host.PaceInRealTime = false;
         Assert.Equal(defenderID, Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerID());
-        Village.Warnings.Clear();
         Host.RunFrames(60, StartRun.FrameTime);
 
         BattleMap map = Singleton<BattleMap>.Instance;
