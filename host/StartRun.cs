@@ -48,7 +48,7 @@ public class StartRun
     }
 
     // The server in this process and the game share one world's time, the frames the host runs (Host.Clock); the game takes the
-    // server's time once as it starts, to the second, and the server keeps to the game's reading of it from then on.
+    // server's time as it starts, to the second (and again as it loads the village anew), and the server keeps to the game's reading of it.
     static double clockLag;
 
     public StartRun(string dataDir)
@@ -85,6 +85,14 @@ public class StartRun
     void watch(StartGameFlow flow)
     {
         Flow = flow;
+        // (Not the planner's own first reading, from the wall clock as it wakes, before the first frame has run.)
+        SingletonEntity<GlobalTimePlanner>.Instance.OnTimeSetup += now =>
+        {
+            if (Frames > 0)
+            {
+                clockLag = Host.Clock - now;
+            }
+        };
         flow.OnTaskStarted += t =>
         {
             Tasks.Add(t);
@@ -98,16 +106,12 @@ public class StartRun
     {
         UnityEngine.SceneManagement.SceneManager.LoadScene(StartScenes.FirstScene);
         Host.PaceInRealTime = true;
-        while (Frames < maxFrames && !Ended)
+        while (Frames < maxFrames && !(Ended && (TutorialText != "" || !GameInfo.Instance.playingTutorial)))
         {
             Host.RunFrames(1, FrameTime);
             Frames++;
         }
         Host.PaceInRealTime = false;
-        if (Ended && !Failed)
-        {
-            clockLag = Host.Clock - SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
-        }
         foreach (Task t in Tasks.Where(t => t.isFail()))
         {
             Lines.Add("task failed:    " + t.id);
@@ -141,7 +145,11 @@ public class StartRun
         SceneManager sm = Singleton<SceneManager>.Instance;
         if (sm != null && sm.getCurScene() != null && !Failed)
         {
-            Lines.Add("scene shown: " + sm.getCurScene().getTID() + (sm.isVillage() ? " (village)" : ""));
+            Lines.Add("scene shown: " + sm.getCurScene().getTID() + (sm.isVillage() ? " (village)" : " (" + sm.getCurScene().getOpenMode() + ")"));
+        }
+        if (TutorialText != "")
+        {
+            Lines.Add("tutorial: " + TutorialText);
         }
         Player player = Singleton<DataPersistent>.Instance != null ? Singleton<DataPersistent>.Instance.getMainPlayer() : null;
         if (player == null)
@@ -159,6 +167,12 @@ public class StartRun
         {
             Lines.Add("  building " + b.getCommonModel().getTID() + " level " + b.getCommonModel().getLevel() + " at " + b.getCell());
         }
+    }
+
+    // The text of the tutorial's text boxes on screen (a new player's start ends in the tutorial's first step once its text shows).
+    public static string TutorialText
+    {
+        get { return string.Join(" ", UnityEngine.Object.FindObjectsOfType<TutorialGUIText>().Select(t => t.GetComponent<TMPro.TextMeshProUGUI>().text)); }
     }
 
     public IList<Building> Buildings()

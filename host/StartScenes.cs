@@ -89,7 +89,6 @@ public static partial class StartScenes
         GameObject flowGo = obj("StartGameFlow", null);
         StartGameFlow flow = flowGo.AddComponent<StartGameFlow>();
         flow.eventSystemGo = eventSystem;
-        flow._playTutorialIfNecesary = false;
         flow.logoAndLoadingScreenCamera = obj("LogoAndLoadingScreenCamera", null, typeof(Camera));
     }
 

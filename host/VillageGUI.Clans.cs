@@ -19,7 +19,7 @@ public static partial class VillageGUI
         buildClanDialog(canvas);
         buildCreateClanDialog(canvas);
         canvas.SetActive(true);
-        GameObject button = ui("ClanButton", GameObject.Find("HUD"), typeof(Image), typeof(Button));
+        GameObject button = ui("ClanButton", GameObject.Find("HUD/Counters/RightTopCounters"), typeof(Image), typeof(Button));
         GUIClanButton clanButton = button.AddComponent<GUIClanButton>();
         shownIn(clanButton, EScene.Village);
         onClick(button, clanButton.onClick);

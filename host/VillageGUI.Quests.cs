@@ -12,7 +12,7 @@ public static partial class VillageGUI
         {
             buildQuestButtons(GameObject.Find("HUD"));
             // The map button also stands in the quest giver's scene: the way back to the world map.
-            GameObject.Find("HUD/MapButton").GetComponent<GUISceneActivation>().inQuest = true;
+            GameObject.Find("HUD/Buttons/MapButton").GetComponent<GUISceneActivation>().inQuest = true;
             buildQuestDialogs();
             StartScenes.obj("NotificationsManager", null, typeof(NotificationsManager));
         }
@@ -31,13 +31,17 @@ public static partial class VillageGUI
         GameObject guy = ui("QuestGuyButton", buttons, typeof(Image), typeof(Button));
         shownIn(guy.AddComponent<GUISceneActivation>(), EScene.Village, EScene.BigMap);
         onClick(guy, () => GUIManager.Instance.showQuestDialog());
-        onClick(ui("QuestAvaliableButton", buttons, typeof(Image), typeof(Button), typeof(GUIQuestAvaliableHereBtn)), () => GUIManager.Instance.showQuestDialog());
+        GameObject available = ui("QuestAvaliableButton", buttons, typeof(Image), typeof(Button), typeof(GUIQuestAvaliableHereBtn));
+        onClick(available, () => GUIManager.Instance.showQuestDialog());
+        // These show themselves as their quests go (GUIQuestBtn), in no scene by GUISceneActivation's list (the end of the tutorial asks it).
+        shownIn(available.GetComponent<GUIQuestAvaliableHereBtn>());
         foreach (string name in new[] { "QuestLogButton", "QuestCompletedLogButton" })
         {
             GameObject log = ui(name, buttons, typeof(Image), typeof(Button), typeof(CanvasGroup));
             ui("TaskInfoText", log, typeof(TextMeshProUGUI));
             ui("TaskInfoCounterText", log, typeof(TextMeshProUGUI));
             GUIQuestLogButton logButton = log.AddComponent<GUIQuestLogButton>();
+            shownIn(logButton);
             onClick(log, () => GUIManager.Instance.showQuestDialog());
             if (name == "QuestLogButton")
             {

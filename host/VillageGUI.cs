@@ -109,7 +109,7 @@ public static partial class VillageGUI
         GameObject shopGo = ui("GUIShop", canvas, typeof(CanvasGroup));
         foreach (string category in new[] { "Army", "Defense", "Resource", "Treasure", "Shield" })
         {
-            GameObject c = ui(category + "Category", path(shopGo, "Dialog/Categories"));
+            GameObject c = ui(category + "Category", path(shopGo, "Dialog/Categories"), typeof(Button));
             ui("NotificationBadge", c);
             ui("NotificationNumber", c, typeof(TextMeshProUGUI));
         }
@@ -120,38 +120,43 @@ public static partial class VillageGUI
         ui("List", path(dialogGo, "Dialog/Categories"), typeof(UIList));
         dialogGo.AddComponent<GUIShopDialog>();
         GUIShop shop = shopGo.AddComponent<GUIShop>();
+        foreach (Button category in path(shopGo, "Dialog/Categories").GetComponentsInChildren<Button>(true))
+        {
+            onClick(category.gameObject, () => shop.clickInShopButton(category.gameObject));
+        }
         IAPHandler handler = ui("IAPHandler", null).AddComponent<IAPHandler>();
         handler._shop = shop;
         shop._iapHandler = handler;
         canvas.SetActive(true);
     }
 
-    // The village HUD under GUIManager: the shop, map and home buttons, the resource, builder, experience and crown counters, each shown in the scenes it names.
+    // The village HUD under GUIManager, at the paths the tutorial hides and shows: the shop, map and home buttons, the resource, builder, experience and
+    // crown counters, each shown in the scenes it names.
     static void buildHUD(GameObject guiManager)
     {
         GameObject hud = ui("HUD", guiManager);
         hud.SetActive(false);
-        GameObject shop = ui("ShopButton", hud, typeof(Button));
+        GameObject shop = ui("ShopButton", path(hud, "Buttons"), typeof(Button));
         ui("NotificationBadge", shop);
         ui("NotificationText", shop, typeof(TextMeshProUGUI));
         shownIn(shop.AddComponent<GUIShopButton>(), EScene.Village);
         onClick(shop, () => GUIManager.Instance.showShop());
-        GameObject map = ui("MapButton", hud, typeof(Button));
+        GameObject map = ui("MapButton", path(hud, "Buttons"), typeof(Button));
         shownIn(map.AddComponent<GUISceneActivation>(), EScene.Village);
         onClick(map, () => GUIManager.Instance.clickInMapButton());
         GameObject home = ui("HomeButton", path(hud, "Buttons"), typeof(Button));
         shownIn(home.AddComponent<GUISceneActivation>(), EScene.BigMap);
         onClick(home, () => GUIManager.Instance.clickInHomekbutton());
 
-        counter<ResourceCounter>(hud, "GoldCounter", EResource.GOLD);
-        counter<ResourceCounter>(hud, "FoodCounter", EResource.FOOD);
-        counter<ManaResourceCounter>(hud, "ManaCounter", EResource.MANA);
-        counter<ResourceCounter>(hud, "GemsCounter", EResource.GEMS);
-        GameObject builders = ui("BuilderCounter", hud);
+        counter<ResourceCounter>(hud, "Counters/RightTopCounters/GoldCounter", EResource.GOLD);
+        counter<ResourceCounter>(hud, "Counters/RightTopCounters/FoodCounter", EResource.FOOD);
+        counter<ManaResourceCounter>(hud, "Counters/ManaCounter", EResource.MANA);
+        counter<ResourceCounter>(hud, "Counters/RightTopCounters/GemsCounter", EResource.GEMS);
+        GameObject builders = path(hud, "Counters/RightTopCounters/BuilderCounter");
         ui("NotificationBadge", ui("AddBuilderSignal", builders));
-        counter<GUIBuilderCounter>(hud, "BuilderCounter", EResource.BUILDER);
+        counter<GUIBuilderCounter>(hud, "Counters/RightTopCounters/BuilderCounter", EResource.BUILDER);
 
-        GameObject exp = ui("ExpCounter", hud);
+        GameObject exp = path(hud, "Counters/ExpCounter");
         foreach (string text in new[] { "Level", "PlayerName", "Title", "ClanName" })
         {
             ui(text, exp, typeof(TextMeshProUGUI));
@@ -167,9 +172,9 @@ public static partial class VillageGUI
         {
             ui(image, path(exp, "ClanIcon"), typeof(Image));
         }
-        counter<PlayerExpCounter>(hud, "ExpCounter", EResource.EXPERIENCE);
+        counter<PlayerExpCounter>(hud, "Counters/ExpCounter", EResource.EXPERIENCE);
 
-        GameObject crowns = ui("CrownsCounter", hud);
+        GameObject crowns = path(hud, "Counters/CrownsCounter");
         ui("Text", path(crowns, "Text"), typeof(TextMeshProUGUI));
         ui("Symbol", crowns, typeof(Image));
         ui("NotificationBadgeText", path(ui("RankingButton", crowns, typeof(Button)), "NotificationBadge"), typeof(TextMeshProUGUI));
@@ -209,7 +214,7 @@ public static partial class VillageGUI
         ui("BackGroundButton", buttons, typeof(Image));
         foreach (GUIBuildingButtonsManager.TYPE_BUTTON type in Enum.GetValues(typeof(GUIBuildingButtonsManager.TYPE_BUTTON)))
         {
-            GameObject button = ui(type.ToString(), path(buttons, "Buttons"), typeof(Image), typeof(Button), typeof(CanvasGroup));
+            GameObject button = ui(buttonName(type), path(buttons, "Buttons"), typeof(Image), typeof(Button), typeof(CanvasGroup));
             button.GetComponent<RectTransform>().sizeDelta = new Vector2(1f, 1f);
             ui("Symbol", ui("ButtonPriceText", path(button, "ButtonPriceBG"), typeof(TextMeshProUGUI)), typeof(Image));
             ui("Symbol", ui("ButtonPriceText2", path(button, "ButtonPriceBG"), typeof(TextMeshProUGUI)), typeof(Image));
@@ -229,6 +234,21 @@ public static partial class VillageGUI
             perBuilding(TID.TID_BUILDING_DEFENSE_ARMY, GUIBuildingButtonsManager.TYPE_BUTTON.TROOPS)
         };
         buttons.SetActive(true);
+    }
+
+    // A button by its type's name, but for those the tutorial and the helpers find by the name they have in the game.
+    static string buttonName(GUIBuildingButtonsManager.TYPE_BUTTON type)
+    {
+        switch (type)
+        {
+            case GUIBuildingButtonsManager.TYPE_BUTTON.FINISH_NOW:
+                return "FinishNowButton";
+            case GUIBuildingButtonsManager.TYPE_BUTTON.SPELLS:
+                return "SpellsButton";
+            case GUIBuildingButtonsManager.TYPE_BUTTON.BARRACK_TROOPS:
+                return "BarrackTroopsButton";
+        }
+        return type.ToString();
     }
 
     static List<GUIBuildingButtonsManager.TYPE_BUTTON> types(params GUIBuildingButtonsManager.TYPE_BUTTON[] types)

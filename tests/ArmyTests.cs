@@ -88,7 +88,7 @@ public class ArmyTests : System.IDisposable
         string units = Dialogs + "BarrackDialog/Dialog/Content/UnitButtons/UnitList/";
         string queue = Dialogs + "BarrackDialog/Dialog/Content/UnitProduction/Production/";
         Village.Tap(barrack);
-        Village.Press(Buttons + "BARRACK_TROOPS");
+        Village.Press(Buttons + "BarrackTroopsButton");
 
         // The archer wants a level 2 barrack; the queue holds 20 troops; those taken out are paid back.
         tap(units + "Unit Archer");
@@ -141,7 +141,7 @@ public class ArmyTests : System.IDisposable
         // As the end of a work leaves it (see build), a first tap lets the barrack go and a second selects it.
         Village.Tap(barrack);
         Village.Tap(barrack);
-        Village.Press(Buttons + "BARRACK_TROOPS");
+        Village.Press(Buttons + "BarrackTroopsButton");
 
         // A footman then an archer; the footman in training taken out, the archer trains in his place in its own time.
         tap(units + "Unit Footman");
@@ -183,7 +183,7 @@ public class ArmyTests : System.IDisposable
         build("Army", TID.TID_BUILDING_MANA_STORAGE, new Vector2(-3.6f, 4.3f));
         int gold = resources().getCurrentValue(EResource.GOLD);
         Village.Tap(spellHouse);
-        Village.Press(Buttons + "SPELLS");
+        Village.Press(Buttons + "SpellsButton");
         Assert.Equal("0/5", text(spells + "Mana/Text"));
 
         // Five mana at a hundred gold each; the spell house makes one every ten seconds.
@@ -251,7 +251,7 @@ public class ArmyTests : System.IDisposable
         // The barrack trains footmen of level 2 now, at their price.
         Village.Press(lab.Replace("Content/", "Header/CloseButton"));
         Village.Tap(building(run, TID.TID_BUILDING_BARRACK));
-        Village.Press(Buttons + "BARRACK_TROOPS");
+        Village.Press(Buttons + "BarrackTroopsButton");
         food = resources().getCurrentValue(EResource.FOOD);
         tap(Dialogs + "BarrackDialog/Dialog/Content/UnitButtons/UnitList/Unit Footman");
         Assert.Equal(food - 40, resources().getCurrentValue(EResource.FOOD));

@@ -76,7 +76,7 @@ public class BattleTests
         Village.Warnings.Clear();
         SceneManager scenes = Singleton<SceneManager>.Instance;
         Func<BigMapNodeInfo> pve = () => Singleton<BigMap>.Instance.getGraph().getNodesInfos().FirstOrDefault(n => n.model.isPVE());
-        Village.Press("GUIManager/HUD/MapButton");
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
         Host.PaceInRealTime = true;
         Assert.True(Host.RunUntil(() => scenes.isBigMapScene() && !scenes.isLoadingScene() && pve() != null, 900, StartRun.FrameTime), log(run));
         Host.PaceInRealTime = false;
@@ -149,7 +149,7 @@ public class BattleTests
         train(run, TID.TID_FOOTMAN, 5);
         Village.Warnings.Clear();
 
-        Village.Press("GUIManager/HUD/MapButton");
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
         Host.PaceInRealTime = true;
         Assert.True(Host.RunUntil(() => scenes.isBigMapScene() && !scenes.isLoadingScene()
             && Singleton<BigMap>.Instance.getGraph().getNode(defenderID) != null, 900, StartRun.FrameTime), log(run));

@@ -47,7 +47,7 @@ public class BuildTests
         Assert.Equal(gold - cost, resources().getCurrentValue(EResource.GOLD));
         Assert.Equal(1, resources().getCurrentValue(EResource.BUILDER));
         int finishCost = townHall.getController().getCostToFinishNow();
-        Village.Press(Buttons + "FINISH_NOW");
+        Village.Press(Buttons + "FinishNowButton");
         Assert.Contains(finishCost + " gems", GameObject.Find(Confirmation + "/Dialog/MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
         Village.Press(Confirmation + "/Dialog/AcceptButton");
 

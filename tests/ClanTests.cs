@@ -133,7 +133,7 @@ public class ClanTests
 
     static void openClanDialog()
     {
-        Village.Press("HUD/ClanButton");
+        Village.Press("RightTopCounters/ClanButton");
         Assert.True(run(() => find("ClanDialog").activeSelf));
     }
 

@@ -107,7 +107,7 @@ public class QuestTests
         Assert.NotNull(Object.FindObjectOfType<QuestGuy>());
         Host.RunFrames(60, StartRun.FrameTime);
         Assert.Null(Object.FindObjectOfType<CloudsController>());
-        Village.Press("HUD/MapButton");
+        Village.Press("HUD/Buttons/MapButton");
         runUntil(s => s.isBigMapScene());
         Assert.Null(Object.FindObjectOfType<QuestGuy>());
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));

@@ -25,9 +25,7 @@ public class StartTests
         string dir = tempDataDir();
         try
         {
-            var run = new StartRun(dir);
-            Assert.True(run.Run(1500), string.Join("\n", run.Lines));
-            Assert.False(run.Failed, string.Join("\n", run.Lines));
+            var run = Village.Start(dir);
             Assert.True(Singleton<SceneManager>.Instance.isVillage());
             Assert.NotNull(Singleton<DataPersistent>.Instance.getMainPlayer());
             Assert.Contains(run.Buildings(), b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
@@ -44,10 +42,8 @@ public class StartTests
         string dir = tempDataDir();
         try
         {
-            var first = new StartRun(dir);
-            Assert.True(first.Run(1500), string.Join("\n", first.Lines));
-            var second = new StartRun(dir);
-            Assert.True(second.Run(1500), string.Join("\n", second.Lines));
+            Village.Start(dir);
+            var second = Village.Start(dir);
             Assert.True(second.Tasks.All(t => t.isCompleted()), string.Join("\n", second.Lines));
             Assert.DoesNotContain(second.Tasks, t => t.id == TaskState.SignUp);
             Assert.Contains(second.Tasks, t => t.id == TaskState.Login);

@@ -40,11 +40,13 @@ public static class Village
         return Path.Combine(Path.GetTempPath(), "village-test-" + Guid.NewGuid().ToString("N"));
     }
 
-    // Signs up a new player (or, with the data folder of an earlier start, logs him in) and runs the start until the village is shown.
+    // Signs up a new player (or, with the data folder of an earlier start, logs him in) and runs the start until the village is shown:
+    // a player past the tutorial, as the game records it in his prefs (TUTURIAL_STEPS at its last step), so the start skips it.
     public static StartRun Start(string dataDir = null)
     {
         Warnings.Clear();
         var run = new StartRun(dataDir ?? TempDataDir());
+        SaveSys.setString("TUTURIAL_STEPS", ((int)TutorialDirector.State.Finish).ToString());
         Assert.True(run.Run(1500), string.Join("\n", run.Lines));
         Assert.False(run.Failed, string.Join("\n", run.Lines));
         return run;

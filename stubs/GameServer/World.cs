@@ -168,15 +168,10 @@ namespace GameServer
         }
 
         // The state of a non-player node by its TID and level: data/gamestates/<tid>_<level>.json if there is one; else the
-        // tutorial's (TID_BIG_MAP_NODE_PVE_TUTORIAL, loaded as the player's own village) is the asking player's state,
-        // and any other is the starting village under the node's id.
+        // starting village under the node's id (the tutorial's base is stubs/GameServer/Tutorial.cs's).
         public JsonObject GameStateByTypeAndLevel(Player asking, string tid, string level)
         {
             string file = Path.Combine(dataDir, "gamestates", tid + "_" + level + ".json");
-            if (!File.Exists(file) && tid == TutorialNodeTid.ToString())
-            {
-                return GameStateOf(asking.State);
-            }
             JsonObject state = JsonNode.Parse(File.Exists(file) ? File.ReadAllText(file) : newPlayerJson).AsObject();
             JsonObject pi = state["pi"].AsObject();
             if (string.IsNullOrEmpty(pi["pid"]?.ToString()))

@@ -158,8 +158,15 @@ namespace UnityEngine.UI
             set
             {
                 this.value = Truncate(value ?? string.Empty);
+                if (textComponent != null)
+                {
+                    textComponent.text = this.value;
+                }
             }
         }
+
+        // The label that shows the text typed.
+        public Text textComponent { get; set; }
 
         // 0 means no limit; a new limit also cuts the text already held.
         public int characterLimit

@@ -68,6 +68,7 @@ public class UserHelperManager : Singleton<UserHelperManager> {
 	private void startVillageStatesMachine () {
 		_stateMachines.Clear ();
 		_toRemove.Clear ();
+		_numStateMachines = 0;
 
 		if (!Singleton<SceneManager>.Instance.isVillage ()) {
 			finishBattleMapStatesMachine();
@@ -80,7 +81,7 @@ public class UserHelperManager : Singleton<UserHelperManager> {
 
     private void initStateMachines()
     {
-        if (SaveSys.getString("CHEST_COLLECTED", "0", SaveSys.Mode.Local).Equals("1"))
+        if (!SaveSys.getString("CHEST_COLLECTED", "0", SaveSys.Mode.Local).Equals("1"))
         {
             UHFirstChest firstChestTutorial = new UHFirstChest();
             addStateMachines(firstChestTutorial);

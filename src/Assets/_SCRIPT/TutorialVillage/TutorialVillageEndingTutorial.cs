@@ -127,7 +127,7 @@ public class TutorialVillageEndingTutorial : MonoBehaviour
 
 		if(_event54)
 		{
-			if(_tutDir.setText("Finish tutorial 1", 0.15f) == false)
+			if(_tutDir.setText("Finish tutorial 1", 0.15f, false) == false)
 			{
 				_event54 = false;
 			}

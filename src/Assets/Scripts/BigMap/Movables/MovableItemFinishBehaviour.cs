@@ -124,6 +124,7 @@ public class MovableItemFinishBehaviour {
                     }
                 }
                 if (attackMoveInfo.armyDead != null) { attackMoveInfo.armyDead.clear(); }
+                attackSys.updatePoblation();
                 if (attackMoveInfo.supportArmy == null) { return; }
                 if (!attackMoveInfo.supportArmyDead) {
                     var soldiers = new UnitProfiles();

@@ -42,7 +42,7 @@ public class UHSpellHouseArrowOnButton : UserHelperState {
 
         if (_spellsButton == null)
         {
-            _spellsButton = GameObject.Find("SpellsButton").GetComponent<GUIBuildingButton>();
+            return;
         }
 
         if(!_spellsButton.isActiveAndEnabled)
