@@ -143,10 +143,13 @@ public class BattleTests
         while (mainPlayer().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
         string defenderID = mainPlayer().getPlayerInfo().getPlayerID();
         int defenderGold = mainPlayer().getResourceM().getCurrentValue(EResource.GOLD);
+        double defenderOnline = SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + GarnoVik.Game.GameClientStatus.ONLINE_TIME_REFRESH;
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
         SceneManager scenes = Singleton<SceneManager>.Instance;
         train(run, TID.TID_FOOTMAN, 5);
+        // The defender's start marked his node online for two minutes (UpdateNodeProps), while no one may attack him.
+        Host.RunUntil(() => SingletonEntity<GlobalTimePlanner>.Instance.nowSec() > defenderOnline, 400, 1f / 3f);
         Village.Warnings.Clear();
 
         Village.Press("GUIManager/HUD/Buttons/MapButton");
