@@ -169,12 +169,13 @@ public static partial class VillageGUI
         }
         counter<PlayerExpCounter>(hud, "ExpCounter", EResource.EXPERIENCE);
 
-        GameObject crowns = ui("CrownsCounter", hud);
+        GameObject crowns = ui("CrownsCounter", hud, typeof(Button));
         ui("Text", path(crowns, "Text"), typeof(TextMeshProUGUI));
         ui("Symbol", crowns, typeof(Image));
         ui("NotificationBadgeText", path(ui("RankingButton", crowns, typeof(Button)), "NotificationBadge"), typeof(TextMeshProUGUI));
         GUICrownCounter crownCounter = crowns.AddComponent<GUICrownCounter>();
         onClick(path(crowns, "RankingButton"), crownCounter.clickInRankingButton);
+        onClick(crowns, crownCounter.clickInInfo);
         hud.SetActive(true);
     }
 

@@ -128,18 +128,19 @@ namespace GameServer
             }
         }
 
-        // The clans by their members' crowns, in the shape LeaderBoard reads: {"l": [entries], "t": [last week's top three], "ct": next payout}.
+        // The clans by their members' crowns (ties: more honour first), in the shape LeaderBoard reads: {"l": [entries], "t": [last week's top three], "ct": next payout}.
         public static JsonObject ClanBoard(World world)
         {
             lock (world.Sync)
             {
-                var entries = world.Clans.Select(c => Info(world, c.Value.AsObject())).OrderByDescending(c => (int)c["ccr"]).Select(c => (JsonNode)new JsonObject
+                EndWeek(world);
+                var entries = world.Clans.Select(c => Info(world, c.Value.AsObject())).OrderByDescending(c => (int)c["ccr"]).ThenByDescending(c => (int)c["ch"]).Select(c => (JsonNode)new JsonObject
                 {
                     ["clanId"] = c["ci"].ToString(), ["clanName"] = c["cn"].ToString(), ["clanTag"] = c["ct"].ToString(),
                     ["clanHonor"] = (int)c["ch"], ["clanMembers"] = (int)c["m"], ["crows"] = (int)c["ccr"],
                     ["clanBannerColor"] = (int)c["cbc"], ["clanIconSymbol"] = (int)c["cic"], ["clanIconSymbolColor"] = (int)c["cicc"]
                 });
-                return new JsonObject { ["l"] = new JsonArray(entries.ToArray()), ["t"] = new JsonArray(), ["ct"] = 0 };
+                return new JsonObject { ["l"] = new JsonArray(entries.ToArray()), ["t"] = lastTopClans.DeepClone(), ["ct"] = WeekEnds };
             }
         }
 

@@ -25,6 +25,12 @@ namespace GameServer
 
         public static string Address { get; private set; }
 
+        // The players and clans the running server keeps (for a test's setup of other players).
+        public static World CurrentWorld
+        {
+            get { return world; }
+        }
+
         // saveFile: where the players are kept between starts (null: in memory only).
         public static int Start(int port = 0, string dataDir = null, string saveFile = null)
         {
@@ -92,6 +98,9 @@ namespace GameServer
                     context.Response.StatusCode = 200;
                     context.Response.ContentType = "text/csv";
                     await context.Response.WriteAsync(bigMapTemplate);
+                    return;
+                case "/api/v1/leaderboard/players":
+                    await Reply(context, 200, Commands.PlayerBoard(world));
                     return;
                 case "/api/v1/leaderboard/clans":
                     await Reply(context, 200, Commands.ClanBoard(world));
