@@ -76,6 +76,7 @@ public class RankingTests
         Village.Press("HUD/CrownsCounter/RankingButton");
         Village.Press(Dialog + "Header/TabMyHonor");
         Assert.Equal(honor.ToString(), text(Dialog + "TabMyHonor/Top/CurrentHonor/HonorText"));
+        Assert.Equal(HonorPayoutModel.getHonorPayout(myClan).ClanHonorPayout.ToString(), text(Dialog + "TabMyHonor/Bot/Clan/CurrentHonor/HonorText"));
         Assert.Equal("1", text(Dialog + "Header/TabMyHonor/NotificationBadge/Text"));
         Assert.Equal("50", text(Dialog + "TabMyHonor/Top/Scroll/Content/Row8/Reward/GemReward/GemAmount"));
         Assert.False(Village.Shown(Dialog + "TabMyHonor/Top/Scroll/Content/Row8/Reward/GemReward/CollectButton"));
