@@ -28,7 +28,7 @@ namespace GameServer
             int points = Int(new[] { pi["h"]?.ToString() }, 0);
             int collected = Int(new[] { pi["hc"]?.ToString() }, 0);
             HonorModel tier = HonorModel.FindByName(Int(args, 0).ToString());
-            int bit = tier == null ? 0 : 1 << HonorModel.honorToGemsIndx(int.Parse(tier.Name));
+            int bit = 1 << HonorModel.honorToGemsIndx(Int(args, 0));
             if (tier != null && tier.IsGemsType && points >= tier.Points && (collected & bit) == 0)
             {
                 pi["hc"] = (collected | bit).ToString();
