@@ -103,7 +103,7 @@ public static partial class VillageGUI
         standardText(defender, "NamePlayerText");
         ui("Background", standardText(defender, "LevelPlayerText"), typeof(Image));
         ui("PlayerTitle", defender, typeof(TextMeshProUGUI));
-        ui("ClanIcon", ui("ClanBadge", defender, typeof(GUIClanBadge)));
+        clanBadge(ui("ClanBadge", defender));
 
         GameObject left = path(go, "HUD/Counters/LeftGroup");
         for (int i = 1; i <= 3; i++)

@@ -9,6 +9,14 @@ public static partial class VillageGUI
 {
     static partial void buildRankingGUI(string scene)
     {
+        if (scene == "StartScene")
+        {
+            // The league a battle promoted the player to, shown before the battle's end dialog (BothGUIManager's "PromotionDialog").
+            GameObject promotion = ui("PromotionDialog", GameObject.Find("BothGUIManager"), typeof(CanvasGroup));
+            GUIPromotionDialog promoted = promotion.AddComponent<GUIPromotionDialog>();
+            promoted._leagueInfo = leagueInfo(path(promotion, "Dialog/Content"));
+            onClick(ui("OkButton", path(promotion, "Dialog"), typeof(Button)), promoted.clickOk);
+        }
         if (scene != "VillageScene")
         {
             return;
@@ -101,23 +109,29 @@ public static partial class VillageGUI
         ui("BG", payoutRow, typeof(Image));
         listDialog<GUIHonorPayoutDialog>(canvas, "HonorPayoutDialog")._prefabHonotPayoutInfo = payoutRow.GetComponent<GUIHonorPayoutInfo>();
         listDialog<GUIClanHonorPayoutDialog>(canvas, "ClanHonorPayoutDialog")._prefabHonotPayoutInfo = payoutRow.GetComponent<GUIHonorPayoutInfo>();
-        GameObject leagueRow = ui("LeagueInfo", prefabs, typeof(GUILeagueInfo));
-        ui("Icon", leagueRow, typeof(Image));
-        ui("Name", leagueRow, typeof(TextMeshProUGUI));
-        ui("CrownAmount", leagueRow, typeof(TextMeshProUGUI));
-        ui("BG", leagueRow, typeof(Image));
-        foreach (string reward in new[] { "GoldFoodReward", "FoodReward", "GoldReward", "StonesReward", "GemsReward" })
-        {
-            ui("Amount", path(leagueRow, "Resources/" + reward), typeof(TextMeshProUGUI));
-        }
         GUILeaguesDialog leagues = listDialog<GUILeaguesDialog>(canvas, "LeaguesDialog");
-        leagues._prefabLeagueInfo = leagueRow.GetComponent<GUILeagueInfo>();
+        leagues._prefabLeagueInfo = leagueInfo(prefabs);
         ui("Text", path(leagues.gameObject, "Dialog/Content/Top/Bar"), typeof(TextMeshProUGUI));
         foreach (string image in new[] { "LeagueBefore", "LeagueAfter", "Fill" })
         {
             ui(image, path(leagues.gameObject, "Dialog/Content/Top/Bar"), typeof(Image));
         }
         canvas.SetActive(true);
+    }
+
+    // A league's icon, name, crowns and rewards (GUILeagueInfo).
+    static GUILeagueInfo leagueInfo(GameObject parent)
+    {
+        GameObject go = ui("LeagueInfo", parent, typeof(GUILeagueInfo));
+        ui("Icon", go, typeof(Image));
+        ui("Name", go, typeof(TextMeshProUGUI));
+        ui("CrownAmount", go, typeof(TextMeshProUGUI));
+        ui("BG", go, typeof(Image));
+        foreach (string reward in new[] { "GoldFoodReward", "FoodReward", "GoldReward", "StonesReward", "GemsReward" })
+        {
+            ui("Amount", path(go, "Resources/" + reward), typeof(TextMeshProUGUI));
+        }
+        return go.GetComponent<GUILeagueInfo>();
     }
 
     // A board's top: my rank (or unranked) with its reward and the time to the next payout, last week's top three, and the loading image.

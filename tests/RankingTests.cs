@@ -23,15 +23,27 @@ public class RankingTests
     [Fact]
     public void TheBoardsRankThePlayersAndClansByCrownsAndTheWeeksHonourIsCollectedOnce()
     {
-        // Another player with a clan and more crowns, the player with his own clan, and a third with as many crowns as he, signed up after him.
-        string other = start("Kings", "KNG");
-        string me = start("Lions", "LNS");
-        int crowns = 40;
-        setCrowns(other, crowns + 300);
-        setCrowns(me, crowns);
+        // Another player with a clan and crowns, beside whom the player's village stands (new villages stand in rows of twenty).
+        string other;
+        do
+        {
+            other = newPlayer();
+        }
+        while (Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
+        clan("Kings", "KNG");
+        setCrowns(other, 400);
+        string me = newPlayer();
+        clan("Lions", "LNS");
+
+        // He wins crowns from the other in a battle (the game's test attack), whose end shows the league it promotes him to.
+        string league = winBattle(ids[other]);
         string third = newPlayer();
-        setCrowns(third, crowns);
         restart(me);
+        int crowns = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getCrowns();
+        Assert.True(crowns > 0);
+        Assert.Equal(TextModel.findByNameAndReplaceLbs(LeaguesModel.getByCrowns(crowns).LeagueName), league);
+        // The third player has as many crowns, and signed up after him.
+        setCrowns(third, crowns);
 
         Assert.Equal(crowns.ToString(), text("HUD/CrownsCounter/Text/Text"));
         Village.Press("HUD/CrownsCounter/RankingButton");
@@ -43,8 +55,8 @@ public class RankingTests
             text(Dialog + "TabTopPlayers/Top/Data/MyRank/RankText"));
         foreach (GameObject row in rows.Values)
         {
-            string league = LeaguesModel.getByCrowns(int.Parse(row.transform.Find("RankAmount").GetComponent<TextMeshProUGUI>().text)).ExportName;
-            Assert.Equal(league, row.transform.Find("Player/LeagueIcon").GetComponent<Image>().sprite.texture.name);
+            string icon = LeaguesModel.getByCrowns(int.Parse(row.transform.Find("RankAmount").GetComponent<TextMeshProUGUI>().text)).ExportName;
+            Assert.Equal(icon, row.transform.Find("Player/LeagueIcon").GetComponent<Image>().sprite.texture.name);
         }
 
         Village.Press(Dialog + "TabTopPlayers/Top/Data/MyRank/HonorPayoutButton");
@@ -143,16 +155,59 @@ public class RankingTests
         return Commands.Run(world, player, "CollectHonor", tier, out status)["h"];
     }
 
-    // A new player at the clan level with a clan of his own; his data folder.
-    static string start(string clan, string tag)
+    // The player at the clan level, with a clan of his own.
+    static void clan(string name, string tag)
     {
-        string data = newPlayer();
         ClanTests.reachClanLevel();
         ClanTests.openCreateDialog();
-        ClanTests.createClan(clan, tag);
+        ClanTests.createClan(name, tag);
         GameObject.Find("ClanCanvas/ClanDialog").GetComponent<GUIClanDialog>().hide();
         Host.RunFrames(10, StartRun.FrameTime);
-        return data;
+    }
+
+    // From the world map, the game's test attack (GUIDebugMenu's) on the other player's village with twenty footmen and ten archers,
+    // all deployed; the battle's end: the league shown by the promotion dialog, its OK, and the end dialog's way back to the map.
+    static string winBattle(string defender)
+    {
+        SceneManager scenes = Singleton<SceneManager>.Instance;
+        BigMap map = Singleton<BigMap>.Instance;
+        Village.Press("GUIManager/HUD/MapButton");
+        Assert.True(ClanTests.run(() => scenes.isBigMapScene() && !scenes.isLoadingScene() && map.getGraph().getNode(defender) != null), ClanTests.log());
+        map.setLastVisitedNodeInfo(map.getGraph().getNodeInfo(defender));
+        var army = new UnitProfiles();
+        army.addUnits(TID.TID_FOOTMAN, 1, 20);
+        army.addUnits(TID.TID_ARCHER, 1, 10);
+        new BattleMapScenesFlow().goTo(defender, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), army, 0);
+        Assert.True(ClanTests.run(() => scenes.isAttack() && !scenes.isLoadingScene()), ClanTests.log());
+        Host.RunFrames(60, StartRun.FrameTime);
+        SpawnButton archers = GameObject.Find("AttackGUIManager/UnitsButtonsManager").GetComponentsInChildren<SpawnButton>()[1];
+        for (int i = 0; i < 30; i++)
+        {
+            if (i == 20)
+            {
+                archers.GetComponent<Button>().onClick.Invoke();
+            }
+            tap(GridExtensions.gridSpaceToWorldSpace(i < 20 ? 58 : 56, 60 + 2 * (i % 20), Constants.BATTLE_MAP_GRID_SPACE));
+        }
+        Assert.True(Host.RunUntil(() => Village.Shown("BothGUIManager/PromotionDialog/Dialog/OkButton"), 200 * 30, StartRun.FrameTime), ClanTests.log());
+        string league = text("BothGUIManager/PromotionDialog/Dialog/Content/LeagueInfo/Name");
+        Village.Press("BothGUIManager/PromotionDialog/Dialog/OkButton");
+        Assert.True(Host.RunUntil(() => Village.Shown("AttackGUIManager/EndDialog/Dialog/Footer/Exit"), 300, StartRun.FrameTime), ClanTests.log());
+        Village.Press("AttackGUIManager/EndDialog/Dialog/Footer/Exit");
+        Assert.True(ClanTests.run(() => scenes.isBigMapScene() && !scenes.isLoadingScene()), ClanTests.log());
+        return league;
+    }
+
+    // A finger down and up on a world point, as TouchController reads the touches.
+    static void tap(Vector2 world)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began });
+        Host.RunFrames(1, StartRun.FrameTime);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended });
+        Host.RunFrames(1, StartRun.FrameTime);
+        Input.SetTouches();
+        Host.RunFrames(2, StartRun.FrameTime);
     }
 
     // Another player's crowns, as his battles left them (set in the server's keeping).

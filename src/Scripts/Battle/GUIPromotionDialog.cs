@@ -7,11 +7,18 @@ public class GUIPromotionDialog : GUIDialog
 
     public event Action onPressOk;
 
+    // The battle's end and the attack alert find it among BothGUIManager's other GUI, as "PromotionDialog".
+    protected override void Awake()
+    {
+        base.Awake();
+        BothGUIManager.Instance.addGUIElement(this);
+    }
+
     public override void updateData()
     {
         if (_leagueInfo != null)
         {
-            _leagueInfo.init(Singleton<DataPersistent>.Instance.getMainPlayer().getLeagues().getCurrent());
+            _leagueInfo.init(Singleton<DataPersistent>.Instance.getMainPlayer().getLeagues().getPromoted());
         }
     }
 

@@ -2,6 +2,7 @@
 public class Leagues
 {
 	private bool promoted;
+	private LeaguesModel promotedTo;
 
 	public LeaguesModel getCurrent()
 	{
@@ -14,7 +15,14 @@ public class Leagues
 		if (LeaguesModel.getByCrowns(newCrowns).MinCrownReq > getCurrent().MinCrownReq)
 		{
 			promoted = true;
+			promotedTo = LeaguesModel.getByCrowns(newCrowns);
 		}
+	}
+
+	// The league the last promotion reached (the current one if none did).
+	public LeaguesModel getPromoted()
+	{
+		return promotedTo ?? getCurrent();
 	}
 
 	// True once per promotion: the caller shows the promotion dialog.
