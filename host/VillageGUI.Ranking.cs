@@ -1,6 +1,6 @@
 // Stand-in for the ranking GUI of the village scene: the rank dialog (GUIRankDialog) that the crown counter's ranking button opens, with
 // its top-players, my-honour and top-clans tabs, the players' and clans' honour payout dialogs and the leagues dialog, with the child paths
-// their code looks up and each button wired to its handler.
+// their code looks up and each button wired to its handler; and in StartScene, under BothGUIManager, the league promotion dialog.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

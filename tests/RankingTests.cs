@@ -123,7 +123,7 @@ public class RankingTests
         JsonObject week = Commands.PlayerBoard(world);
         Assert.True((double)week["ct"] > World.NowSec() + 6 * 24 * 3600);
         Assert.Equal(tiedWithMoreHonor.Id, week["t"][1]["playerId"].ToString());
-        Assert.Equal(new[] { 200, 155, 120, 0 }, new[] { first, tiedWithMoreHonor, second, none }.Select(p => (int)honorOf(p)["p"]));
+        Assert.Equal(new[] { 200, 155, 120, 0 }, new[] { first, tiedWithMoreHonor, second, none }.Select(honorOf));
 
         int gems = int.Parse(second.State["pi"]["ge"].ToString());
         Assert.Equal(2, (int)collect(world, second, "4")["c"]);
@@ -144,9 +144,9 @@ public class RankingTests
         return player;
     }
 
-    static JsonNode honorOf(ServerPlayer player)
+    static int honorOf(ServerPlayer player)
     {
-        return new JsonObject { ["p"] = int.Parse(player.State["pi"]["h"].ToString()) };
+        return int.Parse(player.State["pi"]["h"].ToString());
     }
 
     static JsonNode collect(World world, ServerPlayer player, string tier)
