@@ -80,7 +80,7 @@ public static partial class VillageGUI
         manager._prefabShopBuildingElemnt = buildingCell(shopCell<GUIShopBuildingElement>(prefabs, false));
         manager._prefabShopResourceElemnt = shopCell<GUIShopResourceElement>(prefabs, true);
         manager._prefabShopBillingElemnt = shopCell<GUIShopBillingElement>(prefabs, true);
-        manager._prefabShopShieldElemnt = shopCell<GUIShopShieldElement>(prefabs, false);
+        manager._prefabShopShieldElemnt = shieldCell(shopCell<GUIShopShieldElement>(prefabs, false));
         manager._prefabChatPositionButtonElement = ui("ChatPositionButton", prefabs, typeof(GUIChatPositionButton)).GetComponent<GUIChatPositionButton>();
         manager._sharedBuildingArrow = ui("MoveArrow", guiManager, typeof(MoveArrowParent)).GetComponent<MoveArrowParent>();
         manager._sharedBuildingArrow.fourArrows = new BHUDMoveArrow[0];
