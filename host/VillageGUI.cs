@@ -73,9 +73,9 @@ public static partial class VillageGUI
         GameObject guiManager = ui("GUIManager", null);
         guiManager.SetActive(false);
         GUIManager manager = guiManager.AddComponent<GUIManager>();
-        manager._prefabInventoryItem = ui("InventoryItem", prefabs);
-        manager._prefabInventoryItemActive = ui("InventoryItemActive", prefabs);
-        manager._prefabRouletteInventoryItem = ui("RouletteInventoryItem", prefabs);
+        manager._prefabInventoryItem = inventoryItem(prefabs);
+        manager._prefabInventoryItemActive = activeItem(prefabs);
+        manager._prefabRouletteInventoryItem = itemNormal(ui("RouletteInventoryItem", prefabs)).gameObject;
         manager._prefabChatMessage = ui("ChatMessage", prefabs);
         manager._prefabShopBuildingElemnt = buildingCell(shopCell<GUIShopBuildingElement>(prefabs, false));
         manager._prefabShopResourceElemnt = shopCell<GUIShopResourceElement>(prefabs, true);

@@ -44,6 +44,80 @@ public class ItemTests
         Assert.Equal(gems - 250, resources().getCurrentValue(EResource.GEMS));
     }
 
+    const string Dialog = "ItemCanvas/ItemsDialog/";
+    const string Selection = Dialog + "Dialog/Content/SelectionPanel/Selection/";
+
+    static ItemInventory inventory()
+    {
+        return Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory();
+    }
+
+    [Fact]
+    public void ChestsCartsBringOpenOnTheServersPrizeWhichIsUsedOrDestroyedAndKept()
+    {
+        Assert.True(Village.Port > 0);
+        string data = Village.TempDataDir();
+        Village.Start(data);
+        Host.RunFrames(120, StartRun.FrameTime);
+        foreach (Caravan cart in Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans())
+        {
+            tap(cart.transform.position);
+        }
+        Assert.Equal(new[] { TID.TID_ITEM_CHEST_BUILDINGS, TID.TID_ITEM_CHEST_UNITS }, inventory().getItems().Select(i => i.getTID()).OrderBy(t => t));
+        Item chest = inventory().getItems().First(i => i.getTID() == TID.TID_ITEM_CHEST_UNITS);
+        int housing = resources().getCurrentValue(EResource.POBLATION);
+
+        // The inventory button, the chest selected, opened: the roulette stops on the prize the server's answer names.
+        Village.Press("HUD/InventoryButton");
+        GUIItemItemNormal card = inventorySlot(inventory().getAllItems().IndexOf(chest));
+        card.clickInItem();
+        Assert.Equal("Troops chest", text(Selection + "TextName"));
+        Village.Press(Selection + "ButtonUseToken");
+        Assert.True(Village.Shown(Dialog + "Roulette"));
+        Assert.True(Host.RunUntil(() => Village.Shown(Dialog + "RouletteInfo"), 300, StartRun.FrameTime), string.Join("\n", Village.Warnings));
+        Item prize = inventory().getItems().Single(i => i.getID() == chest.getID());
+        Assert.Equal(prize.getName(), text(Dialog + "RouletteInfo/TextName"));
+        Assert.Equal(chest.getContainsItemModel(), prize.getModel());
+
+        // Used: its troops join the army.
+        Village.Press(Dialog + "RouletteInfo/CloseButton");
+        Village.Press(Selection + "ButtonUseToken");
+        ItemModel troops = prize.getModel();
+        Assert.Equal(housing + troops.UnitCount, resources().getCurrentValue(EResource.POBLATION));
+        Assert.Contains(troops.UnitCount + " " + TextModel.findByNameAndReplaceLbs(UnitModel.FindByName(troops.SummonUnit).getNameTID()) + " of level 1 joined your army", Village.Messages());
+
+        // The other chest destroyed: its slot is free.
+        Village.Press("HUD/InventoryButton");
+        Village.Press(Selection + "DestroyButton");
+        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
+        Assert.Empty(inventory().getItems());
+        Assert.Equal(ItemInventory.INITIAL_OPEN_STORAGES, inventory().getAllItems().Count(i => i.isEmpty()));
+        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
+
+        Village.Start(data);
+        Assert.Empty(inventory().getItems());
+        Assert.Empty(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans());
+        Assert.Equal(housing + troops.UnitCount, resources().getCurrentValue(EResource.POBLATION));
+    }
+
+    static GUIItemItemNormal inventorySlot(int index)
+    {
+        return GameObject.Find(Dialog + "Dialog/Content/BotPanel/Scroll/List").transform.GetChild(index).GetComponent<GUIItemElement>()._normal;
+    }
+
+    // A finger down and up on the screen point over a world position (a caravan is not a building: no centre of its own).
+    static void tap(Vector3 world)
+    {
+        Vector3 at = Camera.main.WorldToScreenPoint(world);
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = at, phase = phase });
+            Host.RunFrames(1, StartRun.FrameTime);
+        }
+        Input.SetTouches();
+        Host.RunFrames(10, StartRun.FrameTime);
+    }
+
     static GUIShopElement[] openShields()
     {
         Singleton<GUIManager>.Instance.showShop("Shield");

@@ -249,10 +249,10 @@ namespace GameServer
             return Buildings.Concat(Obstacles).Concat(Traps).OfType<JsonObject>().Select(e => Number(e["i"])).DefaultIfEmpty(0).Max() + 1;
         }
 
-        static double CompleteTime(JsonObject entity)
+        static double CompleteTime(JsonObject entity, string key = "ct")
         {
             double ct;
-            return double.TryParse(entity["ct"]?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out ct) ? ct : 0;
+            return double.TryParse(entity[key]?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out ct) ? ct : 0;
         }
 
         static int Number(JsonNode node)
@@ -371,6 +371,13 @@ namespace GameServer
                 {
                     Complete(building);
                 }
+                // A collector's boost (an item's, Items.cs) ends at its time: what was made till then was made boosted.
+                if (building["be"] != null && CompleteTime(building, "be") <= now)
+                {
+                    produce(building, CompleteTime(building, "be"));
+                    building.Remove("bo");
+                    building.Remove("be");
+                }
                 produce(building, now);
             }
             foreach (JsonObject obstacle in Obstacles.OfType<JsonObject>().Where(o => CompleteTime(o) > 0 && CompleteTime(o) <= now).ToList())
@@ -390,9 +397,10 @@ namespace GameServer
             {
                 return;
             }
+            double perHour = model.ResourcePerHour * (1 + Number(building["bo"]) * 0.01);
             double since = building["lc"] != null ? double.Parse(building["lc"].ToString(), CultureInfo.InvariantCulture) : now;
             int amount = Number(building["v"]);
-            int made = (int)Math.Floor((now - since) * model.ResourcePerHour / 3600.0);
+            int made = (int)Math.Floor((now - since) * perHour / 3600.0);
             if (amount + made >= model.ResourceMax)
             {
                 building["v"] = model.ResourceMax.ToString();
@@ -400,7 +408,7 @@ namespace GameServer
                 return;
             }
             building["v"] = (amount + made).ToString();
-            building["lc"] = Commands.Time(since + made * 3600.0 / model.ResourcePerHour);
+            building["lc"] = Commands.Time(since + made * 3600.0 / perHour);
         }
     }
 }

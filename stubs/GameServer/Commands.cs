@@ -23,7 +23,8 @@ namespace GameServer
             "CreateClan", "CheckTagAvailable", "ChangeClanInfo", "RequestClanInfo", "JoinClan", "LeaveClan", "ChangeClanRole",
             "ChatConnection", "ChatOpened", "ChatMessage",
             "DebugCreateMove", "DebugQuestStatus", "DebugAreaQuestStatus",
-            "BuyBuilding", "UpgradeBuilding", "CancelConstruction", "FinishNowBuilding", "ClearObstacle", "CancelClearing", "FinishNowClearing"
+            "BuyBuilding", "UpgradeBuilding", "CancelConstruction", "FinishNowBuilding", "ClearObstacle", "CancelClearing", "FinishNowClearing",
+            "OpenItem", "UseItem", "DestroyItem", "UnlockItem"
         };
 
 

@@ -1,6 +1,7 @@
-// Stand-in for the game's server: the player's shield and item inventory (ii), kept by the game's own tables (ShieldModel, ItemModel,
-// ChestModel and its ChestProb roll) as the client applies them.
+// Stand-in for the game's server: the player's shield, item inventory (ii) and treasure carts (c), kept by the game's own tables
+// (ShieldModel, ItemModel, ChestModel and its ChestProb roll, CartModel, ItemInventory's slot prices) as the client applies them.
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -11,8 +12,26 @@ namespace GameServer
         static partial void runItems(World world, Player player, string name, string[] args, string argsStr, ref JsonNode answer, ref int status)
         {
             double now = World.NowSec();
-            JsonObject pi = player.State["pi"].AsObject();
-            var village = new Village(player.State);
+            JsonObject state = player.State;
+            JsonObject pi = state["pi"].AsObject();
+            var village = new Village(state);
+            JsonObject inventory = state["ii"] as JsonObject ?? new JsonObject { ["k"] = ItemInventory.INITIAL_OPEN_STORAGES.ToString(), ["i"] = new JsonArray() };
+            state["ii"] = inventory;
+            JsonArray items = inventory["i"].AsArray();
+            JsonArray carts = state["c"] as JsonArray ?? new JsonArray();
+            state["c"] = carts;
+            foreach (JsonObject cart in carts.OfType<JsonObject>().Where(c => Number(c["ct"]) == 0))
+            {
+                // The carts of the starting village set out with the player's first command.
+                cart["ct"] = Time(Math.Floor(now) + BaseModel<CartModel>.getByTID((TID)Number(cart["t"])).getLifeTimeSec());
+            }
+            // An active item whose time has passed is over (ItemInventory.destroyItem from its time planner).
+            foreach (JsonObject over in items.OfType<JsonObject>().Where(i => Number(i["ct"]) > 0 && Number(i["ct"]) <= now).ToList())
+            {
+                items.Remove(over);
+            }
+            JsonObject item = name == "OpenItem" || name == "UseItem" || name == "DestroyItem"
+                ? items.OfType<JsonObject>().FirstOrDefault(i => i["i"]?.ToString() == args[0]) : null;
             switch (name)
             {
                 case "BuyShield":
@@ -25,13 +44,109 @@ namespace GameServer
                     answer = new JsonObject { ["sct"] = Time(Math.Floor(sct)), ["r"] = village.Resources() };
                     return;
                 }
+                case "CollectCaravan":
+                {
+                    // A treasure cart brings its chest into the inventory under the cart's id (CaravanManager.collectTreasureCaravan);
+                    // what the chest holds is rolled as it arrives, by the chest's table (ChestProb).
+                    JsonObject cart = carts.OfType<JsonObject>().FirstOrDefault(c => c["i"]?.ToString() == args[0] && c["tt"] != null);
+                    if (cart == null)
+                    {
+                        return;
+                    }
+                    carts.Remove(cart);
+                    ChestModel chest = BaseModel<ChestModel>.getByTID((TID)Number(cart["tt"]), (int)Number(cart["cl"]));
+                    ItemModel holds = new ChestProb().getBestItemModel(chest, ChestProb.ProbType.Choosen);
+                    items.Add(new JsonObject
+                    {
+                        ["i"] = cart["i"].ToString(), ["t"] = ((int)chest.ItemAssociated).ToString(), ["l"] = chest.Level.ToString(), ["ct"] = "0",
+                        ["c"] = new JsonObject { ["t"] = ((int)holds.TID).ToString(), ["l"] = holds.Level.ToString() }
+                    });
+                    JsonObject collected = village.Resources();
+                    collected["c"] = new JsonArray(carts.OfType<JsonObject>().Where(c => Number(c["ct"]) > now)
+                        .Select(c => (JsonNode)new JsonObject { ["i"] = c["i"].ToString(), ["s"] = "0" }).ToArray());
+                    collected["cc"] = new JsonArray();
+                    answer = collected;
+                    return;
+                }
+                case "OpenItem":
+                {
+                    // The chest gives way to the item it holds, under the chest's id; the answer shows the chest as it was (CMDCheck.OpenItem).
+                    if (item == null || item["c"] == null)
+                    {
+                        answer = NotFound(args[0], out status);
+                        return;
+                    }
+                    items[items.IndexOf(item)] = new JsonObject { ["i"] = item["i"].ToString(), ["t"] = item["c"]["t"].ToString(), ["l"] = item["c"]["l"].ToString(), ["ct"] = "0" };
+                    answer = new JsonObject { ["i"] = item.DeepClone() };
+                    return;
+                }
+                case "UseItem":
+                {
+                    // The entities the item affects are the client's (its new units, the collectors it boosts): args after the item's id.
+                    if (item == null)
+                    {
+                        answer = NotFound(args[0], out status);
+                        return;
+                    }
+                    ItemModel model = BaseModel<ItemModel>.getByTID((TID)Number(item["t"]), (int)Number(item["l"]));
+                    item["ei"] = new JsonArray(args.Skip(1).Select(a => (JsonNode)a).ToArray());
+                    if (model.Behavior == "SpawnUnit")
+                    {
+                        // Its units join the army (au, one entry a unit as GameStateVP400.loadAttackUnits reads them); the item is used up.
+                        JsonArray army = state["au"] as JsonArray ?? new JsonArray();
+                        state["au"] = army;
+                        UnitModel unit = UnitModel.FindByName(model.SummonUnit, model.UnitLevel);
+                        for (int i = 0; i < model.UnitCount; i++)
+                        {
+                            army.Add(new JsonObject { ["t"] = ((int)unit.TID).ToString(), ["l"] = model.UnitLevel.ToString(), ["c"] = "1" });
+                        }
+                        items.Remove(item);
+                    }
+                    else if (model.Behavior == "BoostCollector")
+                    {
+                        // Boosted collectors produce BuffValuePercentage more until the item's time ends (Village.Settle).
+                        item["ct"] = Time(now + model.BuffDurationH * 3600.0);
+                        foreach (string id in args.Skip(1))
+                        {
+                            JsonObject building = Building(state, id);
+                            if (building != null)
+                            {
+                                building["bo"] = model.BuffValuePercentage.ToString();
+                                building["be"] = item["ct"].ToString();
+                            }
+                        }
+                    }
+                    answer = new JsonObject { ["i"] = item.DeepClone() };
+                    return;
+                }
+                case "DestroyItem":
+                    if (item == null)
+                    {
+                        answer = NotFound(args[0], out status);
+                        return;
+                    }
+                    items.Remove(item);
+                    answer = Resources(pi);
+                    return;
+                case "UnlockItem":
+                {
+                    // The first locked slot opens for gems (ItemInventory.getFirstUnlockAmount).
+                    int locked = (int)Number(inventory["k"]);
+                    if (locked < ItemInventory.MAX_NUM_STORAGES)
+                    {
+                        village.Pay(EResource.GEMS, ItemInventory.FIRST_UNLOCK_GEMS + Math.Max(0, locked - ItemInventory.INITIAL_OPEN_STORAGES) * ItemInventory.UNLOCK_GEMS_STEP);
+                        inventory["k"] = (locked + 1).ToString();
+                    }
+                    answer = Resources(pi);
+                    return;
+                }
             }
         }
 
         static double Number(JsonNode node)
         {
             double value;
-            return double.TryParse(node?.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0;
+            return double.TryParse(node?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0;
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using TMPro;
+using GarnoVik.Game;
+using SimpleJSON;
 
 public class GUIItemDialog : GUIElement
 {
@@ -45,7 +47,6 @@ public class GUIItemDialog : GUIElement
 		this._elemnts = new List<GUIItemElement> ();
 		this._elementsFiltered = new List<GUIItemElement> ();
 		this._roullette.init (this);
-		this.generateEmptyItemsList ();
 	}
 
 	public void initElements(){
@@ -160,8 +161,9 @@ public class GUIItemDialog : GUIElement
 
 	public void setRoulleteValues(ItemModel item)
 	{
+		Item chest = Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().getItemByPos(_indexSelected);
 		Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().removeItem(_indexSelected, false);
-		Singleton<BattleMap>.Instance.createItemAtPosition (AdminID.getNextValidID(), _indexSelected, item.TID, item.Level, false);
+		Singleton<BattleMap>.Instance.createItemAtPosition (chest.getID(), _indexSelected, item.TID, item.Level, false);
 		int pos = this._indexSelected;
 
 		this._indexSelected = pos;
@@ -240,6 +242,7 @@ public class GUIItemDialog : GUIElement
 		int gems = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory().getFirstUnlockAmount ();
 		if (this._GUIManager.spendGems (gems)) {
 			Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory().unlockItem(this._indexSelected);
+			Client.sendCmd (CMD.UnlockItem);
 			this.setEmptyAtPos (this._indexSelected);
 
 			if (this._indexSelected + 1 < Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory().getMaxNumStorages ()) {
@@ -335,7 +338,9 @@ public class GUIItemDialog : GUIElement
 
 	private void acceptDestroy()
 	{
+		Item item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (this._indexSelected);
 		Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().destroyItem(this._indexSelected);
+		Client.sendCmd (CMD.DestroyItem, item.getID ().ToString ());
 		this.unselectAll ();
 		this.refreshList ();
 	}
@@ -365,6 +370,17 @@ public class GUIItemDialog : GUIElement
 	}
 
 	private void openChest(Item item){
+		Client.sendCmd (CMD.OpenItem, (ClientAction.ActionComplete)delegate (ClientAction action) { onChestOpened (item, action); }, item.getID ().ToString ());
+	}
+
+	// The server opens the chest: its answer names the item the chest holds, on which the roulette stops.
+	private void onChestOpened(Item item, ClientAction action){
+		if (!action.success ()) {
+			return;
+		}
+		JSONNode contains = action.getResponse () ["i"] ["c"];
+		item.setContainsItemModel (BaseModel<ItemModel>.getByTID ((TID)contains ["t"].AsInt, contains ["l"].AsInt));
+		new CMDCheck (CMD.OpenItem, item).resHandler (action);
 
 		this._slotMachine = this._roullette.generateSlotMachine(item,Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory());		
 		setRoulleteValues(_slotMachine.getElementSelected());
@@ -388,6 +404,9 @@ public class GUIItemDialog : GUIElement
 
 				if (Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().useItem(this._indexSelected)) {
 					Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().activateItem(this._indexSelected);
+					List<string> args = new List<string> { item.getID ().ToString () };
+					args.AddRange (new List<int> (activeBehavior.getAffectedEntitiesID ()).ConvertAll (id => id.ToString ()));
+					Client.sendCmd (CMD.UseItem, item, args.ToArray ());
 				}
 				string message = activeBehavior.getUseSuccessfulText ();
 				Singleton<BothGUIManager>.Instance.showMessage (message, Color.white);

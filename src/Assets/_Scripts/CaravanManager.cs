@@ -229,7 +229,7 @@ public class CaravanManager
             int chestLvl = caravan.getTreasureLevel();
             ChestModel model = ChestModel.getByTID(chestTID, chestLvl);
             TID itemTID = model.ItemAssociated;
-            BattleMap.Instance.createItemAndAddInventory(AdminID.getNextValidID(), caravan.getID(), itemTID, chestLvl, true);
+            BattleMap.Instance.createItemAndAddInventory(caravan.getID(), caravan.getID(), itemTID, chestLvl, true);
 			Client.sendCmd (CMD.CollectCaravan, caravan, caravan.getID ().ToString ());
 			removeCaravan(caravan.getPos());
 			

@@ -107,6 +107,7 @@ public class GUIActiveItemDialog : GUIElement
         Debug.Log("acept to destory "+_lastItem.getName());
         Singleton<DataPersistent>.Instance.getMainPlayer()
             .getItemInventory().destroyItem(_lastItem);
+        GarnoVik.Game.Client.sendCmd(GarnoVik.Game.CMD.DestroyItem, _lastItem.getID().ToString());
 
         EItemCategory itemCat = ItemInventory.EItemCategoryFromString(_lastItem.getModel().ItemCategory);
         refreshListCat(itemCat);

@@ -405,6 +405,10 @@ public class GameStateVP400
                         }
                         pm.addCaravan(BaseModel<CartModel>.getByTID(ctid,1),id, units, completeTime, supportArmyName);
                         break;
+                    case TID.TID_CHEST_UNITS_KART:
+                    case TID.TID_CHEST_BUILDING_KART:
+                        pm.addCaravan(BaseModel<CartModel>.getByTID(ctid, 1), (TID)caravan["tt"].AsInt, caravan["cl"].AsInt, id, completeTime);
+                        break;
                     default:
                         break;
                 }
@@ -1730,6 +1734,8 @@ public class GameStateVP400
             switch (cm2.TID)
             {
                 case TID.TID_RESOURCE_KART:
+                case TID.TID_CHEST_UNITS_KART:
+                case TID.TID_CHEST_BUILDING_KART:
                     if (cm2.containsResource())
                     {
                         string gold = c.getResourceLoot(EResource.GOLD).ToString();

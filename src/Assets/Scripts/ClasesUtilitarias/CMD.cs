@@ -84,6 +84,12 @@ namespace GarnoVik.Game
         FinishNowBuilding,
         ClearObstacle,
         CancelClearing,
-        FinishNowClearing
+        FinishNowClearing,
+
+        // items
+        OpenItem,
+        UseItem,
+        DestroyItem,
+        UnlockItem
     }
 }
