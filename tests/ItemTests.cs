@@ -100,6 +100,57 @@ public class ItemTests
         Assert.Equal(housing + troops.UnitCount, resources().getCurrentValue(EResource.POBLATION));
     }
 
+    [Fact]
+    public void ACollectorBoostFromAChestSpeedsItsCollectorsForItsHourAndIsKept()
+    {
+        Assert.True(Village.Port > 0);
+        string data = Village.TempDataDir();
+        StartRun run = Village.Start(data);
+        Host.RunFrames(120, StartRun.FrameTime);
+        tap(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
+        Village.Press("HUD/InventoryButton");
+        Village.Press(Selection + "ButtonUseToken");
+        Assert.True(Host.RunUntil(() => Village.Shown(Dialog + "RouletteInfo"), 300, StartRun.FrameTime));
+        ItemModel boost = inventory().getItemByPos(0).getModel();
+        Village.Press(Dialog + "RouletteInfo/CloseButton");
+        Village.Press(Selection + "ButtonUseToken");
+        Assert.Contains("Your collectors produce 100% more", Village.Messages());
+        Assert.All(collectors(run, boost), c => Assert.Equal(2f * c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
+        Village.Press("HUD/InventoryButton");
+        Village.Press(Dialog + "Dialog/Content/TopPanel/ActiveItemsButton");
+        Assert.Equal("2/10", text("ItemCanvas/ActiveItemsDialog/Dialog/Content/TopPanel/buildings/amount"));
+
+        // At the next start the boost goes on; past its hour it ends, and what the collectors made is what the server counts.
+        run = Village.Start(data);
+        Assert.All(collectors(run, boost), c => Assert.Equal(2f * c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
+        Time.timeScale = 15f;
+        try
+        {
+            Host.RunFrames(3600 / 5 + 10, 1f / 3f);
+        }
+        finally
+        {
+            Time.timeScale = 1f;
+        }
+        Assert.Empty(inventory().getAllActiveItems()[EItemCategory.BUILDINGS].getActiveItems());
+        BuildingResource collector = collectors(run, boost).First();
+        Assert.Equal(collector.getResourcePerHour() / 3600f, collector.getResourcePerSecond(), 5);
+        Assert.InRange(collector.getCollector().getAmount(), 400, 410);
+        Village.Tap(collector);
+        Assert.Equal(0, collector.getCollector().getAmount());
+        int collected = resources().getCurrentValue(collector.getResource());
+        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
+
+        run = Village.Start(data);
+        Assert.InRange(resources().getCurrentValue(collector.getResource()), collected - 1, collected + 1);
+        Assert.All(collectors(run, boost), c => Assert.Equal(c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
+    }
+
+    static BuildingResource[] collectors(StartRun run, ItemModel boost)
+    {
+        return run.Buildings().OfType<BuildingResource>().Where(b => b.isBuildingCollector() && boost.ActivateBuff.ToUpper() == b.getResource().ToString()).ToArray();
+    }
+
     static GUIItemItemNormal inventorySlot(int index)
     {
         return GameObject.Find(Dialog + "Dialog/Content/BotPanel/Scroll/List").transform.GetChild(index).GetComponent<GUIItemElement>()._normal;
