@@ -28,9 +28,10 @@ public static partial class VillageGUI
             default:
                 return;
         }
-        GameObject hud = GameObject.Find("HUD");
-        ui("Text", ui("ShieldCounter", hud), typeof(TextMeshProUGUI)).transform.parent.gameObject.AddComponent<GUIShieldCounter>();
-        GameObject button = ui("InventoryButton", hud, typeof(Image), typeof(Button));
+        // Where the tutorial (TutorialDirector) finds them.
+        GameObject hud = GameObject.Find("GUIManager/HUD");
+        ui("Text", path(hud, "Counters/ShieldCounter"), typeof(TextMeshProUGUI)).transform.parent.gameObject.AddComponent<GUIShieldCounter>();
+        GameObject button = ui("InventoryButton", path(hud, "Buttons"), typeof(Image), typeof(Button));
         ui("NotificationBadge", button);
         ui("NotificationText", button, typeof(TextMeshProUGUI));
         shownIn(button.AddComponent<GUIItemInventoryButton>(), EScene.Village);

@@ -22,28 +22,30 @@ public class ItemTests
         Assert.True(Village.Port > 0);
         string data = Village.TempDataDir();
         Village.Start(data);
-        Assert.Equal("No shield", text("HUD/ShieldCounter/Text"));
+        Assert.Equal("No shield", text(Shield));
         int gems = resources().getCurrentValue(EResource.GEMS);
 
         GUIShopElement[] cells = openShields();
         Assert.Equal(new[] { "Shield 1 day", "Shield 2 days", "Shield 7 days" }, cells.Select(c => c.transform.Find("Header/Text").GetComponent<TextMeshProUGUI>().text));
         buy(cells[0]);
         Assert.Contains("Shield added: 1d", Village.Messages());
-        Assert.Equal("23h 59m", text("HUD/ShieldCounter/Text").Substring(0, 7));
+        Assert.Equal("23h 59m", text(Shield).Substring(0, 7));
         buy(openShields()[1]);
-        Assert.StartsWith("2d 23h", text("HUD/ShieldCounter/Text"));
+        Assert.StartsWith("2d 23h", text(Shield));
         Assert.Equal(gems - 250, resources().getCurrentValue(EResource.GEMS));
 
         buy(openShields()[2]);
         Assert.True(Village.Shown("BuildingDialogs/GUIGemsDialog"));
-        Assert.StartsWith("2d 23h", text("HUD/ShieldCounter/Text"));
+        Assert.StartsWith("2d 23h", text(Shield));
         Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
 
         Village.Start(data);
-        Assert.StartsWith("2d 23h", text("HUD/ShieldCounter/Text"));
+        Assert.StartsWith("2d 23h", text(Shield));
         Assert.Equal(gems - 250, resources().getCurrentValue(EResource.GEMS));
     }
 
+    const string Shield = "GUIManager/HUD/Counters/ShieldCounter/Text";
+    const string Inventory = "GUIManager/HUD/Buttons/InventoryButton";
     const string Dialog = "ItemCanvas/ItemsDialog/";
     const string Selection = Dialog + "Dialog/Content/SelectionPanel/Selection/";
 
@@ -68,7 +70,7 @@ public class ItemTests
         int housing = resources().getCurrentValue(EResource.POBLATION);
 
         // The inventory button, the chest selected, opened: the roulette stops on the prize the server's answer names.
-        Village.Press("HUD/InventoryButton");
+        Village.Press(Inventory);
         GUIItemItemNormal card = inventorySlot(inventory().getAllItems().IndexOf(chest));
         card.clickInItem();
         Assert.Equal("Troops chest", text(Selection + "TextName"));
@@ -87,7 +89,7 @@ public class ItemTests
         Assert.Contains(troops.UnitCount + " " + TextModel.findByNameAndReplaceLbs(UnitModel.FindByName(troops.SummonUnit).getNameTID()) + " of level 1 joined your army", Village.Messages());
 
         // The other chest destroyed: its slot is free.
-        Village.Press("HUD/InventoryButton");
+        Village.Press(Inventory);
         Village.Press(Selection + "DestroyButton");
         Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
         Assert.Empty(inventory().getItems());
@@ -108,7 +110,7 @@ public class ItemTests
         StartRun run = Village.Start(data);
         Host.RunFrames(120, StartRun.FrameTime);
         tap(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
-        Village.Press("HUD/InventoryButton");
+        Village.Press(Inventory);
         Village.Press(Selection + "ButtonUseToken");
         Assert.True(Host.RunUntil(() => Village.Shown(Dialog + "RouletteInfo"), 300, StartRun.FrameTime));
         ItemModel boost = inventory().getItemByPos(0).getModel();
@@ -116,7 +118,7 @@ public class ItemTests
         Village.Press(Selection + "ButtonUseToken");
         Assert.Contains("Your collectors produce 100% more", Village.Messages());
         Assert.All(collectors(run, boost), c => Assert.Equal(2f * c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
-        Village.Press("HUD/InventoryButton");
+        Village.Press(Inventory);
         Village.Press(Dialog + "Dialog/Content/TopPanel/ActiveItemsButton");
         Assert.Equal("2/10", text("ItemCanvas/ActiveItemsDialog/Dialog/Content/TopPanel/buildings/amount"));
 
