@@ -66,13 +66,13 @@ public class ItemTests
             tap(cart.transform.position);
         }
         Assert.Equal(new[] { TID.TID_ITEM_CHEST_BUILDINGS, TID.TID_ITEM_CHEST_UNITS }, inventory().getItems().Select(i => i.getTID()).OrderBy(t => t));
+        Assert.Equal("2", text(Inventory + "/NotificationText"));
         Item chest = inventory().getItems().First(i => i.getTID() == TID.TID_ITEM_CHEST_UNITS);
         int housing = resources().getCurrentValue(EResource.POBLATION);
 
         // The inventory button, the chest selected, opened: the roulette stops on the prize the server's answer names.
         Village.Press(Inventory);
-        GUIItemItemNormal card = inventorySlot(inventory().getAllItems().IndexOf(chest));
-        card.clickInItem();
+        inventorySlot(inventory().getAllItems().IndexOf(chest))._normal.clickInItem();
         Assert.Equal("Troops chest", text(Selection + "TextName"));
         Village.Press(Selection + "ButtonUseToken");
         Assert.True(Village.Shown(Dialog + "Roulette"));
@@ -122,9 +122,19 @@ public class ItemTests
         Village.Press(Dialog + "Dialog/Content/TopPanel/ActiveItemsButton");
         Assert.Equal("2/10", text("ItemCanvas/ActiveItemsDialog/Dialog/Content/TopPanel/buildings/amount"));
 
+        // A locked slot unlocked for gems.
+        int gems = resources().getCurrentValue(EResource.GEMS);
+        inventorySlot(ItemInventory.INITIAL_OPEN_STORAGES)._lock.clickInUnlock();
+        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
+        Assert.Equal(gems - ItemInventory.FIRST_UNLOCK_GEMS, resources().getCurrentValue(EResource.GEMS));
+        Assert.Equal(ItemInventory.INITIAL_OPEN_STORAGES + 1, inventory().getIndexStartLocked());
+
         // At the next start the boost goes on; past its hour it ends, and what the collectors made is what the server counts.
         run = Village.Start(data);
         Assert.All(collectors(run, boost), c => Assert.Equal(2f * c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
+        Assert.Equal(boost.TID, inventory().getAllActiveItems()[EItemCategory.BUILDINGS].getActiveItems().Single().getTID());
+        Assert.Equal(ItemInventory.INITIAL_OPEN_STORAGES + 1, inventory().getIndexStartLocked());
+        Assert.Equal(gems - ItemInventory.FIRST_UNLOCK_GEMS, resources().getCurrentValue(EResource.GEMS));
         Time.timeScale = 15f;
         try
         {
@@ -153,9 +163,9 @@ public class ItemTests
         return run.Buildings().OfType<BuildingResource>().Where(b => b.isBuildingCollector() && boost.ActivateBuff.ToUpper() == b.getResource().ToString()).ToArray();
     }
 
-    static GUIItemItemNormal inventorySlot(int index)
+    static GUIItemElement inventorySlot(int index)
     {
-        return GameObject.Find(Dialog + "Dialog/Content/BotPanel/Scroll/List").transform.GetChild(index).GetComponent<GUIItemElement>()._normal;
+        return GameObject.Find(Dialog + "Dialog/Content/BotPanel/Scroll/List").transform.GetChild(index).GetComponent<GUIItemElement>();
     }
 
     // A finger down and up on the screen point over a world position (a caravan is not a building: no centre of its own).

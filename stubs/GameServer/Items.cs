@@ -44,23 +44,29 @@ namespace GameServer
                     answer = new JsonObject { ["sct"] = Time(Math.Floor(sct)), ["r"] = village.Resources() };
                     return;
                 }
+                case "EndBattle":
+                {
+                    // A chest stolen in the battle (r.ch) comes into the inventory if a slot is free; the battle's answer is the battle's.
+                    JsonNode stolen = ParseOrNull(argsStr)?["r"]?["ch"];
+                    if (stolen?["t"] != null && items.Count(i => Number(i["ct"]) == 0) < Number(inventory["k"]))
+                    {
+                        // Its id above the village's and the inventory's (from 1001, clear of the buildings' ids, Village.NextId).
+                        int id = 1 + new[] { items, carts, village.Buildings, village.Obstacles, village.Traps }.SelectMany(list => list.OfType<JsonObject>())
+                            .Select(e => (int)Number(e["i"])).Append(1000).Max();
+                        items.Add(Chest(id, BaseModel<ChestModel>.getByTID((TID)Number(stolen["t"]), (int)Number(stolen["l"]))));
+                    }
+                    return;
+                }
                 case "CollectCaravan":
                 {
-                    // A treasure cart brings its chest into the inventory under the cart's id (CaravanManager.collectTreasureCaravan);
-                    // what the chest holds is rolled as it arrives, by the chest's table (ChestProb).
+                    // A treasure cart brings its chest into the inventory under the cart's id (CaravanManager.collectTreasureCaravan).
                     JsonObject cart = carts.OfType<JsonObject>().FirstOrDefault(c => c["i"]?.ToString() == args[0] && c["tt"] != null);
                     if (cart == null)
                     {
                         return;
                     }
                     carts.Remove(cart);
-                    ChestModel chest = BaseModel<ChestModel>.getByTID((TID)Number(cart["tt"]), (int)Number(cart["cl"]));
-                    ItemModel holds = new ChestProb().getBestItemModel(chest, ChestProb.ProbType.Choosen);
-                    items.Add(new JsonObject
-                    {
-                        ["i"] = cart["i"].ToString(), ["t"] = ((int)chest.ItemAssociated).ToString(), ["l"] = chest.Level.ToString(), ["ct"] = "0",
-                        ["c"] = new JsonObject { ["t"] = ((int)holds.TID).ToString(), ["l"] = holds.Level.ToString() }
-                    });
+                    items.Add(Chest((int)Number(cart["i"]), BaseModel<ChestModel>.getByTID((TID)Number(cart["tt"]), (int)Number(cart["cl"]))));
                     JsonObject collected = village.Resources();
                     collected["c"] = new JsonArray(carts.OfType<JsonObject>().Where(c => Number(c["ct"]) > now)
                         .Select(c => (JsonNode)new JsonObject { ["i"] = c["i"].ToString(), ["s"] = "0" }).ToArray());
@@ -141,6 +147,17 @@ namespace GameServer
                     return;
                 }
             }
+        }
+
+        // A chest item (the item the chest's model names) and what it holds, rolled by the chest's table as it comes (ChestProb).
+        static JsonObject Chest(int id, ChestModel chest)
+        {
+            ItemModel holds = new ChestProb().getBestItemModel(chest, ChestProb.ProbType.Choosen);
+            return new JsonObject
+            {
+                ["i"] = id.ToString(), ["t"] = ((int)chest.ItemAssociated).ToString(), ["l"] = chest.Level.ToString(), ["ct"] = "0",
+                ["c"] = new JsonObject { ["t"] = ((int)holds.TID).ToString(), ["l"] = holds.Level.ToString() }
+            };
         }
 
         static double Number(JsonNode node)
