@@ -6,6 +6,17 @@ using Xunit;
 // The shop's shields and the item inventory, driven as the player's clicks drive them; what the server keeps shows at a second start.
 public class ItemTests
 {
+    const string Shield = "GUIManager/HUD/Counters/ShieldCounter/Text";
+    const string Inventory = "GUIManager/HUD/Buttons/InventoryButton";
+    const string Dialog = "ItemCanvas/ItemsDialog/";
+    const string Selection = Dialog + "Dialog/Content/SelectionPanel/Selection/";
+    const string Accept = "BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton";
+
+    static ItemTests()
+    {
+        Assert.True(Village.Port > 0);
+    }
+
     static ResourceManager resources()
     {
         return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
@@ -19,7 +30,6 @@ public class ItemTests
     [Fact]
     public void ShieldsBoughtForGemsAddTheirTimeAndTooFewGemsOpenTheGemsDialog()
     {
-        Assert.True(Village.Port > 0);
         string data = Village.TempDataDir();
         Village.Start(data);
         Assert.Equal("No shield", text(Shield));
@@ -44,11 +54,6 @@ public class ItemTests
         Assert.Equal(gems - 250, resources().getCurrentValue(EResource.GEMS));
     }
 
-    const string Shield = "GUIManager/HUD/Counters/ShieldCounter/Text";
-    const string Inventory = "GUIManager/HUD/Buttons/InventoryButton";
-    const string Dialog = "ItemCanvas/ItemsDialog/";
-    const string Selection = Dialog + "Dialog/Content/SelectionPanel/Selection/";
-
     static ItemInventory inventory()
     {
         return Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory();
@@ -57,7 +62,6 @@ public class ItemTests
     [Fact]
     public void ChestsCartsBringOpenOnTheServersPrizeWhichIsUsedOrDestroyedAndKept()
     {
-        Assert.True(Village.Port > 0);
         string data = Village.TempDataDir();
         Village.Start(data);
         Host.RunFrames(120, StartRun.FrameTime);
@@ -71,18 +75,10 @@ public class ItemTests
         int housing = resources().getCurrentValue(EResource.POBLATION);
 
         // The inventory button, the chest selected, opened: the roulette stops on the prize the server's answer names.
-        Village.Press(Inventory);
-        inventorySlot(inventory().getAllItems().IndexOf(chest))._normal.clickInItem();
-        Assert.Equal("Troops chest", text(Selection + "TextName"));
-        Village.Press(Selection + "ButtonUseToken");
-        Assert.True(Village.Shown(Dialog + "Roulette"));
-        Assert.True(Host.RunUntil(() => Village.Shown(Dialog + "RouletteInfo"), 300, StartRun.FrameTime), string.Join("\n", Village.Warnings));
-        Item prize = inventory().getItems().Single(i => i.getID() == chest.getID());
-        Assert.Equal(prize.getName(), text(Dialog + "RouletteInfo/TextName"));
+        Item prize = open(chest, "Troops chest");
         Assert.Equal(chest.getContainsItemModel(), prize.getModel());
 
         // Used: its troops join the army.
-        Village.Press(Dialog + "RouletteInfo/CloseButton");
         Village.Press(Selection + "ButtonUseToken");
         ItemModel troops = prize.getModel();
         Assert.Equal(housing + troops.UnitCount, resources().getCurrentValue(EResource.POBLATION));
@@ -91,7 +87,7 @@ public class ItemTests
         // The other chest destroyed: its slot is free.
         Village.Press(Inventory);
         Village.Press(Selection + "DestroyButton");
-        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
+        Village.Press(Accept);
         Assert.Empty(inventory().getItems());
         Assert.Equal(ItemInventory.INITIAL_OPEN_STORAGES, inventory().getAllItems().Count(i => i.isEmpty()));
         Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
@@ -105,16 +101,11 @@ public class ItemTests
     [Fact]
     public void ACollectorBoostFromAChestSpeedsItsCollectorsForItsHourAndIsKept()
     {
-        Assert.True(Village.Port > 0);
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
         Host.RunFrames(120, StartRun.FrameTime);
         tap(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
-        Village.Press(Inventory);
-        Village.Press(Selection + "ButtonUseToken");
-        Assert.True(Host.RunUntil(() => Village.Shown(Dialog + "RouletteInfo"), 300, StartRun.FrameTime));
-        ItemModel boost = inventory().getItemByPos(0).getModel();
-        Village.Press(Dialog + "RouletteInfo/CloseButton");
+        ItemModel boost = open(inventory().getItemByPos(0), "Buildings chest").getModel();
         Village.Press(Selection + "ButtonUseToken");
         Assert.Contains("Your collectors produce 100% more", Village.Messages());
         Assert.All(collectors(run, boost), c => Assert.Equal(2f * c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
@@ -125,7 +116,7 @@ public class ItemTests
         // A locked slot unlocked for gems.
         int gems = resources().getCurrentValue(EResource.GEMS);
         inventorySlot(ItemInventory.INITIAL_OPEN_STORAGES)._lock.clickInUnlock();
-        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
+        Village.Press(Accept);
         Assert.Equal(gems - ItemInventory.FIRST_UNLOCK_GEMS, resources().getCurrentValue(EResource.GEMS));
         Assert.Equal(ItemInventory.INITIAL_OPEN_STORAGES + 1, inventory().getIndexStartLocked());
 
@@ -156,6 +147,21 @@ public class ItemTests
         run = Village.Start(data);
         Assert.InRange(resources().getCurrentValue(collector.getResource()), collected - 1, collected + 1);
         Assert.All(collectors(run, boost), c => Assert.Equal(c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
+    }
+
+    // The inventory button, the chest's card and its open button; the roulette runs until the prize panel shows the prize, which is closed.
+    static Item open(Item chest, string name)
+    {
+        Village.Press(Inventory);
+        inventorySlot(inventory().getAllItems().IndexOf(chest))._normal.clickInItem();
+        Assert.Equal(name, text(Selection + "TextName"));
+        Village.Press(Selection + "ButtonUseToken");
+        Assert.True(Village.Shown(Dialog + "Roulette"));
+        Assert.True(Host.RunUntil(() => Village.Shown(Dialog + "RouletteInfo"), 300, StartRun.FrameTime), string.Join("\n", Village.Warnings));
+        Item prize = inventory().getItems().Single(i => i.getID() == chest.getID());
+        Assert.Equal(prize.getName(), text(Dialog + "RouletteInfo/TextName"));
+        Village.Press(Dialog + "RouletteInfo/CloseButton");
+        return prize;
     }
 
     static BuildingResource[] collectors(StartRun run, ItemModel boost)
@@ -191,7 +197,7 @@ public class ItemTests
     static void buy(GUIShopElement cell)
     {
         cell.click();
-        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
+        Village.Press(Accept);
         Host.RunFrames(30, StartRun.FrameTime);
     }
 }

@@ -25,10 +25,13 @@ namespace GameServer
                 // The carts of the starting village set out with the player's first command.
                 cart["ct"] = Time(Math.Floor(now) + BaseModel<CartModel>.getByTID((TID)Number(cart["t"])).getLifeTimeSec());
             }
-            // An active item whose time has passed is over (ItemInventory.destroyItem from its time planner).
-            foreach (JsonObject over in items.OfType<JsonObject>().Where(i => Number(i["ct"]) > 0 && Number(i["ct"]) <= now).ToList())
+            // An active item whose time has passed is over (ItemInventory.destroyItem from its time planner), and so is a cart's stay.
+            foreach (JsonArray list in new[] { items, carts })
             {
-                items.Remove(over);
+                foreach (JsonObject over in list.OfType<JsonObject>().Where(i => Number(i["ct"]) > 0 && Number(i["ct"]) <= now).ToList())
+                {
+                    list.Remove(over);
+                }
             }
             JsonObject item = name == "OpenItem" || name == "UseItem" || name == "DestroyItem"
                 ? items.OfType<JsonObject>().FirstOrDefault(i => i["i"]?.ToString() == args[0]) : null;
@@ -40,7 +43,8 @@ namespace GameServer
                     ShieldModel model = BaseModel<ShieldModel>.getByTID((TID)Int(args, 0));
                     village.Pay(EResource.GEMS, model.Gems);
                     double sct = Math.Max(now, Number(pi["sct"])) + model.TimeH * 3600.0;
-                    pi["sct"] = player.Node["sct"] = Time(sct);
+                    pi["sct"] = Time(sct);
+                    player.Node["sct"] = Time(sct);
                     answer = new JsonObject { ["sct"] = Time(Math.Floor(sct)), ["r"] = village.Resources() };
                     return;
                 }
@@ -68,8 +72,7 @@ namespace GameServer
                     carts.Remove(cart);
                     items.Add(Chest((int)Number(cart["i"]), BaseModel<ChestModel>.getByTID((TID)Number(cart["tt"]), (int)Number(cart["cl"]))));
                     JsonObject collected = village.Resources();
-                    collected["c"] = new JsonArray(carts.OfType<JsonObject>().Where(c => Number(c["ct"]) > now)
-                        .Select(c => (JsonNode)new JsonObject { ["i"] = c["i"].ToString(), ["s"] = "0" }).ToArray());
+                    collected["c"] = new JsonArray(carts.OfType<JsonObject>().Select(c => (JsonNode)new JsonObject { ["i"] = c["i"].ToString(), ["s"] = "0" }).ToArray());
                     collected["cc"] = new JsonArray();
                     answer = collected;
                     return;
