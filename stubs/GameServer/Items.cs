@@ -107,7 +107,7 @@ namespace GameServer
                         UnitModel unit = UnitModel.FindByName(model.SummonUnit, model.UnitLevel);
                         for (int i = 0; i < model.UnitCount; i++)
                         {
-                            army.Add(new JsonObject { ["t"] = ((int)unit.TID).ToString(), ["l"] = model.UnitLevel.ToString(), ["c"] = "1" });
+                            army.Add(new JsonObject { ["t"] = ((int)unit.TID).ToString(), ["l"] = model.UnitLevel.ToString() });
                         }
                         items.Remove(item);
                     }
