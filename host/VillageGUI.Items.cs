@@ -20,8 +20,6 @@ public static partial class VillageGUI
                 return;
             case "BattleMapScene":
                 StartScenes.obj("CaravansPool", GameObject.Find("BattleMap").transform.Find("SwapActive/Pools").gameObject);
-                // Where troops that come from outside the village (an item's, a march's) appear: a cell at the map's corner.
-                StartScenes.obj("OutSide", null).transform.position = GridExtensions.gridSpaceToWorldSpace(new Point(4, 4), Constants.BATTLE_MAP_GRID_SPACE);
                 return;
             case "VillageScene":
                 break;

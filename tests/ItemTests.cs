@@ -164,6 +164,47 @@ public class ItemTests
         return prize;
     }
 
+    [Fact]
+    public void AChestStolenInABattleComesHomeIntoTheInventory()
+    {
+        Village.Start();
+        string defenderID = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        StartRun run = Village.Start();
+        SceneManager scenes = Singleton<SceneManager>.Instance;
+        Village.Press("GUIManager/HUD/MapButton");
+        Host.PaceInRealTime = true;
+        Assert.True(Host.RunUntil(() => scenes.isBigMapScene() && !scenes.isLoadingScene() && Singleton<BigMap>.Instance.getGraph().getNode(defenderID) != null, 900, StartRun.FrameTime));
+        // The game's test attack (GUIDebugMenu) on that village with twenty footmen, who bring its town hall and its chest down.
+        Singleton<BigMap>.Instance.setLastVisitedNodeInfo(Singleton<BigMap>.Instance.getGraph().getNode(defenderID).getBigMapNodeInfo());
+        var army = new UnitProfiles();
+        army.addUnits(TID.TID_FOOTMAN, 1, 20);
+        new BattleMapScenesFlow().goTo(defenderID, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), army, 0);
+        Assert.True(Host.RunUntil(() => scenes.isAttack() && !scenes.isLoadingScene(), 900, StartRun.FrameTime));
+        Host.PaceInRealTime = false;
+        Host.RunFrames(60, StartRun.FrameTime);
+        for (int i = 0; i < 20; i++)
+        {
+            tap(GridExtensions.gridSpaceToWorldSpace(58, 60 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+        }
+        BattleMap map = Singleton<BattleMap>.Instance;
+        Assert.True(Host.RunUntil(() => map.getAttackManager().getBattleController().isBattleEnded(), 240 * 30, StartRun.FrameTime));
+        Assert.Equal(0, map.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL).Single().getHitPoints());
+
+        // The end dialog's button back to the world map, its home button: the chest is in the inventory.
+        Assert.True(Host.RunUntil(() => Village.Shown("AttackGUIManager/EndDialog/Dialog/Footer/Exit"), 300, StartRun.FrameTime));
+        Village.Press("AttackGUIManager/EndDialog/Dialog/Footer/Exit");
+        Host.PaceInRealTime = true;
+        Assert.True(Host.RunUntil(() => scenes.isBigMapScene() && !scenes.isLoadingScene(), 900, StartRun.FrameTime));
+        Village.Press("GUIManager/HUD/Buttons/HomeButton");
+        Assert.True(Host.RunUntil(() => scenes.isVillage() && !scenes.isLoadingScene(), 900, StartRun.FrameTime));
+        Host.PaceInRealTime = false;
+        Item chest = inventory().getItems().Single();
+        Assert.True(chest.getModel().ContainsItem);
+        Village.Press(Inventory);
+        Assert.Equal(chest.getName(), text(Selection + "TextName"));
+        Assert.Empty(Village.Warnings);
+    }
+
     static BuildingResource[] collectors(StartRun run, ItemModel boost)
     {
         return run.Buildings().OfType<BuildingResource>().Where(b => b.isBuildingCollector() && boost.ActivateBuff.ToUpper() == b.getResource().ToString()).ToArray();
