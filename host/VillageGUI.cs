@@ -73,14 +73,14 @@ public static partial class VillageGUI
         GameObject guiManager = ui("GUIManager", null);
         guiManager.SetActive(false);
         GUIManager manager = guiManager.AddComponent<GUIManager>();
-        manager._prefabInventoryItem = ui("InventoryItem", prefabs);
-        manager._prefabInventoryItemActive = ui("InventoryItemActive", prefabs);
-        manager._prefabRouletteInventoryItem = ui("RouletteInventoryItem", prefabs);
+        manager._prefabInventoryItem = inventoryItem(prefabs);
+        manager._prefabInventoryItemActive = activeItem(prefabs);
+        manager._prefabRouletteInventoryItem = itemNormal(ui("RouletteInventoryItem", prefabs)).gameObject;
         manager._prefabChatMessage = ui("ChatMessage", prefabs);
         manager._prefabShopBuildingElemnt = buildingCell(shopCell<GUIShopBuildingElement>(prefabs, false));
         manager._prefabShopResourceElemnt = shopCell<GUIShopResourceElement>(prefabs, true);
         manager._prefabShopBillingElemnt = shopCell<GUIShopBillingElement>(prefabs, true);
-        manager._prefabShopShieldElemnt = shopCell<GUIShopShieldElement>(prefabs, false);
+        manager._prefabShopShieldElemnt = shieldCell(shopCell<GUIShopShieldElement>(prefabs, false));
         manager._prefabChatPositionButtonElement = ui("ChatPositionButton", prefabs, typeof(GUIChatPositionButton)).GetComponent<GUIChatPositionButton>();
         manager._sharedBuildingArrow = ui("MoveArrow", guiManager, typeof(MoveArrowParent)).GetComponent<MoveArrowParent>();
         manager._sharedBuildingArrow.fourArrows = new BHUDMoveArrow[0];
