@@ -108,11 +108,15 @@ public class RankingTests
         Assert.True(Village.Warnings.Count == 0, ClanTests.log());
     }
 
-    // The server's rules: the board by crowns (ties: more honour first), no crowns no place; the week's end pays each rank its honour;
-    // a gems tier is paid once, and only when reached.
+    // The rules: a won battle gives crowns even against a player with none; the board by crowns (ties: more honour first), no crowns
+    // no place; the week's end pays each rank its honour; a gems tier is paid once, and only when reached.
     [Fact]
-    public void TheWeeksEndPaysEachRankItsHonourAndAGemsTierIsPaidOnlyOnceAndOnlyWhenReached()
+    public void BattlesGiveCrownsTheWeeksEndPaysEachRankItsHonourAndAGemsTierIsPaidOnlyOnceAndOnlyWhenReached()
     {
+        int attacker, defender;
+        BattleUtils.calculateCrownsAfterBattle(BaseModel<BigMapNodeModel>.getByTID(TID.TID_BIG_MAP_NODE_PVP, 1), 0, 0, 3, out attacker, out defender);
+        Assert.Equal((20, 0), (attacker, defender));
+
         World world = Server.CurrentWorld;
         ServerPlayer first = signUp(world, 90000, 0), second = signUp(world, 80000, 0), tiedWithMoreHonor = signUp(world, 80000, 5), none = signUp(world, 0, 0);
         JsonArray board = Commands.PlayerBoard(world)["l"].AsArray();

@@ -59,8 +59,7 @@ public static class BattleUtils
         }
 
         int won = Math.Max(1, (int)Math.Round(atkWin * Math.Min(stars, MAX_STARS) / (double)MAX_STARS));
-        won = Math.Min(won, defLoss);
         newAtkCrowns = atkCrowns + won;
-        newDefCrowns = defCrowns - won;
+        newDefCrowns = defCrowns - Math.Min(won, defLoss);
     }
 }
