@@ -56,7 +56,7 @@ public static partial class VillageGUI
         Button button = go.AddComponent<Button>();
         foreach (UnityAction handler in handlers)
         {
-            button.onClick.AddListener(handler);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(button.onClick, handler);
         }
     }
 

@@ -197,7 +197,7 @@ public static partial class VillageGUI
 
     static void onClick(GameObject button, UnityEngine.Events.UnityAction handler)
     {
-        button.GetComponent<Button>().onClick.AddListener(handler);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(button.GetComponent<Button>().onClick, handler);
     }
 
     // The buttons over a selected building (GUIBuildingButtonsManager, found by the tutorials as "BuildingsButtons"): one GUIBuildingButton a type,

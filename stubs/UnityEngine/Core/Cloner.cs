@@ -183,6 +183,11 @@ namespace UnityEngine
             {
                 return fresh;
             }
+            if (value is UnityEngine.Events.UnityEventBase events && fresh is UnityEngine.Events.UnityEventBase freshEvents)
+            {
+                freshEvents.CopyPersistentCalls(events, target => target is Object o && map.TryGetValue(o, out Object mapped) ? mapped : target);
+                return fresh;
+            }
             if (IsSerializableClass(type))
             {
                 object copy = Activator.CreateInstance(type, true);

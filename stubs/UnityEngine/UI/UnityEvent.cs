@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent and UnityAction, listeners called in order.
+// Stand-in for the Unity engine (UnityEngine.Events, UnityEditor.Events): UnityEvent and UnityAction, listeners called in order;
+// the persistent calls that a scene or prefab holds (wired as the editor wires them) go with a copy made by Instantiate, bound to the copy.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -8,6 +10,18 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        internal readonly List<Delegate> persistent = new List<Delegate>();
+
+        // For Instantiate: the other event's persistent calls, each bound to what its target became in the copy.
+        internal void CopyPersistentCalls(UnityEventBase from, Func<object, object> map)
+        {
+            persistent.Clear();
+            foreach (Delegate call in from.persistent)
+            {
+                object target = call.Target == null ? null : map(call.Target);
+                persistent.Add(ReferenceEquals(target, call.Target) ? call : Delegate.CreateDelegate(call.GetType(), target, call.Method));
+            }
+        }
     }
 
     public class UnityEvent : UnityEventBase
@@ -31,6 +45,10 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            foreach (UnityAction call in persistent.ToArray())
+            {
+                call();
+            }
             foreach (UnityAction call in listeners.ToArray())
             {
                 call();
@@ -63,6 +81,20 @@ namespace UnityEngine.Events
             {
                 call(arg0, arg1);
             }
+        }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine.Events;
+
+    // The editor's wiring of an event in a scene or prefab (a persistent call), as the host's scenes use it.
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call)
+        {
+            unityEvent.persistent.Add(call);
         }
     }
 }
