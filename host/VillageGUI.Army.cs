@@ -131,6 +131,7 @@ public static partial class VillageGUI
         GameObject element = texts(images(ui("Research", prefabs, typeof(Image), typeof(Button)), "Graphic", "downImage", "Cost/Resource"), "LevelReq", "Cost", "Level");
         ui("MaxLevel", element);
         dialog._prefabElemnt = element.AddComponent<GUIResearchLabDialogElemnt>();
+        onClick(element, dialog._prefabElemnt.clickInElement);
     }
 
     // The defence troops to choose from, the one chosen, and the choose button.
@@ -144,6 +145,7 @@ public static partial class VillageGUI
 
         GameObject element = images(ui("DefenseUnit", prefabs, typeof(Image), typeof(Button)), "BG", "UnitImage", "PoblationImage", "downImage");
         dialog._prefabElemnt = texts(element, "Poblation", "LevelRequired", "Level", "AlreadyChoosen").AddComponent<GUIDefenseArmyElemnt>();
+        onClick(element, dialog._prefabElemnt.clickInButton);
         dialog._prefabCommingSoonUnit = ui("CommingSoonUnit", prefabs);
     }
 

@@ -122,12 +122,15 @@ public static partial class VillageGUI
     {
         GameObject go = ui("InventoryItem", prefabs);
         GUIItemElement element = go.AddComponent<GUIItemElement>();
-        element._normal = itemNormal(ui("Normal", go));
+        element._normal = itemNormal(ui("Normal", go, typeof(Button)));
+        onClick(element._normal.gameObject, element._normal.clickInItem);
         element._empty = ui("Empty", go, typeof(GUIItemItemEmpty)).GetComponent<GUIItemItemEmpty>();
         ui("Selection", element._empty.gameObject);
         element._lock = ui("Lock", go, typeof(GUIItemItemLock)).GetComponent<GUIItemItemLock>();
         ui("Selection", element._lock.gameObject);
-        ui("Text", ui("ButtonUnlock", element._lock.gameObject, typeof(Button)), typeof(TextMeshProUGUI));
+        GameObject unlock = ui("ButtonUnlock", element._lock.gameObject, typeof(Button));
+        ui("Text", unlock, typeof(TextMeshProUGUI));
+        onClick(unlock, element._lock.clickInUnlock);
         return go;
     }
 

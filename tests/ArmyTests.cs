@@ -274,7 +274,7 @@ public class ArmyTests : System.IDisposable
         // The wardens chosen again are refused; the assassins (the second defence troop of the table) take their place.
         Village.Press(defense + "RightPanel/ChooseButton");
         Assert.Contains("This troop already defends", Village.Messages());
-        GameObject.Find(defense + "LeftPanel/Scroll/List").GetComponentsInChildren<GUIDefenseArmyElemnt>()[1].clickInButton();
+        GameObject.Find(defense + "LeftPanel/Scroll/List").GetComponentsInChildren<GUIDefenseArmyElemnt>()[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Village.Press(defense + "RightPanel/ChooseButton");
         Assert.Equal(TID.TID_ASSASIN, defenseArmy.getUnitModel().TID);
         Assert.Equal(2, defenseArmy.getUnitCount());
@@ -289,7 +289,7 @@ public class ArmyTests : System.IDisposable
     // A troop of the research lab clicked (the handler of its button), and the upgrade dialog's button pressed.
     static void research(string element)
     {
-        GameObject.Find(element).GetComponent<GUIResearchLabDialogElemnt>().clickInElement();
+        GameObject.Find(element).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Host.RunFrames(10, StartRun.FrameTime);
         Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
     }

@@ -115,7 +115,7 @@ public class ItemTests
 
         // A locked slot unlocked for gems.
         int gems = resources().getCurrentValue(EResource.GEMS);
-        inventorySlot(ItemInventory.INITIAL_OPEN_STORAGES)._lock.clickInUnlock();
+        inventorySlot(ItemInventory.INITIAL_OPEN_STORAGES)._lock.transform.Find("ButtonUnlock").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Village.Press(Accept);
         Assert.Equal(gems - ItemInventory.FIRST_UNLOCK_GEMS, resources().getCurrentValue(EResource.GEMS));
         Assert.Equal(ItemInventory.INITIAL_OPEN_STORAGES + 1, inventory().getIndexStartLocked());
@@ -153,7 +153,7 @@ public class ItemTests
     static Item open(Item chest, string name)
     {
         Village.Press(Inventory);
-        inventorySlot(inventory().getAllItems().IndexOf(chest))._normal.clickInItem();
+        inventorySlot(inventory().getAllItems().IndexOf(chest))._normal.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.Equal(name, text(Selection + "TextName"));
         Village.Press(Selection + "ButtonUseToken");
         Assert.True(Village.Shown(Dialog + "Roulette"));
