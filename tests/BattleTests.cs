@@ -25,18 +25,6 @@ public class BattleTests
         return string.Join("\n", Village.Warnings.Take(20).Concat(run.Lines.TakeLast(5)));
     }
 
-    // A finger down and up on a world point, as TouchController reads the touches.
-    static void tapAt(Vector2 world)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(world);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began });
-        Host.RunFrames(1, StartRun.FrameTime);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended });
-        Host.RunFrames(1, StartRun.FrameTime);
-        Input.SetTouches();
-        Host.RunFrames(5, StartRun.FrameTime);
-    }
-
     static string text(string path)
     {
         return GameObject.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
@@ -103,7 +91,7 @@ public class BattleTests
         // The footmen that walk past the mine set it off and lose its damage.
         for (int i = 0; i < 6; i++)
         {
-            tapAt(GridExtensions.gridSpaceToWorldSpace(54, 84 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(54, 84 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
         }
         Host.RunFrames(30, StartRun.FrameTime);
         Assert.True(trap.isTriggered());
@@ -114,11 +102,11 @@ public class BattleTests
         bar[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         for (int i = 0; i < 4; i++)
         {
-            tapAt(GridExtensions.gridSpaceToWorldSpace(50, 84 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(50, 84 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
         }
         Assert.Equal(new[] { 6, 4 }, map.getAttackManager().getAttackItems().getItems().Take(2).Select(item => item.getSpawnCount()));
         bar[2].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        tapAt(GridExtensions.gridSpaceToWorldSpace(60, 88, Constants.BATTLE_MAP_GRID_SPACE));
+        Village.TapAt(GridExtensions.gridSpaceToWorldSpace(60, 88, Constants.BATTLE_MAP_GRID_SPACE));
         Assert.Equal("4/5", text("AttackGUIManager/HUD/ManaCounter/Text"));
 
         // The archer tower, the mortar and the guardians bring every troop down (the loot numbers rising and fading on the way); the battle ends.
@@ -156,7 +144,7 @@ public class BattleTests
         Host.PaceInRealTime = false;
         Host.RunFrames(90, StartRun.FrameTime);
         BigMapGraphNode node = Singleton<BigMap>.Instance.getGraph().getNode(defenderID);
-        tapAt(node.getPos());
+        Village.TapAt(node.getPos());
         Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/ATTACK");
         Assert.True(Village.Shown("WorldGUI/PVEMovableItemSelectedGUI/Buttons/FINISH_NOW"), log(run));
         Host.PaceInRealTime = true;
@@ -175,14 +163,14 @@ public class BattleTests
         Assert.Equal("5", bar[0].transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
         for (int i = 0; i < 3; i++)
         {
-            tapAt(GridExtensions.gridSpaceToWorldSpace(58, 70 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(58, 70 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
         }
         Assert.Equal(3, map.getAttackManager().getAttackItems().getItems()[0].getSpawnCount());
         Assert.Equal("2", bar[0].transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
         // A tap on the town hall, and one beside the gold storage (the protected ring around a building), are refused with the game's message.
-        tapAt(GridExtensions.gridSpaceToWorldSpace(94, 94, Constants.BATTLE_MAP_GRID_SPACE));
+        Village.TapAt(GridExtensions.gridSpaceToWorldSpace(94, 94, Constants.BATTLE_MAP_GRID_SPACE));
         Host.RunFrames(40, StartRun.FrameTime);
-        tapAt(GridExtensions.gridSpaceToWorldSpace(65, 74, Constants.BATTLE_MAP_GRID_SPACE));
+        Village.TapAt(GridExtensions.gridSpaceToWorldSpace(65, 74, Constants.BATTLE_MAP_GRID_SPACE));
         Assert.Equal(3, map.getAttackManager().getAttackItems().getItems()[0].getSpawnCount());
         Assert.Equal(2, Village.Messages().Count(m => m == TextModel.findByNameAndReplaceLbs(TID.TID_INVALID_PLACEMENT)));
         Host.RunFrames(600, StartRun.FrameTime);

@@ -67,7 +67,7 @@ public class ItemTests
         Host.RunFrames(120, StartRun.FrameTime);
         foreach (Caravan cart in Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans())
         {
-            tap(cart.transform.position);
+            Village.TapAt(cart.transform.position);
         }
         Assert.Equal(new[] { TID.TID_ITEM_CHEST_BUILDINGS, TID.TID_ITEM_CHEST_UNITS }, inventory().getItems().Select(i => i.getTID()).OrderBy(t => t));
         Assert.Equal("2", text(Inventory + "/NotificationText"));
@@ -104,7 +104,7 @@ public class ItemTests
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
         Host.RunFrames(120, StartRun.FrameTime);
-        tap(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
+        Village.TapAt(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
         ItemModel boost = open(inventory().getItemByPos(0), "Buildings chest").getModel();
         Village.Press(Selection + "ButtonUseToken");
         Assert.Contains("Your collectors produce 100% more", Village.Messages());
@@ -184,7 +184,7 @@ public class ItemTests
         Host.RunFrames(60, StartRun.FrameTime);
         for (int i = 0; i < 20; i++)
         {
-            tap(GridExtensions.gridSpaceToWorldSpace(58, 60 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(58, 60 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
         }
         BattleMap map = Singleton<BattleMap>.Instance;
         Assert.True(Host.RunUntil(() => map.getAttackManager().getBattleController().isBattleEnded(), 240 * 30, StartRun.FrameTime));
@@ -213,19 +213,6 @@ public class ItemTests
     static GUIItemElement inventorySlot(int index)
     {
         return GameObject.Find(Dialog + "Dialog/Content/BotPanel/Scroll/List").transform.GetChild(index).GetComponent<GUIItemElement>();
-    }
-
-    // A finger down and up on the screen point over a world position (a caravan is not a building: no centre of its own).
-    static void tap(Vector3 world)
-    {
-        Vector3 at = Camera.main.WorldToScreenPoint(world);
-        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
-        {
-            Input.SetTouches(new Touch { fingerId = 0, position = at, phase = phase });
-            Host.RunFrames(1, StartRun.FrameTime);
-        }
-        Input.SetTouches();
-        Host.RunFrames(10, StartRun.FrameTime);
     }
 
     static GUIShopElement[] openShields()

@@ -191,7 +191,7 @@ public class RankingTests
             {
                 archers.GetComponent<Button>().onClick.Invoke();
             }
-            tap(GridExtensions.gridSpaceToWorldSpace(i < 20 ? 58 : 56, 60 + 2 * (i % 20), Constants.BATTLE_MAP_GRID_SPACE));
+            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(i < 20 ? 58 : 56, 60 + 2 * (i % 20), Constants.BATTLE_MAP_GRID_SPACE));
         }
         Assert.True(Host.RunUntil(() => Village.Shown("BothGUIManager/PromotionDialog/Dialog/OkButton"), 200 * 30, StartRun.FrameTime), ClanTests.log());
         string league = text("BothGUIManager/PromotionDialog/Dialog/Content/LeagueInfo/Name");
@@ -200,18 +200,6 @@ public class RankingTests
         Village.Press("AttackGUIManager/EndDialog/Dialog/Footer/Exit");
         Assert.True(ClanTests.run(() => scenes.isBigMapScene() && !scenes.isLoadingScene()), ClanTests.log());
         return league;
-    }
-
-    // A finger down and up on a world point, as TouchController reads the touches.
-    static void tap(Vector2 world)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(world);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began });
-        Host.RunFrames(1, StartRun.FrameTime);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended });
-        Host.RunFrames(1, StartRun.FrameTime);
-        Input.SetTouches();
-        Host.RunFrames(2, StartRun.FrameTime);
     }
 
     // Another player's crowns, as his battles left them (set in the server's keeping).

@@ -53,14 +53,25 @@ public static class Village
     // A finger down and up on the screen point under the entity's centre, as TouchController reads the touches.
     public static void Tap(BattleMapGameEntity entity)
     {
-        Drag(entity, Vector2.zero);
+        TapAt(entity.getCenter());
+    }
+
+    // A finger down and up on the screen point over a world point.
+    public static void TapAt(Vector2 world)
+    {
+        drag(world, Vector2.zero);
     }
 
     // A finger down on the entity, moved by the given world distance, and up.
     public static void Drag(BattleMapGameEntity entity, Vector2 by)
     {
-        Vector3 from = Camera.main.WorldToScreenPoint(entity.getCenter());
-        Vector3 to = Camera.main.WorldToScreenPoint(entity.getCenter() + by);
+        drag(entity.getCenter(), by);
+    }
+
+    static void drag(Vector2 world, Vector2 by)
+    {
+        Vector3 from = Camera.main.WorldToScreenPoint(world);
+        Vector3 to = Camera.main.WorldToScreenPoint(world + by);
         touch(from, TouchPhase.Began);
         for (int i = 1; by != Vector2.zero && i <= 5; i++)
         {
