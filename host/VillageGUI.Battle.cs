@@ -138,12 +138,20 @@ public static partial class VillageGUI
         bar._unitButtonPrefab = spawnButton<SpawnUnitButton>(prefabs);
         bar._spellButtonPrefab = spawnButton<SpawnSpellButton>(prefabs);
 
+        buildEndDialog(go, prefabs, "GoldCounter", "FoodCounter", "StoneCounter", "CrownCounter");
+        go.AddComponent<AttackGUIManager>();
+        go.SetActive(true);
+    }
+
+    // The end dialog (EndDialog): header, stars and destroyed share, the loot counters named, troops lost, and its exit button.
+    static void buildEndDialog(GameObject go, GameObject prefabs, params string[] counters)
+    {
         GameObject dialog = ui("EndDialog", go, typeof(CanvasGroup));
         ui("Text", path(dialog, "Dialog/Header"), typeof(TextMeshProUGUI));
         starCounter(path(dialog, "Dialog/Content/StarCounter"));
         GameObject loot = ui("Loot", path(dialog, "Dialog/Content"), typeof(EndDialogLoot));
         ui("List", loot, typeof(UIList));
-        foreach (string counter in new[] { "GoldCounter", "FoodCounter", "StoneCounter", "CrownCounter" })
+        foreach (string counter in counters)
         {
             ui("Text", ui(counter, loot), typeof(TextMeshProUGUI));
             ui("BonusText", path(loot, counter), typeof(TextMeshProUGUI));
@@ -158,8 +166,6 @@ public static partial class VillageGUI
         GameObject exit = ui("Exit", path(dialog, "Dialog/Footer"), typeof(Button));
         ui("Text", exit, typeof(TextMeshProUGUI));
         onClick(exit, dialog.AddComponent<EndDialog>().clickInButton);
-        go.AddComponent<AttackGUIManager>();
-        go.SetActive(true);
     }
 
     static GameObject standardText(GameObject parent, string name)

@@ -61,6 +61,7 @@ namespace GameServer
                         }
                         setCrowns(defender, report["dcr"]);
                     }
+                    keepReplays(world, player, defender, report["ry"]);
                     answer = new JsonObject { ["r"] = village.Resources() };
                     return;
                 }

@@ -103,8 +103,6 @@ namespace GameServer
                         pi["sct"] = "0";
                         player.Node["sct"] = "0";
                         return Resources(pi);
-                    case "SetReplaysState":
-                        return new JsonObject { ["ry"] = (state["ry"] ?? new JsonArray()).DeepClone() };
                     case "DebugQuestStatus":
                     case "DebugAreaQuestStatus":
                     {
@@ -115,9 +113,6 @@ namespace GameServer
                         }
                         return Resources(pi);
                     }
-                    case "GetReplay":
-                        status = 404;
-                        return new JsonObject { ["error"] = "no replay " + argsStr };
                     default:
                         return Resources(pi);
                 }

@@ -28,6 +28,8 @@ namespace GameServer
         readonly Dictionary<string, JsonObject> moves = new Dictionary<string, JsonObject>();
         // The clans by id (stubs/GameServer/Clans.cs), kept with the players.
         public JsonObject Clans = new JsonObject();
+        // The long replays by id (stubs/GameServer/Replays.cs).
+        public JsonObject Replays = new JsonObject();
         readonly string dataDir;
         readonly string newPlayerJson;
         readonly string saveFile;
@@ -52,6 +54,7 @@ namespace GameServer
                 JsonObject saved = JsonNode.Parse(File.ReadAllText(saveFile)).AsObject();
                 nextId = (int)saved["next"];
                 Clans = saved["clans"]?.DeepClone().AsObject() ?? Clans;
+                Replays = saved["replays"]?.DeepClone().AsObject() ?? Replays;
                 foreach (JsonObject p in saved["players"].AsArray().OfType<JsonObject>())
                 {
                     var player = new Player
@@ -80,7 +83,7 @@ namespace GameServer
                     all.Add(new JsonObject { ["id"] = p.Id, ["token"] = p.Token, ["state"] = p.State.DeepClone(), ["node"] = p.Node.DeepClone() });
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(saveFile)));
-                File.WriteAllText(saveFile, new JsonObject { ["next"] = nextId, ["players"] = all, ["clans"] = Clans.DeepClone() }.ToJsonString());
+                File.WriteAllText(saveFile, new JsonObject { ["next"] = nextId, ["players"] = all, ["clans"] = Clans.DeepClone(), ["replays"] = Replays.DeepClone() }.ToJsonString());
             }
         }
 

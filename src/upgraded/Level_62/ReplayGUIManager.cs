@@ -33,6 +33,8 @@ public class ReplayGUIManager : AttackGUIManager
         _attackingObjects = transform.Find("AttackingHUD").gameObject;
 		_timeCounter = _attackingObjects.GetComponentInChildren<TimeCounter>();
 		_timeCounter.init();
+		_starCounter = transform.Search<EndDialogDamage>("StarCounter");
+		_starCounter.init();
 		_attackingObjects.SetActive(false);
 
 		_attackerName = transform.Find ("HUD/Texts/Attacker/NamePlayerText/Text").GetComponent<TextMeshProUGUI>();

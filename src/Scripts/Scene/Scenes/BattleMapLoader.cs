@@ -1,21 +1,13 @@
 // Opens a battle map: waits for its game state (requested by BattleMapRefresh), rebuilds the map unless cached, then its GUI.
 // A state that did not come (the request failed) leaves the map as it is: the player goes home and the message shows.
+// A replay's map is played out: it is not kept as cached, so that a replay played again is loaded afresh.
 using System.Collections;
 using UnityEngine;
 
 public class BattleMapLoader : SceneLoader
 {
-    private bool arrived;
-
     public BattleMapLoader(SceneManager sceneManager, IScene scene) : base(sceneManager, scene)
     {
-        Singleton<BattleMap>.Instance.getBattleMapRefresh().OnReqArrived += onReqArrived;
-    }
-
-    // BattleMapRefresh raises it only for a request that succeeded.
-    private void onReqArrived(SimpleJSON.JSONNode gameState)
-    {
-        arrived = true;
     }
 
     // Shown once home, as loading a map clears the messages.
@@ -41,8 +33,7 @@ public class BattleMapLoader : SceneLoader
         {
             yield return null;
         }
-        refresh.OnReqArrived -= onReqArrived;
-        if (!cached && !arrived)
+        if (!cached && !refresh.reqSucceeded())
         {
             sceneManager.OnPostLoadingScene += onBackHome;
             sceneManager.loadMainPlayerGameState();
@@ -60,7 +51,7 @@ public class BattleMapLoader : SceneLoader
             battleMap.enabled = true;
             battleMap.onGameOpen();
             refresh.loadBattleMapSync();
-            sceneManager.setBattleMapSceneCached(scene);
+            sceneManager.setBattleMapSceneCached(scene.getOpenMode() == EScene.Replay ? null : scene);
         }
 
         EScene openMode = scene.getOpenMode();

@@ -77,4 +77,10 @@ public class BattleMapRefresh
 	{
 		return clientAction != null;
 	}
+
+	// An answer that came (at once or later) and can be loaded: a failed request's body is not a game state.
+	public bool reqSucceeded ()
+	{
+		return clientAction != null && clientAction.success ();
+	}
 }

@@ -68,6 +68,7 @@ public class GUIBattleLogDialog : GUIDialog
     protected override void Awake() 
 	{
         base.Awake();
+        _GUIManager.setAttackHistory(this);
 
         _noDataRight = transform.Find("Dialog/Content/Common/RightContaint/NoData").gameObject;
         _dataRight = transform.Find("Dialog/Content/Common/RightContaint/Data").gameObject;
