@@ -132,8 +132,14 @@ public class ReplayTests : IDisposable
     [Fact]
     public void AnAttackIsLoggedForBothPlayersAndPlayedBackAtSpeed()
     {
-        string defenderData = Village.TempDataDir();
-        Village.Start(defenderData);
+        // A defender whose village stands beside the attacker's (new villages stand in rows of twenty, the next one six cells east).
+        string defenderData;
+        do
+        {
+            defenderData = Village.TempDataDir();
+            Village.Start(defenderData);
+        }
+        while (mainPlayer().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
         string defenderID = mainPlayer().getPlayerInfo().getPlayerID();
         StartRun run = Village.Start();
         string attacker = mainPlayer().getPlayerInfo().getPlayerName();
