@@ -49,7 +49,7 @@ public static partial class VillageGUI
     {
         // The village HUD's objects that the tutorial hides and shows again (TutorialDirector.hideGUIElements), where no feature builds them.
         GameObject hud = GUIManager.Instance.transform.Find("HUD").gameObject;
-        foreach (string name in new[] { "Texts", "Counters/ShieldCounter", "Buttons/BattleLogButton", "Buttons/SettingButton", "Buttons/GoToSectorButton", "Buttons/MarchButtons", "Buttons/InventoryButton" })
+        foreach (string name in new[] { "Texts", "Buttons/SettingButton", "Buttons/GoToSectorButton", "Buttons/MarchButtons" })
         {
             path(hud, name);
         }
