@@ -201,6 +201,21 @@ public class TutorialTests
         Assert.Empty(Village.Warnings);
     }
 
+    [Fact]
+    public void TheFirstChestsHelperFollowsTheChestFromItsCartIntoTheOpenedInventoryAndEndsThere()
+    {
+        Village.Start();
+        Host.RunFrames(120, StartRun.FrameTime);
+        foreach (Caravan cart in player().getCaravanM().getCaravans())
+        {
+            Village.TapAt(cart.transform.position);
+        }
+        Assert.Equal("0", SaveSys.getString("CHEST_COLLECTED", "0"));
+        Village.Press("GUIManager/HUD/Buttons/InventoryButton");
+        Assert.Equal("1", SaveSys.getString("CHEST_COLLECTED", "0"));
+        Assert.Empty(Village.Warnings);
+    }
+
     // A building from the shop's army category, dragged to a free place, accepted and built; a tap lets it go.
     static Building build(TID tid, Vector2 drag)
     {
