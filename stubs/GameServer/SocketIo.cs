@@ -44,6 +44,7 @@ namespace GameServer
                 return;
             }
             var connection = new SocketIo(await context.WebSockets.AcceptWebSocketAsync(), world);
+            settle(world);
             lock (connections)
             {
                 connections.Add(connection);
@@ -69,6 +70,7 @@ namespace GameServer
             {
                 all = connections.ToList();
             }
+            settling = null;
             foreach (SocketIo connection in all)
             {
                 connection.cts.Cancel();
@@ -213,7 +215,7 @@ namespace GameServer
             switch (name)
             {
                 case "AllMoves":
-                    world.ForgetFinishedMoves();
+                    Commands.SettleMoves(world);
                     await Emit("AllMoves", new JsonObject { ["m"] = new JsonArray(world.Moves().ToArray()) });
                     break;
                 case "NodeUpdate":
@@ -235,10 +237,11 @@ namespace GameServer
                 case "CreateMove":
                 case "RecallMove":
                 case "BoostMove":
+                case "CancelMove":
+                case "FinishNowMove":
                     if (data is JsonObject move)
                     {
-                        world.PutMove(move);
-                        await Broadcast(name, move);
+                        await Broadcast(name, Commands.MoveEvent(world, player, name, move));
                     }
                     break;
                 case "ChatOpened":
@@ -249,22 +252,13 @@ namespace GameServer
                     // A march the client makes itself, as the daily quest's reward from the quest giver (ClaimQuestReward).
                     if (data is JsonObject made)
                     {
-                        world.PutMove(made);
-                        await Broadcast("CreateMove", made);
-                    }
-                    break;
-                case "CancelMove":
-                case "FinishNowMove":
-                    if (data is JsonObject gone)
-                    {
-                        world.RemoveMove(gone["i"]?.ToString());
-                        await Broadcast(name, gone);
+                        await Broadcast("CreateMove", Commands.MoveEvent(world, player, "CreateMove", made));
                     }
                     break;
             }
         }
 
-        // The asked world-map sectors with the player nodes that stand in them: {"c":[{"i":sectorId,"t":sectorTid,"n":[node...]}]}.
+        // The asked world-map sectors with the player nodes that stand in them, the template's PVE bases and the quest giver: {"c":[{"i":sectorId,"t":sectorTid,"n":[node...]}]}.
         JsonObject CellStates(JsonArray ids)
         {
             IList<JsonObject> nodes = world.Nodes();
@@ -276,7 +270,7 @@ namespace GameServer
                 {
                     continue;
                 }
-                var inCell = nodes.Where(n => SectorOf(n) == id).Select(n => (JsonNode)n.DeepClone()).Append(Commands.QuestGuyNode(id)).ToArray();
+                var inCell = nodes.Where(n => SectorOf(n) == id).Concat(world.SectorNodes(id)).Select(n => (JsonNode)n.DeepClone()).Append(Commands.QuestGuyNode(id)).ToArray();
                 cells.Add(new JsonObject { ["i"] = id, ["t"] = SectorTid, ["n"] = new JsonArray(inCell) });
             }
             return new JsonObject { ["c"] = cells };

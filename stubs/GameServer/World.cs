@@ -31,8 +31,10 @@ namespace GameServer
         readonly string dataDir;
         readonly string newPlayerJson;
         readonly string saveFile;
-        // The PVE bases standing on the world map (data/pve_nodes.json); each one's village is data/gamestates/<tid>_<level>.json.
-        readonly List<JsonObject> pveNodes;
+        // The PVE bases that stand in every sector by the sector's TID in the map template (data/sector_nodes.json, bigmap_tmpl.csv);
+        // each one's village is data/gamestates/<tid>_<level>.json.
+        readonly JsonObject sectorNodes;
+        readonly Dictionary<int, string> sectorTids = new Dictionary<int, string>();
         int nextId = 1001;
 
         public string DataDir
@@ -46,12 +48,24 @@ namespace GameServer
             this.dataDir = dataDir;
             this.saveFile = saveFile;
             newPlayerJson = File.ReadAllText(Path.Combine(dataDir, "new_player.json"));
-            pveNodes = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "pve_nodes.json"))).AsArray().OfType<JsonObject>().ToList();
+            sectorNodes = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "sector_nodes.json"))).AsObject();
+            // The template's cells below its 3 header rows: "<SECTOR_TID>;<sector id>;<AREA_TID>" after each row's label.
+            foreach (string row in File.ReadAllLines(Path.Combine(dataDir, "bigmap_tmpl.csv")).Skip(3))
+            {
+                foreach (string[] cell in row.Split(',').Skip(1).Select(c => c.Split(';')).Where(c => c.Length == 3))
+                {
+                    sectorTids[int.Parse(cell[1])] = cell[0];
+                }
+            }
             if (saveFile != null && File.Exists(saveFile))
             {
                 JsonObject saved = JsonNode.Parse(File.ReadAllText(saveFile)).AsObject();
                 nextId = (int)saved["next"];
                 Clans = saved["clans"]?.DeepClone().AsObject() ?? Clans;
+                foreach (JsonObject move in (saved["moves"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+                {
+                    PutMove(move);
+                }
                 foreach (JsonObject p in saved["players"].AsArray().OfType<JsonObject>())
                 {
                     var player = new Player
@@ -80,7 +94,7 @@ namespace GameServer
                     all.Add(new JsonObject { ["id"] = p.Id, ["token"] = p.Token, ["state"] = p.State.DeepClone(), ["node"] = p.Node.DeepClone() });
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(saveFile)));
-                File.WriteAllText(saveFile, new JsonObject { ["next"] = nextId, ["players"] = all, ["clans"] = Clans.DeepClone() }.ToJsonString());
+                File.WriteAllText(saveFile, new JsonObject { ["next"] = nextId, ["players"] = all, ["clans"] = Clans.DeepClone(), ["moves"] = new JsonArray(Moves().ToArray()) }.ToJsonString());
             }
         }
 
@@ -193,13 +207,31 @@ namespace GameServer
         {
             lock (Sync)
             {
-                return players.Values.Select(p => p.Node).Concat(pveNodes).Select(n => n.DeepClone().AsObject()).ToList();
+                return players.Values.Select(p => p.Node.DeepClone().AsObject()).ToList();
             }
         }
 
+        // The template's nodes of a sector, each in its cell (37x37 cells a sector, 37 sectors a row) under its id and the sector's.
+        public IList<JsonObject> SectorNodes(int sector)
+        {
+            string tid;
+            if (!sectorTids.TryGetValue(sector, out tid) || sectorNodes[tid] is not JsonArray template)
+            {
+                return new List<JsonObject>();
+            }
+            return template.OfType<JsonObject>().Select(n => new JsonObject
+            {
+                ["_id"] = n["_id"] + sector.ToString(), ["t"] = n["t"].ToString(), ["l"] = n["l"].ToString(), ["n"] = "", ["o"] = "0",
+                ["m"] = new JsonObject { ["x"] = (sector % 37 * 37 + (int)n["x"]).ToString(), ["y"] = (sector / 37 * 37 + (int)n["y"]).ToString() }
+            }).ToList();
+        }
+
+        // A template node by its id: the template's letters followed by the sector's number.
         public JsonObject PveNode(string id)
         {
-            return pveNodes.FirstOrDefault(n => n["_id"]?.ToString() == id);
+            int sector;
+            string number = new string((id ?? "").SkipWhile(char.IsLetter).ToArray());
+            return int.TryParse(number, out sector) ? SectorNodes(sector).FirstOrDefault(n => n["_id"].ToString() == id) : null;
         }
 
         public void UpdateNode(Player player, JsonObject update)
@@ -236,11 +268,12 @@ namespace GameServer
             }
         }
 
+        // A move by its player and its id (each client numbers its own moves).
         public void PutMove(JsonObject move)
         {
             lock (Sync)
             {
-                string id = move["i"]?.ToString() ?? "";
+                string id = move["pid"] + "/" + move["i"];
                 JsonObject old;
                 if (moves.TryGetValue(id, out old))
                 {
@@ -256,24 +289,26 @@ namespace GameServer
             }
         }
 
-        public void RemoveMove(string id)
+        public void RemoveMove(string playerId, string id)
         {
             lock (Sync)
             {
-                moves.Remove(id ?? "");
+                moves.Remove(playerId + "/" + id);
             }
         }
 
-        // Moves whose complete time has passed are over: the world forgets them.
-        public void ForgetFinishedMoves()
+        // Moves whose complete time has passed are over: the world forgets them, and gives them back to be settled.
+        public IList<JsonObject> ForgetFinishedMoves()
         {
             lock (Sync)
             {
                 double now = NowSec();
-                foreach (string id in moves.Where(m => double.TryParse(m.Value["ct"]?.ToString(), out double ct) && ct > 0 && ct < now).Select(m => m.Key).ToList())
+                var finished = moves.Where(m => double.TryParse(m.Value["ct"]?.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double ct) && ct > 0 && ct < now).ToList();
+                foreach (var move in finished)
                 {
-                    moves.Remove(id);
+                    moves.Remove(move.Key);
                 }
+                return finished.Select(m => m.Value).ToList();
             }
         }
     }
