@@ -184,4 +184,137 @@ public class WorldMapTests
         Assert.Equal(1, cart.getSquadRepresentation().getSupportArmy().getUnitPrototype(TID.TID_FOOTMAN).count);
         Assert.Empty(Village.Warnings);
     }
+
+    [Fact]
+    public void MoveBaseMovesThePlayersNodeAfterItsConfirmationAndTheNextMoveWaitsForTheCoolDown()
+    {
+        string data = Village.TempDataDir();
+        Village.Start(data);
+        string id = me().getPlayerInfo().getPlayerID();
+        openMap();
+        // A tap on a free cell makes the move-base node; its button asks for the confirmation, accepted.
+        Point to = me().getPlayerInfo().getMapCell() + new Point(3, 3);
+        tapAt(to.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
+        Village.Press(NodeButtons + "MOVE_BASE");
+        Assert.Equal("Move your village to (" + to.x + " " + to.y + ")?", GameObject.Find(Confirmation + "MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Village.Press(Confirmation + "AcceptButton");
+        Assert.Equal(TID.TID_BIG_MAP_NODE_FLAG, graph().getNodeInfo(to).model.TID);
+        paced(() => false, 10);
+        Assert.True(Host.RunUntil(() => me().getBigMapMoveBaseSys().isAtMyBase(), 120 * 30, StartRun.FrameTime));
+        Assert.Equal(to, me().getPlayerInfo().getMapCell());
+        Assert.Equal(id, graph().getNodeInfo(to).ID);
+        paced(() => false, 10);
+
+        // At the next start the village stands there; moving again at once costs gems for the cool-down left.
+        Village.Start(data);
+        Assert.Equal(to, me().getPlayerInfo().getMapCell());
+        openMap();
+        int gems = me().getResourceM().getCurrentValue(EResource.GEMS);
+        int price = me().getBigMapMoveBaseSys().gemsForColdDownSec();
+        tapAt((to + new Point(3, 3)).gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
+        Village.Press(NodeButtons + "MOVE_BASE");
+        Assert.Equal("Move again now for " + price + " gems?", GameObject.Find(Confirmation + "MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Host.PaceInRealTime = true;
+        Village.Press(Confirmation + "AcceptButton");
+        Host.PaceInRealTime = false;
+        Assert.Equal(gems - price, me().getResourceM().getCurrentValue(EResource.GEMS));
+        Assert.StartsWith("Move your village to", GameObject.Find(Confirmation + "MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Village.Press(Confirmation + "CancelButton");
+        Assert.True(me().getBigMapMoveBaseSys().isAtMyBase());
+        Assert.Empty(Village.Warnings);
+    }
+
+    [Fact]
+    public void ARewardsCartReachesTheVillageAndIsCollectedIntoTheStorages()
+    {
+        // The daily quest of a level reached (as in QuestTests), claimed: its reward marches from the quest giver.
+        string data = Village.TempDataDir();
+        StartRun run = Village.Start(data);
+        foreach (TID tid in new[] { TID.TID_BUILDING_GOLD_MINE, TID.TID_BUILDING_FOOD_COLLECTOR })
+        {
+            Village.Tap(run.Buildings().Single(b => b.getCommonModel().getTID() == tid));
+            Village.Press("BuildingsButtons/Buttons/UPGRADE");
+            Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
+        }
+        Assert.True(Host.RunUntil(() => !run.Buildings().Any(b => b.getController().isUpgrading()), 600, 1f / 3f));
+        Village.Press("HUD/Buttons/QuestGuyButton");
+        Village.Press("QuestDialogs/GUIChapterInfoDialog/Dialog/Content/QuestInfoGUI/AcceptQuestButton");
+        Village.Press("HUD/Buttons/DailyQuestButton/ClaimRewardButton");
+        Village.Press("QuestDialogs/GUIDailyBountyDialog/Dialog/Content/Footer/ClaimButton");
+        SceneManager scenes = Singleton<SceneManager>.Instance;
+        Assert.True(paced(() => scenes.isBigMapScene() && !scenes.isLoadingScene()), log());
+        var reward = (BigMapResourceMoveInfo)moves().Single().getMoveInfo();
+
+        // As it arrives the server sends its cart, which waits at the village's edge until a tap collects it.
+        Assert.True(Host.RunUntil(() => reward.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 60 * 30, StartRun.FrameTime));
+        Assert.True(paced(() => me().getCaravanM().getNumCaravans() == 1, 300), log());
+        Village.Press("GUIManager/HUD/Buttons/HomeButton");
+        Assert.True(paced(() => scenes.isVillage() && !scenes.isLoadingScene()));
+        ResourceManager rm = me().getResourceM();
+        int gold = rm.getCurrentValue(EResource.GOLD), food = rm.getCurrentValue(EResource.FOOD);
+        Caravan cart = me().getCaravanM().getCaravans().Single();
+        Assert.True(Host.RunUntil(() => cart.canClick(), 150, StartRun.FrameTime));
+        Assert.Equal(reward.goldReward, cart.getResourceLoot(EResource.GOLD));
+        tapAt(cart.transform.position);
+        paced(() => false, 10);
+        Assert.Equal(0, me().getCaravanM().getNumCaravans());
+        Assert.Equal(gold + reward.goldReward, rm.getCurrentValue(EResource.GOLD));
+        Assert.Equal(food + reward.foodReward, rm.getCurrentValue(EResource.FOOD));
+
+        Village.Start(data);
+        Assert.Equal(0, me().getCaravanM().getNumCaravans());
+        Assert.Equal(gold + reward.goldReward, me().getResourceM().getCurrentValue(EResource.GOLD));
+        Assert.Empty(Village.Warnings);
+    }
+
+    // A march of three footmen of the player with those credentials, as his client tells it (GameStateVP400.getBigMapMoveInfoAsJSON).
+    static string march(int id, string player, Point from, Point to, double completeTime)
+    {
+        var units = new JsonArray(new JsonObject { ["t"] = ((int)TID.TID_FOOTMAN).ToString(), ["l"] = "1", ["c"] = "3" });
+        return new JsonObject
+        {
+            ["i"] = id.ToString(), ["t"] = ((int)TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY).ToString(), ["n"] = "Rival", ["pid"] = player, ["oid"] = player,
+            ["did"] = "", ["ox"] = from.x.ToString(), ["oy"] = from.y.ToString(), ["dx"] = to.x.ToString(), ["dy"] = to.y.ToString(),
+            ["ct"] = completeTime.ToString(System.Globalization.CultureInfo.InvariantCulture), ["u"] = units, ["su"] = new JsonArray()
+        }.ToJsonString();
+    }
+
+    // The other player's phone: a socket client signed in with his credentials.
+    static SocketIO.SocketIOComponent phone(Dictionary<string, string> credentials)
+    {
+        bool signedIn = false;
+        var socket = new GameObject("Phone").AddComponent<SocketIO.SocketIOComponent>();
+        socket.url = "ws://" + GameServer.Server.Address + "/socket.io/?EIO=4&transport=websocket";
+        socket.On("authenticate", e => socket.Emit("authenticate", new JSONObject(credentials)));
+        socket.On("authenticated", e => signedIn = true);
+        socket.Connect();
+        Assert.True(paced(() => signedIn, 300));
+        return socket;
+    }
+
+    [Fact]
+    public void AnotherPlayersMarchesReachANewPlayersMapAtHisStartAndWhileHeLooksAtIt()
+    {
+        Village.Start();
+        var rival = new Dictionary<string, string>(GarnoVik.Game.Client.getClientSingleton().headers);
+        string rivalId = me().getPlayerInfo().getPlayerID();
+        Point from = me().getPlayerInfo().getMapCell();
+        phone(rival).Emit("CreateMove", march(900001, rivalId, from, from + new Point(0, -6), SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + 600));
+        paced(() => false, 10);
+
+        // A new player: the march going on is on his map from the start.
+        Village.Start();
+        Assert.Equal(rivalId, moves().Single().getMoveInfo().playerID);
+        openMap();
+        // A march that starts while he looks at the map appears on it and goes its way.
+        phone(rival).Emit("CreateMove", march(900002, rivalId, from, from + new Point(6, -6), SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + 40));
+        Func<MovableItem> second = () => Singleton<BigMap>.Instance.getMoveController().getMovableItemByID(900002);
+        Assert.True(paced(() => second() != null, 300), log());
+        Assert.Equal(2, moves().Count);
+        Vector2 at = second().getPos();
+        Host.RunFrames(60, StartRun.FrameTime);
+        Assert.NotEqual(at, second().getPos());
+        Assert.Equal(BigMapMoveInfo.MoveState.GoToDest, second().getMoveInfo().moveState);
+        Assert.Empty(Village.Warnings);
+    }
 }
