@@ -1,6 +1,5 @@
 // Stand-in for the world map's objects of the Unity scenes: the dialog that sends support troops to a node (VillageScene, under GUIManager,
-// opened by the node panel's donate button as "DonateTroopDialog"); the carts (caravans) at the village's edge: their pool on the battle map
-// (BattleMapScene) and the touch that collects them (Z.LogoScene, under the touch controller).
+// opened by the node panel's donate button as "DonateTroopDialog"). The carts' pool and touch are the items' (VillageGUI.Items.cs).
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,20 +8,9 @@ public static partial class VillageGUI
 {
     static partial void buildWorldMapGUI(string scene)
     {
-        switch (scene)
+        if (scene == "VillageScene")
         {
-            case "VillageScene":
-                buildDonateTroopDialog(GameObject.Find("GUIManager"));
-                break;
-            case "BattleMapScene":
-                path(GameObject.Find("BattleMap"), "SwapActive/Pools/CaravansPool");
-                break;
-            case StartScenes.FirstScene:
-                TouchOnCaravan touch = StartScenes.obj("TouchOnCaravan", GameObject.Find("TouchController")).AddComponent<TouchOnCaravan>();
-                touch._priority = TouchController.Priority.BUILDING;
-                touch._whenBattleField = new System.Collections.Generic.List<EScene> { EScene.Village };
-                touch._distanceToDetect = 1f;
-                break;
+            buildDonateTroopDialog(GameObject.Find("GUIManager"));
         }
     }
 

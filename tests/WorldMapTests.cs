@@ -32,9 +32,15 @@ public class WorldMapTests
         return Singleton<BigMap>.Instance.getGraph();
     }
 
+    // The player's own marches (the other players' are on the map too).
     static IList<MovableItem> moves()
     {
-        return Singleton<BigMap>.Instance.getMoveController().getMoves();
+        return Singleton<BigMap>.Instance.getMoveController().getMoves().Where(m => m.getMoveInfo().isMainPlayer()).ToList();
+    }
+
+    static IList<Caravan> carts(TID tid)
+    {
+        return me().getCaravanM().getCaravans().Where(c => c._model.TID == tid).ToList();
     }
 
     static string log()
@@ -179,8 +185,7 @@ public class WorldMapTests
         Assert.Empty(moves());
         // The friend finds the footman in a cart at his village's edge.
         Village.Start(friendData);
-        Caravan cart = me().getCaravanM().getCaravans().Single();
-        Assert.Equal(TID.TID_SUPPORT_ARMY_KART, cart._model.TID);
+        Caravan cart = carts(TID.TID_SUPPORT_ARMY_KART).Single();
         Assert.Equal(1, cart.getSquadRepresentation().getSupportArmy().getUnitPrototype(TID.TID_FOOTMAN).count);
         Assert.Empty(Village.Warnings);
     }
@@ -247,22 +252,22 @@ public class WorldMapTests
 
         // As it arrives the server sends its cart, which waits at the village's edge until a tap collects it.
         Assert.True(Host.RunUntil(() => reward.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 60 * 30, StartRun.FrameTime));
-        Assert.True(paced(() => me().getCaravanM().getNumCaravans() == 1, 300), log());
+        Assert.True(paced(() => carts(TID.TID_RESOURCE_KART).Count == 1, 300), log());
         Village.Press("GUIManager/HUD/Buttons/HomeButton");
         Assert.True(paced(() => scenes.isVillage() && !scenes.isLoadingScene()));
         ResourceManager rm = me().getResourceM();
         int gold = rm.getCurrentValue(EResource.GOLD), food = rm.getCurrentValue(EResource.FOOD);
-        Caravan cart = me().getCaravanM().getCaravans().Single();
+        Caravan cart = carts(TID.TID_RESOURCE_KART).Single();
         Assert.True(Host.RunUntil(() => cart.canClick(), 150, StartRun.FrameTime));
         Assert.Equal(reward.goldReward, cart.getResourceLoot(EResource.GOLD));
         tapAt(cart.transform.position);
         paced(() => false, 10);
-        Assert.Equal(0, me().getCaravanM().getNumCaravans());
+        Assert.Empty(carts(TID.TID_RESOURCE_KART));
         Assert.Equal(gold + reward.goldReward, rm.getCurrentValue(EResource.GOLD));
         Assert.Equal(food + reward.foodReward, rm.getCurrentValue(EResource.FOOD));
 
         Village.Start(data);
-        Assert.Equal(0, me().getCaravanM().getNumCaravans());
+        Assert.Empty(carts(TID.TID_RESOURCE_KART));
         Assert.Equal(gold + reward.goldReward, me().getResourceM().getCurrentValue(EResource.GOLD));
         Assert.Empty(Village.Warnings);
     }
@@ -304,13 +309,14 @@ public class WorldMapTests
 
         // A new player: the march going on is on his map from the start.
         Village.Start();
-        Assert.Equal(rivalId, moves().Single().getMoveInfo().playerID);
+        Func<IEnumerable<MovableItem>> his = () => Singleton<BigMap>.Instance.getMoveController().getMoves().Where(m => m.getMoveInfo().playerID == rivalId);
+        Assert.Equal(900001, his().Single().getMoveInfo().moveID);
         openMap();
         // A march that starts while he looks at the map appears on it and goes its way.
         phone(rival).Emit("CreateMove", march(900002, rivalId, from, from + new Point(6, -6), SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + 40));
         Func<MovableItem> second = () => Singleton<BigMap>.Instance.getMoveController().getMovableItemByID(900002);
         Assert.True(paced(() => second() != null, 300), log());
-        Assert.Equal(2, moves().Count);
+        Assert.Equal(2, his().Count());
         Vector2 at = second().getPos();
         Host.RunFrames(60, StartRun.FrameTime);
         Assert.NotEqual(at, second().getPos());
