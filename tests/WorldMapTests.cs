@@ -154,6 +154,7 @@ public class WorldMapTests
         Assert.Equal(pve, me().getAttackSys().getMoveInfo().nodeDestinationID);
         Assert.Equal(0, me().getAttackSys().getUnitsCount());
         paced(() => false, 10);
+        Assert.True(Village.Warnings.Count == 0, log());
 
         // A second start shows both marches on their way, their troops out of the village.
         Village.Start(data);
@@ -177,7 +178,7 @@ public class WorldMapTests
         Assert.True(me().getAttackSys().isAtMyBase());
         Assert.Equal(2, me().getAttackSys().getUnitsCount());
         paced(() => false, 10);
-        Assert.False(Village.ChecksFailed(), log());
+        Assert.True(Village.Warnings.Count == 0, log());
 
         Village.Start(data);
         Assert.Equal(2, me().getAttackSys().getUnitsCount());
@@ -187,7 +188,7 @@ public class WorldMapTests
         Village.Start(friendData);
         Caravan cart = carts(TID.TID_SUPPORT_ARMY_KART).Single();
         Assert.Equal(1, cart.getSquadRepresentation().getSupportArmy().getUnitPrototype(TID.TID_FOOTMAN).count);
-        Assert.Empty(Village.Warnings);
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 
     [Fact]
@@ -209,6 +210,7 @@ public class WorldMapTests
         Assert.Equal(to, me().getPlayerInfo().getMapCell());
         Assert.Equal(id, graph().getNodeInfo(to).ID);
         paced(() => false, 10);
+        Assert.True(Village.Warnings.Count == 0, log());
 
         // At the next start the village stands there; moving again at once costs gems for the cool-down left.
         Village.Start(data);
@@ -226,7 +228,7 @@ public class WorldMapTests
         Assert.StartsWith("Move your village to", GameObject.Find(Confirmation + "MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
         Village.Press(Confirmation + "CancelButton");
         Assert.True(me().getBigMapMoveBaseSys().isAtMyBase());
-        Assert.Empty(Village.Warnings);
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 
     [Fact]
@@ -265,11 +267,12 @@ public class WorldMapTests
         Assert.Empty(carts(TID.TID_RESOURCE_KART));
         Assert.Equal(gold + reward.goldReward, rm.getCurrentValue(EResource.GOLD));
         Assert.Equal(food + reward.foodReward, rm.getCurrentValue(EResource.FOOD));
+        Assert.True(Village.Warnings.Count == 0, log());
 
         Village.Start(data);
         Assert.Empty(carts(TID.TID_RESOURCE_KART));
         Assert.Equal(gold + reward.goldReward, me().getResourceM().getCurrentValue(EResource.GOLD));
-        Assert.Empty(Village.Warnings);
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 
     // A march of three footmen of the player with those credentials, as his client tells it (GameStateVP400.getBigMapMoveInfoAsJSON).
@@ -321,6 +324,6 @@ public class WorldMapTests
         Host.RunFrames(60, StartRun.FrameTime);
         Assert.NotEqual(at, second().getPos());
         Assert.Equal(BigMapMoveInfo.MoveState.GoToDest, second().getMoveInfo().moveState);
-        Assert.Empty(Village.Warnings);
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 }
