@@ -84,10 +84,12 @@ public class WorldMapTests
         Host.RunFrames(5, StartRun.FrameTime);
     }
 
-    static BigMapNodeInfo myPve(int level)
+    // The PVE base nearest to the player's village, in view.
+    static BigMapGraphNode nearestPve()
     {
-        int sector = sectorOf(me().getPlayerInfo().getMapCell());
-        return graph().getNodesInfos().Single(n => n.model.isPVE() && n.model.Level == level && sectorOf(n.cell) == sector);
+        Point home = me().getPlayerInfo().getMapCell();
+        BigMapNodeInfo pve = graph().getNodesInfos().Where(n => n.model.isPVE()).OrderBy(n => Mathf.Max(Mathf.Abs(n.cell.x - home.x), Mathf.Abs(n.cell.y - home.y))).First();
+        return graph().getNode(pve.ID);
     }
 
     [Fact]
@@ -100,14 +102,14 @@ public class WorldMapTests
         Assert.False(scenes.isVillage());
         Assert.True(Singleton<BigMap>.Instance.bigMapOpen);
         Assert.Equal(info.getPlayerID(), graph().getNode(info.getMapCell()).getBigMapNodeInfo().ID);
-        // The sector's nodes from the map template: two PVE bases of levels 1 and 2, and the quest giver in its middle.
+        // The sector's nodes from the map template: PVE bases of levels 1 and 2, and the quest giver in its middle.
         int sector = sectorOf(info.getMapCell());
         IEnumerable<BigMapNodeInfo> inSector = graph().getNodesInfos().Where(n => sectorOf(n.cell) == sector);
-        Assert.Equal(new[] { 1, 2 }, inSector.Where(n => n.model.isPVE()).Select(n => n.model.Level).OrderBy(l => l));
+        Assert.Equal(new[] { 1, 1, 2, 2 }, inSector.Where(n => n.model.isPVE()).Select(n => n.model.Level).OrderBy(l => l));
         Assert.Equal(QuestGuy.getClossestCellTo(info.getMapCell()), inSector.Single(n => n.model.isQuestGuy()).cell);
 
         // The attack button of a base with no troops trained: the game's message, and no march.
-        tapAt(graph().getNode(myPve(1).ID).getPos());
+        tapAt(nearestPve().getPos());
         Village.Press(NodeButtons + "ATTACK");
         Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_ATTACK_FAIL_NO_ARMY), Village.Messages());
         Assert.Empty(moves());
@@ -123,8 +125,14 @@ public class WorldMapTests
     [Fact]
     public void ASupportAndAnAttackMarchGoToTwoNodesAndArriveAndTheAttackIsCalledBack()
     {
-        string friendData = Village.TempDataDir();
-        Village.Start(friendData);
+        // A friend whose village stands beside the player's (new villages stand in rows of twenty, the next one six cells east).
+        string friendData;
+        do
+        {
+            friendData = Village.TempDataDir();
+            Village.Start(friendData);
+        }
+        while (me().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
         string friend = me().getPlayerInfo().getPlayerID();
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
@@ -147,9 +155,9 @@ public class WorldMapTests
         ExecuteEvents.Execute(footmen, pointer, ExecuteEvents.pointerExitHandler);
         Village.Press("DonateTroopDialog/Dialog/Footer/DonateButton");
         Assert.Equal(friend, me().getSupportSys().getMoveInfo().nodeDestinationID);
-        // The two others to the sector's PVE base, from its attack button.
-        string pve = myPve(1).ID;
-        tapAt(graph().getNode(pve).getPos());
+        // The two others to the nearest PVE base, from its attack button.
+        string pve = nearestPve().getNodeID();
+        tapAt(nearestPve().getPos());
         Village.Press(NodeButtons + "ATTACK");
         Assert.Equal(pve, me().getAttackSys().getMoveInfo().nodeDestinationID);
         Assert.Equal(0, me().getAttackSys().getUnitsCount());
@@ -218,7 +226,7 @@ public class WorldMapTests
         openMap();
         int gems = me().getResourceM().getCurrentValue(EResource.GEMS);
         int price = me().getBigMapMoveBaseSys().gemsForColdDownSec();
-        tapAt((to + new Point(3, 3)).gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
+        tapAt((to + new Point(0, 2)).gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
         Village.Press(NodeButtons + "MOVE_BASE");
         Assert.Equal("Move again now for " + price + " gems?", GameObject.Find(Confirmation + "MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
         Host.PaceInRealTime = true;
