@@ -169,12 +169,13 @@ public static partial class VillageGUI
         }
         counter<PlayerExpCounter>(hud, "ExpCounter", EResource.EXPERIENCE);
 
-        GameObject crowns = ui("CrownsCounter", hud);
+        GameObject crowns = ui("CrownsCounter", hud, typeof(Button));
         ui("Text", path(crowns, "Text"), typeof(TextMeshProUGUI));
         ui("Symbol", crowns, typeof(Image));
         ui("NotificationBadgeText", path(ui("RankingButton", crowns, typeof(Button)), "NotificationBadge"), typeof(TextMeshProUGUI));
         GUICrownCounter crownCounter = crowns.AddComponent<GUICrownCounter>();
         onClick(path(crowns, "RankingButton"), crownCounter.clickInRankingButton);
+        onClick(crowns, crownCounter.clickInInfo);
         hud.SetActive(true);
     }
 
@@ -197,7 +198,7 @@ public static partial class VillageGUI
 
     static void onClick(GameObject button, UnityEngine.Events.UnityAction handler)
     {
-        button.GetComponent<Button>().onClick.AddListener(handler);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(button.GetComponent<Button>().onClick, handler);
     }
 
     // The buttons over a selected building (GUIBuildingButtonsManager, found by the tutorials as "BuildingsButtons"): one GUIBuildingButton a type,
