@@ -72,18 +72,6 @@ public class WorldMapTests
         Host.RunFrames(90, StartRun.FrameTime);
     }
 
-    // A finger down and up on a world point, as TouchController reads the touches.
-    static void tapAt(Vector2 world)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(world);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began });
-        Host.RunFrames(1, StartRun.FrameTime);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended });
-        Host.RunFrames(1, StartRun.FrameTime);
-        Input.SetTouches();
-        Host.RunFrames(5, StartRun.FrameTime);
-    }
-
     // The PVE base nearest to the player's village, in view.
     static BigMapGraphNode nearestPve()
     {
@@ -109,7 +97,7 @@ public class WorldMapTests
         Assert.Equal(QuestGuy.getClossestCellTo(info.getMapCell()), inSector.Single(n => n.model.isQuestGuy()).cell);
 
         // The attack button of a base with no troops trained: the game's message, and no march.
-        tapAt(nearestPve().getPos());
+        Village.TapAt(nearestPve().getPos());
         Village.Press(NodeButtons + "ATTACK");
         Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_ATTACK_FAIL_NO_ARMY), Village.Messages());
         Assert.Empty(moves());
@@ -146,7 +134,7 @@ public class WorldMapTests
         openMap();
 
         // The friend's node, its donate button, a footman chosen in the dialog and sent to him.
-        tapAt(graph().getNode(friend).getPos());
+        Village.TapAt(graph().getNode(friend).getPos());
         Village.Press(NodeButtons + "DONATE");
         GameObject footmen = GameObject.Find("DonateTroopDialog/Dialog/Content/Army/Scroll/List").GetComponentInChildren<GUIDonateDialogElemnt>().gameObject;
         var pointer = new PointerEventData(EventSystem.current);
@@ -157,7 +145,7 @@ public class WorldMapTests
         Assert.Equal(friend, me().getSupportSys().getMoveInfo().nodeDestinationID);
         // The two others to the nearest PVE base, from its attack button.
         string pve = nearestPve().getNodeID();
-        tapAt(nearestPve().getPos());
+        Village.TapAt(nearestPve().getPos());
         Village.Press(NodeButtons + "ATTACK");
         Assert.Equal(pve, me().getAttackSys().getMoveInfo().nodeDestinationID);
         Assert.Equal(0, me().getAttackSys().getUnitsCount());
@@ -172,7 +160,7 @@ public class WorldMapTests
         // The support march finished now for gems; it reaches the friend.
         int gems = me().getResourceM().getCurrentValue(EResource.GEMS);
         MovableItem support = moves().Single(m => m.getMoveInfo().moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_SUPPORT);
-        tapAt(support.getPos());
+        Village.TapAt(support.getPos());
         Host.PaceInRealTime = true;
         Village.Press(MarchButtons + "FINISH_NOW");
         Assert.True(Host.RunUntil(() => me().getSupportSys().isAtMyBase(), 30, StartRun.FrameTime), log());
@@ -181,7 +169,7 @@ public class WorldMapTests
         gems = me().getResourceM().getCurrentValue(EResource.GEMS);
         // The attack march waits at the base; its cancel button brings the footmen home.
         Assert.True(Host.RunUntil(() => me().getAttackSys().getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 60 * 30, StartRun.FrameTime));
-        tapAt(moves().Single(m => m.getMoveInfo().moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY).getPos());
+        Village.TapAt(moves().Single(m => m.getMoveInfo().moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY).getPos());
         Village.Press(MarchButtons + "CANCEL");
         Assert.True(me().getAttackSys().isAtMyBase());
         Assert.Equal(2, me().getAttackSys().getUnitsCount());
@@ -208,7 +196,7 @@ public class WorldMapTests
         openMap();
         // A tap on a free cell makes the move-base node; its button asks for the confirmation, accepted.
         Point to = me().getPlayerInfo().getMapCell() + new Point(3, 3);
-        tapAt(to.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
+        Village.TapAt(to.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
         Village.Press(NodeButtons + "MOVE_BASE");
         Assert.Equal("Move your village to (" + to.x + " " + to.y + ")?", GameObject.Find(Confirmation + "MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
         Village.Press(Confirmation + "AcceptButton");
@@ -226,7 +214,7 @@ public class WorldMapTests
         openMap();
         int gems = me().getResourceM().getCurrentValue(EResource.GEMS);
         int price = me().getBigMapMoveBaseSys().gemsForColdDownSec();
-        tapAt((to + new Point(0, 2)).gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
+        Village.TapAt((to + new Point(0, 2)).gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
         Village.Press(NodeButtons + "MOVE_BASE");
         Assert.Equal("Move again now for " + price + " gems?", GameObject.Find(Confirmation + "MainText").GetComponent<TMPro.TextMeshProUGUI>().text);
         Host.PaceInRealTime = true;
@@ -270,7 +258,7 @@ public class WorldMapTests
         Caravan cart = carts(TID.TID_RESOURCE_KART).Single();
         Assert.True(Host.RunUntil(() => cart.canClick(), 150, StartRun.FrameTime));
         Assert.Equal(reward.goldReward, cart.getResourceLoot(EResource.GOLD));
-        tapAt(cart.transform.position);
+        Village.TapAt(cart.transform.position);
         paced(() => false, 10);
         Assert.Empty(carts(TID.TID_RESOURCE_KART));
         Assert.Equal(gold + reward.goldReward, rm.getCurrentValue(EResource.GOLD));
