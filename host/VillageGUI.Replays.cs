@@ -111,7 +111,9 @@ public static partial class VillageGUI
         {
             ui(star, path(containt, "Stars"), typeof(Image));
         }
-        return go.AddComponent<GUIBattleLogElement>();
+        GUIBattleLogElement element = go.AddComponent<GUIBattleLogElement>();
+        onClick(go, element.clickInElement);
+        return element;
     }
 
     // ReplayScene: ReplayGUIManager (its Awake finds the HUD below and the replay's players), the deploy bar and the end dialog.

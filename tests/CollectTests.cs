@@ -43,7 +43,7 @@ public class CollectTests : System.IDisposable
         BuildingResource mine = collector(run, TID.TID_BUILDING_GOLD_MINE);
         int before = mine.getCollector().getAmount();
 
-        Host.RunFrames(FramesPerHour, Frame);
+        Village.RunFrames(FramesPerHour, Frame);
 
         int produced = mine.getCollector().getAmount();
         Assert.InRange(produced - before, 195, 200);
@@ -64,12 +64,12 @@ public class CollectTests : System.IDisposable
         BuildingResource farm = collector(run, TID.TID_BUILDING_FOOD_COLLECTOR);
         int max = resources().getMaxValue(EResource.FOOD);
 
-        Host.RunFrames(FramesPerHour * 5 / 4, Frame);
+        Village.RunFrames(FramesPerHour * 5 / 4, Frame);
         Village.Tap(farm);
         int food = resources().getCurrentValue(EResource.FOOD);
         Assert.True(food < max);
 
-        Host.RunFrames(FramesPerHour * 3, Frame);
+        Village.RunFrames(FramesPerHour * 3, Frame);
         Assert.True(farm.getCollector().isFull());
         int produced = farm.getCollector().getAmount();
         Assert.True(food + produced > max);

@@ -129,7 +129,7 @@ public class ItemTests
         Time.timeScale = 15f;
         try
         {
-            Host.RunFrames(3600 / 5 + 10, 1f / 3f);
+            Village.RunFrames(3600 / 5 + 10, 1f / 3f);
         }
         finally
         {

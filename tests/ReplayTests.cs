@@ -240,7 +240,7 @@ public class ReplayTests : IDisposable
         Singleton<GUIManager>.Instance.showAttackHistory();
         Host.RunFrames(10, StartRun.FrameTime);
         Village.Press(Log + "Tabs/AttackTab");
-        GameObject.Find(Log + "Common/LeftContaint/ScrollAttack/List").GetComponentsInChildren<GUIBattleLogElement>()[1].clickInElement();
+        GameObject.Find(Log + "Common/LeftContaint/ScrollAttack/List").GetComponentsInChildren<GUIBattleLogElement>()[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.Equal("gone", text(Log + "Common/RightContaint/Data/PlayerName"));
         Village.Press(Log + "Common/RightContaint/Data/ReplayButton");
         until(() => loaded(s => s.isVillage()) && Village.Messages().Contains("Player not found"));

@@ -88,6 +88,21 @@ public static class Village
         Host.RunFrames(1, StartRun.FrameTime);
     }
 
+    // Frames of a player who stays: after three idle minutes the game asks "are you there?" (GameClientStatus), and he answers it.
+    public static void RunFrames(int frames, float frameTime)
+    {
+        string question = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_ARE_YOU_HERE_TITLE_TEXT);
+        for (int i = 0; i < frames; i++)
+        {
+            Host.RunFrames(1, frameTime);
+            ModalPanel modal = Singleton<ModalPanel>.Instance;
+            if (modal != null && modal.isOpen() && modal.titleText.text == question)
+            {
+                modal.yesButton.onClick.Invoke();
+            }
+        }
+    }
+
     // The texts of the game's alert messages on screen.
     public static string[] Messages()
     {
