@@ -75,8 +75,6 @@ namespace GarnoVik.Loading {
             var downloadBigMapTmplTask = new DownloadBigMapTmplTask( getServerStatusTask, loadScenesTask );
             var socketConnectionTask = new ConnectSocketTask( loginTask, loadScenesTask );
             var loadPlayerGSTask = new LoadPlayerGSTask( loginTask, loadScenesTask, downloadBigMapTmplTask ); 
-            var downLoadMovesTask = new DownLoadMovesTask(socketConnectionTask, loadPlayerGSTask);
-            tasks.Add( downLoadMovesTask );
 
             if( needToPlayTutorial ) {
                 var checkPlayTutoralTask = new CheckPlayTutorialTask( socketConnectionTask, loadPlayerGSTask );
@@ -84,8 +82,10 @@ namespace GarnoVik.Loading {
                 tasks.Add( checkPlayTutoralTask );
                 tasks.Add( unLoadLoadingSceneTask );
             } else {                                                        
+                var downLoadMovesTask = new DownLoadMovesTask(socketConnectionTask, loadPlayerGSTask);
                 var updateNodeProps = new UpdateNodeProps( socketConnectionTask, loadPlayerGSTask );
                 var unloadLoadingSceneTask = new UnLoadLoadingSceneTask( updateNodeProps, downLoadMovesTask, loadPlayerGSTask );
+                tasks.Add( downLoadMovesTask );
                 tasks.Add( updateNodeProps );
                 tasks.Add( unloadLoadingSceneTask );
             }
