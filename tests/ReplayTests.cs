@@ -84,7 +84,7 @@ public class ReplayTests : IDisposable
         Village.Tap(barrack);
         Village.Press("BuildingsButtons/Buttons/UPGRADE");
         Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
-        Village.Press("BuildingsButtons/Buttons/FINISH_NOW");
+        Village.Press("BuildingsButtons/Buttons/FinishNowButton");
         Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
         Singleton<GUIManager>.Instance.showShop("Treasure");
         Host.RunFrames(30, StartRun.FrameTime);
@@ -93,7 +93,7 @@ public class ReplayTests : IDisposable
         Host.RunFrames(30, StartRun.FrameTime);
         Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
         Village.Tap(barrack);
-        Village.Press("BuildingsButtons/Buttons/BARRACK_TROOPS");
+        Village.Press("BuildingsButtons/Buttons/BarrackTroopsButton");
         const string barrackDialog = "BuildingDialogs/GUIBuildingDialogManager/BarrackDialog/Dialog/";
         foreach (string unit in "Footman Footman Footman Footman Footman Footman Archer Archer Archer Archer".Split(' '))
         {
@@ -107,7 +107,7 @@ public class ReplayTests : IDisposable
     // From the village: the map, the defender's node, the march and its battle; the ten troops deployed; the battle to its end dialog.
     static BattleInfo attack(string defenderID)
     {
-        Village.Press("GUIManager/HUD/MapButton");
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
         until(() => loaded(s => s.isBigMapScene()) && Singleton<BigMap>.Instance.getGraph().getNode(defenderID) != null);
         Host.RunFrames(90, StartRun.FrameTime);
         tapAt(Singleton<BigMap>.Instance.getGraph().getNode(defenderID).getPos());
@@ -141,9 +141,12 @@ public class ReplayTests : IDisposable
         }
         while (mainPlayer().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
         string defenderID = mainPlayer().getPlayerInfo().getPlayerID();
+        double defenderOnline = SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + GarnoVik.Game.GameClientStatus.ONLINE_TIME_REFRESH;
         StartRun run = Village.Start();
         string attacker = mainPlayer().getPlayerInfo().getPlayerName();
         raiseArmy(run);
+        // The defender's start marked his node online for two minutes (UpdateNodeProps), while no one may attack him.
+        Host.RunUntil(() => SingletonEntity<GlobalTimePlanner>.Instance.nowSec() > defenderOnline, 400, 1f / 3f);
         BattleInfo battle = attack(defenderID);
         float share = battle.getCurPercentageDestroyed();
         int stars = battle.getCurStars(), gold = battle.getCurResourceReward(EResource.GOLD);

@@ -66,7 +66,7 @@ public class WorldMapTests
     static void openMap()
     {
         SceneManager scenes = Singleton<SceneManager>.Instance;
-        Village.Press("GUIManager/HUD/MapButton");
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
         int sector = sectorOf(me().getPlayerInfo().getMapCell());
         Assert.True(paced(() => scenes.isBigMapScene() && !scenes.isLoadingScene() && Singleton<BigMap>.Instance.getBigMapRefresh().areTheseCellsLoaded(sector)), log());
         Host.RunFrames(90, StartRun.FrameTime);
