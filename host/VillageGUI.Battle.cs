@@ -91,6 +91,20 @@ public static partial class VillageGUI
         return button;
     }
 
+    // The HUD's loot counters, the player's (left) and the enemy's (right), and the crown counter (an attack's and a replay's).
+    static void lootCounters(GameObject go)
+    {
+        GameObject left = path(go, "HUD/Counters/LeftGroup");
+        GameObject right = path(go, "HUD/Counters/RightGroup");
+        foreach (EResource resource in new[] { EResource.GOLD, EResource.FOOD, EResource.STONES })
+        {
+            string name = resource == EResource.GOLD ? "GoldCounter" : resource == EResource.FOOD ? "FoodCounter" : "StoneCounter";
+            battleCounter(left, name, resource);
+            battleCounter(right, name + "Enemy", resource);
+        }
+        ui("Text", ui("CrownCounter", left, typeof(BattleCrownCounter)), typeof(TextMeshProUGUI));
+    }
+
     // AttackScene: AttackGUIManager (its Awake finds the HUD below), the deploy bar and the end dialog, which hand themselves to it.
     static void buildAttackGUI()
     {
@@ -113,14 +127,7 @@ public static partial class VillageGUI
             treasure._levelAmount = ui("Level", treasure.gameObject, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             treasure._image = ui("Symbol", treasure.gameObject, typeof(Image)).GetComponent<Image>();
         }
-        GameObject right = path(go, "HUD/Counters/RightGroup");
-        foreach (EResource resource in new[] { EResource.GOLD, EResource.FOOD, EResource.STONES })
-        {
-            string name = resource == EResource.GOLD ? "GoldCounter" : resource == EResource.FOOD ? "FoodCounter" : "StoneCounter";
-            battleCounter(left, name, resource);
-            battleCounter(right, name + "Enemy", resource);
-        }
-        ui("Text", ui("CrownCounter", left, typeof(BattleCrownCounter)), typeof(TextMeshProUGUI));
+        lootCounters(go);
 
         GameObject hud = path(go, "HUD");
         starCounter(ui("StarCounter", hud));

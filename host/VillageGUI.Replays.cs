@@ -132,15 +132,7 @@ public static partial class VillageGUI
             ui("PlayerTitle", texts, typeof(TextMeshProUGUI));
             ui("ClanIcon", ui("ClanBadge", texts, typeof(GUIClanBadge)));
         }
-        GameObject left = path(go, "HUD/Counters/LeftGroup");
-        GameObject right = path(go, "HUD/Counters/RightGroup");
-        foreach (EResource resource in new[] { EResource.GOLD, EResource.FOOD, EResource.STONES })
-        {
-            string name = resource == EResource.GOLD ? "GoldCounter" : resource == EResource.FOOD ? "FoodCounter" : "StoneCounter";
-            battleCounter(left, name, resource);
-            battleCounter(right, name + "Enemy", resource);
-        }
-        ui("Text", ui("CrownCounter", left, typeof(BattleCrownCounter)), typeof(TextMeshProUGUI));
+        lootCounters(go);
         starCounter(ui("StarCounter", path(go, "HUD")));
         GameObject buttons = path(go, "HUD/Buttons");
         GameObject speed = ui("SpeedButton", buttons, typeof(Button));

@@ -132,14 +132,8 @@ public class ReplayTests : IDisposable
     [Fact]
     public void AnAttackIsLoggedForBothPlayersAndPlayedBackAtSpeed()
     {
-        // A defender whose village stands beside the attacker's (new villages stand in rows of twenty, the next one six cells east).
-        string defenderData;
-        do
-        {
-            defenderData = Village.TempDataDir();
-            Village.Start(defenderData);
-        }
-        while (mainPlayer().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
+        // A defender whose village stands beside the attacker's.
+        string defenderData = Village.StartNeighbour();
         string defenderID = mainPlayer().getPlayerInfo().getPlayerID();
         double defenderOnline = SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + GarnoVik.Game.GameClientStatus.ONLINE_TIME_REFRESH;
         StartRun run = Village.Start();

@@ -40,6 +40,20 @@ public static class Village
         return Path.Combine(Path.GetTempPath(), "village-test-" + Guid.NewGuid().ToString("N"));
     }
 
+    // Starts new players until one's village has room beside it for the next new one (new villages stand in rows of twenty, the next
+    // one six cells east): his data folder, for his later starts.
+    public static string StartNeighbour()
+    {
+        string dataDir;
+        do
+        {
+            dataDir = TempDataDir();
+            Start(dataDir);
+        }
+        while (Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
+        return dataDir;
+    }
+
     // Signs up a new player (or, with the data folder of an earlier start, logs him in) and runs the start until the village is shown:
     // a player past the tutorial, as the game records it in his prefs (TUTURIAL_STEPS at its last step), so the start skips it.
     public static StartRun Start(string dataDir = null)

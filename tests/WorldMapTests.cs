@@ -113,14 +113,8 @@ public class WorldMapTests
     [Fact]
     public void ASupportAndAnAttackMarchGoToTwoNodesAndArriveAndTheAttackIsCalledBack()
     {
-        // A friend whose village stands beside the player's (new villages stand in rows of twenty, the next one six cells east).
-        string friendData;
-        do
-        {
-            friendData = Village.TempDataDir();
-            Village.Start(friendData);
-        }
-        while (me().getPlayerInfo().getMapCell().x >= 680 + 6 * 19);
+        // A friend whose village stands beside the player's.
+        string friendData = Village.StartNeighbour();
         string friend = me().getPlayerInfo().getPlayerID();
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
