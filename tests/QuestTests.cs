@@ -149,7 +149,7 @@ public class QuestTests
         Assert.True(daily.isWaitingForAnyQuestAvaliable());
         Assert.True(Village.Shown("ModalCanvas/ModalPanel"));
         runUntil(s => s.isBigMapScene());
-        BigMapResourceMoveInfo reward = (BigMapResourceMoveInfo)Singleton<BigMap>.Instance.getMoveController().getMoves().Single().getMoveInfo();
+        BigMapResourceMoveInfo reward = (BigMapResourceMoveInfo)Singleton<BigMap>.Instance.getMoveController().getMoves().Single(m => m.getMoveInfo().isMainPlayer()).getMoveInfo();
         Assert.Equal(QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell()), reward.origin);
         Assert.Equal(player().getPlayerInfo().getMapCell(), reward.dest);
         Assert.Equal(200, reward.goldReward);
@@ -160,7 +160,7 @@ public class QuestTests
         Assert.True(player().getDailyQuestSys().isWaitingForAnyQuestAvaliable());
         Assert.True(Village.Shown(Buttons + "DailyQuestButton/NextAvaliableText"));
         Assert.True(visible(Buttons + "QuestCompletedLogButton"));
-        Assert.Equal(reward.moveID, Singleton<BigMap>.Instance.getMoveController().getMoves().Single().getMoveInfo().moveID);
+        Assert.Equal(reward.moveID, Singleton<BigMap>.Instance.getMoveController().getMoves().Single(m => m.getMoveInfo().isMainPlayer()).getMoveInfo().moveID);
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
     }
 }

@@ -76,8 +76,8 @@ public class TutorialTests
     public void ANewPlayerPlaysTheTutorialThroughToHisVillageAndTheNextStartGoesStraightThere()
     {
         string data = Village.TempDataDir();
-        Village.Warnings.Clear();
         var run = new StartRun(data);
+        Village.Warnings.Clear();
         Assert.True(run.Run(3000), log(run));
         SceneManager scenes = Singleton<SceneManager>.Instance;
 

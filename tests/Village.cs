@@ -58,8 +58,9 @@ public static class Village
     // a player past the tutorial, as the game records it in his prefs (TUTURIAL_STEPS at its last step), so the start skips it.
     public static StartRun Start(string dataDir = null)
     {
-        Warnings.Clear();
         var run = new StartRun(dataDir ?? TempDataDir());
+        // (What the last run's objects logged as they went with it is not this start's.)
+        Warnings.Clear();
         SaveSys.setString("TUTURIAL_STEPS", ((int)TutorialDirector.State.Finish).ToString());
         Assert.True(run.Run(1500), string.Join("\n", run.Lines));
         Assert.False(run.Failed, string.Join("\n", run.Lines));

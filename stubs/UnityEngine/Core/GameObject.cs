@@ -340,6 +340,7 @@ namespace UnityEngine
                     }
                 }
             }
+            // Every OnDestroy runs before any component goes, so that each still finds its siblings.
             foreach (GameObject go in all)
             {
                 foreach (Component c in go.components.ToArray())
@@ -348,6 +349,12 @@ namespace UnityEngine
                     {
                         Lifecycle.Call(c, "OnDestroy");
                     }
+                }
+            }
+            foreach (GameObject go in all)
+            {
+                foreach (Component c in go.components.ToArray())
+                {
                     c.destroyed = true;
                     PlayerLoop.ForgetOwner(c);
                 }
