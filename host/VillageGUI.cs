@@ -142,7 +142,7 @@ public static partial class VillageGUI
         shownIn(shop.AddComponent<GUIShopButton>(), EScene.Village);
         onClick(shop, () => GUIManager.Instance.showShop());
         GameObject map = ui("MapButton", path(hud, "Buttons"), typeof(Button));
-        shownIn(map.AddComponent<GUISceneActivation>(), EScene.Village);
+        shownIn(map.AddComponent<GUISceneActivation>(), EScene.Village, EScene.Scout);
         onClick(map, () => GUIManager.Instance.clickInMapButton());
         GameObject home = ui("HomeButton", path(hud, "Buttons"), typeof(Button));
         shownIn(home.AddComponent<GUISceneActivation>(), EScene.BigMap);

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using Xunit;
 
 // The world map as the player uses it from the village: the map button and the nodes of his sector, the node panel's attack (refused
-// with no army), donate and move-base buttons, the march panel's finish-now and cancel, the reward's cart collected at the village's
+// with no army), scout, donate and move-base buttons, the march panel's finish-now and cancel, the reward's cart collected at the village's
 // edge, and the other players' marches; what the server keeps for the next start. Another player's phone is a bare socket client.
 public class WorldMapTests
 {
@@ -108,6 +108,26 @@ public class WorldMapTests
         Assert.Null(graph().getNode(info.getMapCell()));
         Assert.Contains(run.Buildings(), b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
         Assert.False(Village.ChecksFailed(), log());
+    }
+
+    [Fact]
+    public void ScoutingAPveBaseShowsItsVillageAndTheMapButtonGoesBackToTheMap()
+    {
+        Village.Start();
+        SceneManager scenes = Singleton<SceneManager>.Instance;
+        openMap();
+        // The nearest base's scout button shows its buildings, mine trap and guardians, and the map button but not the home button.
+        Village.TapAt(nearestPve().getPos());
+        Village.Press(NodeButtons + "SCOUT");
+        Assert.True(paced(() => scenes.isScout() && !scenes.isLoadingScene()), log());
+        BattleMap map = Singleton<BattleMap>.Instance;
+        Assert.Contains(map.getAllBuidings(), b => b.getCommonModel().getTID() == TID.TID_BUILDING_ARCHER_TOWER);
+        Assert.Equal(TID.TID_TRAP_MINE, map.getAllTraps().Single().trapModel.TID);
+        Assert.Equal(3, map.getDefenderTeam().getUnits().Count);
+        Assert.False(Village.Shown("GUIManager/HUD/Buttons/HomeButton"));
+        openMap();
+        Assert.True(Singleton<BigMap>.Instance.bigMapOpen);
+        Assert.True(Village.Warnings.Count == 0, log());
     }
 
     [Fact]
