@@ -163,9 +163,17 @@ public static partial class VillageGUI
         onClick(crowns.transform.parent.gameObject, () => dialog.selectMinCrowns(crowns));
         onClick(crownButton, () => dialog.clickInRequiredCrown(true));
         onClick(countryButton, () => dialog.clickInCountry(true));
+        onEndEdit(path(left, "ClanNameInput"), dialog.onFinishWriteClanName);
+        onEndEdit(path(left, "ClanTagInput"), dialog.onFinishWriteClanTag);
+        onEndEdit(path(left, "ClanDetailsInput"), dialog.onFinishWriteDetails);
         onClick(createButton, dialog.clickInCreateClan);
         onClick(settingButton, dialog.clickInSettingClan);
         onClick(ui("CloseButton", path(go, "Dialog/Header"), typeof(Button)), dialog.hide);
+    }
+
+    static void onEndEdit(GameObject field, UnityAction<string> handler)
+    {
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(field.GetComponent<TMP_InputField>().onEndEdit, handler);
     }
 
     // A vertical infinite scroll under parent ("Scroll" and its "Content"), with its rows; onNewIndex fills a row for a list position.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -37,6 +38,7 @@ public class ClanTests
         join("Wolves");
         Assert.Equal("WLF", clanSys().getClanInfo().tag);
         Assert.True(run(() => text(Members) == "2/50"), log());
+        Assert.Equal("The Wolves, friends, meet at dawn", text("ClanDialog/Dialog/TabMyClan/Top/Data/DescAndButtons/Description"));
         Assert.True(Village.Warnings.Count == 0, log());
     }
 
@@ -90,7 +92,7 @@ public class ClanTests
 
         start();
         openCreateDialog();
-        typeTag("fox");
+        type("ClanTagInput", "fox");
         Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag not available"), log());
         press("CreateClanDialog/Dialog/Header/CloseButton");
         join("Foxes");
@@ -153,22 +155,25 @@ public class ClanTests
         Assert.True(find("CreateClanDialog").activeSelf);
     }
 
-    // The name and tag typed, the flag's colour turned once, and the create button pressed.
+    // The name, tag and description typed, the flag's colour turned once, and the create button pressed.
     internal static void createClan(string name, string tag)
     {
-        find("CreateClanDialog/Dialog/Content/LeftContent/ClanNameInput").GetComponent<TMP_InputField>().text = name;
-        typeTag(tag);
+        type("ClanNameInput", name);
+        type("ClanTagInput", tag);
+        type("ClanDetailsInput", "The " + name + ", friends, meet at dawn");
         Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag available"));
         press("CreateClanDialog/Dialog/Content/RightContent/IconSelector/FlagColorSelector/RightButton");
         press("CreateClanDialog/Dialog/Content/CreateClanButton");
         Assert.True(run(() => !find("CreateClanDialog").activeSelf && clanSys().hasClan()));
     }
 
-    // The tag typed, and the field left (its end of edit checks the tag with the server).
-    static void typeTag(string tag)
+    // A field of the create-clan dialog tapped, the text typed, and the field left (the tag's end of edit checks it with the server).
+    static void type(string field, string text)
     {
-        find("CreateClanDialog/Dialog/Content/LeftContent/ClanTagInput").GetComponent<TMP_InputField>().text = tag;
-        find("CreateClanDialog").GetComponent<GUICreateClanDialog>().onFinishWriteClanTag(tag);
+        TMP_InputField input = find("CreateClanDialog/Dialog/Content/LeftContent/" + field).GetComponent<TMP_InputField>();
+        ExecuteEvents.Execute(input.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        input.text = text;
+        input.DeactivateInputField();
     }
 
     // The clan found in the search tab, its info opened, and its join button pressed.

@@ -1,10 +1,17 @@
-// Stand-in for the outside library TextMeshPro (TMPro): the input field the clan dialog reads from.
+// Stand-in for the outside library TextMeshPro (TMPro): the input field the clan dialog reads from; a tap starts its editing,
+// and its end (DeactivateInputField) raises onEndEdit with the text typed.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : Selectable, IPointerClickHandler
     {
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
         private string entered = string.Empty;
 
         public string text
@@ -16,6 +23,26 @@ namespace TMPro
             set
             {
                 entered = value ?? string.Empty;
+            }
+        }
+
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public bool isFocused { get; private set; }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
+            {
+                isFocused = true;
+            }
+        }
+
+        public void DeactivateInputField()
+        {
+            if (isFocused)
+            {
+                isFocused = false;
+                onEndEdit.Invoke(entered);
             }
         }
     }
