@@ -115,11 +115,14 @@ public static partial class VillageGUI
         }
         GameObject dialogGo = ui("GUIShopDialog", canvas, typeof(CanvasGroup));
         ui("Text", path(dialogGo, "Dialog/Header/Text"), typeof(TextMeshProUGUI));
-        ui("Back", path(dialogGo, "Dialog/Header"));
+        GameObject back = ui("Back", path(dialogGo, "Dialog/Header"), typeof(Button));
         path(dialogGo, "Dialog/Categories").AddComponent<ScrollRect>();
         ui("List", path(dialogGo, "Dialog/Categories"), typeof(UIList));
-        dialogGo.AddComponent<GUIShopDialog>();
+        GUIShopDialog shopDialog = dialogGo.AddComponent<GUIShopDialog>();
         GUIShop shop = shopGo.AddComponent<GUIShop>();
+        onClick(back, shopDialog.hideAndOpenShop);
+        onClick(ui("CloseButton", path(dialogGo, "Dialog/Header"), typeof(Button)), shopDialog.hide);
+        onClick(ui("CloseButton", path(shopGo, "Dialog/Header"), typeof(Button)), shop.hideAll);
         foreach (Button category in path(shopGo, "Dialog/Categories").GetComponentsInChildren<Button>(true))
         {
             onClick(category.gameObject, () => shop.clickInShopButton(category.gameObject));
@@ -346,7 +349,9 @@ public static partial class VillageGUI
         {
             ui("RewardImage", ui("Reward", path(cell, "Content"), typeof(TextMeshProUGUI)), typeof(Image));
         }
-        return cell.AddComponent<T>();
+        T element = cell.AddComponent<T>();
+        onClick(cell, element.click);
+        return element;
     }
 
     // A building's cell also shows its build time, how many are built, its experience, a second price, an info side and storage/collector images.

@@ -55,7 +55,7 @@ public class ArmyTests : System.IDisposable
     {
         Singleton<GUIManager>.Instance.showShop(category);
         Host.RunFrames(30, StartRun.FrameTime);
-        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).click();
+        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Host.RunFrames(30, StartRun.FrameTime);
     }
 

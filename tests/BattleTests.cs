@@ -48,7 +48,7 @@ public class BattleTests
         Singleton<GUIManager>.Instance.showShop("Army");
         Host.RunFrames(30, StartRun.FrameTime);
         GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>()
-            .First(e => e.getData().getTID() == TID.TID_BUILDING_SPELL_HOUSE).click();
+            .First(e => e.getData().getTID() == TID.TID_BUILDING_SPELL_HOUSE).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Host.RunFrames(30, StartRun.FrameTime);
         var spellHouse = (Building)Singleton<BuildingManager>.Instance.getCurrentBuilding();
         Village.Press("GUIManager/Construction/ConstructionAcceptSprite");

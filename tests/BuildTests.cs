@@ -150,7 +150,7 @@ public class BuildTests
         Singleton<GUIManager>.Instance.showShop(category);
         Host.RunFrames(30, StartRun.FrameTime);
         Transform list = GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").transform;
-        list.GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).click();
+        list.GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).GetComponent<Button>().onClick.Invoke();
         Host.RunFrames(30, StartRun.FrameTime);
     }
 }

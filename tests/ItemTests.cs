@@ -224,7 +224,7 @@ public class ItemTests
 
     static void buy(GUIShopElement cell)
     {
-        cell.click();
+        cell.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Village.Press(Accept);
         Host.RunFrames(30, StartRun.FrameTime);
     }

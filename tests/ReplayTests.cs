@@ -89,7 +89,7 @@ public class ReplayTests : IDisposable
         Singleton<GUIManager>.Instance.showShop("Treasure");
         Host.RunFrames(30, StartRun.FrameTime);
         GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>()
-            .First(e => e.getData().getTID() == TID.TID_RESOURCE_PACK_FOOD_FULL).click();
+            .First(e => e.getData().getTID() == TID.TID_RESOURCE_PACK_FOOD_FULL).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Host.RunFrames(30, StartRun.FrameTime);
         Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
         Village.Tap(barrack);

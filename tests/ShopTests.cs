@@ -2,11 +2,14 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
-// The shop's treasure category, driven as the player's clicks drive it: resource packs bought with gems, and gems bought through billing.
+// The shop's treasure category, driven as the player's presses drive it: back and close, resource packs bought with gems, and gems bought through billing.
 public class ShopTests
 {
+    const string Shop = "ShopCanvas/";
+
     [Fact]
     public void ResourcePacksAreBoughtWithGemsUpToTheStorage()
     {
@@ -18,6 +21,19 @@ public class ShopTests
             int gems = rm.getCurrentValue(EResource.GEMS);
             int gold = rm.getCurrentValue(EResource.GOLD);
             int maxGold = rm.getMaxValue(EResource.GOLD);
+
+            // Back returns from the treasure's cells to the categories; each page's close leaves the village as it was.
+            openTreasureAndFind(TID.TID_RESOURCE_PACK_GOLD_10);
+            Village.Press(Shop + "GUIShopDialog/Dialog/Header/Back");
+            Assert.True(Village.Shown(Shop + "GUIShop/Dialog/Categories/TreasureCategory"));
+            Assert.False(Village.Shown(Shop + "GUIShopDialog"));
+            Village.Press(Shop + "GUIShop/Dialog/Header/CloseButton");
+            Assert.False(Village.Shown(Shop + "GUIShop") || Singleton<GUIManager>.Instance.isSomePopUpOpen());
+            openTreasureAndFind(TID.TID_RESOURCE_PACK_GOLD_10);
+            Village.Press(Shop + "GUIShopDialog/Dialog/Header/CloseButton");
+            Assert.False(Village.Shown(Shop + "GUIShopDialog") || Singleton<GUIManager>.Instance.isSomePopUpOpen());
+            Assert.Equal(gold, rm.getCurrentValue(EResource.GOLD));
+            Assert.Equal(gems, rm.getCurrentValue(EResource.GEMS));
 
             // 10% of the gold storage, at the game's gem price for that amount.
             int pack = maxGold / 10;
@@ -33,6 +49,7 @@ public class ShopTests
             buyResourcePack(TID.TID_RESOURCE_PACK_GOLD_FULL);
             Assert.Equal(maxGold, rm.getCurrentValue(EResource.GOLD));
             Assert.Equal(gems - GlobalsModel.getGemsForResource(fill, false), rm.getCurrentValue(EResource.GEMS));
+            Assert.Empty(Village.Warnings);
         }
         finally
         {
@@ -65,15 +82,13 @@ public class ShopTests
         }
     }
 
-    // The shop button opens the treasure category; the pack's cell is clicked and the confirmation accepted.
+    // The shop button opens the treasure category; the pack's cell is pressed and the confirmation accepted.
     static void buyResourcePack(TID pack)
     {
         GUIShopElement element = openTreasureAndFind(pack);
         Assert.IsType<GUIShopResourceElement>(element);
-        element.click();
-        GUIConfirmationDialog confirmation = Singleton<BothGUIManager>.Instance.getConfirmationDialog();
-        Assert.True(confirmation.isVisible());
-        confirmation.clickInAccept();
+        element.GetComponent<Button>().onClick.Invoke();
+        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
         Host.RunFrames(30, StartRun.FrameTime);
     }
 
@@ -81,19 +96,18 @@ public class ShopTests
     {
         GUIShopElement element = openTreasureAndFind(product);
         Assert.IsType<GUIShopBillingElement>(element);
-        element.click();
+        element.GetComponent<Button>().onClick.Invoke();
         Host.RunFrames(30, StartRun.FrameTime);
     }
 
     static GUIShopElement openTreasureAndFind(TID tid)
     {
-        GUIManager gui = Singleton<GUIManager>.Instance;
-        if (!gui.getGUIShop().transform.parent.Find("GUIShopDialog").gameObject.activeSelf)
+        if (!Village.Shown(Shop + "GUIShopDialog"))
         {
-            gui.showShop("Treasure");
-            Host.RunFrames(30, StartRun.FrameTime);
+            Village.Press("GUIManager/HUD/Buttons/ShopButton");
+            Village.Press(Shop + "GUIShop/Dialog/Categories/TreasureCategory");
         }
-        Transform list = GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").transform;
+        Transform list = GameObject.Find(Shop + "GUIShopDialog/Dialog/Categories/List").transform;
         return list.GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid);
     }
 }

@@ -126,7 +126,7 @@ public class TutorialTests
         Assert.Equal(says("TID_TUTORIAL_VILLAGE_BUILD_TOWER"), StartRun.TutorialText);
         Village.Press("GUIManager/HUD/Buttons/ShopButton");
         Village.Press("ShopCanvas/GUIShop/Dialog/Categories/DefenseCategory");
-        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List/Archer Tower").GetComponent<GUIShopElement>().click();
+        Village.Press("ShopCanvas/GUIShopDialog/Dialog/Categories/List/Archer Tower");
         Host.RunFrames(30, StartRun.FrameTime);
         Village.Press("GUIManager/Construction/ConstructionAcceptSprite");
         Village.Press("BuildingsButtons/Buttons/FinishNowButton");
@@ -221,7 +221,7 @@ public class TutorialTests
     {
         Singleton<GUIManager>.Instance.showShop("Army");
         Host.RunFrames(30, StartRun.FrameTime);
-        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).click();
+        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).GetComponent<Button>().onClick.Invoke();
         Host.RunFrames(30, StartRun.FrameTime);
         var placed = (Building)Singleton<BuildingManager>.Instance.getCurrentBuilding();
         Village.Drag(placed, drag);
