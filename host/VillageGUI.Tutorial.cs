@@ -36,6 +36,7 @@ public static partial class VillageGUI
         BothGUIManager manager = both.GetComponent<BothGUIManager>();
         manager._arrowWorld = ui("GUIArrowWorld", both, typeof(Image), typeof(GUIArrowWorld));
         manager._arrowScreen = ui("GUIArrowScreen", both, typeof(Image), typeof(GUIArrowScreen));
+        manager._arrowWorld.GetComponent<GUIArrow>()._animationDuration = manager._arrowScreen.GetComponent<GUIArrow>()._animationDuration = 0.4f;
         GUIHandSpell hand = ui("HandSpell", both, typeof(GUIHandSpell)).GetComponent<GUIHandSpell>();
         hand._hand = ui("Hand", hand.gameObject, typeof(Image)).GetComponent<Image>();
         hand._timeFadding = 0.2f;

@@ -154,6 +154,27 @@ public class TutorialTests
         Assert.Equal("Aldric", text("GUIManager/HUD/Counters/ExpCounter/PlayerName"));
         Assert.Equal(new[] { "Error: text must have between 3 and 12 characters" }, Village.Warnings);
 
+        // The first chest's helper: an arrow over a treasure cart; the cart tapped, over the inventory button; the inventory opened, it ends.
+        Host.RunFrames(30, StartRun.FrameTime);
+        Assert.True(Village.Shown("BothGUIManager/GUIArrowWorld"));
+        Transform arrow = GameObject.Find("BothGUIManager/GUIArrowWorld").transform;
+        Caravan cart = player().getCaravanM().getCaravans().Single(c => c.isTreasureCaravan() && Math.Abs(c.transform.position.x - arrow.position.x) < 0.01f);
+        Assert.Equal("0", SaveSys.getString("CHEST_COLLECTED", "0"));
+        Village.TapAt(cart.transform.position);
+        Host.RunFrames(10, StartRun.FrameTime);
+        Assert.False(Village.Shown("BothGUIManager/GUIArrowWorld"));
+        Assert.True(Village.Shown("BothGUIManager/GUIArrowScreen"));
+        Village.Press("GUIManager/HUD/Buttons/InventoryButton");
+        Host.RunFrames(10, StartRun.FrameTime);
+        Assert.False(Village.Shown("BothGUIManager/GUIArrowScreen"));
+        Assert.Equal("1", SaveSys.getString("CHEST_COLLECTED", "0"));
+        const string items = "ItemCanvas/ItemsDialog/Dialog/Content/";
+        GameObject.Find(items + "BotPanel/Scroll/List").transform.GetChild(0).GetComponent<GUIItemElement>()._normal.GetComponent<Button>().onClick.Invoke();
+        Village.Press(items + "SelectionPanel/Selection/ButtonUseToken");
+        Assert.True(Host.RunUntil(() => Village.Shown("ItemCanvas/ItemsDialog/RouletteInfo"), 300, StartRun.FrameTime), log(run));
+        Village.Press("ItemCanvas/ItemsDialog/RouletteInfo/CloseButton");
+        Assert.False(Village.ChecksFailed(), log(run));
+
         // The next start goes straight to the village, with what the tutorial did kept.
         run = new StartRun(data);
         Assert.True(run.Run(1500), log(run));
@@ -163,6 +184,10 @@ public class TutorialTests
         Assert.Equal("Aldric", player().getPlayerInfo().getPlayerName());
         Assert.Equal(20, player().getAttackSys().getUnitsCount());
         Assert.False(run.Buildings().Single(b => b.getCommonModel().getTID() == TID.TID_BUILDING_ARCHER_TOWER).getController().isCreating());
+        Host.RunFrames(120, StartRun.FrameTime);
+        Assert.Contains(player().getCaravanM().getCaravans(), c => c.isTreasureCaravan());
+        Assert.False(Village.Shown("BothGUIManager/GUIArrowWorld"));
+        Assert.Equal("1", SaveSys.getString("CHEST_COLLECTED", "0"));
     }
 
     [Fact]

@@ -34,13 +34,17 @@ public class UHFirstChest : UserHelperStateMachine {
 
     public override void finish()
     {
+        bool collected = _currentState == null;
         base.finish();
-        SaveSys.setString("CHEST_COLLECTED", "1", SaveSys.Mode.LocalGoogleCloud);
+        if (collected)
+            SaveSys.setString("CHEST_COLLECTED", "1", SaveSys.Mode.LocalGoogleCloud);
     }
 }
 
 public class UHSFirstChestArrowCaravan : UserHelperState
 {
+    private GUIArrow _arrow;
+
     public UHSFirstChestArrowCaravan(UserHelperStateMachine stateMachine) : base(stateMachine)
     {
 
@@ -59,17 +63,24 @@ public class UHSFirstChestArrowCaravan : UserHelperState
                     Vector3 posOffset = Vector3.up * 0.8f;
                     Vector3 movOffset = Vector3.up * 1.5f;
                     (getTransitions()[0] as UHTFirstChestClickInCaravan).setCaravan(caravans[i]);                   
+                    _arrow = Singleton<BothGUIManager>.Instance.getOtherGUIByName(BothGUIManager.GUIElements.GUIArrowWorld).GetComponent<GUIArrow>();
+                    _arrow.setPosition(caravans[i].transform.position + posOffset);
+                    _arrow.setMovements(movOffset);
+                    _arrow.startAnimation();
                 }
             }
         }
     }
 
 	public override void finish () {
+        _arrow.finishAnimation();
 	}
 }
 
 public class UHSFirstChestArrowInventoryButton : UserHelperState
 {
+    private GUIArrow _arrow;
+
     public UHSFirstChestArrowInventoryButton(UserHelperStateMachine stateMachine) : base(stateMachine)
     {
 
@@ -84,9 +95,14 @@ public class UHSFirstChestArrowInventoryButton : UserHelperState
         position += Vector3.up * buttonRect.lossyScale.y * buttonRect.sizeDelta.y;
 
         Vector3 motion = Vector3.up * 20;
+        _arrow = Singleton<BothGUIManager>.Instance.getOtherGUIByName(BothGUIManager.GUIElements.GUIArrowScreen).GetComponent<GUIArrow>();
+        _arrow.setPosition(position);
+        _arrow.setMovements(motion);
+        _arrow.startAnimation();
     }
 
 	public override void finish () {
+        _arrow.finishAnimation();
 	}
 }
 
