@@ -33,7 +33,7 @@ public static partial class VillageGUI
         settingsButton(content, "TopButtons/SoundEffect/Button", settings.clickInSoundEffectButton);
         GameObject scroll = path(content, "TopButtons/Language/Scroll");
         settingsButton(content, "TopButtons/Language/Button", settings.clickInLanguageButton, () => scroll.SetActive(true));
-        foreach (GameInfo.Language language in new[] { GameInfo.Language.EN, GameInfo.Language.FR, GameInfo.Language.DE, GameInfo.Language.ES })
+        foreach (GameInfo.Language language in (GameInfo.Language[])System.Enum.GetValues(typeof(GameInfo.Language)))
         {
             settingsButton(scroll, language.ToString(), () => settings.clickInSomeLanguageButton(language.ToString()));
         }

@@ -157,6 +157,7 @@ public static partial class VillageGUI
         counter<GUIBuilderCounter>(hud, "Counters/RightTopCounters/BuilderCounter", EResource.BUILDER);
 
         GameObject exp = path(hud, "Counters/ExpCounter");
+        exp.AddComponent<Button>();
         foreach (string text in new[] { "Level", "PlayerName", "Title", "ClanName" })
         {
             ui(text, exp, typeof(TextMeshProUGUI));
@@ -172,7 +173,7 @@ public static partial class VillageGUI
         {
             ui(image, path(exp, "ClanIcon"), typeof(Image));
         }
-        counter<PlayerExpCounter>(hud, "Counters/ExpCounter", EResource.EXPERIENCE);
+        onClick(exp, counter<PlayerExpCounter>(hud, "Counters/ExpCounter", EResource.EXPERIENCE).clickInExp);
 
         GameObject crowns = path(hud, "Counters/CrownsCounter");
         crowns.AddComponent<Button>();

@@ -76,29 +76,68 @@ public class SettingsTests
         }
     }
 
+    // A row's text in that language's column of TextModel.csv.
+    static string text(GameInfo.Language language, TID tid)
+    {
+        return (string)typeof(TextModel).GetField(language.ToString()).GetValue(BaseModel<TextModel>.FindByName(tid.ToString()));
+    }
+
+    static string shown(string name)
+    {
+        return GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
+    }
+
     [Fact]
     public void LanguageIsChangedGooglePlaySignsOutAndALinkOpens()
     {
+        const string Confirmation = "BothGUIManager/GUIConfirmationDialog/Dialog/";
+        const string Exp = "GUIManager/HUD/Counters/ExpCounter";
         Village.Start();
         Village.Press("SettingsCanvas/SettingsButton");
 
-        // The language button shows the scroll of languages; one chosen asks first: cancelling keeps the language, accepting changes the texts' column.
+        // The language button shows the scroll of the game's languages; one chosen asks first: cancelling keeps the language and the texts.
         click("TopButtons/Language/Button");
-        Assert.True(Village.Shown(Content + "TopButtons/Language/Scroll"));
+        Assert.All(System.Enum.GetNames(typeof(GameInfo.Language)), l => Assert.True(Village.Shown(Content + "TopButtons/Language/Scroll/" + l), l));
         click("TopButtons/Language/Scroll/DE");
-        Object.FindObjectOfType<GUIConfirmationDialog>().clickInCancel();
+        Village.Press(Confirmation + "CancelButton");
         Assert.Equal(GameInfo.Language.EN, Singleton<GameInfo>.Instance.gameLanguage);
-        click("TopButtons/Language/Scroll/FR");
-        Object.FindObjectOfType<GUIConfirmationDialog>().clickInAccept();
-        Assert.Equal(GameInfo.Language.FR, Singleton<GameInfo>.Instance.gameLanguage);
-        Assert.False(Village.Shown(Content + "TopButtons/Language/Scroll"));
-        click("TopButtons/Music/Button");
-        Assert.Equal(BaseModel<TextModel>.FindByName("TID_WORD_OFF").FR, label("TopButtons/Music/Button"));
+        Assert.Equal("On", label("TopButtons/Music/Button"));
+
+        // Accepted, the settings' labels (the dialog opened again), the HUD's experience counter and the next choice's confirmation show its texts;
+        // another language cancelled leaves them so.
+        foreach (GameInfo.Language language in new[] { GameInfo.Language.FR, GameInfo.Language.TR })
+        {
+            click("TopButtons/Language/Button");
+            click("TopButtons/Language/Scroll/" + language);
+            Village.Press(Confirmation + "AcceptButton");
+            Assert.Equal(language, Singleton<GameInfo>.Instance.gameLanguage);
+            Assert.False(Village.Shown(Content + "TopButtons/Language/Scroll"));
+            Village.Press("SettingsCanvas/GUISettings/Dialog/Header/Close");
+            Village.Press("SettingsCanvas/SettingsButton");
+            Assert.Equal(text(language, TID.TID_WORD_ON), label("TopButtons/Music/Button"));
+            Assert.NotEqual(text(GameInfo.Language.EN, TID.TID_WORD_ON), label("TopButtons/SoundEffect/Button"));
+            Assert.Equal(text(language, TID.TID_WORD_DISCONNECTED), label("MiddleButtons/GooglePlay/Button"));
+
+            Village.Press(Exp);
+            int level = int.Parse(shown(Exp + "/AditionalInfo/BG/Level"));
+            Assert.Equal(text(language, TID.TID_TEXT_TO_LEVEL).Replace("<level>", (level + 1).ToString()), shown(Exp + "/AditionalInfo/BG/nextLevelText"));
+            Village.Press(Exp);
+
+            click("TopButtons/Language/Button");
+            click("TopButtons/Language/Scroll/DE");
+            Assert.Equal(text(language, TID.TID_SETTINGS_CHANGE_LANGUAGE_HEADER), shown(Confirmation + "Header/Text/Text"));
+            Assert.Equal(text(language, TID.TID_SETTINGS_CHANGE_LANGUAGE), shown(Confirmation + "MainText"));
+            Village.Press(Confirmation + "CancelButton");
+            Assert.Equal(language, Singleton<GameInfo>.Instance.gameLanguage);
+            click("TopButtons/Music/Button");
+            Assert.Equal(text(language, TID.TID_WORD_OFF), label("TopButtons/Music/Button"));
+            click("TopButtons/Music/Button");
+        }
 
         // No Google account here: the sign-in fails, the button says so and the GUI takes input again.
         click("MiddleButtons/GooglePlay/Button");
         Host.RunFrames(15, StartRun.FrameTime);
-        Assert.Equal("Disconnected", label("MiddleButtons/GooglePlay/Button"));
+        Assert.Equal(text(GameInfo.Language.TR, TID.TID_WORD_DISCONNECTED), label("MiddleButtons/GooglePlay/Button"));
         Assert.True(UnityEngine.EventSystems.EventSystem.current.isActiveAndEnabled);
 
         click("BotButtons/PrivacyPolicy");
