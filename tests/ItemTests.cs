@@ -83,6 +83,13 @@ public class ItemTests
         ItemModel troops = prize.getModel();
         Assert.Equal(housing + troops.UnitCount, resources().getCurrentValue(EResource.POBLATION));
         Assert.Contains(troops.UnitCount + " " + TextModel.findByNameAndReplaceLbs(UnitModel.FindByName(troops.SummonUnit).getNameTID()) + " of level 1 joined your army", Village.Messages());
+        // The active-items dialog lists it with its text.
+        Village.Press(Inventory);
+        Village.Press(Dialog + "Dialog/Content/TopPanel/ActiveItemsButton");
+        Transform row = GameObject.Find("ItemCanvas/ActiveItemsDialog/Dialog/Content/BotPanel/units/Category/Scroll/List").transform.GetChild(0);
+        Assert.Equal("The troops of this item join your army", row.Find("ItemInfo/Text").GetComponent<TextMeshProUGUI>().text);
+        Village.Press("ItemCanvas/ActiveItemsDialog/Dialog/Header/BackButton");
+        Village.Press(Dialog + "Dialog/Header/CloseButton");
 
         // The other chest destroyed: its slot is free.
         Village.Press(Inventory);
