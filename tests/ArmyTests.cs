@@ -160,11 +160,22 @@ public class ArmyTests : System.IDisposable
         Assert.Equal(gems, resources().getCurrentValue(EResource.GEMS));
         Assert.Equal(0, resources().getCurrentValue(EResource.FOOD));
         Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
+        // Accepted, the missing food is bought for the gems and spent on the archer. CMDCheck holds the answer to BuyResources (the
+        // food bought) against the food already spent: its one line (README, Left out); the server keeps what the client has.
+        tap(units + "Unit Archer");
+        Assert.Equal("Buy the missing food and train for 1 gems?", text(Confirmation + "MainText"));
+        Village.Press(Confirmation + "AcceptButton");
+        Assert.Equal("3/25", text(queue + "TrainingQueue"));
+        Assert.Equal(gems - 1, resources().getCurrentValue(EResource.GEMS));
+        Assert.Equal(0, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(new[] { "Warning: Check failed for food: 50 is not equal 0" }, Village.Warnings);
 
         run = Village.Start(data);
         Assert.Equal(TID.TID_FOOTMAN, army().Single().unitModel.TID);
+        Assert.Equal(gems - 1, resources().getCurrentValue(EResource.GEMS));
+        Assert.Equal(0, resources().getCurrentValue(EResource.FOOD));
         training = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(building(run, TID.TID_BUILDING_BARRACK).getID());
-        Assert.Equal(2, training.getUnitProfiles().getUnitCount());
+        Assert.Equal(3, training.getUnitProfiles().getUnitCount());
         Assert.Equal(TID.TID_ARCHER, training.getUnitProtoypeInProgress().tid);
         Assert.Equal(2, building(run, TID.TID_BUILDING_BARRACK).getCommonModel().getLevel());
 
@@ -189,7 +200,9 @@ public class ArmyTests : System.IDisposable
         // Five mana at a hundred gold each; the spell house makes one every ten seconds.
         Village.Press(spells + "ButtonRechargeMana");
         Assert.Equal(gold - 500, resources().getCurrentValue(EResource.GOLD));
-        Assert.False(Village.Shown(spells + "ButtonRechargeMana"));
+        // Pressed again with the mana all on its way, it does nothing.
+        Village.Press(spells + "ButtonRechargeMana");
+        Assert.Equal(gold - 500, resources().getCurrentValue(EResource.GOLD));
 
         // The heal spell dropped on the third slot, still locked at this level, is not taken; dropped on the first it is.
         SpellEquipped equipped = Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped();
@@ -197,8 +210,12 @@ public class ArmyTests : System.IDisposable
         Assert.False(equipped.haveSpellsEquipped());
         drag(heal, spells + "SpellSelection/SpellForBattle/Spells/SpellForBattle01");
         Assert.Equal(TID.TID_SPELL_HEAL, equipped.getSpellByPos(0));
-        Assert.True(Host.RunUntil(() => resources().getCurrentValue(EResource.MANA) == 2, 25 * 30, StartRun.FrameTime));
-        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
+        // The dialog's counter follows the mana as it comes.
+        Assert.True(Host.RunUntil(() => resources().getCurrentValue(EResource.MANA) == 1, 15 * 30, StartRun.FrameTime));
+        Assert.Equal("1/5", text(spells + "Mana/Text"));
+        Assert.True(Host.RunUntil(() => resources().getCurrentValue(EResource.MANA) == 2, 15 * 30, StartRun.FrameTime));
+        Assert.Equal("2/5", text(spells + "Mana/Text"));
+        Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
 
         run = Village.Start(data);
         Assert.Equal(TID.TID_SPELL_HEAL, Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().getSpellByPos(0));

@@ -7,7 +7,6 @@ public class GUISpellDialog : GUIBuildingDialog
     SpellHouse _spellHouse;
     GUISpellSelection _spellSelection;
 
-    GameObject _rechargeManaButton;
     TextMeshProUGUI _manaText;
 
     bool _enableInfo = true;
@@ -17,7 +16,6 @@ public class GUISpellDialog : GUIBuildingDialog
         base.Awake();
         _spellSelection = transform.Find("Dialog/Content/SpellSelection").GetComponent<GUISpellSelection>();
         _spellSelection.init(this);
-        _rechargeManaButton = transform.Find("Dialog/Content/ButtonRechargeMana").gameObject;
         _manaText = transform.Find("Dialog/Content/Mana/Text").GetComponent<TextMeshProUGUI>();
     }
 
@@ -33,13 +31,24 @@ public class GUISpellDialog : GUIBuildingDialog
 
         _spellSelection.updateData(_spellHouse);
         updateMana();
+        DataPersistent.Instance.getMainPlayer().getResourceM().addListener(EResource.MANA, changeInMana);
+    }
+
+    public override void hide()
+    {
+        base.hide();
+        DataPersistent.Instance.getMainPlayer().getResourceM().removeListener(EResource.MANA, changeInMana);
     }
 
     void updateMana()
     {
         ResourceManager resources = DataPersistent.Instance.getMainPlayer().getResourceM();
         _manaText.text = resources.getCurrentValue(EResource.MANA) + "/" + resources.getMaxValue(EResource.MANA);
-        _rechargeManaButton.SetActive(_spellHouse.getRemainingMana() > 0);
+    }
+
+    public void changeInMana(int current, int max)
+    {
+        updateMana();
     }
 
     public void clickInRechargeMana()

@@ -143,8 +143,8 @@ public class GUIBarrackDialog : GUIBuildingDialog
             EResource res = (EResource)System.Enum.Parse(typeof(EResource), _lastUnitModel.TrainingResource.ToUpper());
             ResourceModel model = BaseModel<ResourceModel>.FindByName(_lastUnitModel.TrainingResource);
             DataPersistent.Instance.getMainPlayer().getResourceM().modifyCurrentValue(res, _remainingRes);
-            createUnit();
             GarnoVik.Game.Client.sendCmd(GarnoVik.Game.CMD.BuyResources, this, ((int)model.TID).ToString(), _remainingRes.ToString());
+            createUnit();
         }
     }
 
