@@ -16,7 +16,7 @@ namespace PelriTor.Framework.TriggerSys
             this.conditions = new List<TriggerCondition>(conditions);
         }
 
-        // Counts the fired action in the conditions it concerns; true if the trigger is now complete.
+        // Counts the fired action in the conditions it concerns, told to the response; true if the trigger is now complete.
         public bool update(int action, string data, int level, int value)
         {
             bool touched = false;
@@ -26,6 +26,10 @@ namespace PelriTor.Framework.TriggerSys
                 {
                     conditions[i].update(action, value);
                     touched = true;
+                    if (response != null)
+                    {
+                        response.progress(conditions[i].getValue());
+                    }
                 }
             }
             return touched && isComplete();

@@ -4,5 +4,10 @@ namespace PelriTor.Framework.TriggerSys
     public abstract class TriggerResponse
     {
         public abstract void fire();
+
+        // A condition counted the fired action: its count so far.
+        public virtual void progress(int value)
+        {
+        }
     }
 }

@@ -6,4 +6,10 @@ public class DailyQuestCompleteTR : TriggerResponse {
 	public override void fire() {
         Singleton<DataPersistent>.Instance.getMainPlayer().getDailyQuestSys().completeQuest();
 	}
+
+	public override void progress(int value) {
+		DailyQuestSys questSys = Singleton<DataPersistent>.Instance.getMainPlayer().getDailyQuestSys();
+		questSys.getCurQuest().setValue(value);
+		questSys.progressQuest();
+	}
 }
