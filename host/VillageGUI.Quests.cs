@@ -1,5 +1,5 @@
 // Stand-in for the Unity scenes' quest objects: the quest buttons of the village HUD, the chapter dialog, the daily quest's
-// dialog and the notifications manager (VillageScene), and the quest giver of the quest-guy scene (QuestGuyScene).
+// dialog and the notifications manager (VillageScene), and the quest giver of the quest-guy scene with his offers (QuestGuyScene).
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,8 +18,30 @@ public static partial class VillageGUI
         }
         else if (scene == "QuestGuyScene")
         {
-            StartScenes.obj("QuestGuy", null, typeof(QuestGuy));
+            buildQuestGuyGUI(StartScenes.obj("QuestGuy", null, typeof(QuestGuy)).GetComponent<QuestGuy>());
         }
+    }
+
+    // The quest giver's offers (QuestGuy.getQuestOffers, ready as he speaks with the player: OnChapterInfoLoaded), a quest's button each
+    // that selects it (selectNode), up to the four that a round's selection holds (QuestHistory); and his accept button (acceptTheQuest).
+    static void buildQuestGuyGUI(QuestGuy guy)
+    {
+        GameObject gui = ui("QuestGuyGUI", null);
+        var offers = new QuestButtonGUI[4];
+        for (int i = 0; i < offers.Length; i++)
+        {
+            int indx = i;
+            offers[i] = questNodeButton(path(gui, "Offers"), "Quest" + i, () => guy.selectNode(indx));
+        }
+        guy.OnChapterInfoLoaded += () =>
+        {
+            QuestGraphNode[] nodes = guy.getQuestOffers();
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                offers[i].init(nodes[i], null, new Vector2(i * 2f, 0f));
+            }
+        };
+        onClick(ui("AcceptQuestButton", gui, typeof(Image), typeof(Button)), guy.acceptTheQuest);
     }
 
     // The quest giver's button and the "quest available here" button open the chapter dialog; the quest log (the quest in progress,
@@ -116,8 +138,9 @@ public static partial class VillageGUI
         canvas.SetActive(true);
     }
 
-    // A quest's button in a chapter's graph: its background, selection and icon images and its title (QuestButtonGUI's fields).
-    static QuestButtonGUI questNodeButton(GameObject parent, string name)
+    // A quest's button in a chapter's graph (or of the quest giver's offers, selecting it): its background, selection and icon images and its
+    // title (QuestButtonGUI's fields).
+    static QuestButtonGUI questNodeButton(GameObject parent, string name, UnityEngine.Events.UnityAction select = null)
     {
         GameObject go = ui(name, parent);
         GameObject content = ui("Content", go, typeof(Image), typeof(Button));
@@ -127,7 +150,7 @@ public static partial class VillageGUI
         button.selImage = ui("Selection", content, typeof(Image)).GetComponent<Image>();
         button.iconImage = ui("Icon", content, typeof(Image)).GetComponent<Image>();
         button.text = ui("Text", content, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-        onClick(content, button.onClick);
+        onClick(content, select ?? button.onClick);
         return button;
     }
 }
