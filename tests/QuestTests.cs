@@ -1,17 +1,21 @@
 using System.Linq;
+using CoL.Entities;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 // Quests as the player does them from the village: the quest giver's button and the chapter dialog (accept, the quest in
-// progress, claim), the quest log's button to the quest giver on the world map and its scene; the daily quest unlocked at
-// its level, its dialog's claim refused and then paid by the reward march; and what the server keeps for the next start.
+// progress, claim), the quest log's button to the quest giver on the world map and its scene, where the daily quest destroyed is
+// taken again; the daily quest unlocked at its level, its dialog's claim refused, its count rising with the troops deployed in
+// battles, and then paid by the reward march; and what the server keeps for the next start.
 public class QuestTests
 {
     const string Buttons = "HUD/Buttons/";
     const string Info = "QuestDialogs/GUIChapterInfoDialog/Dialog/Content/QuestInfoGUI/";
     const string Daily = "QuestDialogs/GUIDailyBountyDialog/Dialog/";
+    const string Offers = "QuestGuyGUI/Offers/";
 
     static QuestTests()
     {
@@ -55,6 +59,54 @@ public class QuestTests
         Host.PaceInRealTime = false;
     }
 
+    // Footmen queued by taps on their button in the barrack's dialog, and trained into the army.
+    public static void TrainFootmen(StartRun run, int count)
+    {
+        Village.Tap(run.Buildings().OfType<Barrack>().First());
+        Village.Press("BuildingsButtons/Buttons/BarrackTroopsButton");
+        GameObject footman = GameObject.Find("BuildingDialogs/GUIBuildingDialogManager/BarrackDialog/Dialog/Content/UnitButtons/UnitList/Unit Footman");
+        for (int i = 0; i < count; i++)
+        {
+            var pointer = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(footman, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(footman, pointer, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(footman, pointer, ExecuteEvents.pointerExitHandler);
+            Host.RunFrames(1, StartRun.FrameTime);
+        }
+        Village.Press("BuildingDialogs/GUIBuildingDialogManager/BarrackDialog/Dialog/Header/Exit");
+        Assert.True(Host.RunUntil(() => player().getAttackSys().getUnitsCount() == count, 30 * 30 * count, StartRun.FrameTime));
+    }
+
+    // From the village, the map button; the PVE base nearest the village, its attack button and, as the march arrives, its battle
+    // button; the army's footmen deployed by taps (each tap's count told to `deployed`), the end-battle button and the end dialog's exit to the map.
+    public static void AttackNearestPve(int deploys, System.Action<int> deployed)
+    {
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
+        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNodesInfos().Any(n => n.model.isPVE()));
+        Host.RunFrames(90, StartRun.FrameTime);
+        Point home = player().getPlayerInfo().getMapCell();
+        BigMapNodeInfo pve = Singleton<BigMap>.Instance.getGraph().getNodesInfos().Where(n => n.model.isPVE())
+            .OrderBy(n => Mathf.Max(Mathf.Abs(n.cell.x - home.x), Mathf.Abs(n.cell.y - home.y))).First();
+        Village.TapAt(Singleton<BigMap>.Instance.getGraph().getNode(pve.ID).getPos());
+        Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/ATTACK");
+        Host.PaceInRealTime = true;
+        Assert.True(Host.RunUntil(() => Village.Shown("WorldGUI/PVEMovableItemSelectedGUI/Buttons/BATTLE"), 2000, StartRun.FrameTime));
+        Host.PaceInRealTime = false;
+        Village.Press("WorldGUI/PVEMovableItemSelectedGUI/Buttons/BATTLE");
+        runUntil(s => s.isAttack());
+        Host.RunFrames(60, StartRun.FrameTime);
+        for (int i = 0; i < deploys; i++)
+        {
+            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(54, 84 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+            deployed(i + 1);
+        }
+        Village.Press("AttackGUIManager/HUD/EndBattleButton");
+        Village.Press("AttackGUIManager/HUD/EndBattleButton");
+        Assert.True(Host.RunUntil(() => Village.Shown("AttackGUIManager/EndDialog/Dialog/Footer/Exit"), 300, StartRun.FrameTime));
+        Village.Press("AttackGUIManager/EndDialog/Dialog/Footer/Exit");
+        runUntil(s => s.isBigMapScene());
+    }
+
     [Fact]
     public void TheQuestGiversFirstQuestIsCompletedByUpgradesClaimedForGemsAndTheNextLeadsToTheQuestGiverOnTheMap()
     {
@@ -91,6 +143,13 @@ public class QuestTests
         Village.Press(Info + "AcceptQuestButton");
         Assert.False(Village.Shown(Buttons + "QuestAvaliableButton"));
 
+        // The daily quest, unlocked at level 2, destroyed from its dialog once confirmed.
+        DailyQuestSys daily = player().getDailyQuestSys();
+        Village.Press(Buttons + "DailyQuestButton");
+        Village.Press(Daily + "Content/Footer/DestroyButton");
+        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
+        Assert.False(daily.isDoingAQuest());
+
         // The quest log's button takes the player to the quest giver of his sector on the world map, selected.
         Village.Press(Buttons + "QuestLogButton/TargetButton");
         Point cell = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
@@ -101,27 +160,49 @@ public class QuestTests
         Host.RunFrames(10, StartRun.FrameTime);
         Assert.True(node.isSelected());
 
-        // Its scout (the node panel's button) opens the quest giver's scene, out of the clouds; the map button goes back.
-        new PVEBigMapNodeSelected(node).scoutHandler();
+        // Its scout (the node panel's button) opens the quest giver's scene, out of the clouds, where he offers the next daily quest;
+        // the map button goes back.
+        Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/SCOUT");
         runUntil(s => s.isQuestGuy());
         Assert.NotNull(Object.FindObjectOfType<QuestGuy>());
         Host.RunFrames(60, StartRun.FrameTime);
         Assert.Null(Object.FindObjectOfType<CloudsController>());
+        Assert.Equal("Into battle", text(Offers + "Quest0/Content/Text"));
+        Assert.True(visible(Offers + "Quest0/Content/Text"));
+        Assert.False(visible(Offers + "Quest1/Content/Text"));
         Village.Press("HUD/Buttons/MapButton");
         runUntil(s => s.isBigMapScene());
         Assert.Null(Object.FindObjectOfType<QuestGuy>());
+        Assert.False(daily.isDoingAQuest());
+
+        // Again: the offer selected and accepted, the map opens with the daily quest under way from 0.
+        Host.RunFrames(30, StartRun.FrameTime);
+        Village.TapAt(Singleton<BigMap>.Instance.getGraph().getNode(cell).getPos());
+        Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/SCOUT");
+        runUntil(s => s.isQuestGuy());
+        Host.RunFrames(30, StartRun.FrameTime);
+        Assert.False(visible(Offers + "Quest0/Content/Selection"));
+        Village.Press(Offers + "Quest0/Content");
+        Assert.True(visible(Offers + "Quest0/Content/Selection"));
+        Village.Press("QuestGuyGUI/AcceptQuestButton");
+        runUntil(s => s.isBigMapScene());
+        Assert.True(daily.isDoingAQuest());
+        Assert.Equal("DAILY_DEPLOY_TROOPS", daily.getCurQuest().getName());
+        Assert.Equal("0/3", text(Buttons + "DailyQuestButton/Counter/CounterText"));
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
 
         Village.Start(data);
         Assert.Equal(gems + 5, player().getResourceM().getCurrentValue(EResource.GEMS));
         Assert.Equal("Scout a village on the world map.", text(Buttons + "QuestLogButton/TaskInfoText"));
+        Assert.True(player().getDailyQuestSys().isDoingAQuest());
+        Assert.Equal("0/3", text(Buttons + "DailyQuestButton/Counter/CounterText"));
         Village.Press(Buttons + "QuestGuyButton");
         Assert.Equal("Quest in progress", text(Info + "QuestMessageText"));
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
     }
 
     [Fact]
-    public void TheDailyQuestUnlockedAtLevelTwoIsClaimedOnceCompleteAndItsRewardMarchesFromTheQuestGiver()
+    public void TheDailyQuestUnlockedAtLevelTwoRisesWithTheTroopsDeployedInBattlesAndItsRewardMarchesFromTheQuestGiver()
     {
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
@@ -129,7 +210,7 @@ public class QuestTests
         upgradeToLevelTwo(run);
         DailyQuestSys daily = player().getDailyQuestSys();
         Assert.True(Village.Shown(Buttons + "DailyQuestButton"));
-        Assert.Equal("0/2", text(Buttons + "DailyQuestButton/Counter/CounterText"));
+        Assert.Equal("0/3", text(Buttons + "DailyQuestButton/Counter/CounterText"));
 
         // Its claim before it is complete: the game's message, and the quest goes on.
         Village.Press(Buttons + "DailyQuestButton");
@@ -138,18 +219,31 @@ public class QuestTests
         Assert.True(daily.isDoingAQuest());
         Village.Press(Daily + "Header/CloseButton");
 
-        // Its rule, a level reached, is counted again as a quest of that rule starts: the chapter's first.
-        Village.Press(Buttons + "QuestGuyButton");
-        Village.Press(Info + "AcceptQuestButton");
+        // Its rule, troops deployed in battles: two footmen of three at a PVE base count two, as the map shows after the battle and
+        // the next start too.
+        TrainFootmen(run, 3);
+        AttackNearestPve(2, n => Assert.Equal(n, daily.getCurQuest().getValue()));
+        Assert.True(daily.isDoingAQuest());
+        Assert.Equal("2/3", text(Buttons + "DailyQuestButton/Counter/CounterText"));
+        Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
+        Village.Start(data);
+        daily = player().getDailyQuestSys();
+        Assert.Equal("2/3", text(Buttons + "DailyQuestButton/Counter/CounterText"));
+
+        // The footman left comes home; deployed in the next battle, he completes the quest, whose claim button the map shows.
+        Assert.True(Host.RunUntil(() => player().getAttackSys().getUnitsCount() > 0, 60 * 30, StartRun.FrameTime));
+        AttackNearestPve(1, n => Assert.Equal(3, daily.getCurQuest().getValue()));
         Assert.True(daily.isThereAnyQuestToClaim());
+        Village.Press("GUIManager/HUD/Buttons/HomeButton");
+        runUntil(s => s.isVillage());
         Village.Press(Buttons + "DailyQuestButton/ClaimRewardButton");
         Village.Press(Daily + "Content/Footer/ClaimButton");
 
         // The reward is the league's: a march from the quest giver to the village, watched on the world map.
-        Assert.True(daily.isWaitingForAnyQuestAvaliable());
+        Assert.True(player().getDailyQuestSys().isWaitingForAnyQuestAvaliable());
         Assert.True(Village.Shown("ModalCanvas/ModalPanel"));
         runUntil(s => s.isBigMapScene());
-        BigMapResourceMoveInfo reward = (BigMapResourceMoveInfo)Singleton<BigMap>.Instance.getMoveController().getMoves().Single(m => m.getMoveInfo().isMainPlayer()).getMoveInfo();
+        BigMapResourceMoveInfo reward = Singleton<BigMap>.Instance.getMoveController().getMoves().Select(m => m.getMoveInfo()).OfType<BigMapResourceMoveInfo>().Single(m => m.isMainPlayer());
         Assert.Equal(QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell()), reward.origin);
         Assert.Equal(player().getPlayerInfo().getMapCell(), reward.dest);
         Assert.Equal(200, reward.goldReward);
@@ -159,8 +253,7 @@ public class QuestTests
         Village.Start(data);
         Assert.True(player().getDailyQuestSys().isWaitingForAnyQuestAvaliable());
         Assert.True(Village.Shown(Buttons + "DailyQuestButton/NextAvaliableText"));
-        Assert.True(visible(Buttons + "QuestCompletedLogButton"));
-        Assert.Equal(reward.moveID, Singleton<BigMap>.Instance.getMoveController().getMoves().Single(m => m.getMoveInfo().isMainPlayer()).getMoveInfo().moveID);
+        Assert.Equal(reward.moveID, Singleton<BigMap>.Instance.getMoveController().getMoves().Select(m => m.getMoveInfo()).OfType<BigMapResourceMoveInfo>().Single(m => m.isMainPlayer()).moveID);
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
     }
 }

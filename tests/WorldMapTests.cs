@@ -224,7 +224,7 @@ public class WorldMapTests
     [Fact]
     public void ARewardsCartReachesTheVillageAndIsCollectedIntoTheStorages()
     {
-        // The daily quest of a level reached (as in QuestTests), claimed: its reward marches from the quest giver.
+        // The daily quest of troops deployed in battles (as in QuestTests), claimed: its reward marches from the quest giver.
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
         foreach (TID tid in new[] { TID.TID_BUILDING_GOLD_MINE, TID.TID_BUILDING_FOOD_COLLECTOR })
@@ -234,13 +234,13 @@ public class WorldMapTests
             Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
         }
         Assert.True(Host.RunUntil(() => !run.Buildings().Any(b => b.getController().isUpgrading()), 600, 1f / 3f));
-        Village.Press("HUD/Buttons/QuestGuyButton");
-        Village.Press("QuestDialogs/GUIChapterInfoDialog/Dialog/Content/QuestInfoGUI/AcceptQuestButton");
+        QuestTests.TrainFootmen(run, 3);
+        QuestTests.AttackNearestPve(3, n => { });
         Village.Press("HUD/Buttons/DailyQuestButton/ClaimRewardButton");
         Village.Press("QuestDialogs/GUIDailyBountyDialog/Dialog/Content/Footer/ClaimButton");
         SceneManager scenes = Singleton<SceneManager>.Instance;
         Assert.True(paced(() => scenes.isBigMapScene() && !scenes.isLoadingScene()), log());
-        var reward = (BigMapResourceMoveInfo)moves().Single().getMoveInfo();
+        var reward = moves().Select(m => m.getMoveInfo()).OfType<BigMapResourceMoveInfo>().Single();
 
         // As it arrives the server sends its cart, which waits at the village's edge until a tap collects it.
         Assert.True(Host.RunUntil(() => reward.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 60 * 30, StartRun.FrameTime));
