@@ -27,7 +27,7 @@ namespace TMPro
         }
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public bool isFocused { get; private set; }
+        private bool isFocused;
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
