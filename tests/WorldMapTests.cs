@@ -72,11 +72,11 @@ public class WorldMapTests
         Host.RunFrames(90, StartRun.FrameTime);
     }
 
-    // The PVE base nearest to the player's village, in view.
-    static BigMapGraphNode nearestPve()
+    // The PVE base nearest to the player's village (of the level given, if one is), in view.
+    static BigMapGraphNode nearestPve(int level = 0)
     {
         Point home = me().getPlayerInfo().getMapCell();
-        BigMapNodeInfo pve = graph().getNodesInfos().Where(n => n.model.isPVE()).OrderBy(n => Mathf.Max(Mathf.Abs(n.cell.x - home.x), Mathf.Abs(n.cell.y - home.y))).First();
+        BigMapNodeInfo pve = graph().getNodesInfos().Where(n => n.model.isPVE() && (level == 0 || n.model.Level == level)).OrderBy(n => Mathf.Max(Mathf.Abs(n.cell.x - home.x), Mathf.Abs(n.cell.y - home.y))).First();
         return graph().getNode(pve.ID);
     }
 
@@ -116,8 +116,9 @@ public class WorldMapTests
         Village.Start();
         SceneManager scenes = Singleton<SceneManager>.Instance;
         openMap();
-        // The nearest base's scout button shows its buildings, mine trap and guardians, and the map button but not the home button.
-        Village.TapAt(nearestPve().getPos());
+        // The nearest level 1 base's scout button shows its buildings, mine trap and guardians (data/gamestates/70006_1.json), and the
+        // map button but not the home button.
+        Village.TapAt(nearestPve(1).getPos());
         Village.Press(NodeButtons + "SCOUT");
         Assert.True(paced(() => scenes.isScout() && !scenes.isLoadingScene()), log());
         BattleMap map = Singleton<BattleMap>.Instance;
