@@ -50,19 +50,10 @@ public class ArmyTests : System.IDisposable
         Host.RunFrames(1, StartRun.FrameTime);
     }
 
-    // The shop's category opened and the cell of the TID clicked.
-    static void shopCell(string category, TID tid)
-    {
-        Singleton<GUIManager>.Instance.showShop(category);
-        Host.RunFrames(30, StartRun.FrameTime);
-        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Host.RunFrames(30, StartRun.FrameTime);
-    }
-
     // A building bought from the shop where the shop puts it, or dragged from there to a free place, and built in its ten seconds.
     static Building build(string category, TID tid, Vector2 drag)
     {
-        shopCell(category, tid);
+        Village.PressShopCell(category, tid);
         var placed = (Building)Singleton<BuildingManager>.Instance.getCurrentBuilding();
         Village.Drag(placed, drag);
         Assert.True(placed.getController().canBuild());
@@ -129,7 +120,7 @@ public class ArmyTests : System.IDisposable
         Village.Press(camp + "Header/CloseButton");
 
         // With a food pack from the shop the barrack's upgrade is paid, and in a quarter of an hour the archer can join the queue.
-        shopCell("Treasure", TID.TID_RESOURCE_PACK_FOOD_10);
+        Village.PressShopCell("Treasure", TID.TID_RESOURCE_PACK_FOOD_10);
         Village.Press(Confirmation + "AcceptButton");
         Assert.Equal(1100, resources().getCurrentValue(EResource.FOOD));
         Village.Tap(barrack);

@@ -45,11 +45,7 @@ public class BattleTests
     // The spell house bought from the shop and built where the shop puts it, and the heal spell taken to battle (as in ArmyTests).
     static void takeHealToBattle()
     {
-        Singleton<GUIManager>.Instance.showShop("Army");
-        Host.RunFrames(30, StartRun.FrameTime);
-        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>()
-            .First(e => e.getData().getTID() == TID.TID_BUILDING_SPELL_HOUSE).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Host.RunFrames(30, StartRun.FrameTime);
+        Village.PressShopCell("Army", TID.TID_BUILDING_SPELL_HOUSE);
         var spellHouse = (Building)Singleton<BuildingManager>.Instance.getCurrentBuilding();
         Village.Press("GUIManager/Construction/ConstructionAcceptSprite");
         Assert.True(Host.RunUntil(() => !spellHouse.getController().isCreating(), 15 * 30, StartRun.FrameTime));

@@ -75,7 +75,7 @@ public class BuildTests
         // The construction HUD's accept pays it and sends a builder.
         foreach (TID tid in new[] { TID.TID_BUILDING_GOLD_MINE, TID.TID_BUILDING_FOOD_COLLECTOR })
         {
-            clickShopCell("Resource", tid);
+            Village.PressShopCell("Resource", tid);
             BattleMapGameEntity placed = Singleton<BuildingManager>.Instance.getCurrentBuilding();
             if (tid == TID.TID_BUILDING_FOOD_COLLECTOR)
             {
@@ -142,15 +142,5 @@ public class BuildTests
         Assert.Equal(to, building(run, TID.TID_BUILDING_GOLD_MINE).getCell());
         Assert.DoesNotContain(BattleMapGameEntity.getAllEntities(), e => e.getCommonModel().getTID() == TID.TID_ENV_TREE_BIG);
         Assert.Equal(gold - 100, resources().getCurrentValue(EResource.GOLD));
-    }
-
-    // The shop button opens the category; the building's cell is clicked.
-    static void clickShopCell(string category, TID tid)
-    {
-        Singleton<GUIManager>.Instance.showShop(category);
-        Host.RunFrames(30, StartRun.FrameTime);
-        Transform list = GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").transform;
-        list.GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).GetComponent<Button>().onClick.Invoke();
-        Host.RunFrames(30, StartRun.FrameTime);
     }
 }

@@ -86,11 +86,7 @@ public class ReplayTests : IDisposable
         Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
         Village.Press("BuildingsButtons/Buttons/FinishNowButton");
         Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
-        Singleton<GUIManager>.Instance.showShop("Treasure");
-        Host.RunFrames(30, StartRun.FrameTime);
-        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>()
-            .First(e => e.getData().getTID() == TID.TID_RESOURCE_PACK_FOOD_FULL).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Host.RunFrames(30, StartRun.FrameTime);
+        Village.PressShopCell("Treasure", TID.TID_RESOURCE_PACK_FOOD_FULL);
         Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
         Village.Tap(barrack);
         Village.Press("BuildingsButtons/Buttons/BarrackTroopsButton");

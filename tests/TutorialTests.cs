@@ -244,10 +244,7 @@ public class TutorialTests
     // A building from the shop's army category, dragged to a free place, accepted and built; a tap lets it go.
     static Building build(TID tid, Vector2 drag)
     {
-        Singleton<GUIManager>.Instance.showShop("Army");
-        Host.RunFrames(30, StartRun.FrameTime);
-        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).GetComponent<Button>().onClick.Invoke();
-        Host.RunFrames(30, StartRun.FrameTime);
+        Village.PressShopCell("Army", tid);
         var placed = (Building)Singleton<BuildingManager>.Instance.getCurrentBuilding();
         Village.Drag(placed, drag);
         Village.Press("GUIManager/Construction/ConstructionAcceptSprite");

@@ -135,6 +135,15 @@ public static class Village
     }
 
     // The button at that path, shown and pressed; then the frames of its dialog's fade.
+    // The shop opened at its category and the cell of the TID pressed (its button buys it, or places the building to build).
+    public static void PressShopCell(string category, TID tid)
+    {
+        Singleton<GUIManager>.Instance.showShop(category);
+        Host.RunFrames(30, StartRun.FrameTime);
+        GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories/List").GetComponentsInChildren<GUIShopElement>().First(e => e.getData().getTID() == tid).GetComponent<Button>().onClick.Invoke();
+        Host.RunFrames(30, StartRun.FrameTime);
+    }
+
     public static void Press(string button)
     {
         GameObject go = GameObject.Find(button);
