@@ -117,7 +117,7 @@ public static partial class VillageGUI
         return go.AddComponent<GUIItemItemNormal>();
     }
 
-    // The prefab of an inventory slot (GUIItemElement): its empty, locked (with the unlock button) and item faces.
+    // The prefab of an inventory slot (GUIItemElement): its empty, locked (its body and the unlock button) and item faces.
     static GameObject inventoryItem(GameObject prefabs)
     {
         GameObject go = ui("InventoryItem", prefabs);
@@ -126,7 +126,8 @@ public static partial class VillageGUI
         onClick(element._normal.gameObject, element._normal.clickInItem);
         element._empty = ui("Empty", go, typeof(GUIItemItemEmpty)).GetComponent<GUIItemItemEmpty>();
         ui("Selection", element._empty.gameObject);
-        element._lock = ui("Lock", go, typeof(GUIItemItemLock)).GetComponent<GUIItemItemLock>();
+        element._lock = ui("Lock", go, typeof(GUIItemItemLock), typeof(Button)).GetComponent<GUIItemItemLock>();
+        onClick(element._lock.gameObject, element._lock.clickInBody);
         ui("Selection", element._lock.gameObject);
         GameObject unlock = ui("ButtonUnlock", element._lock.gameObject, typeof(Button));
         ui("Text", unlock, typeof(TextMeshProUGUI));
@@ -134,7 +135,8 @@ public static partial class VillageGUI
         return go;
     }
 
-    // The prefab of an active item (GUIActiveItemElement.init): the item's card, its description side, category cost and time left.
+    // The prefab of an active item (GUIActiveItemElement.init): the item's card, its description side, category cost and time left;
+    // its info and remove buttons.
     static GameObject activeItem(GameObject prefabs)
     {
         GameObject go = ui("InventoryItemActive", prefabs, typeof(GUIActiveItemElement));
@@ -143,6 +145,9 @@ public static partial class VillageGUI
         ui("CategoryImage", go, typeof(Image));
         ui("CategoryCost", go, typeof(TextMeshProUGUI));
         ui("Remaining", path(go, "RemainingTime"), typeof(TextMeshProUGUI));
+        GUIActiveItemElement element = go.GetComponent<GUIActiveItemElement>();
+        onClick(ui("InfoButton", go, typeof(Button)), element.clickInInfo);
+        onClick(ui("RemoveButton", go, typeof(Button)), element.clickInRemoveItem);
         return go;
     }
 

@@ -88,6 +88,10 @@ public class ItemTests
         Village.Press(Dialog + "Dialog/Content/TopPanel/ActiveItemsButton");
         Transform row = GameObject.Find("ItemCanvas/ActiveItemsDialog/Dialog/Content/BotPanel/units/Category/Scroll/List").transform.GetChild(0);
         Assert.Equal("The troops of this item join your army", row.Find("ItemInfo/Text").GetComponent<TextMeshProUGUI>().text);
+        // Its info button shows the info of the troops it brought.
+        press(row.Find("InfoButton"));
+        Assert.Equal(TextModel.findByNameAndReplaceLbs(UnitModel.FindByName(troops.SummonUnit).getNameTID()) + " (Level " + troops.UnitLevel + ")", text("BuildingDialogs/GUIInfoDataDialog/Dialog/Header/Text/Text"));
+        Village.Press("BuildingDialogs/GUIInfoDataDialog/Dialog/Header/CloseButton");
         Village.Press("ItemCanvas/ActiveItemsDialog/Dialog/Header/BackButton");
         Village.Press(Dialog + "Dialog/Header/CloseButton");
 
@@ -154,6 +158,56 @@ public class ItemTests
         run = Village.Start(data);
         Assert.InRange(resources().getCurrentValue(collector.getResource()), collected - 1, collected + 1);
         Assert.All(collectors(run, boost), c => Assert.Equal(c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
+    }
+
+    [Fact]
+    public void AnActiveBoostsRowShowsItsInfoAndIsRemovedOnceConfirmed()
+    {
+        const string Active = "ItemCanvas/ActiveItemsDialog/Dialog/Content/";
+        string data = Village.TempDataDir();
+        Village.Start(data);
+        Host.RunFrames(120, StartRun.FrameTime);
+        Village.TapAt(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
+
+        // The chest selected, a press on a locked card's body unselects it.
+        Village.Press(Inventory);
+        Assert.True(Village.Shown(Selection + "TextName"));
+        press(inventorySlot(ItemInventory.INITIAL_OPEN_STORAGES)._lock.transform);
+        Assert.False(Village.Shown(Selection + "TextName"));
+        Assert.True(Village.Shown(Dialog + "Dialog/Content/SelectionPanel/NoSelection"));
+        Village.Press(Dialog + "Dialog/Header/CloseButton");
+
+        Item boost = open(inventory().getItemByPos(0), "Buildings chest");
+        Village.Press(Selection + "ButtonUseToken");
+        Village.Press(Inventory);
+        Village.Press(Dialog + "Dialog/Content/TopPanel/ActiveItemsButton");
+        Transform row = GameObject.Find(Active + "BotPanel/buildings/Category/Scroll/List").transform.GetChild(0);
+        // A boost summons nothing, so its info dialog opens with no model to show (GUIInfoDataDialog.updateData).
+        press(row.Find("InfoButton"));
+        Assert.True(Village.Shown("BuildingDialogs/GUIInfoDataDialog"));
+        Village.Press("BuildingDialogs/GUIInfoDataDialog/Dialog/Header/CloseButton");
+
+        // Its removal cancelled keeps it; accepted, it is gone.
+        press(row.Find("RemoveButton"));
+        Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/CancelButton");
+        Assert.Equal(boost, inventory().getAllActiveItems()[EItemCategory.BUILDINGS].getActiveItems().Single());
+        Assert.Equal("2/10", text(Active + "TopPanel/buildings/amount"));
+        press(row.Find("RemoveButton"));
+        Village.Press(Accept);
+        Assert.Empty(inventory().getAllActiveItems()[EItemCategory.BUILDINGS].getActiveItems());
+        Assert.Equal("0/10", text(Active + "TopPanel/buildings/amount"));
+        Assert.Equal(0, GameObject.Find(Active + "BotPanel/buildings/Category/Scroll/List").transform.childCount);
+        Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
+
+        Village.Start(data);
+        Assert.Empty(inventory().getAllActiveItems()[EItemCategory.BUILDINGS].getActiveItems());
+        Assert.Empty(inventory().getItems());
+    }
+
+    static void press(Transform button)
+    {
+        button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Host.RunFrames(10, StartRun.FrameTime);
     }
 
     // The inventory button, the chest's card and its open button; the roulette runs until the prize panel shows the prize, which is closed.
