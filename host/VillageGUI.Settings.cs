@@ -39,6 +39,7 @@ public static partial class VillageGUI
         }
         settingsButton(content, "BotButtons/Notifications", settings.clickInNotification);
         settingsButton(content, "MiddleButtons/GooglePlay/Button", settings.clickInGooglePlayButton);
+        onClick(ui("Achievements", path(content, "MiddleButtons"), typeof(Button)), settings.clickInAchievements);
         settingsButton(content, "BotButtons/TermsOfService", settings.openTermsOfService);
         settingsButton(content, "BotButtons/CustomerService", settings.openCustomerService);
         settingsButton(content, "BotButtons/PrivacyPolicy", settings.openPrivacyPolicy);

@@ -139,6 +139,12 @@ public class SettingsTests
         Host.RunFrames(15, StartRun.FrameTime);
         Assert.Equal(text(GameInfo.Language.TR, TID.TID_WORD_DISCONNECTED), label("MiddleButtons/GooglePlay/Button"));
         Assert.True(UnityEngine.EventSystems.EventSystem.current.isActiveAndEnabled);
+        // The achievements button, signed out, asks for the sign-in first (the GUI waits for its answer), which fails in the same way.
+        UnityEngine.EventSystems.EventSystem events = UnityEngine.EventSystems.EventSystem.current;
+        click("MiddleButtons/Achievements");
+        Assert.True(Host.RunUntil(() => !events.enabled, 15, StartRun.FrameTime));
+        Assert.True(Host.RunUntil(() => events.enabled, 15, StartRun.FrameTime));
+        Assert.Equal(text(GameInfo.Language.TR, TID.TID_WORD_DISCONNECTED), label("MiddleButtons/GooglePlay/Button"));
 
         click("BotButtons/PrivacyPolicy");
         Host.RunFrames(15, StartRun.FrameTime);
