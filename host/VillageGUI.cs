@@ -63,6 +63,9 @@ public static partial class VillageGUI
         onClick(accept, confirmationDialog.clickInAccept);
         onClick(cancel, confirmationDialog.clickInCancel);
         onClick(ui("CloseButton", path(dialog, "Header"), typeof(Button)), confirmationDialog.clickInCancel);
+
+        // The old man (GUIOldGuy registers himself as BothGUIManager's "OldGuy"; the debug key L shows and hides him).
+        ui("OldGuy", both, typeof(CanvasGroup), typeof(GUIOldGuy));
     }
 
     // VillageScene: GUIManager with the pools' prefabs and the shared building HUD its Awake sets up, the IAP objects, and the shop.

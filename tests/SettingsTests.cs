@@ -248,4 +248,16 @@ public class SettingsTests
             Directory.Delete(dir, true);
         }
     }
+
+    [Fact]
+    public void TheOldManKeyShowsAndHidesHim()
+    {
+        Village.Start();
+        key(KeyCode.L);
+        Assert.True(Village.Shown("BothGUIManager/OldGuy"));
+        key(KeyCode.L);
+        Host.RunFrames(15, StartRun.FrameTime);
+        Assert.False(Village.Shown("BothGUIManager/OldGuy"));
+        Assert.True(Village.Warnings.Count == 0, warnings());
+    }
 }
