@@ -83,7 +83,7 @@ public static partial class VillageGUI
         return hold;
     }
 
-    // The spell book, the four slots of the spells taken to battle (dragged in and out), the mana and its recharge.
+    // The spell book, the four slots of the spells taken to battle (dragged in and out), the mana and its recharge, finished now or cancelled.
     static void buildSpellDialog(GameObject manager, GameObject prefabs)
     {
         GUISpellDialog dialog = buildingDialog<GUISpellDialog>(manager, "SpellDialog", GUIBuildingDialog.DIALOG_TYPE.SPELL);
@@ -105,6 +105,10 @@ public static partial class VillageGUI
         onClick(ui("ArrowRight", path(selection, "Pages"), typeof(Button)), spellSelection.clickInArrowRight);
         onClick(ui("ButtonRechargeMana", content, typeof(Image), typeof(Button)), dialog.clickInRechargeMana);
         texts(content, "Mana/Text");
+        // While a recharge runs: finish now, at its gems, and cancel (a mana a press, its gold returned).
+        GameObject production = texts(images(ui("Production", content), "FinishNowButton", "CancelButton"), "FinishNowButton/Cost");
+        onClick(path(production, "FinishNowButton").AddComponent<Button>().gameObject, dialog.clickInFinishNow);
+        onClick(path(production, "CancelButton").AddComponent<Button>().gameObject, dialog.clickInCancel);
 
         GameObject spell = texts(images(ui("Spell", prefabs), "Graphic", "Equipped", "Locked"), "LevelText", "Locked/Text");
         spellSelection._prefab = spell.AddComponent<GUISpellElemnt>();
