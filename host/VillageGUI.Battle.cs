@@ -91,7 +91,8 @@ public static partial class VillageGUI
         return button;
     }
 
-    // The HUD's loot counters, the player's (left) and the enemy's (right), and the crown counter (an attack's and a replay's).
+    // The HUD's loot counters, the player's (left: the loot taken) and the enemy's (right: what is left to loot), and the crown counter
+    // (an attack's and a replay's).
     static void lootCounters(GameObject go)
     {
         GameObject left = path(go, "HUD/Counters/LeftGroup");
@@ -99,8 +100,8 @@ public static partial class VillageGUI
         foreach (EResource resource in new[] { EResource.GOLD, EResource.FOOD, EResource.STONES })
         {
             string name = resource == EResource.GOLD ? "GoldCounter" : resource == EResource.FOOD ? "FoodCounter" : "StoneCounter";
-            battleCounter(left, name, resource);
-            battleCounter(right, name + "Enemy", resource);
+            battleCounter<BattleReplayResourceCounter>(left, name, resource);
+            battleCounter<BattleResourceCounter>(right, name + "Enemy", resource);
         }
         ui("Text", ui("CrownCounter", left, typeof(BattleCrownCounter)), typeof(TextMeshProUGUI));
     }
@@ -111,7 +112,11 @@ public static partial class VillageGUI
         GameObject go = ui("AttackGUIManager", null);
         go.SetActive(false);
         ui("Text", ui("TimeCounter", ui("AttackingHUD", go), typeof(TimeCounter)), typeof(TextMeshProUGUI));
-        ui("PreBattle", go);
+        // Before the battle: the countdown (PreBattleTime) and a PVE base's gold per star (ResourcePerStar).
+        GameObject preBattle = ui("PreBattle", go);
+        ui("Text", ui("PreBattleTime", preBattle, typeof(PreBattleTime)), typeof(TextMeshProUGUI));
+        GameObject perStar = ui("ResourcePerStar", preBattle, typeof(TextMeshProUGUI));
+        perStar.AddComponent<ResourcePerStar>()._text = perStar.GetComponent<TextMeshProUGUI>();
 
         GameObject defender = path(go, "HUD/Texts/Defender");
         standardText(defender, "NamePlayerText");
@@ -128,6 +133,8 @@ public static partial class VillageGUI
             treasure._image = ui("Symbol", treasure.gameObject, typeof(Image)).GetComponent<Image>();
         }
         lootCounters(go);
+        captureText(left, true);
+        captureText(path(go, "HUD/Counters/RightGroup"), false);
 
         GameObject hud = path(go, "HUD");
         starCounter(ui("StarCounter", hud));
@@ -183,12 +190,22 @@ public static partial class VillageGUI
         return go;
     }
 
-    // A battle resource counter: what is left to loot of that resource (the stone counter only where a stone storage stands).
-    static void battleCounter(GameObject group, string name, EResource resource)
+    // A loot group's caption (BattleCaptureText): the loot stolen over the attacker's counters, the loot available over the enemy's.
+    static void captureText(GameObject group, bool attacker)
+    {
+        GameObject go = ui("CaptureText", group, typeof(TextMeshProUGUI));
+        BattleCaptureText caption = go.AddComponent<BattleCaptureText>();
+        caption._text = go.GetComponent<TextMeshProUGUI>();
+        caption.attacker = attacker;
+    }
+
+    // A battle resource counter: what is left to loot of that resource, or (BattleReplayResourceCounter) the loot taken of it; the stone
+    // counter only where a stone storage stands.
+    static void battleCounter<T>(GameObject group, string name, EResource resource) where T : BattleResourceCounter
     {
         GameObject go = ui(name, group);
         ui("Text", go, typeof(TextMeshProUGUI));
-        BattleResourceCounter counter = go.AddComponent<BattleResourceCounter>();
+        BattleResourceCounter counter = go.AddComponent<T>();
         counter._resource = resource;
         counter._disableIfNotBuildings = new List<TID>();
         if (resource == EResource.STONES)

@@ -154,10 +154,18 @@ public class BattleTests
         SpawnButton[] bar = GameObject.Find("AttackGUIManager/UnitsButtonsManager").GetComponentsInChildren<SpawnButton>();
         Assert.True(bar.Length > 0, log(run));
         Assert.Equal("5", bar[0].transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        // Before the battle, its countdown; the loot taken (none yet) under its caption, what is left to loot under the other.
+        Assert.Matches("^[1-9][0-9]?s$", text("AttackGUIManager/PreBattle/PreBattleTime/Text"));
+        const string counters = "AttackGUIManager/HUD/Counters/";
+        Assert.Equal(("Stolen loot", "Available loot"), (text(counters + "LeftGroup/CaptureText"), text(counters + "RightGroup/CaptureText")));
+        int total = map.getAttackManager().getBattleController().getBattleInfo().getTotalResourceReward(EResource.GOLD);
+        Assert.Equal(("0", total.ToString()), (text(counters + "LeftGroup/GoldCounter/Text"), text(counters + "RightGroup/GoldCounterEnemy/Text")));
         for (int i = 0; i < 3; i++)
         {
             Village.TapAt(GridExtensions.gridSpaceToWorldSpace(58, 70 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
         }
+        // The first troop starts the battle: the countdown goes.
+        Assert.False(Village.Shown("AttackGUIManager/PreBattle"));
         Assert.Equal(3, map.getAttackManager().getAttackItems().getItems()[0].getSpawnCount());
         Assert.Equal("2", bar[0].transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text);
         // A tap on the town hall, and one beside the gold storage (the protected ring around a building), are refused with the game's message.
@@ -167,6 +175,10 @@ public class BattleTests
         Assert.Equal(3, map.getAttackManager().getAttackItems().getItems()[0].getSpawnCount());
         Assert.Equal(2, Village.Messages().Count(m => m == TextModel.findByNameAndReplaceLbs(TID.TID_INVALID_PLACEMENT)));
         Host.RunFrames(600, StartRun.FrameTime);
+        // The gold taken shows on the left as it leaves the right.
+        int taken = map.getAttackManager().getBattleController().getBattleInfo().getCurResourceReward(EResource.GOLD);
+        Assert.True(taken > 0, log(run));
+        Assert.Equal((taken.ToString(), (total - taken).ToString()), (text(counters + "LeftGroup/GoldCounter/Text"), text(counters + "RightGroup/GoldCounterEnemy/Text")));
         Village.Press("AttackGUIManager/HUD/EndBattleButton");
         Village.Press("AttackGUIManager/HUD/EndBattleButton");
         Assert.True(Host.RunUntil(() => Village.Shown("AttackGUIManager/EndDialog/Dialog/Footer/Exit"), 300, StartRun.FrameTime), log(run));

@@ -159,6 +159,14 @@ public class ReplayTests : IDisposable
         Village.Press(Log + "Common/RightContaint/Data/ReplayButton");
         until(() => loaded(s => s.isReplay()));
         Assert.Equal(attacker, text(Replay + "HUD/Texts/Attacker/NamePlayerText/Text"));
+        // The gold taken rises on the left as what is left to loot falls on the right, to the battle's loot.
+        Assert.True(gold > 0);
+        Transform counters = GameObject.Find(Replay + "HUD/Counters").transform;
+        Func<string, string> counter = name => counters.Find(name + "/Text").GetComponent<TextMeshProUGUI>().text;
+        int total = Singleton<BattleMap>.Instance.getAttackManager().getBattleController().getBattleInfo().getTotalResourceReward(EResource.GOLD);
+        Assert.Equal(("0", total.ToString()), (counter("LeftGroup/GoldCounter"), counter("RightGroup/GoldCounterEnemy")));
+        Assert.True(Host.RunUntil(() => counter("LeftGroup/GoldCounter") == gold.ToString(), 120 * 30, StartRun.FrameTime));
+        Assert.Equal((total - gold).ToString(), counter("RightGroup/GoldCounterEnemy"));
         Assert.True(Host.RunUntil(() => Village.Shown(Replay + "EndDialog/Dialog/Footer/Exit"), 120 * 30, StartRun.FrameTime));
         BattleInfo replay = Singleton<BattleMap>.Instance.getAttackManager().getBattleController().getBattleInfo();
         Assert.Equal((share, stars, gold), (replay.getCurPercentageDestroyed(), replay.getCurStars(), replay.getCurResourceReward(EResource.GOLD)));
