@@ -118,6 +118,13 @@ public static partial class VillageGUI
         GameObject back = ui("Back", path(dialogGo, "Dialog/Header"), typeof(Button));
         path(dialogGo, "Dialog/Categories").AddComponent<ScrollRect>();
         ui("List", path(dialogGo, "Dialog/Categories"), typeof(UIList));
+        // The player's gold, food and gems over the shop's cells (GUIShopResourceCounter: its Text).
+        foreach ((string name, EResource resource) in new[] { ("GoldCounter", EResource.GOLD), ("FoodCounter", EResource.FOOD), ("GemsCounter", EResource.GEMS) })
+        {
+            GameObject counter = ui(name, path(dialogGo, "Dialog/Counters"));
+            ui("Text", counter, typeof(TextMeshProUGUI));
+            counter.AddComponent<GUIShopResourceCounter>()._resource = resource;
+        }
         GUIShopDialog shopDialog = dialogGo.AddComponent<GUIShopDialog>();
         GUIShop shop = shopGo.AddComponent<GUIShop>();
         onClick(back, shopDialog.hideAndOpenShop);

@@ -22,8 +22,10 @@ public class ShopTests
             int gold = rm.getCurrentValue(EResource.GOLD);
             int maxGold = rm.getMaxValue(EResource.GOLD);
 
-            // Back returns from the treasure's cells to the categories; each page's close leaves the village as it was.
+            // The cells' page shows the player's gold, food and gems. Back returns from the treasure's cells to the categories; each
+            // page's close leaves the village as it was.
             openTreasureAndFind(TID.TID_RESOURCE_PACK_GOLD_10);
+            Assert.Equal(new[] { gold, rm.getCurrentValue(EResource.FOOD), gems }.Select(v => v.ToString()), counters());
             Village.Press(Shop + "GUIShopDialog/Dialog/Header/Back");
             Assert.True(Village.Shown(Shop + "GUIShop/Dialog/Categories/TreasureCategory"));
             Assert.False(Village.Shown(Shop + "GUIShopDialog"));
@@ -42,6 +44,8 @@ public class ShopTests
             buyResourcePack(TID.TID_RESOURCE_PACK_GOLD_10);
             Assert.Equal(gold + pack, rm.getCurrentValue(EResource.GOLD));
             Assert.Equal(gems - price, rm.getCurrentValue(EResource.GEMS));
+            openTreasureAndFind(TID.TID_RESOURCE_PACK_GOLD_10);
+            Assert.Equal(new[] { gold + pack, rm.getCurrentValue(EResource.FOOD), gems - price }.Select(v => v.ToString()), counters());
 
             // The full pack fills the storage and no more.
             gems = rm.getCurrentValue(EResource.GEMS);
@@ -98,6 +102,12 @@ public class ShopTests
         Assert.IsType<GUIShopBillingElement>(element);
         element.GetComponent<Button>().onClick.Invoke();
         Host.RunFrames(30, StartRun.FrameTime);
+    }
+
+    // The texts of the shop's gold, food and gems counters.
+    static string[] counters()
+    {
+        return new[] { "Gold", "Food", "Gems" }.Select(r => GameObject.Find(Shop + "GUIShopDialog/Dialog/Counters/" + r + "Counter/Text").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
     }
 
     static GUIShopElement openTreasureAndFind(TID tid)
