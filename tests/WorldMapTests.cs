@@ -274,6 +274,8 @@ public class WorldMapTests
         Assert.True(Host.RunUntil(() => cart.canClick(), 150, StartRun.FrameTime));
         Assert.Equal(reward.goldReward, cart.getResourceLoot(EResource.GOLD));
         Village.TapAt(cart.transform.position);
+        // The gold and food collected rise over the cart (CaravanFloatingNumber).
+        Assert.Equal(new[] { reward.goldReward.ToString(), reward.foodReward.ToString() }.OrderBy(t => t), GameObject.Find("BattleMap/SwapActive/Pools/FloatingElementPool").GetComponentsInChildren<FloatingElement>().Select(f => f.GetComponent<TMPro.TextMeshProUGUI>().text).OrderBy(t => t));
         paced(() => false, 10);
         Assert.Empty(carts(TID.TID_RESOURCE_KART));
         Assert.Equal(gold + reward.goldReward, rm.getCurrentValue(EResource.GOLD));
