@@ -85,6 +85,12 @@ public static class Village
         drag(entity.getCenter(), by);
     }
 
+    // A finger down on the screen point over a world point, moved by the given world distance, and up (on the maps, the view pans).
+    public static void DragAt(Vector2 world, Vector2 by)
+    {
+        drag(world, by);
+    }
+
     static void drag(Vector2 world, Vector2 by)
     {
         Vector3 from = Camera.main.WorldToScreenPoint(world);

@@ -7,9 +7,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// The world map as the player uses it from the village: the map button and the nodes of his sector, the node panel's attack (refused
-// with no army), scout, donate and move-base buttons, the march panel's finish-now and cancel, the reward's cart collected at the village's
-// edge, and the other players' marches; what the server keeps for the next start. Another player's phone is a bare socket client.
+// The world map as the player uses it from the village: the map button and the nodes of his sector, the arrow home, the node panel's
+// attack (refused with no army), scout, donate and move-base buttons, the march panel's finish-now and cancel, the reward's cart collected
+// at the village's edge, and the other players' marches; what the server keeps for the next start. Another player's phone is a bare
+// socket client.
 public class WorldMapTests
 {
     const string NodeButtons = "WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/";
@@ -96,6 +97,22 @@ public class WorldMapTests
         Assert.Equal(new[] { 1, 1, 2, 2 }, inSector.Where(n => n.model.isPVE()).Select(n => n.model.Level).OrderBy(l => l));
         Assert.Equal(QuestGuy.getClossestCellTo(info.getMapCell()), inSector.Single(n => n.model.isQuestGuy()).cell);
 
+        // The map dragged until the village is off screen: the arrow home shows with its distance; pressed, it brings the view back to
+        // the village and hides.
+        HomeTracker tracker = GameObject.Find("GUIManager/HUD/HomeTracker").GetComponent<HomeTracker>();
+        Vector2 home = info.getMapCell().gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
+        Assert.Equal(0f, tracker.homePointerArrowImage.color.a);
+        Village.DragAt(home + new Vector2(0f, -8f), new Vector2(0f, 40f));
+        Host.RunFrames(60, StartRun.FrameTime);
+        int km = (int)Vector2.Distance(Camera.main.transform.position, home);
+        Assert.True(km > 2 * Camera.main.orthographicSize);
+        Assert.Equal(1f, tracker.homePointerArrowImage.color.a);
+        Assert.Contains(tracker.kmTextMesh.text, new[] { km + " Km", km - 1 + " Km" });
+        Village.Press("GUIManager/HUD/HomeTracker/HomePointerArrow");
+        Host.RunFrames(60, StartRun.FrameTime);
+        Assert.True(Vector2.Distance(Camera.main.transform.position, home) < 0.1f);
+        Assert.Equal(0f, tracker.homePointerArrowImage.color.a);
+
         // The attack button of a base with no troops trained: the game's message, and no march.
         Village.TapAt(nearestPve().getPos());
         Village.Press(NodeButtons + "ATTACK");
@@ -105,6 +122,7 @@ public class WorldMapTests
         Village.Press("GUIManager/HUD/Buttons/HomeButton");
         Assert.True(Host.RunUntil(() => scenes.isVillage() && !scenes.isLoadingScene(), 600, StartRun.FrameTime));
         Assert.False(Singleton<BigMap>.Instance.bigMapOpen);
+        Assert.False(Village.Shown("GUIManager/HUD/HomeTracker"));
         Assert.Null(graph().getNode(info.getMapCell()));
         Assert.Contains(run.Buildings(), b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
         Assert.False(Village.ChecksFailed(), log());
