@@ -90,8 +90,13 @@ public static partial class VillageGUI
         manager._sharedConstructionButtons = construction.AddComponent<BHUDConstruction>();
         manager._sharedUpgradeBar = new BHUDUpgradeBarParent[0];
         manager._sharedRemoveBar = new BHUDRemoveBarParent[0];
-        manager._sharedBHUDNameText = new BHUDNameParent[0];
-        manager._sharedBHUDLevelText = new BHUDLevelParent[0];
+        // One name and one "Level N" label over the selected building.
+        BHUDNameParent nameText = ui("BHUDNameParent", guiManager, typeof(BHUDNameParent)).GetComponent<BHUDNameParent>();
+        nameText._bHUDName = ui("BHUDName", nameText.gameObject, typeof(TextMeshProUGUI), typeof(BHUDName)).GetComponent<BHUDName>();
+        manager._sharedBHUDNameText = new[] { nameText };
+        BHUDLevelParent levelText = ui("BHUDLevelParent", guiManager, typeof(BHUDLevelParent)).GetComponent<BHUDLevelParent>();
+        levelText._bHUDLevel = ui("BHUDLevel", levelText.gameObject, typeof(TextMeshProUGUI), typeof(BHUDLevel)).GetComponent<BHUDLevel>();
+        manager._sharedBHUDLevelText = new[] { levelText };
         guiManager.SetActive(true);
 
         buildHUD(guiManager);
