@@ -49,6 +49,7 @@ public static partial class StartScenes
         limits._limitBotLeft = new Vector2(-30f, -10f);
         limits._limitTopRight = new Vector2(30f, 40f);
         GameObject touch = obj("TouchController", null, typeof(TouchController));
+        touchDelegate(obj("TouchOnGUI", touch, typeof(TouchOnGUI)), TouchController.Priority.GUI);
         touchDelegate(obj("TouchOnBattleMapEntity", touch, typeof(TouchOnBattleMapEntity)), TouchController.Priority.BUILDING);
         touchDelegate(obj("TouchOnBigMap", touch, typeof(TouchOnBigMap)), TouchController.Priority.MAP);
         obj("Pools", null);
