@@ -25,6 +25,32 @@ public class BuildTests
         return run.Buildings().First(b => b.getCommonModel().getTID() == tid);
     }
 
+    // The shared label over the selected building (BHUDName, BHUDLevel), or null when none shows.
+    static string label(string name)
+    {
+        GameObject go = GameObject.Find("GUIManager/" + name + "Parent/" + name);
+        return go == null ? null : go.GetComponent<TMPro.TextMeshProUGUI>().text;
+    }
+
+    // A piece of the building's own HUD (CanUpgradeSignal, UpgradeBar) on screen.
+    static bool hudShown(Building b, string name)
+    {
+        Transform t = b.transform.Find("EntityGUI/" + name);
+        return t != null && t.gameObject.activeInHierarchy;
+    }
+
+    // The placing cells on screen: one a block of 4x4 grid cells under the building, green where it can stand.
+    static SpriteRenderer[] cells()
+    {
+        return GameObject.Find("BattleMap/BuildingPoolUtils").GetComponentsInChildren<SpriteRenderer>().Where(r => r.name.StartsWith("BuildingCell")).ToArray();
+    }
+
+    static void assertCellsShown(BattleMapGameEntity entity)
+    {
+        Assert.Equal(entity.width / 4 * (entity.height / 4), cells().Length);
+        Assert.All(cells(), c => Assert.Equal(new Color(0.3f, 0.7f, 0.3f), c.color));
+    }
+
     [Fact]
     public void UpgradeFromTheBuildingsButtonsIsPaidFinishedNowForGemsAndKept()
     {
@@ -35,15 +61,29 @@ public class BuildTests
         int gold = resources().getCurrentValue(EResource.GOLD);
         int gems = resources().getCurrentValue(EResource.GEMS);
 
+        // The town hall's sign says it can be upgraded; selected, its name and level show over it.
+        Assert.True(hudShown(townHall, "CanUpgradeSignal"));
+        Assert.Null(label("BHUDName"));
         Village.Tap(townHall);
+        Assert.Equal("Town Hall", label("BHUDName"));
+        Assert.Equal("Level 1", label("BHUDLevel"));
         Village.Press(Buttons + "INFO");
         Assert.Equal("Town Hall (Level 1)", GameObject.Find("BuildingDialogs/GUIInfoDataDialog/Dialog/Header/Text/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        // A tap on the open dialog over the gold mine selects nothing beneath it.
+        Village.Tap(building(run, TID.TID_BUILDING_GOLD_MINE));
+        Assert.Equal("Town Hall", label("BHUDName"));
         Village.Press("BuildingDialogs/GUIInfoDataDialog/Dialog/Header/CloseButton");
         Village.Press(Buttons + "UPGRADE");
         Assert.True(Village.Shown("BuildingDialogs/GUIUpgradeDataDialog"));
         Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
 
+        // Being upgraded: the sign goes, the upgrade bar fills with its progress.
         Assert.True(townHall.getController().isUpgrading());
+        Assert.False(hudShown(townHall, "CanUpgradeSignal"));
+        Assert.True(hudShown(townHall, "UpgradeBar"));
+        float fill = townHall.transform.Find("EntityGUI/UpgradeBar").GetComponent<Image>().fillAmount;
+        Host.RunFrames(30, 1f);
+        Assert.True(townHall.transform.Find("EntityGUI/UpgradeBar").GetComponent<Image>().fillAmount > fill);
         Assert.Equal(gold - cost, resources().getCurrentValue(EResource.GOLD));
         Assert.Equal(1, resources().getCurrentValue(EResource.BUILDER));
         int finishCost = townHall.getController().getCostToFinishNow();
@@ -52,6 +92,8 @@ public class BuildTests
         Village.Press(Confirmation + "/Dialog/AcceptButton");
 
         Assert.Equal(2, townHall.getCommonModel().getLevel());
+        Assert.Equal("Level 2", label("BHUDLevel"));
+        Assert.False(hudShown(townHall, "UpgradeBar"));
         Assert.Equal(gems - finishCost, resources().getCurrentValue(EResource.GEMS));
         Assert.Equal(2, resources().getCurrentValue(EResource.BUILDER));
         Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
@@ -80,7 +122,7 @@ public class BuildTests
             if (tid == TID.TID_BUILDING_FOOD_COLLECTOR)
             {
                 Assert.False(placed.getController().canBuild());
-                Village.Drag(placed, new Vector2(-3.6f, 4.3f));
+                Village.Drag(placed, new Vector2(-3.6f, 4.3f), () => assertCellsShown(placed));
             }
             Assert.True(placed.getController().canBuild());
             Village.Press("GUIManager/Construction/ConstructionAcceptSprite");
@@ -124,7 +166,7 @@ public class BuildTests
         Point from = mine.getCell();
 
         Village.Tap(mine);
-        Village.Drag(mine, new Vector2(-3f, -3f));
+        Village.Drag(mine, new Vector2(-3f, -3f), () => assertCellsShown(mine));
         Point to = mine.getCell();
         Assert.NotEqual(from, to);
 

@@ -79,13 +79,13 @@ public static class Village
         drag(world, Vector2.zero);
     }
 
-    // A finger down on the entity, moved by the given world distance, and up.
-    public static void Drag(BattleMapGameEntity entity, Vector2 by)
+    // A finger down on the entity, moved by the given world distance, and up; whileHeld looks at the screen before the finger is lifted.
+    public static void Drag(BattleMapGameEntity entity, Vector2 by, Action whileHeld = null)
     {
-        drag(entity.getCenter(), by);
+        drag(entity.getCenter(), by, whileHeld);
     }
 
-    static void drag(Vector2 world, Vector2 by)
+    static void drag(Vector2 world, Vector2 by, Action whileHeld = null)
     {
         Vector3 from = Camera.main.WorldToScreenPoint(world);
         Vector3 to = Camera.main.WorldToScreenPoint(world + by);
@@ -94,6 +94,7 @@ public static class Village
         {
             touch(Vector3.Lerp(from, to, i / 5f), TouchPhase.Moved);
         }
+        whileHeld?.Invoke();
         touch(to, TouchPhase.Ended);
         Input.SetTouches();
         Host.RunFrames(10, StartRun.FrameTime);
