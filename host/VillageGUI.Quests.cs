@@ -1,5 +1,6 @@
 // Stand-in for the Unity scenes' quest objects: the quest buttons of the village HUD, the chapter dialog, the daily quest's
-// dialog and the notifications manager (VillageScene), and the quest giver of the quest-guy scene with his offers (QuestGuyScene).
+// dialog and the notifications manager (VillageScene), the quest giver of the quest-guy scene with his offers (QuestGuyScene), and the
+// quest log's notification of a battle (AttackScene).
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,6 +20,10 @@ public static partial class VillageGUI
         else if (scene == "QuestGuyScene")
         {
             buildQuestGuyGUI(StartScenes.obj("QuestGuy", null, typeof(QuestGuy)).GetComponent<QuestGuy>());
+        }
+        else if (scene == "AttackScene")
+        {
+            buildQuestLogNotify();
         }
     }
 
@@ -85,6 +90,18 @@ public static partial class VillageGUI
         dailyButton.claimRewardGO = ui("ClaimRewardButton", daily, typeof(Image), typeof(Button));
         onClick(dailyButton.claimRewardGO, dailyButton.clickInClaimRewardButton);
         dailyButton.goldFoodGemsImgs = new[] { dailyButton.symbol };
+    }
+
+    // The quest log's notification (GUIQuestLogNotify), sliding in with the chapter quest's count as it rises in a battle and "completed" once
+    // it is done. In the battle's GUI scene, built for each battle: its Awake listens to the quest system of the player whose village the
+    // battle left (the village scene is built at the start before any player is loaded, and the player is loaded anew at each return home).
+    static void buildQuestLogNotify()
+    {
+        GameObject notify = ui("QuestLogNotify", null);
+        GameObject image = ui("QuestImage", notify, typeof(Image));
+        ui("QuestCouterText", image, typeof(TextMeshProUGUI));
+        ui("QuestText", image, typeof(TextMeshProUGUI));
+        notify.AddComponent<GUIQuestLogNotify>();
     }
 
     // The chapter dialog (the chapter's quest graph and the selected quest with its accept/claim button) and the daily quest's
