@@ -60,6 +60,11 @@ public static partial class VillageGUI
         onClick(guy, () => GUIManager.Instance.showQuestDialog());
         GameObject available = ui("QuestAvaliableButton", buttons, typeof(Image), typeof(Button), typeof(GUIQuestAvaliableHereBtn));
         onClick(available, () => GUIManager.Instance.showQuestDialog());
+        // Its arrow bounces over it until the player takes his first chapter quest; the quest log's over its target button until pressed.
+        GUIQuestAvaliableHereBtn availableButton = available.GetComponent<GUIQuestAvaliableHereBtn>();
+        availableButton._arrow = ui("Arrow", available, typeof(Image)).transform;
+        availableButton._localRelativeMov = new Vector3(0f, 20f, 0f);
+        availableButton._durationMove = 0.4f;
         // These show themselves as their quests go (GUIQuestBtn), in no scene by GUISceneActivation's list (the end of the tutorial asks it).
         shownIn(available.GetComponent<GUIQuestAvaliableHereBtn>());
         foreach (string name in new[] { "QuestLogButton", "QuestCompletedLogButton" })
@@ -74,6 +79,9 @@ public static partial class VillageGUI
             {
                 logButton._targetButton = ui("TargetButton", log, typeof(Image), typeof(UIButton)).GetComponent<UIButton>();
                 onClick(logButton._targetButton.gameObject, logButton.clickInTargetButton);
+                logButton._arrow = ui("Arrow", log, typeof(Image)).transform;
+                logButton._localRelativeMov = new Vector3(0f, 20f, 0f);
+                logButton._durationMove = 0.4f;
             }
         }
 
