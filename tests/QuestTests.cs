@@ -7,9 +7,11 @@ using UnityEngine.UI;
 using Xunit;
 
 // Quests as the player does them from the village: the quest giver's button and the chapter dialog (accept, the quest in
-// progress, claim), the quest log's button to the quest giver on the world map and its scene, where the daily quest destroyed is
-// taken again; the daily quest unlocked at its level, its dialog's claim refused, its count rising with the troops deployed in
-// battles, and then paid by the reward march; and what the server keeps for the next start.
+// progress, claim), the quest log's button (and its arrow) to the quest giver on the world map and its scene, where the daily quest
+// destroyed is taken again; the next chapter quests done by scouting a village and stealing gold in battles, their counts shown by the
+// battle's notification and the quest log; the daily quest from level 1 (the quest giver's scene at that level), its dialog's claim
+// refused, its count rising with the troops deployed in battles, and then paid by the reward march; and what the server keeps for the
+// next start.
 public class QuestTests
 {
     const string Buttons = "HUD/Buttons/";
@@ -79,13 +81,13 @@ public class QuestTests
 
     // From the village, the map button; the PVE base nearest the village, its attack button and, as the march arrives, its battle
     // button; the army's footmen deployed by taps (each tap's count told to `deployed`), the end-battle button and the end dialog's exit to the map.
-    public static void AttackNearestPve(int deploys, System.Action<int> deployed)
+    public static void AttackNearestPve(int deploys, System.Action<int> deployed, int level = 0)
     {
         Village.Press("GUIManager/HUD/Buttons/MapButton");
-        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNodesInfos().Any(n => n.model.isPVE()));
+        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNodesInfos().Any(n => n.model.isPVE() && (level == 0 || n.model.Level == level)));
         Host.RunFrames(90, StartRun.FrameTime);
         Point home = player().getPlayerInfo().getMapCell();
-        BigMapNodeInfo pve = Singleton<BigMap>.Instance.getGraph().getNodesInfos().Where(n => n.model.isPVE())
+        BigMapNodeInfo pve = Singleton<BigMap>.Instance.getGraph().getNodesInfos().Where(n => n.model.isPVE() && (level == 0 || n.model.Level == level))
             .OrderBy(n => Mathf.Max(Mathf.Abs(n.cell.x - home.x), Mathf.Abs(n.cell.y - home.y))).First();
         Village.TapAt(Singleton<BigMap>.Instance.getGraph().getNode(pve.ID).getPos());
         Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/ATTACK");
@@ -108,8 +110,11 @@ public class QuestTests
     }
 
     [Fact]
-    public void TheQuestGiversFirstQuestIsCompletedByUpgradesClaimedForGemsAndTheNextLeadsToTheQuestGiverOnTheMap()
+    public void TheChapterQuestsAreDoneByUpgradesByScoutingAVillageAndByGoldStolenInBattlesAndTheSecondLeadsToTheQuestGiver()
     {
+        // A neighbour, whose village the player scouts for his second quest.
+        Village.StartNeighbour();
+        string neighbour = player().getPlayerInfo().getPlayerID();
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
         int gems = player().getResourceM().getCurrentValue(EResource.GEMS);
@@ -142,8 +147,10 @@ public class QuestTests
         Assert.True(Village.Shown(Buttons + "QuestAvaliableButton"));
         Village.Press(Info + "AcceptQuestButton");
         Assert.False(Village.Shown(Buttons + "QuestAvaliableButton"));
+        // The new quest's log shows its arrow over its button to the quest giver.
+        Assert.True(visible(Buttons + "QuestLogButton/Arrow"));
 
-        // The daily quest, unlocked at level 2, destroyed from its dialog once confirmed.
+        // The daily quest, destroyed from its dialog once confirmed.
         DailyQuestSys daily = player().getDailyQuestSys();
         Village.Press(Buttons + "DailyQuestButton");
         Village.Press(Daily + "Content/Footer/DestroyButton");
@@ -159,6 +166,7 @@ public class QuestTests
         Assert.Equal("Quest giver", node.getBigMapNodeInfo().playerName);
         Host.RunFrames(10, StartRun.FrameTime);
         Assert.True(node.isSelected());
+        Assert.False(Village.Shown(Buttons + "QuestLogButton/Arrow"));
 
         // Its scout (the node panel's button) opens the quest giver's scene, out of the clouds, where he offers the next daily quest;
         // the map button goes back.
@@ -198,19 +206,96 @@ public class QuestTests
         Assert.Equal("0/3", text(Buttons + "DailyQuestButton/Counter/CounterText"));
         Village.Press(Buttons + "QuestGuyButton");
         Assert.Equal("Quest in progress", text(Info + "QuestMessageText"));
+        Village.Press("QuestDialogs/GUIChapterInfoDialog/Dialog/Header/CloseButton");
+
+        // The neighbour's village, scouted from its node's scout button, completes the quest, which stays complete as the player goes home
+        // through the map and at the next start; claimed, the next quest is to steal gold.
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
+        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNode(neighbour) != null);
+        Host.RunFrames(90, StartRun.FrameTime);
+        Village.TapAt(Singleton<BigMap>.Instance.getGraph().getNode(neighbour).getPos());
+        Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/SCOUT");
+        runUntil(s => s.isScout());
+        Assert.True(player().getChapterPerArea().getQuestSys().isThereAnyQuestToClaim());
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
+        runUntil(s => s.isBigMapScene());
+        Village.Press("GUIManager/HUD/Buttons/HomeButton");
+        runUntil(s => s.isVillage());
+        Assert.True(visible(Buttons + "QuestCompletedLogButton"));
+        Assert.Equal("1/1", text(Buttons + "QuestCompletedLogButton/TaskInfoCounterText"));
+        run = Village.Start(data);
+        Assert.True(visible(Buttons + "QuestCompletedLogButton"));
+        Village.Press(Buttons + "QuestCompletedLogButton");
+        Assert.Equal("Claim reward", text(Info + "AcceptQuestButton/Text"));
+        Village.Press(Info + "AcceptQuestButton");
+        Assert.Equal(gems + 15, player().getResourceM().getCurrentValue(EResource.GEMS));
+        Assert.Equal("Steal 500 gold in battles.", text(Info + "TaskText"));
+        Village.Press(Info + "AcceptQuestButton");
+
+        // Gold stolen at a PVE base of level 2 (the starting village, half its storages' gold at stake): a footman's first hits, counted
+        // by the battle's quest log notification; home, the quest log's counter reads them, as the next start does.
+        QuestSys chapter = player().getChapterPerArea().getQuestSys();
+        TrainFootmen(run, 3);
+        TextMeshProUGUI notified = null;
+        AttackNearestPve(1, n =>
+        {
+            Assert.True(Host.RunUntil(() => chapter.getCurQuest().getValue() > 0, 60 * 30, StartRun.FrameTime));
+            notified = GameObject.Find("QuestLogNotify/QuestImage/QuestCouterText").GetComponent<TextMeshProUGUI>();
+            Assert.Equal(chapter.getCurQuest().getValue() + "/500", notified.text);
+        }, 2);
+        Village.Press("GUIManager/HUD/Buttons/HomeButton");
+        runUntil(s => s.isVillage());
+        string stolen = notified.text;
+        Assert.True(visible(Buttons + "QuestLogButton"));
+        Assert.Equal(stolen, text(Buttons + "QuestLogButton/TaskInfoCounterText"));
+        run = Village.Start(data);
+        Assert.Equal(stolen, text(Buttons + "QuestLogButton/TaskInfoCounterText"));
+
+        // The three footmen, home again (the base has no defences), steal the rest in a second battle, where the notification shows the
+        // quest completed; home, its claim.
+        Assert.True(Host.RunUntil(() => player().getAttackSys().getUnitsCount() == 3, 60 * 30, StartRun.FrameTime));
+        chapter = player().getChapterPerArea().getQuestSys();
+        AttackNearestPve(3, n =>
+        {
+            if (n == 3)
+            {
+                Assert.True(Host.RunUntil(() => chapter.isThereAnyQuestToClaim(), 120 * 30, StartRun.FrameTime));
+                Assert.Equal("Quest completed", text("QuestLogNotify/QuestImage/QuestText"));
+            }
+        }, 2);
+        Village.Press("GUIManager/HUD/Buttons/HomeButton");
+        runUntil(s => s.isVillage());
+        Assert.True(visible(Buttons + "QuestCompletedLogButton"));
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
     }
 
     [Fact]
-    public void TheDailyQuestUnlockedAtLevelTwoRisesWithTheTroopsDeployedInBattlesAndItsRewardMarchesFromTheQuestGiver()
+    public void ALevelOnePlayersDailyQuestRisesWithTheTroopsDeployedInBattlesAndItsRewardMarchesFromTheQuestGiver()
     {
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
-        Assert.False(Village.Shown(Buttons + "DailyQuestButton"));
-        upgradeToLevelTwo(run);
-        DailyQuestSys daily = player().getDailyQuestSys();
+        Assert.Equal(1, player().getPlayerInfo().getPlayerLevel());
         Assert.True(Village.Shown(Buttons + "DailyQuestButton"));
         Assert.Equal("0/3", text(Buttons + "DailyQuestButton/Counter/CounterText"));
+
+        // On the world map the quest-available button shows its arrow (no chapter quest taken yet); the quest giver's scout button opens his
+        // scene with his offer, and the map button goes back.
+        Village.Press("GUIManager/HUD/Buttons/MapButton");
+        Point cell = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
+        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNode(cell) != null);
+        Assert.True(visible(Buttons + "QuestAvaliableButton/Arrow"));
+        Host.RunFrames(30, StartRun.FrameTime);
+        Village.TapAt(Singleton<BigMap>.Instance.getGraph().getNode(cell).getPos());
+        Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/SCOUT");
+        runUntil(s => s.isQuestGuy());
+        Host.RunFrames(60, StartRun.FrameTime);
+        Assert.Equal("Into battle", text(Offers + "Quest0/Content/Text"));
+        Village.Press("HUD/Buttons/MapButton");
+        runUntil(s => s.isBigMapScene());
+        Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
+        Village.Press("GUIManager/HUD/Buttons/HomeButton");
+        runUntil(s => s.isVillage());
+        DailyQuestSys daily = player().getDailyQuestSys();
 
         // Its claim before it is complete: the game's message, and the quest goes on.
         Village.Press(Buttons + "DailyQuestButton");
