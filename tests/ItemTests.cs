@@ -165,7 +165,7 @@ public class ItemTests
     {
         const string Active = "ItemCanvas/ActiveItemsDialog/Dialog/Content/";
         string data = Village.TempDataDir();
-        Village.Start(data);
+        StartRun run = Village.Start(data);
         Host.RunFrames(120, StartRun.FrameTime);
         Village.TapAt(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
 
@@ -197,9 +197,20 @@ public class ItemTests
         Assert.Empty(inventory().getAllActiveItems()[EItemCategory.BUILDINGS].getActiveItems());
         Assert.Equal("0/10", text(Active + "TopPanel/buildings/amount"));
         Assert.Equal(0, GameObject.Find(Active + "BotPanel/buildings/Category/Scroll/List").transform.childCount);
+        // Its collectors are back to their own rate, here and on the server: what one makes in ten minutes is
+        // collected as the server counts it at the next start.
+        BuildingResource[] boosted = collectors(run, boost.getModel());
+        Assert.All(boosted, c => Assert.Equal(c.getResourcePerHour() / 3600f, c.getResourcePerSecond(), 5));
+        Village.Press(Active.Replace("Content/", "Header/BackButton"));
+        Village.Press(Dialog + "Dialog/Header/CloseButton");
+        Village.RunFrames(600, 1f);
+        Village.Tap(boosted[0]);
+        Assert.Equal(0, boosted[0].getCollector().getAmount());
+        int collected = resources().getCurrentValue(boosted[0].getResource());
         Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
 
         Village.Start(data);
+        Assert.InRange(resources().getCurrentValue(boosted[0].getResource()), collected - 1, collected + 1);
         Assert.Empty(inventory().getAllActiveItems()[EItemCategory.BUILDINGS].getActiveItems());
         Assert.Empty(inventory().getItems());
     }

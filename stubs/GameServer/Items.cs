@@ -135,6 +135,12 @@ namespace GameServer
                         return;
                     }
                     items.Remove(item);
+                    // A boost thrown away ends on the collectors it boosts.
+                    foreach (JsonObject building in (item["ei"] as JsonArray ?? new JsonArray()).Select(id => Building(state, id.ToString())).Where(b => b?["be"]?.ToString() == item["ct"]?.ToString()))
+                    {
+                        building.Remove("bo");
+                        building.Remove("be");
+                    }
                     answer = Resources(pi);
                     return;
                 case "UnlockItem":

@@ -146,6 +146,13 @@ public class ItemInventory
         {
             if (category.remove(item))
             {
+                // Thrown away before its time: its time planner goes and its effect ends (at its time, the behaviour has ended it).
+                TimePlanner planner = SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(item.getID());
+                if (planner != null && planner.remainingTotalTimeSec > 0)
+                {
+                    SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(planner);
+                    item.getBehavior().finish();
+                }
                 item.setUsing(false);
                 updateActiveValues();
                 notifyActiveItemChange();
