@@ -96,6 +96,21 @@ public class BuildTests
         Assert.False(hudShown(townHall, "UpgradeBar"));
         Assert.Equal(gems - finishCost, resources().getCurrentValue(EResource.GEMS));
         Assert.Equal(2, resources().getCurrentValue(EResource.BUILDER));
+
+        // The gold mine upgraded twice in a row: its bar fills each time.
+        Building mine = building(run, TID.TID_BUILDING_GOLD_MINE);
+        for (int level = 2; level <= 3; level++)
+        {
+            Village.Tap(townHall);
+            Village.Tap(mine);
+            Village.Press(Buttons + "UPGRADE");
+            Village.Press("BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/Button");
+            Image bar = mine.transform.Find("EntityGUI/UpgradeBar").GetComponent<Image>();
+            fill = bar.fillAmount;
+            Host.RunFrames(20, 1f);
+            Assert.True(bar.fillAmount > fill, "level " + level);
+            Assert.True(Host.RunUntil(() => mine.getCommonModel().getLevel() == level, 3600, 1f));
+        }
         Assert.False(Village.ChecksFailed(), string.Join("\n", Village.Warnings));
 
         run = Village.Start(data);

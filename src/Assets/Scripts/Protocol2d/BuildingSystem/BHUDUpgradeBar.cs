@@ -33,6 +33,7 @@ public class BHUDUpgradeBar : BHUD {
     }
 
     private void startUpgrade() {
+        enabled = true;
         _upgrading = true;
         resetBar();
         checkBar();
