@@ -83,11 +83,12 @@ public class QuestTests
     // button; the army's footmen deployed by taps (each tap's count told to `deployed`), the end-battle button and the end dialog's exit to the map.
     public static void AttackNearestPve(int deploys, System.Action<int> deployed, int level = 0)
     {
+        System.Func<BigMapNodeInfo, bool> wanted = n => n.model.isPVE() && (level == 0 || n.model.Level == level);
         Village.Press("GUIManager/HUD/Buttons/MapButton");
-        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNodesInfos().Any(n => n.model.isPVE() && (level == 0 || n.model.Level == level)));
+        runUntil(s => s.isBigMapScene() && Singleton<BigMap>.Instance.getGraph().getNodesInfos().Any(wanted));
         Host.RunFrames(90, StartRun.FrameTime);
         Point home = player().getPlayerInfo().getMapCell();
-        BigMapNodeInfo pve = Singleton<BigMap>.Instance.getGraph().getNodesInfos().Where(n => n.model.isPVE() && (level == 0 || n.model.Level == level))
+        BigMapNodeInfo pve = Singleton<BigMap>.Instance.getGraph().getNodesInfos().Where(wanted)
             .OrderBy(n => Mathf.Max(Mathf.Abs(n.cell.x - home.x), Mathf.Abs(n.cell.y - home.y))).First();
         Village.TapAt(Singleton<BigMap>.Instance.getGraph().getNode(pve.ID).getPos());
         Village.Press("WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/ATTACK");
