@@ -214,7 +214,8 @@ public class ArmyTests : System.IDisposable
         var recharge = (Productions.ResourceProduction)Singleton<UnitProductionManager>.Instance.getProduction(building(run, TID.TID_BUILDING_SPELL_HOUSE).getID());
         Assert.Equal(3, recharge.nResourceUnits);
 
-        // The recharge cancelled a mana a press gives its gold back; another, finished now for a gem, fills the mana at once.
+        // The recharge cancelled a mana a press gives its gold back; recharged and cancelled in part, the rest is finished now
+        // for a gem and adds the mana still queued, each once.
         Village.Tap(building(run, TID.TID_BUILDING_SPELL_HOUSE));
         Village.Press(Buttons + "SpellsButton");
         gold = resources().getCurrentValue(EResource.GOLD);
@@ -226,18 +227,20 @@ public class ArmyTests : System.IDisposable
         Assert.False(Village.Shown(spells + "Production"));
         Village.Press(spells + "ButtonRechargeMana");
         Assert.Equal(gold, resources().getCurrentValue(EResource.GOLD));
+        Village.Press(spells + "Production/CancelButton");
+        Assert.Equal(gold + 100, resources().getCurrentValue(EResource.GOLD));
         int gems = resources().getCurrentValue(EResource.GEMS);
         Assert.Equal("1", text(spells + "Production/FinishNowButton/Cost"));
         Village.Press(spells + "Production/FinishNowButton");
-        Assert.Equal("5/5", text(spells + "Mana/Text"));
+        Assert.Equal("4/5", text(spells + "Mana/Text"));
         Assert.Equal(gems - 1, resources().getCurrentValue(EResource.GEMS));
         Assert.False(Village.Shown(spells + "Production"));
         Host.RunFrames(10, StartRun.FrameTime);
         Assert.True(Village.Warnings.Count == 0, string.Join("\n", Village.Warnings));
 
         run = Village.Start(data);
-        Assert.Equal(5, resources().getCurrentValue(EResource.MANA));
-        Assert.Equal(gold, resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(4, resources().getCurrentValue(EResource.MANA));
+        Assert.Equal(gold + 100, resources().getCurrentValue(EResource.GOLD));
         Assert.Equal(gems - 1, resources().getCurrentValue(EResource.GEMS));
         Assert.Null(Singleton<UnitProductionManager>.Instance.getProduction(building(run, TID.TID_BUILDING_SPELL_HOUSE).getID()));
     }

@@ -451,7 +451,6 @@ public class SpellHouse : Building {
 			}
 		}
 		
-		resourceManager.modifyCurrentValue(EResource.MANA,realResources);
 		if(production.isProductionOn(getID())){
 			production.pauseProduction(getID(),true);
 		}
