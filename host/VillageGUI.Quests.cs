@@ -66,7 +66,7 @@ public static partial class VillageGUI
         availableButton._localRelativeMov = new Vector3(0f, 20f, 0f);
         availableButton._durationMove = 0.4f;
         // These show themselves as their quests go (GUIQuestBtn), in no scene by GUISceneActivation's list (the end of the tutorial asks it).
-        shownIn(available.GetComponent<GUIQuestAvaliableHereBtn>());
+        shownIn(availableButton);
         foreach (string name in new[] { "QuestLogButton", "QuestCompletedLogButton" })
         {
             GameObject log = ui(name, buttons, typeof(Image), typeof(Button), typeof(CanvasGroup));
