@@ -146,6 +146,7 @@ namespace GarnoVik.Game
         void removeAction(ClientAction action){
             if (action.success() || action.notImplemented() || action.notFound() || action.teapot()){
                 action.OnActionComplete -= removeAction;
+                actions.Remove(action);
                 setState(State.peekReq);
             }
             else{
