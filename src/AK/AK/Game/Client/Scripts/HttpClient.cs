@@ -38,7 +38,7 @@ public class HttpClient: BaseGameEntity
     }
     public virtual WWW POST(string url, Dictionary<string, string> headers, string dataStr, RequestComplete onRequestComplete)
     {
-        byte[] data = Encoding.ASCII.GetBytes(dataStr);
+        byte[] data = Encoding.UTF8.GetBytes(dataStr);
         www = new WWW(url, data, headers);			            // Generate the post request to the server
         StartCoroutine(WaitForRequest(www, onRequestComplete));	//Coroutine to sync the web response
         return www;
@@ -199,6 +199,7 @@ public class HttpClientNonMonoB
             if (www.error == null)                                              // There is not errors with the request
             {
                 Debug.Log(" WWW Ok!: " + www.text);
+                completed = true;
                 onRequestComplete(www.text);              // Return a callback with the response of the request
             }
             else
