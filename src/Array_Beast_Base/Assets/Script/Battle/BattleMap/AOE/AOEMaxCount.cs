@@ -23,6 +23,10 @@ public class AOEMaxCount: AOE
                 {
                     rtnVal = -1;
                 }
+                else
+                {
+                    rtnVal = x.entity.getID().CompareTo(y.entity.getID());
+                }
                 return rtnVal;
             }
         }
