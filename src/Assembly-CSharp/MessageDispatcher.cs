@@ -100,6 +100,7 @@ public class MessageDispatcher : Singleton<MessageDispatcher> {
 	}
 
 	public bool FindMsg(IPriorityQueueHandle<Telegram> telegramHandler, ref Telegram t) {
+		if (this.priorityQBattle.Find(telegramHandler, out t)) return true;
 		return this.priorityQ.Find(telegramHandler, out t);
 	}
 	

@@ -114,7 +114,7 @@ public class DailyQuestSys : QuestSys
 
       int nextTimeSec = SingletonEntity<GlobalTimePlanner>.Instance.remainingTimeSec(this.questGuyHistory.getNextAvailableQuestCt());            
       telegramHandler = Singleton<MessageDispatcher>.Instance.DispatchMsg(nextTimeSec, 0,
-      getID(), MessageType.Msg_NewQuestAvailable, 0
+      getID(), MessageType.Msg_NewQuestAvailable, 0, false
       );
     }
 
