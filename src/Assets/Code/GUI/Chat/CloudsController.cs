@@ -32,7 +32,7 @@ public class CloudsController : MonoBehaviour
 	{
 		if (_playInstantly)
 		{
-			_elapsed = 1f;
+			_elapsed = Mathf.Max(1f, _timeToRemove);
 		}
 		else if (_firstTick)
 		{
