@@ -29,6 +29,7 @@ public class GUIChatFullMessage : MonoBehaviour
 	private int _lastIndex;
 	private int _modIndex;
 	private string _tempText;
+	private string _sourceText;
 	public void init(GUIChat chat)
 	{
 		_chat = chat;
@@ -139,40 +140,41 @@ public class GUIChatFullMessage : MonoBehaviour
 		_playerNameText.text = escapeRichText(_message.playerName);
 		if (filter != null)
 		{
-			_mainText.text = escapeRichText(filter.replaceBadWordsIfNecesary(_message.text));
+			_sourceText = filter.replaceBadWordsIfNecesary(_message.text);
 		}
 		else
 		{
-			_mainText.text = escapeRichText(_message.text);
+			_sourceText = _message.text;
 		}
+		_mainText.text = escapeRichText(_sourceText);
 		bool flag = true;
 		_modIndex = 0;
 		_tempText = string.Empty;
 		_lastIndex = 0;
 		_positions = new List<Point>();
-		foreach (Match item in _positionRegularExp.Matches(_message.text))
+		foreach (Match item in _positionRegularExp.Matches(_sourceText))
 		{
 			flag &= !replaceWithPositionButton(item);
 		}
 		if (!flag)
 		{
-			_tempText += escapeRichText(_message.text.Substring(_lastIndex, _message.text.Length - _lastIndex));
+			_tempText += escapeRichText(_sourceText.Substring(_lastIndex, _sourceText.Length - _lastIndex));
 			_mainText.text = _tempText;
 		}
 	}
 	private bool replaceWithPositionButton(Match match)
 	{
-		string text = _message.text.Substring(match.Index, match.Length);
-		string[] array = text.Split(',', 'X', 'x', ' ', '.');
+		string text = _sourceText.Substring(match.Index, match.Length);
+		string[] array = Regex.Split(text, "[,\\.xX\\s]");
 		Point point = new Point(int.Parse(array[0]), int.Parse(array[1]));
 		if (!GridExtensions.validCell(point.x, point.y, Constants.BIG_MAP_LIMIT_SPACE))
 		{
 			return false;
 		}
 		_positions.Add(point);
-		_tempText += escapeRichText(_message.text.Substring(_lastIndex, match.Index - _lastIndex));
+		_tempText += escapeRichText(_sourceText.Substring(_lastIndex, match.Index - _lastIndex));
 		_tempText += "<u><color=#00F4FFFF>";
-		_tempText += _message.text.Substring(match.Index, match.Length);
+		_tempText += _sourceText.Substring(match.Index, match.Length);
 		_tempText += "</color></u>";
 		_lastIndex = match.Index + match.Length;
 		return true;
