@@ -197,8 +197,8 @@ public class GlobalsModel : BaseModel<GlobalsModel>
 				maxGems = GlobalsModel.findByProperty("Name", getGemsGlobalFromValue((int)higherValue), 1).NumberValue;
 			}
 			else {
-				minGems = GlobalsModel.findByProperty("Name", getGemsGlobalFromValue((int)lowerValue), 1).NumberValue;
-				maxGems = GlobalsModel.findByProperty("Name", getGemsGlobalFromValue((int)higherValue), 1).NumberValue;
+				minGems = GlobalsModel.findByProperty("Name", getGemsStonesFromValue((int)lowerValue), 1).NumberValue;
+				maxGems = GlobalsModel.findByProperty("Name", getGemsStonesFromValue((int)higherValue), 1).NumberValue;
 			}
 		}
 
