@@ -17,7 +17,7 @@ public class GoldPerStarPveModel : BaseModel<GoldPerStarPveModel>
 		GoldPerStarPveModel goldPerStarPveModel = FindByName(colName);
 		if(goldPerStarPveModel != null)
 		{
-			return goldPerStarPveModel.Reward;
+			return goldPerStarPveModel.Reward * star;
 		}
 		else
 		{
