@@ -168,9 +168,12 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
 
             thereIsRoomForUnitsOnDialog = ((workloadUnitProduction + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION)) >= (int)Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION));
         } else {
-            _barrack = (Barrack)Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
+            IList<Building> barracks = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK);
+            if (barracks.Count > 0) {
+                _barrack = (Barrack)barracks[0];
+            }
 
-            if (_barrack.getController()==null) {
+            if (_barrack != null && _barrack.getController()==null) {
                 _barrack = null;
             }
 		}
@@ -505,7 +508,12 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
 	{
 		_tutDir.showOldGuyImage(false,0f);
 		_tutDir.showTextBox(false,0f,false);
-        _barrackFinishNowButton.SetActive(true);
+        if (_barrackFinishNowButton == null) {
+            _barrackFinishNowButton = GameObject.Find("FinishButton");
+        }
+        if (_barrackFinishNowButton != null) {
+            _barrackFinishNowButton.SetActive(true);
+        }
         _barrackBarbarianButton = GameObject.Find(unitNameBtn);
         _barrackBarbarianButton.GetComponent<GUIHoldElement>().setClickable(false);
         _barrackRemoveOneBarbarianButton = GameObject.Find("Remove");
