@@ -114,5 +114,9 @@ public class BHUDResearchLabResearchImage : BHUD {
 		return;
 		
 		onRemoveListenersHandler();
+		
+		ResearchLab lab = (ResearchLab) _bmEntity;
+		lab.OnRegisterListenersHandler -= onRegisterListenersHandler;
+		lab.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
 	}
 }
