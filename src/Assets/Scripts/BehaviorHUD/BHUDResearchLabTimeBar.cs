@@ -158,7 +158,9 @@ public class BHUDResearchLabTimeBar : BHUD{
 		
 		_researchBuilding.OnResearchStart -= onResearchStart;
 		_researchBuilding.OnResearchFinish -= onResearchFinish;
-		_researchBuilding.OnRegisterListenersHandler -= onBattleMapLoaded;
+		_researchBuilding.OnResearchPause -= onResearchPause;
+		_researchBuilding.OnRegisterListenersHandler -= onRegisterListenersHandler;
+		_researchBuilding.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
 		Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
 	}
 	
