@@ -213,6 +213,8 @@ public class MovableItemFinishBehaviour {
                 bigMapNodeInfo.shieldCompleteTime = playerInfo.getShieldCT();
             } else { return; }
 
+            if (bigMapNodeInfo == null) { return; }
+
             bigMapNodeInfo.cell = moveInfo.dest;
 
             bool success = bigMap.getGraph().updateNodeByCell(
