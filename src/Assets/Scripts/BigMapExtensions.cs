@@ -33,7 +33,7 @@ public static class BigMapExtensions {
 	}
 
 	public static float getNormalizedRemaining(BigMapMoveInfo moveInfo) {
-		return getNormalizedDone(moveInfo);
+		return 1f - getNormalizedDone(moveInfo);
 	}
 
 	public static int getBigMapMoveInfoCost(this BigMapMoveInfo moveInfo) {
