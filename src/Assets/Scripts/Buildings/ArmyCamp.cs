@@ -103,7 +103,7 @@ public class ArmyCamp : Building, IUnitHolder {
             if (!this._registered) {
                 this._registered = true;
             }
-            int oldCapacity = this.capacity.getCapacity();
+            int oldCapacity = this.capacity.getMaxCapacity();
             this.capacity.setMaxCapacity(this.buildingModel.HousingSpace);
 
             Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyMaxValue(EResource.POBLATION, this.getMaxCapacity() - oldCapacity);
