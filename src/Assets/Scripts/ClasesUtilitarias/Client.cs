@@ -485,6 +485,8 @@ namespace GarnoVik.Game
 			res ["token"] = Guid.NewGuid ().ToString ();
 			res ["uid"] = Guid.NewGuid ().ToString ();
 			this.setResponseWWW(Common.HttpStatusOK, res.ToString());
+			client.setCredentials ((string)response ["token"], (string)response ["uid"]);
+			onCmdComplete ();
 		}
 
 		private void onRequestCompleteHandler (string responseStr)
@@ -502,6 +504,8 @@ namespace GarnoVik.Game
 			JSONNode res = JSONNode.Parse ("{}").AsObject;
 			res ["session"] = Guid.NewGuid ().ToString ();
 			this.setResponseWWW(Common.HttpStatusOK, res.ToString());
+			client.setSessionID ((string)response ["session"]);
+			onCmdComplete ();
 		}
 
 		private void onRequestCompleteHandler (string responseStr)
@@ -645,7 +649,15 @@ namespace GarnoVik.Game
                     while (pLen-- > 0)
                         argsStack.Push(this.args[pLen]);
 
-                    this.processStackArg();
+                    if (argsStack.Count > 0)
+                    {
+                        this.processStackArg();
+                    }
+                    else
+                    {
+                        setResponseWWW(Common.HttpStatusOK, "{\"c\":[]}");
+                        onCmdComplete();
+                    }
 
                     break;
 
