@@ -237,7 +237,7 @@ namespace GarnoVik.Ai.TPS
                                 break;
                             }
                             addXNeighbors = true;
-                            if (selectedPointMTD != null)
+                            if (selectedPointMTD == null)
                             {
                                 selectedPointMTD = pointMTD;
                                 pointsToCheckLeft = 10;
@@ -264,7 +264,7 @@ namespace GarnoVik.Ai.TPS
                                 break;
                             }
                             substractXNeighbors = true;
-                            if (selectedPointMTD != null)
+                            if (selectedPointMTD == null)
                             {
                                 selectedPointMTD = pointMTD;
                                 pointsToCheckLeft = 10;
@@ -395,7 +395,7 @@ namespace GarnoVik.Ai.TPS
             bool validSpot =
                 entityPointStates[pointMTD.normalizedIndx].state == PointProperties.STATE_EMPTY
                 && (Side)((Int16)pointMTD.side & (Int16)conditionSide) == pointMTD.side
-                && emptyForPuppet && !grid.areCellsObstructed(cell.x, cell.y, eWidth, eHeight, TID.ANY);
+                && (!emptyForPuppet || !grid.areCellsObstructed(cell.x, cell.y, eWidth, eHeight, TID.ANY));
             return validSpot;
         }
 
