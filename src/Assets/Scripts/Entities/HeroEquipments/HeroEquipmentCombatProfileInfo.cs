@@ -87,14 +87,13 @@ public class HeroEquipmentStatistics {
                 continue;
             
             HeroItem hItemThis = this.heroEquipment.getItem(enumVal);
-            if(HeroItemInventory.isEmptyItem(hItemThis))
-                continue;
-            
-            heroCHPThis += hItemThis.heroItemModel.MinCriticalHitProbPercent;
+            if(!HeroItemInventory.isEmptyItem(hItemThis))
+                heroCHPThis += hItemThis.heroItemModel.MinCriticalHitProbPercent;
             
             // get the same item from the hEqOther 'heroEquipment'
             HeroItem hItemOther = hEqOther.getItem(enumVal);
-            heroCHPOther += hItemOther.heroItemModel.MinCriticalHitProbPercent;
+            if(!HeroItemInventory.isEmptyItem(hItemOther))
+                heroCHPOther += hItemOther.heroItemModel.MinCriticalHitProbPercent;
         }
 
         return heroCHPOther - heroCHPThis;
