@@ -257,11 +257,12 @@ public class GUIChestTreasureItemInfo : MonoBehaviour
 	}
 
 	private void setSingleProperty(string text){
-		this._itemTextProperties[this._currentIndex].text = this._itemTextShadowProperties[this._currentIndex].text = text;
-		this._currentIndex += 1;
 		if (this._currentIndex >= numProperties) {
 			Debug.LogWarning("more than 6 properties");
+			return;
 		}
+		this._itemTextProperties[this._currentIndex].text = this._itemTextShadowProperties[this._currentIndex].text = text;
+		this._currentIndex += 1;
 	 }
 
 	private void clearProperties(){
