@@ -161,9 +161,12 @@ public class GUIItemDialog : GUIElement
 
 	public void setRoulleteValues(ItemModel item)
 	{
-		Item chest = Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().getItemByPos(_indexSelected);
-		Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().removeItem(_indexSelected, false);
-		Singleton<BattleMap>.Instance.createItemAtPosition (chest.getID(), _indexSelected, item.TID, item.Level, false);
+		int slot = this.getInventoryPos (this._indexSelected);
+		Item chest = Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().getItemByPos(slot);
+		Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().removeItem(slot, false);
+		Item prize = Singleton<BattleMap>.Instance.createItemAtPosition (chest.getID(), slot, item.TID, item.Level, false);
+		if (this._filterOpened)
+			this._itemsFiltered [this._indexSelected] = prize;
 		int pos = this._indexSelected;
 
 		this._indexSelected = pos;
@@ -174,7 +177,7 @@ public class GUIItemDialog : GUIElement
 	{
 		this._roullette.hide ();
 
-		Item _item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (_indexSelected);
+		Item _item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (this.getInventoryPos (_indexSelected));
 
 		this._rouletteInfo.updateData (_item.getModel());
 		this._rouletteInfo.show (true);
@@ -182,7 +185,7 @@ public class GUIItemDialog : GUIElement
 		this.refreshList ();
 
 		this._elemnts [_indexSelected].setSelected (true);
-		this.updateSelectionPanel (_indexSelected);
+		this.updateSelectionPanel (this.getInventoryPos (_indexSelected));
 
 		Singleton<BattleMap>.Instance.addEffectAndPlay("Win Item",0f, 0f, 0f, 0f, 0f);
 
@@ -202,7 +205,7 @@ public class GUIItemDialog : GUIElement
 		GUIItemElement element = generateItemElement (item, index, this._list.transform);
 		Vector3 pos = this._elemnts [index].transform.position;
 		element.transform.position = pos;
-		UnityEngine.Object.Destroy (this._elemnts [index]);
+		PoolSystem.guiInventoryItemPrefabPool.free (this._elemnts [index].gameObject);
 		this._elemnts [index] = element;
 	}
 
@@ -256,7 +259,7 @@ public class GUIItemDialog : GUIElement
 	public void clickUseToken(){
 		bool skipThisMessage = false;
 
-		Item _item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (this._indexSelected);
+		Item _item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (this.getInventoryPos (this._indexSelected));
 
 		if (_item._model.ContainsItem) {
 			this.openChest (_item);
@@ -270,7 +273,7 @@ public class GUIItemDialog : GUIElement
 
 	public void clickInInfoItem()
 	{
-		ItemModel _item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (this._indexSelected).getModel();
+		ItemModel _item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (this.getInventoryPos (this._indexSelected)).getModel();
 		ICommonModel model = _item.getModelItemSpawn ();
 		this._GUIManager.openDialog ("GUIInfoDataDialog",model);
 	}
@@ -338,11 +341,14 @@ public class GUIItemDialog : GUIElement
 
 	private void acceptDestroy()
 	{
-		Item item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (this._indexSelected);
-		Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().destroyItem(this._indexSelected);
+		int pos = this.getInventoryPos (this._indexSelected);
+		Item item = Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getItemByPos (pos);
+		Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().destroyItem(pos);
 		Client.sendCmd (CMD.DestroyItem, item.getID ().ToString ());
 		this.unselectAll ();
 		this.refreshList ();
+		if (this._filterOpened)
+			this.openFilter (ItemInventory.EItemCategoryFromString (item.getCategory ()));
 	}
 
 	public void addListeners()
@@ -396,14 +402,15 @@ public class GUIItemDialog : GUIElement
 	private bool useItem(Item item)
 	{
 		bool skipThisMessage = false;
-		if (Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().canActivate(this._indexSelected)) {
+		int pos = this.getInventoryPos (this._indexSelected);
+		if (Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().canActivate(pos)) {
 			IItemBehavior activeBehavior = item.getBehavior ();
-			if (Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().canUse(this._indexSelected)) {
+			if (Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().canUse(pos)) {
 
 				skipThisMessage = true;
 
-				if (Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().useItem(this._indexSelected)) {
-					Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().activateItem(this._indexSelected);
+				if (Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().useItem(pos)) {
+					Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().activateItem(pos);
 					List<string> args = new List<string> { item.getID ().ToString () };
 					args.AddRange (new List<int> (activeBehavior.getAffectedEntitiesID ()).ConvertAll (id => id.ToString ()));
 					Client.sendCmd (CMD.UseItem, item, args.ToArray ());
@@ -444,8 +451,15 @@ public class GUIItemDialog : GUIElement
 			this._elementsFiltered [this._indexSelected].setSelected (true);
 
 			if(updateSelection)
-				this.updateSelectionPanel (index);
+				this.updateSelectionPanel (this.getInventoryPos (index));
 		}
+	}
+
+	private int getInventoryPos(int index)
+	{
+		if (!this._filterOpened)
+			return index;
+		return Singleton<DataPersistent>.Instance.getMainPlayer ().getItemInventory ().getAllItems ().IndexOf (this._itemsFiltered [index]);
 	}
 
 	private void updateSelectionPanel(int index)
