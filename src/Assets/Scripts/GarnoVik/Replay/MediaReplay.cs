@@ -39,7 +39,7 @@ namespace GarnoVik.Replay {
 
 		public MediaReplay(ReplayLog replay) {
 			this.battleCMDs = replay.getBattleCMDSeq();
-			this.elapsed = battleCMDs[0].timeStamp;
+			this.elapsed = battleCMDs.Count > 0 ? battleCMDs[0].timeStamp : 0;
 			this.replayLog = replay;
 			this.timeScale = 1;
 			this.battleMap = Singleton<BattleMap>.Instance;
