@@ -93,6 +93,13 @@ public class SteeringBehavior2
         memStream.WriteFloat(duration);
     }
 
+    public void RestoreState(TMemoryStream memStream)
+    {
+        moveToOn = memStream.ReadBool();
+        elapsed = memStream.ReadFloat();
+        duration = memStream.ReadFloat();
+    }
+
     public void AssertState(TMemoryStream memStream)
     {
         memStream.LogAssertValue(moveToOn, "SteeringBehavior2::moveToOn");

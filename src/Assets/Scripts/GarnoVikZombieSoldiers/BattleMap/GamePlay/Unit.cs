@@ -1519,8 +1519,17 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 	
 	public void RestoreState (TMemoryStream memStream)
 	{
-		memStream.ReadFloat();
-		memStream.ReadFloat();
+		if(getTeamAction() == TeamAction.attack)
+			memStream.ReadInt();
+
+		state = (Status)Enum.Parse(typeof(Status), memStream.ReadString());
+		float posX = memStream.ReadFloat();
+		float posY = memStream.ReadFloat();
+		position = new Vector2(posX, posY);
+		hitPoints = memStream.ReadInt();
+		deadSec = memStream.ReadFloat();
+
+		steering.RestoreState (memStream);
 	}
 	
 	public void AssertState (TMemoryStream memStream)
