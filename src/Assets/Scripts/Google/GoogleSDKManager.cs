@@ -313,6 +313,10 @@ public class GoogleSDKManager : Singleton<GoogleSDKManager>
 
 
         }
+        else
+        {
+            OnReadGameData(SavedGameRequestStatus.InternalError, null);
+        }
     }
 
     void OnReadGameData(SavedGameRequestStatus status, byte[] data)
@@ -465,7 +469,7 @@ public class GoogleSDKManager : Singleton<GoogleSDKManager>
 
 		}
 
-		return Encoding.ASCII.GetBytes(dataString);
+		return Encoding.UTF8.GetBytes(dataString);
 
 	}
 
@@ -473,7 +477,7 @@ public class GoogleSDKManager : Singleton<GoogleSDKManager>
 
 	{
 
-		string stringSerialized = Encoding.ASCII.GetString(data);
+		string stringSerialized = Encoding.UTF8.GetString(data);
 
 		string[] rows = stringSerialized.Split('|');
 
