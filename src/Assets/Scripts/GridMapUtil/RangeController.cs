@@ -9,8 +9,8 @@ public class RangeController : MonoBehaviour {
         private static readonly float angleR = Mathf.Atan(0.5954545f);
         private static readonly float scale1TileX = Mathf.Cos(angleR) * Constants.HYPOTENUSE_TILE_SIZE / 1.5f * 2;
         private static readonly float scale1TileY = Mathf.Sin(angleR) * Constants.HYPOTENUSE_TILE_SIZE / 1.5f * 2;
-        private static readonly float distX = Mathf.Acos(angleR) * Mathf.Sqrt(Mathf.Pow(scale1TileX / 2, 2) + Mathf.Pow(scale1TileY / 2, 2)) * 2;
-        private static readonly float distY = Mathf.Asin(angleR) * Mathf.Sqrt(Mathf.Pow(scale1TileX / 2, 2) + Mathf.Pow(scale1TileY / 2, 2)) * 2;
+        private static readonly float distX = Mathf.Cos(angleR) * Mathf.Sqrt(Mathf.Pow(scale1TileX / 2, 2) + Mathf.Pow(scale1TileY / 2, 2)) * 2;
+        private static readonly float distY = Mathf.Sin(angleR) * Mathf.Sqrt(Mathf.Pow(scale1TileX / 2, 2) + Mathf.Pow(scale1TileY / 2, 2)) * 2;
 
         private float offsetx = 0f, offsety = 0f;
         
