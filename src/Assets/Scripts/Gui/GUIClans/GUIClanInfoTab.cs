@@ -165,7 +165,7 @@ public class GUIClanInfoTab : MonoBehaviour
 	private void updateTopInfo()
 	{
 		ClanHonorModel honorModel = ClanHonorModel.getHonorModel(_clanInfo.honor);
-		if (Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().hasClan())
+		if (Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().hasClan() && _clanInfo.id == Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().getClanInfo().id)
 		{
 			honorModel = ClanHonorModel.getHonorModel(Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().getClanInfo().honor);
 		}
