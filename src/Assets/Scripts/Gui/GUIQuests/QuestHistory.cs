@@ -140,8 +140,8 @@ public class QuestHistory {
 		int next_ts = getNextAvailableQuestCt();
 		int diff = now - next_ts;
 		if (diff > 0) {
-			int rest = diff % available_freq;
-			rest = (rest == 0 ? rest + 1 : 0);
+			int rest = diff / available_freq;
+			rest = (diff % available_freq == 0 ? rest : rest + 1);
 			available += rest;
 			available = (available > max ? max : available);
 		}
@@ -153,7 +153,7 @@ public class QuestHistory {
 	}
 
 	public void setSecToNextAvailableQuest(int ct) {
-		this.nextAvaliableCt += ct;
+		this.nextAvaliableCt = ct;
 	}
 
 	public int getNextAvailableQuestCt() {
