@@ -97,6 +97,7 @@ public class ResearchLab : Building {
 	//////////////////////////////////////////////////////////////////////////////////
 	public void startResearch(UnitModel unitInfo) {
 		_unitResearching = unitInfo;
+		_elemntResearching = unitInfo;
 		_spellResearching = null;
 		EResource res =(EResource) Enum.Parse(typeof(EResource), unitInfo.UpgradeResource.ToUpper());
 		int cost=unitInfo.UpgradeCost;
@@ -258,7 +259,7 @@ public class ResearchLab : Building {
 			if(unitInfo.showInResearchLab())
 			{
 				res = (EResource) Enum.Parse(typeof(EResource), uExcelInfo.UpgradeResource.ToUpper());
-				result = (level >= uExcelInfo.ResearchLabLevel);
+				result = (buildingModel.Level >= uExcelInfo.ResearchLabLevel);
 				if(result) {
 					result = req.haveEnoughResource(res, uExcelInfo.UpgradeCost);
 					if(result) {
@@ -278,7 +279,7 @@ public class ResearchLab : Building {
 			}
 			if(sExcelInfo.ShowInResearchLab) {
 				res = (EResource) Enum.Parse(typeof(EResource), sExcelInfo.UpgradeResource.ToUpper());
-				result = (level >= sExcelInfo.LaboratoryLevel);
+				result = (buildingModel.Level >= sExcelInfo.LaboratoryLevel);
 				if(result) {
 					result = req.haveEnoughResource(res, sExcelInfo.UpgradeCost);
 					if(result) {
