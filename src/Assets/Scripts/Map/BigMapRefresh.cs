@@ -326,9 +326,12 @@ public class BigMapRefresh
 		float maxcheck = 10000000;
 		while(rem > 0 && maxcheck-- > 0)
 		{
-			camCells[camCellsOnMap].update();
-			if(camCells[camCellsOnMap].curState == BMCell.State.NodesLoaded)
-				rem--;
+			if(camCells[camCellsOnMap].curState == BMCell.State.LoadingNewNodes)
+			{
+				camCells[camCellsOnMap].update();
+				if(camCells[camCellsOnMap].curState == BMCell.State.NodesLoaded)
+					rem--;
+			}
 			camCellsOnMap = camCellsOnMap + 1 == checkCount ? 0 : camCellsOnMap + 1;
 		}
 
