@@ -222,7 +222,7 @@ public class Map
       Point hrchyCell = entity.cell.gridSpaceToGridSpace(Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
       Point hrchySize = TileUtils.getHrchySize(new Point(entity.width, entity.height));
 
-      bool unblocked = false;
+      bool unblocked = entity.getCommonModel().getTID() == TID.TID_BUILDING_ARMY_CAMP;
       if (entity.getCommonModel().getTID() != TID.TID_BUILDING_ARMY_CAMP)
       {
         unblocked = opBuildingToHash(entity, hrchyCell, hrchySize, false);
@@ -422,7 +422,7 @@ public class Map
     /// <param name="cell">Cell.</param>
     public bool isCellBlocked(Point cell)
     {
-      return (navGrid.getValue(cell.x, cell.y) == 1);
+      return (navGrid.getValue(cell.x, cell.y) != 0);
     }
 
     /// <summary>
