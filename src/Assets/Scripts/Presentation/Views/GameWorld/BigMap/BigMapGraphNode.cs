@@ -444,6 +444,11 @@ public class BigMapGraphNode : GraphNodeEntity
                 {
                     questSys.OnQuestStart -= new QuestSys.QuestStateChanged(onQuestStart);
                 }
+                if (qClaimAndCancelReg)
+                {
+                    questSys.OnQuestCancel -= new QuestSys.QuestStateChanged(onQuestCancel);
+                    questSys.OnQuestClaimed -= new QuestSys.QuestStateChanged(onQuestClaimed);
+                }
                 setState(questSys); // this will set up quest start up, triggering a node will trigger a quest of sorts
                 if (OnShieldTimeChanged != null)
                 {
@@ -536,6 +541,7 @@ public class BigMapGraphNode : GraphNodeEntity
 
         if (bigMapNodeInfo.deadCompleteTime != newNodeInfo.deadCompleteTime)
         {
+            setupTimerFor(TeleGramIndx.DeadCt, newNodeInfo.deadCompleteTime, MessageType.Msg_BMNodeDeadFinish);
             if (OnDeadTimeChanged != null)
             {
                 OnDeadTimeChanged(newNodeInfo.deadCompleteTime);
