@@ -50,6 +50,7 @@ public class BHUDTimePlan : BHUD {
     }
 
     public void unTrackPlanner() {
+        if (this.timePlanner != null) this.timePlanner.onTimeChanged = null;
         this.timePlanner = null;
         SwapVisibilityHelper.setVisibleRecursive(this.transform, false);
 
