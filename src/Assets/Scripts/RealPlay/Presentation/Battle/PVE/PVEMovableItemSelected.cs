@@ -146,6 +146,7 @@ public class PVEMovableItemSelected
 		public BoostHandler(BigMapMoveInfo moveInfo)
 		{
 			this.moveInfo = moveInfo;
+			cost = getBigmapmoveinfocost();
 			GUIConfirmationDialogInfo info = new GUIConfirmationDialogInfo();
 			info.oneButton = true;
 			info.headerText = TID.TID_MARCH_BOOST_CONF_DIALOG_TITLE;
@@ -162,6 +163,7 @@ public class PVEMovableItemSelected
         }
 		void onAcceptHandler()
 		{		
+			cost = getBigmapmoveinfocost();
 			bool didISpent = Singleton<GUIManager>.Instance.spendGems (cost);
 
 			if (didISpent){
