@@ -14,7 +14,10 @@ public class SupportSys : UnitsSys
     public MovableItem sendUnitsToAndRemoveThemFromSystem(string nodeDestinationID, UnitProfiles unitsToSend, UnitsSys fromSys)
     {
         MovableItem outItem = sendUnitsToDest(nodeDestinationID, null, unitsToSend, BigMapMoveInfo.Action.Destroy);
-        fromSys.removeAnyUnits(unitsToSend.clone());
+        if (outItem != null)
+        {
+            fromSys.removeAnyUnits(unitsToSend.clone());
+        }
         onSupportChange();
         return outItem;
     }
@@ -89,7 +92,7 @@ public class SupportSys : UnitsSys
             {
                 IList<UnitProfiles.UnitP> parentUnitPs = bumi.supportArmy.getUnitPrototypes();
                 int parentMaxIndex = parentUnitPs.Count;
-                if (parentMaxIndex-- > 0)
+                while (parentMaxIndex-- > 0)
                 {
                     TID tid = parentUnitPs[parentMaxIndex].tid;
                     int level = parentUnitPs[parentMaxIndex].level;
