@@ -8,6 +8,7 @@ public class TutorialGUI : MonoBehaviour
 
     // TIMERS
     private bool _showDelayed;
+    private int _showRz = 0;
     protected int rz = 0;
 
 
@@ -43,10 +44,16 @@ public class TutorialGUI : MonoBehaviour
             return false;
         }
 
+        if (_showRz != 0 && SingletonEntity<GlobalTimePlanner>.Instance != null)
+        {
+            SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(_showRz);
+            _showRz = 0;
+        }
+
         if (!force && delay != 0)
         {
             _showDelayed = show;
-            rz = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), delay, new GlobalTimePlanner.InvokeTimeFinish(this.showDelayed), delay).id;
+            rz = _showRz = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), delay, new GlobalTimePlanner.InvokeTimeFinish(this.showDelayed), delay).id;
             return false;
         }
         else
