@@ -40,6 +40,7 @@ public class TutorialGUIArrowScreen : TutorialGUI
         }
         else
         {
+            SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(rz);
             delay += _animationDuration;
             base.show(show, delay, force);
 

@@ -31,6 +31,7 @@ public class TutorialGUISwipeHand : TutorialGUI
         }
         else
         {
+            SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(rz);
             delay += _animationDuration;
             base.show(show, delay, force);
             if (force == false)
