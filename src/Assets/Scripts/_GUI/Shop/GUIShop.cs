@@ -257,7 +257,7 @@ public class GUIShop : GUIElement
 	{
 		string name = category;
 		List<IShopElementData> list = _shopItemsPerCategory[name] as List<IShopElementData>;
-		if(list == null || list.Count == 0)
+		if((list == null || list.Count == 0) && !_shopItemsPerCategory.ContainsKey(_treasureCategory))
 		{
 			loadResourceCategory();
 			loadBillingCategory();
