@@ -179,7 +179,7 @@ namespace GarnoVik.Ai.TPS //TacticalPositionsSystem
                 if (!string.IsNullOrEmpty(uModel.Projectile))
                 {
                     ProjectileModel model = ProjectileModel .FindByName(uModel.Projectile);
-                    if(model.IsBallistic)
+                    if(model != null && model.IsBallistic)
                     {
                         generateAndSaveBezierCurvesForProjectile(model, 1, uModel.AttackRange + largestBuildingSide / 2 + 6);
                     }
@@ -435,7 +435,8 @@ namespace GarnoVik.Ai.TPS //TacticalPositionsSystem
                         break;
                     }
                 }
-                setPointsStates(targetID, points, i, ownerSize, state);
+                if (i < points.Count)
+                    setPointsStates(targetID, points, i, ownerSize, state);
             }else
             {
                 setPointState(targetID, normPointIndx, state);
