@@ -170,6 +170,8 @@ public class GUICreateClanDialog : GUIDialog {
 
         _crownButtonText.text = "0";
         _countryText.text = _countries.getCountries()[0];
+        _clanInfo.reqCrowns = 0;
+        _clanInfo.country = 0;
 
         setRequesting( false );
 
@@ -364,7 +366,8 @@ public class GUICreateClanDialog : GUIDialog {
 
     private int getGemsByCost() {
         int createCost = BaseModel<GlobalsModel>.FindByName( "CREATE_CLAN_COST" ).NumberValue;
-        return DataPersistent.Instance.getMainPlayer().getResourceM().gemsForResource( EResource.GOLD, createCost );
+        int missingGold = createCost - DataPersistent.Instance.getMainPlayer().getResourceM().getCurrentValue( EResource.GOLD );
+        return DataPersistent.Instance.getMainPlayer().getResourceM().gemsForResource( EResource.GOLD, missingGold );
     }
 
 
