@@ -90,7 +90,7 @@ public class BigMapTileScroll
 				if (newCell == 0 || newCell == Constants.BIG_MAP_GRID_SPACE.numCols)
 				{
 					Debug.Log("EndcellX = " + newCell);
-					return;
+					break;
 				}
 
 				for (int r = 0; r < scrollHeight; r++)
