@@ -58,6 +58,17 @@ public class PlayerExpCounter : ResourceCounter
         DataPersistent.Instance.getMainPlayer().getClanSys().OnClanInfoChangeEvent += updateClanInfo;
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        SceneManager.Instance.OnBattleMapSceneWasLoaded -= updateData;
+        SceneManager.Instance.OnBattleMapSceneWasLoaded -= addListenersToclan;
+        if (DataPersistent.Instance.getMainPlayer() != null)
+        {
+            DataPersistent.Instance.getMainPlayer().getClanSys().OnClanInfoChangeEvent -= updateClanInfo;
+        }
+    }
+
     public void updateClanInfo(ClanInfo clanInfo)
     {
         updateData();

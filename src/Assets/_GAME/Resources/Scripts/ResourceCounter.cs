@@ -115,7 +115,7 @@ public class ResourceCounter : MonoBehaviour
         }
     }
 
-    private void OnDestroy()
+    protected virtual void OnDestroy()
     {
         if (GarnoVik.Loading.StartGameFlow.reLoading || GameApplication.quitting)
         {

@@ -86,13 +86,14 @@ public class PlayerExpCircleCounter : ResourceCounter
         Singleton<CCActionManager>.Instance.AddAction(sc, _currentResourceText.transform, false);
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
         if (GarnoVik.Loading.StartGameFlow.reLoading || GameApplication.quitting)
         {
             return;
         }
         
+        SceneManager.Instance.OnBattleMapSceneWasLoaded -= sceneloaded;
         CancelInvoke("updateValue");
         Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(_resource, changeValues);
     }
