@@ -569,7 +569,7 @@ namespace GarnoVik.Replay
 
 		public void savePercentageDestroyed(float percentage)
 		{
-			this.replayData ["bi"] ["d"] = percentage.ToString ("0.00");
+			this.replayData ["bi"] ["d"] = percentage.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public JSONNode getReplayData()

@@ -305,7 +305,7 @@ public class BattleAttackMode: BattleScoutMode
 		
 		JSONArray transferGatherersReports = new JSONArray();
 	    root["r"]["b"] = transferGatherersReports;
-        root["d"] = battleInfo.getCurPercentageDestroyed().ToString("0.00");
+        root["d"] = battleInfo.getCurPercentageDestroyed().ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 	
 		// looty stolen
         System.Collections.Generic.IList<Building> buildings = Singleton<BattleMap>.Instance.getAllBuidings();
