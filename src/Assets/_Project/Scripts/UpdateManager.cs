@@ -49,9 +49,10 @@ public class UpdateManager : MonoBehaviour
     public void compact()
     {
         short indx = count;
-        while (count-- > 0)
+        freePos.Clear();
+        while (indx-- > 0)
         {
-            if (entities[count] == null)
+            if (entities[indx] == null)
             {
                 freePos.Push(indx);
             }
@@ -62,6 +63,11 @@ public class UpdateManager : MonoBehaviour
             {
                 if (entities[count] != null)
                 {
+                    if (freePos.Peek() > count)
+                    {
+                        count++;
+                        break;
+                    }
                     entities[freePos.Pop()] = entities[count];
                     entities[count] = null;
                     if(freePos.Count == 0)
@@ -70,6 +76,11 @@ public class UpdateManager : MonoBehaviour
                     }
                 }
             }
+            if (count < 0)
+            {
+                count = 0;
+            }
+            freePos.Clear();
         }
     }
 }
