@@ -542,6 +542,11 @@ public class TutorialVillageBuildTower : MonoBehaviour
 	{
 		_tutDir.showArrowWorld(false, 0f, true);
 
+		if(_shopScroll != null)
+		{
+			_shopScroll.horizontal = true;
+		}
+
 		finishTutorialBuildTower();
 	}
 
