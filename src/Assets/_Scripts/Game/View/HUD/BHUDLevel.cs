@@ -104,6 +104,7 @@ public class BHUDLevel : BHUD {
 			
 			_bmEntity.getListenersInterface().removeStartRemoveListener (new BuildingControllerListeners.StartRemoveListener (moveUp));
 			
+			_bmEntity.getListenersInterface().removeFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener (upgradeLevel));
 			_bmEntity.getListenersInterface().removeFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener (moveDown));
 			_bmEntity.getListenersInterface().removeFinishRemoveListener (new BuildingControllerListeners.FinishRemoveListener (moveDownSingle));
 
@@ -289,6 +290,7 @@ public class BHUDLevel : BHUD {
         _bmEntity.getListenersInterface().removeFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener(moveDown));
         _bmEntity.getListenersInterface().removeStartRemoveListener(new BuildingControllerListeners.StartRemoveListener(moveUp));
         _bmEntity.getListenersInterface().removeFinishRemoveListener(new BuildingControllerListeners.FinishRemoveListener(moveDownSingle));
+        _bmEntity.getListenersInterface().removeFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener(upgradeLevel));
         
         TID tid = _bmEntity.getCommonModel().getTID();
         if (tid == TID.TID_BUILDING_DEFENSE_ARMY || tid == TID.TID_BUILDING_HERO_ALTAR) {
