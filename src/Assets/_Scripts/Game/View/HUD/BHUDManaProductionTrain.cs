@@ -54,7 +54,9 @@ public class BHUDManaProductionTrain : BHUD {
         upm.OnProductionFinish -= onProductionFinishHandler;
         upm.OnProductionPaused -= onProductionPaused;
 
-        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(EResource.MANA, onChangeInResource);
+        if (Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM() != null){
+            Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(EResource.MANA, onChangeInResource);
+        }
 
         Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= battleMapLoaded;
     }
