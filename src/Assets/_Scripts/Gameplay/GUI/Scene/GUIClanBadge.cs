@@ -150,7 +150,7 @@ public class GUIClanBadge : MonoBehaviour
             _clanHonorSpriteRenderer.gameObject.SetActive(true);
             _clanHonorSpriteRenderer.sprite = SpriteCache<GarnoVikSpriteCache>.Instance.getBigMapSprite(honorModel.LevelBadgeExportName);
 
-            _clanHonorSpriteRenderer.transform.localPosition = Vector3.up * honorModel.OffsetY * _clanHonorImage.transform.lossyScale.y / _clanIcon.transform.parent.localScale.y;
+            _clanHonorSpriteRenderer.transform.localPosition = Vector3.up * honorModel.OffsetY * _clanHonorSpriteRenderer.transform.lossyScale.y / _clanIcon.transform.parent.localScale.y;
         }
         else
         {
