@@ -70,5 +70,11 @@ public class GUIShieldCounter : MonoBehaviour
         
         Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnShieldTimeChanged -= handleOnShieldTimeChanged;
         Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= handlePlayerLoaded;
+
+        if (timePlanner != null)
+        {
+            SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(timePlanner.id);
+            timePlanner = null;
+        }
     }
 }
