@@ -37,4 +37,10 @@ public class ManaResourceCounter : ResourceCounter
 
         BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;
     }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;
+    }
 }
