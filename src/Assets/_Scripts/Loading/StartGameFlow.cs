@@ -189,7 +189,7 @@ namespace GarnoVik.Loading {
             string[] scenes = { "LoadingScene", "PostDebugScene", "PreDebugScene", "BattleMapScene", "BigMapScene", "QuestGuyScene", "StartScene", "TutorialScene", "VillageScene", "ReplayScene", "AttackScene" };
             for (int i = 0; i < scenes.Length; i++) {
                 UnityEngine.SceneManagement.Scene s = UnityEngine.SceneManagement.SceneManager.GetSceneByName(scenes[i]);
-                UnityEngine.SceneManagement.SceneManager.UnloadScene(scenes[i]);
+                if (s.isLoaded) UnityEngine.SceneManagement.SceneManager.UnloadScene(scenes[i]);
             }
             yield return null;
             reLoading = false;
@@ -546,6 +546,7 @@ namespace GarnoVik.Loading {
         }
 
         void socketStateChanged(bool connected) {
+            if (!connected) return;
             Client.turnServerNotificationsOn(true);
             Client.unRegisterOnSocketStateChanded(socketStateChanged);
             state = State.ReadyToComplete;
