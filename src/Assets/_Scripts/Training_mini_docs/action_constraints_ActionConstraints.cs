@@ -35,7 +35,7 @@ public class ActionConstraints
 				ret = false;
 			}
 		}
-		if (!ret)
+		if (!ret && message != null)
 		{
 			Singleton<BothGUIManager>.Instance.showMessage(message, Color.red);
 		}
