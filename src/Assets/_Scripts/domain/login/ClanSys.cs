@@ -67,7 +67,7 @@ public class ClanSys
 			}
 		}
 
-		if (!_firtsTimeJoin && _clanInfo!=null && !String.IsNullOrEmpty(_clanInfo.id))
+		if (_registered && !_firtsTimeJoin && clanInfo!=null && !String.IsNullOrEmpty(clanInfo.id))
 		{
             CustomEventsSystem.sendEvent_join_clan_first_time();
             SaveSys.setString("JOIN_CLAN_FIRST_TIME", "1", SaveSys.Mode.LocalGoogleCloud);
@@ -137,8 +137,11 @@ public class ClanSys
 	}
 
 	public void dispose(){
-		if (_registered) {
-			Client.getSocketClientSingleton ().Off (ClanSys.CLAN_LEAVE_SOCKET, onLeaveClan);
+		if (this._clanInfo != null) {
+			Client.getSocketClientSingleton ().Off (
+				CMD.LeaveClan.ToString () + ":" + this._clanInfo.tag,
+				onLeaveClan
+			);
 		}
 	}
 
