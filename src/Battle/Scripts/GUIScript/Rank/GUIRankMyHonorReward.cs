@@ -95,6 +95,10 @@ public class GUIRankMyHonorReward : MonoBehaviour
             {
                 _gemRewardButtonImage.gameObject.SetActive(false);
             }
+            else if(_canCollect && !_gemRewardButtonImage.gameObject.activeSelf)
+            {
+                _gemRewardButtonImage.gameObject.SetActive(true);
+            }
         }
         else if(model.RewardName == "TID_HONOR_TITLE_NAME")
         {
