@@ -125,6 +125,8 @@ public class GUIBattleLogDialog : GUIDialog
     {
         base.updateData();
         if (_currentCanvas != null) _currentCanvas.ignoreParentGroups = true;
+        if (_tabsImagesByType.ContainsKey(_lastTab)) _tabsImagesByType[_lastTab].color = Color.gray;
+        _lastTab = EBattleLogTab.SIZE;
         clickInDefenseTab();
         _alreadyClickInView = false;
     }
@@ -178,11 +180,13 @@ public class GUIBattleLogDialog : GUIDialog
             updateAllTimes(tab);
             return;
         }
-        foreach (Transform child in targetList.transform)
+        for (int c = targetList.transform.childCount - 1; c >= 0; c--)
         {
+            Transform child = targetList.transform.GetChild(c);
             child.SetParent(null);
             Destroy(child.gameObject);
         }
+        if (_allBattleLog.ContainsKey(tab)) _allBattleLog[tab].Clear();
         for (int i = list.Count - 1; i >= 0; i--)
         {
             generateElement(tab, targetList.transform, list[i]);
