@@ -75,7 +75,7 @@ public class BuildingControllerListeners : IListener
     {
         new System.Threading.Timer((object obj) =>
        {
-           executeSL();
+           executeCBL();
        }, null, 1000, -1);
         
     }
@@ -86,7 +86,7 @@ public class BuildingControllerListeners : IListener
 
     public void addSelectedListener(SelectedListener newListener, int priority = 1)
     {
-        if (_selectedListeners == null)
+        if (_selectedListeners == null || _selectedListeners.Count == 0)
         {
             _selectedListeners = new List<SelectedListener>();
             priority = 0;
@@ -216,7 +216,7 @@ public class BuildingControllerListeners : IListener
 
     public void addBuildingLeftInARightPositionListener(BuildingLeftInARightPosition newListener, int priority = 1)
     {
-        if (_buildingLeftInARightPosition == null)
+        if (_buildingLeftInARightPosition == null || _buildingLeftInARightPosition.Count == 0)
         {
             _buildingLeftInARightPosition = new List<BuildingLeftInARightPosition>();
             priority = 0;
