@@ -40,7 +40,7 @@ public class BuildingGroup {
 		int avaHousing = 0;
 		for(int i = 0; i<buildings.Count;i++){
 			HousingSpaceHolder hsh = (HousingSpaceHolder)buildings[i];
-			avaHousing += hsh.getHousingSpaceAvaliable();
+			avaHousing = hsh.getHousingSpaceAvaliable();
 			
 			if (avaHousing >= hs)
 				return i;
