@@ -56,7 +56,7 @@ public class BuildingTargetCross : BaseGameEntity {
 			idKey = entity.getID();
 			setPos(entity.getCenter());
 			
-			Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle += onComplete;
+			Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle += onEndBattle;
 			
 			Singleton<CCActionManager>.Instance.AddAction(seq,myTransform, false);
 		}
@@ -68,7 +68,7 @@ public class BuildingTargetCross : BaseGameEntity {
 	
 	private void onComplete()  {
 		actionsFinish = true;
-		Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle -= onComplete;
+		Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle -= onEndBattle;
 		
 		PoolSystem.free("buildingTargetCrossPool",gameObject);
 		idToBuildingCross.Remove(idKey);
