@@ -38,6 +38,7 @@ namespace CoL.Entities
 
         public override void setCell(Point newCell)
         {
+            Point oldCell = cell;
             base.setCell(newCell);
             if (buildingModel.TID == TID.TID_BUILDING_DEFENSE_ARMY)
             {
@@ -46,7 +47,7 @@ namespace CoL.Entities
             }
             else if (buildingModel.TID == TID.TID_BUILDING_PVE_DEFENSE_ARMY)
             {
-                Point d = newCell - cell;
+                Point d = newCell - oldCell;
                 resetSquadPosition(d.x, d.y);
             }
         }
