@@ -29,7 +29,7 @@ namespace CoL.Entities
 					continue;
 				}
 
-				totalHS += hBuilding.getRemainingHS();
+				totalHS = hBuilding.getRemainingHS();
 				if (totalHS >= housingSpace) 
 				{
                     return hBuilding;
