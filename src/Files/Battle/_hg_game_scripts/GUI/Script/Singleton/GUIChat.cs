@@ -580,10 +580,21 @@ public class GUIChat : MonoBehaviour
         _chatSystem.onGameFinish();
         _chatSystem.OnChatMessageReceived -= onMessageReceive;
         _chatSystem.OnChatConnected -= onChatConnected;
+        _chatSystem.OnClanChatMessageReceived -= onClanMessageReceive;
+        _chatSystem.OnClanChatConnected -= onClanChatConnected;
 
         if (SceneManager.Get != null)
         {
             SceneManager.Get.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
+        }
+
+        if (DataPersistent.Get != null)
+        {
+            DataPersistent.Get.OnPlayerWasLoaded -= onPlayerLoad;
+            if (DataPersistent.Get.getMainPlayer() != null)
+            {
+                DataPersistent.Get.getMainPlayer().getClanSys().OnClanInfoChangeEvent -= onClanInfoChange;
+            }
         }
 
         _allChatGUIMessages.Clear();
