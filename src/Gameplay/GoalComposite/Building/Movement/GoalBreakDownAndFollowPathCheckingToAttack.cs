@@ -23,9 +23,9 @@ public class GoalBreakDownAndFollowPathCheckingToAttack : GoalComposite
 
 		if (pathCount>1)
 		{
-    		while(path.Count>0)
+    		foreach(PathEdge pathEdge in path)
             {
-				pathToBuildingInPoints.Add(path.Pop().destination.worldSpaceToGridSpace(Constants.BATTLE_MAP_GRID_SPACE));
+				pathToBuildingInPoints.Add(pathEdge.destination.worldSpaceToGridSpace(Constants.BATTLE_MAP_GRID_SPACE));
 			}
 		}
 		else
