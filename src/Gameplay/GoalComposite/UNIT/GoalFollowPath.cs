@@ -27,7 +27,7 @@ public class GoalFollowPath : GoalComposite
             float dirX= edge.destination.x - edge.source.x;
             float dirY= edge.destination.y - edge.source.y;
                 
-            if(dirX!=lastDirX && dirY!=lastDirY)
+            if(dirX!=lastDirX || dirY!=lastDirY)
             {
                 owner.face(dirX, dirY);
                 owner.getAnimSys().setAnim(owner.orientation, 0);
