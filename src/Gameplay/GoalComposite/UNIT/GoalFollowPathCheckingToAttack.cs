@@ -50,7 +50,7 @@ public class GoalFollowPathCheckingToAttack : GoalComposite
             float dirX= edge.destination.x - edge.source.x;
             float dirY= edge.destination.y - edge.source.y;
                 
-            if(dirX!=lastDirX && dirY!=lastDirY)
+            if(dirX!=lastDirX || dirY!=lastDirY)
             {
                 owner.face(dirX, dirY);
                 owner.getAnimSys().setAnim(owner.orientation, 0);
