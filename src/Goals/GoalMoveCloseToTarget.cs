@@ -326,8 +326,17 @@ public class GoalMoveCloseToTarget : GoalComposite{
 				}else{
 					nextCell.y++;
 				}	
-			}while(!owner.battleMap.map.navGrid.isValue(nextCell.x, nextCell.y, 0));
+			}while(isInsideGrid(nextCell.x, nextCell.y) && !owner.battleMap.map.navGrid.isValue(nextCell.x, nextCell.y, 0));
+			
+			if(!isInsideGrid(nextCell.x, nextCell.y)){
+				nextCell.x = Math.Max(0, Math.Min(nextCell.x, owner.battleMap.map.navGrid.nCols - 1));
+				nextCell.y = Math.Max(0, Math.Min(nextCell.y, owner.battleMap.map.navGrid.nRows - 1));
+			}
 		}
+	}
+
+	private bool isInsideGrid(int x, int y){
+		return x >= 0 && y >= 0 && x < owner.battleMap.map.navGrid.nCols && y < owner.battleMap.map.navGrid.nRows;
 	}
 
 	void noTacticalPositionFound(){
