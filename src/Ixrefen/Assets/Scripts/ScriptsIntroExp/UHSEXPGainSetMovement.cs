@@ -46,6 +46,7 @@ public class UHSEXPGainSetMovement : UserHelperState
     public override void finish()
     {
         Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(_graphicTransform.GetComponent<SpriteRenderer>());
+        _fadeOutSetted = false;
         Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(_graphicTransform);
     }
 
