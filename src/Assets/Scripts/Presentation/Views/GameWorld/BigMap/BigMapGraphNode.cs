@@ -635,6 +635,7 @@ public class BigMapGraphNode : GraphNodeEntity
         bigMapNodeInfo.clanBannerColor = newNodeInfo.clanBannerColor;
         bigMapNodeInfo.clanIcon = newNodeInfo.clanIcon;
         bigMapNodeInfo.clanIconColor = newNodeInfo.clanIconColor;
+        bigMapNodeInfo.stars = newNodeInfo.stars;
     }
 
     private bool setupTimerFor(TeleGramIndx indx, double ct, MessageType msgType, object extraInfo = null)

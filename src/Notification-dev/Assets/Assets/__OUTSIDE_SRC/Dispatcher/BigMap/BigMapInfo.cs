@@ -50,6 +50,13 @@ public class BigMapNodeInfo
 		this.capturedId					= other.capturedId;
 		this.capturedName				= other.capturedName;
 		this.freeCt						= other.freeCt;
+		this.clanId						= other.clanId;
+		this.clanTag					= other.clanTag;
+		this.clanHonor					= other.clanHonor;
+		this.clanBannerColor			= other.clanBannerColor;
+		this.clanIcon					= other.clanIcon;
+		this.clanIconColor				= other.clanIconColor;
+		this.stars						= other.stars;
 	}
 }
 
