@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cocos2D;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -86,7 +87,7 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour
 	
 	public bool updateCurrentButtons(MovableItem item)
 	{
-		List<PVEMovableItemSelectedGUI.TypeButton> currentButtons = this._currentButtons;
+		List<PVEMovableItemSelectedGUI.TypeButton> currentButtons = new List<PVEMovableItemSelectedGUI.TypeButton>(this._currentButtons);
 		this._currentButtons.Clear();
 
 		BigMapMoveInfo moveInfo = item.getMoveInfo();
@@ -123,7 +124,15 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour
 				break;
 			}
 		}
-		return !this._showingButtons || currentButtons != this._currentButtons;
+		bool changed = !currentButtons.SequenceEqual(this._currentButtons);
+		if (this._showingButtons && changed)
+		{
+			List<PVEMovableItemSelectedGUI.TypeButton> newButtons = this._currentButtons;
+			this._currentButtons = currentButtons;
+			this.hideButtons();
+			this._currentButtons = newButtons;
+		}
+		return !this._showingButtons || changed;
 	}
 	
 	public void showButtons(MovableItem item)
