@@ -174,7 +174,7 @@ public class BigMapSparseGraph
         BigMapGraphNode node = getNode(old.cell);
         if (old != newInfo)
         {
-            int sector = sectorOf(old.cell);
+            int sector = sectorOf(newInfo.cell);
             forgetInfo(old);
             addNodeInfo(newInfo, sector);
         }
