@@ -67,7 +67,7 @@ public class PathManager
     public void unRegister(PathPlanner planner)
     {
         searches.Remove(planner);
-        if (planners.Remove(planner) && spatialGrid != null && !planner.isSearching())
+        if (planners.Remove(planner) && spatialGrid != null)
         {
             spatialGrid.remove(planner.getOwner());
         }
