@@ -56,7 +56,7 @@ public class TutorialGUISwipeHand : TutorialGUI
         transform.position = _originalPosition - _movement * 0.5f;
         Singleton<CCActionManager>.Instance.AddAction(new CCFadeIn(_animationDuration * 0.1f), GetComponent<SpriteRenderer>(), false);
         Singleton<CCActionManager>.Instance.AddAction(new CCMoveBy(_animationDuration, _movement), transform, false);
-        rz = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), _animationDuration * 0.9f - _animationDuration, new InvokeTimeFinish(fadeOut), _animationDuration * 0.9f - _animationDuration).id;
+        rz = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), _animationDuration * 0.9f, new InvokeTimeFinish(fadeOut), _animationDuration * 0.9f).id;
         rz = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), _animationDuration, new InvokeTimeFinish(finishAnimation), _animationDuration).id;
     }
     
