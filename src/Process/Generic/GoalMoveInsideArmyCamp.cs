@@ -39,7 +39,7 @@ public class GoalMoveInsideArmyCamp : GoalComposite{
 		activateIfInactive();
 		status = processSubgoals();
 		
-		if(owner.cell.distSq(cell) < 16){
+		if(hasToSleep && owner.cell.distSq(cell) < 16){
 			status = GoalResults.completed;
 		}
 		
