@@ -111,7 +111,7 @@ namespace Productions
 					unitPrototypeChangedThisFrame = true;
 					timePrototypeHelper.removeAt (indx);
 					time = 0;
-					if (!unitProfiles.isCompleted ()) {
+					if (indx == 0 && !unitProfiles.isCompleted ()) {
 						TimePrototypeHelper.TimePrototype proto = timePrototypeHelper.getPrototypeAt (0);
 						proto.remainingSecPerUnit = proto.totalSecPerUnit;
 						proto.completeTimeFirstUnit = SingletonEntity<GlobalTimePlanner>.Instance.nowSec () + proto.totalSecPerUnit;

@@ -280,7 +280,7 @@ namespace GameServer
             return ArmyAnswer(barrack, now);
         }
 
-        // One troop of that kind leaves the queue, paid back; when its kind is gone the first troop starts again (removeOrDecUnitPrototype).
+        // One troop of that kind leaves the queue, paid back; when the kind in training is gone the next troop starts (removeOrDecUnitPrototype).
         public JsonObject Cancel(string barrack, TID tid, double now)
         {
             JsonObject queue = Queue(barrack);
@@ -295,7 +295,7 @@ namespace GameServer
                 {
                     Queues.Remove(queue);
                 }
-                else if (!q.Any(u => Unit(u) == unit))
+                else if (last == 0)
                 {
                     queue["ct"] = Commands.Time(now + Unit(q[0]).TrainingTime);
                 }
