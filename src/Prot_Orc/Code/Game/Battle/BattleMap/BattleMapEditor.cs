@@ -372,7 +372,7 @@ public class BattleMapEditor : MonoBehaviour
 		{
 
 			Vector2 diff = (mouseScreenPos - oldMouseScreenPos)*(-1f/100f);
-			Camera.main.transform.position += new Vector3 (diff.x, diff.y, Camera.main.transform.position.z);
+			Camera.main.transform.position += new Vector3 (diff.x, diff.y, 0f);
 		}
 		checkArrowButtons ();
 	}
@@ -606,7 +606,6 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			Unit tmp = exampePrefab.GetComponent<Unit>();
 			add = canAddUnitToBuilding () && !world.isUnitAtCell (smallTile) && !world.isEnvEntityAtCell (smallTile, tmp.cellsCollW, tmp.cellsCollH);
-			leftMouseHold = false;
 		}
 		return add;
 	}
@@ -699,6 +698,7 @@ public class BattleMapEditor : MonoBehaviour
 				updateBuildingInfoItemList (defenseArmy.getSquad());
 				setItemSelectedSpritePositionAndScale (smallTile, unitModels[itemIndx].Width, itemSelectedSprite);
 				mapGameEntitySelected = (BattleMapGameEntity)Singleton<EntityManager>.Instance.getEntityFromID (newId);
+				leftMouseHold = false;
 			}
 			if (mainWindButtons [mainButtonIndx].ToLower ().Equals ("traps")) 
 			{
@@ -875,7 +875,10 @@ public class BattleMapEditor : MonoBehaviour
 			{
 				DefenseArmy defenseArmy = (DefenseArmy)building;
 				IList<Unit> squad = defenseArmy.getSquad();
-				world.tryToDeleteUnit (squad [buildingInfoItemIndx].cell);
+				if (buildingInfoItemIndx >= 0 && buildingInfoItemIndx < squad.Count)
+				{
+					world.tryToDeleteUnit (squad [buildingInfoItemIndx].cell);
+				}
 				updateBuildingInfoItemList (squad);
 				if (squad.Count == 0)
 				{
