@@ -588,17 +588,6 @@ public class GoalMoveToCell : GoalComposite
 					UnitSpellSystem usp = owner.getSpellSys ();
 					//if is affected by magnetic manipulator, recover normal state and then invoke again AStar method
 					bool affectMagneticManipulator = usp != null && usp.isAffectedBySpell (TID.TID_SPELL_ATTACK_BUILDING);
-					doStupid = 0;
-					if(doStupid<3)
-					{
-						goToClossestCellOfMyTarget();
-						doStupid++;
-					}
-					else 
-					{
-						state = STATE_RESULTING_PATH_TO_CELL_EXCEEDED;
-						doStupid = 0;
-					}
 					if(causedByWalls > 0 && causedByBuildings == 0 || causedByWalls > 0 && affectMagneticManipulator)
 					{
 						owner.getTargetSys().setActive(false);
