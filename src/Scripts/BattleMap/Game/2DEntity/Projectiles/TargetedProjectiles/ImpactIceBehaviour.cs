@@ -14,6 +14,7 @@ public class ImpactIceBehaviour : Projectile.IProjImpactBehaviour {
 		   
 		if(projectile.damageRadius == 0){
 		    //This projectile hit only one target
+		    if(projectile.entityTarget != null)
 		    Singleton<MessageDispatcher>.Instance.DispatchMsg(
 		        0,
 		        projectile.shooter.getID(),
