@@ -67,12 +67,12 @@ public abstract class AoEWeapon : Weapon {
 
         base.shootAt(pos);
         
-		if(!isStatic)
+		if(!isStatic && isUnit)
         {
 			profile.entityLowerLeft = unitOwner.cell;
 		}
 
-		string effect = string.IsNullOrEmpty(buildingOwner.buildingModel.AttackEffect) ? "Pump Tower Hit" : buildingOwner.buildingModel.AttackEffect;
+		string effect = (isUnit || string.IsNullOrEmpty(buildingOwner.buildingModel.AttackEffect)) ? "Pump Tower Hit" : buildingOwner.buildingModel.AttackEffect;
 		float angleD = 0;
 
         Vector2 shooterPos;
