@@ -216,10 +216,10 @@ public class GridExtensions
     {
         byte tidTarget = grid[cy, cx];
 
-        while (grid[cy - 1, cx] == tidTarget)
+        while (cy > 0 && grid[cy - 1, cx] == tidTarget)
             --cy; //pivot-cell is located at bottom-left
 
-        while (grid[cy, cx - 1] == tidTarget)
+        while (cx > 0 && grid[cy, cx - 1] == tidTarget)
             --cx; //pivot-cell is located at bottom-left
 
         return new Point(cx, cy);
@@ -228,14 +228,14 @@ public class GridExtensions
     public static int leftCellXOfItemAt(int[,] grid, int cy, int cx)
     {
         int tidTarget = grid[cy , cx];
-        while (grid[cy , cx - 1] == tidTarget)
+        while (cx > 0 && grid[cy , cx - 1] == tidTarget)
             --cx;//la celda de la izquierda
         return cx;
     }
     public static int bottomCellYOfItemAt(int[,] grid, int cy, int cx)
     {
         int tidTarget = grid[cy, cx];
-        while (grid[cy - 1, cx] == tidTarget)
+        while (cy > 0 && grid[cy - 1, cx] == tidTarget)
             --cy; //la celda de abajo
 
         return cy;
@@ -812,7 +812,8 @@ public class GridExtensions
                 {
                     Point pcell = point - new Point(widthOther - 1, heightOther - 1);
                     PointMetadata m = new PointMetadata((byte)group.Count, cellToIndx(pcell, grid.nCols, grid.nRows), Side.bottom_left_side);
-                    group.Add(m);
+                    if (validCell(pcell.x, pcell.y, grid.nCols, grid.nRows))
+                        group.Add(m);
 				}
 			}
 		}
@@ -836,7 +837,8 @@ public class GridExtensions
                 {
                     Point pcell = point - new Point(0, heightOther - 1);
                     PointMetadata m = new PointMetadata((byte)group.Count, cellToIndx(pcell, grid.nCols, grid.nRows), Side.bottom_right_side);
-                    group.Add(m);
+                    if (validCell(pcell.x, pcell.y, grid.nCols, grid.nRows))
+                        group.Add(m);
 				}
 			}
 		}
@@ -858,7 +860,8 @@ public class GridExtensions
                     TileUtils.insideRangeEllipse(point, 1, 1, lowerLeft, 1, 1, range, Comparation.lessOrEqual))
                 {
                     PointMetadata m = new PointMetadata((byte)group.Count, cellToIndx(point, grid.nCols, grid.nRows), Side.top_right_side);
-                    group.Add(m);
+                    if (validCell(point.x, point.y, grid.nCols, grid.nRows))
+                        group.Add(m);
                 }
 			}
 		}
@@ -881,7 +884,8 @@ public class GridExtensions
 	            {
                     Point pcell = point - new Point(widthOther - 1, 0);
                     PointMetadata m = new PointMetadata((byte)group.Count, cellToIndx(pcell, grid.nCols, grid.nRows), Side.top_left_side);
-                    group.Add(m);
+                    if (validCell(pcell.x, pcell.y, grid.nCols, grid.nRows))
+                        group.Add(m);
 				}
 			}
 		}
