@@ -113,7 +113,7 @@ public class GenericSpriteRendererCtrl : MonoBehaviour
 	{
 		for (int i = 0; i < spRenderers.Length; i++) {
 			CSSpriteRenderer.setColor (spRenderers [i], startColor);
-			CCActionManager.Instance.AddAction (new CCTintBy (duration, endColor.r, endColor.g, endColor.b, endColor.a), spRenderers[i]);
+			CCActionManager.Instance.AddAction (new CCTintBy (duration, endColor.r - startColor.r, endColor.g - startColor.g, endColor.b - startColor.b, endColor.a - startColor.a), spRenderers[i]);
 		}
 	}
 
@@ -146,7 +146,7 @@ public class GenericSpriteRendererCtrl : MonoBehaviour
 		for (int i = 0; i < spRenderers.Length; i++) {
 			CCActionManager.Instance.RemoveAllActionsFromTarget (spRenderers [i]);
 
-			sequence = new CCSequence (seq.ToArray ());
+			sequence = new CCSequence (seq.ToArray ()).Copy () as CCSequence;
 
 			CCActionManager.Instance.AddAction (sequence, spRenderers[i], false);
 		}
