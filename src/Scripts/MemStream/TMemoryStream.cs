@@ -77,7 +77,8 @@ namespace GarnoVik.MemStream
 			string dataInStr = string.Empty;
 			
 			if (this.recording) {
-				byte[] b = this.breader.ReadBytes ((int)Convert.ToInt32 (this.memStream.Length));			
+				this.bwriter.Flush ();
+				byte[] b = this.memStream.ToArray ();
 
 				dataInStr = Convert.ToBase64String (b);
 			}
