@@ -55,7 +55,7 @@ public class CartModel : BaseModel<CartModel>
 			kartModel = CartModel.getByTID(TID.TID_RESOURCE_KART, 1);
 		else if (foodReward > 0)
 			kartModel = CartModel.getByTID(TID.TID_RESOURCE_KART, 1);
-		else if (stonesReward > 0)
+		else if (stonesReward > 0 || gemsReward > 0)
 			kartModel = CartModel.getByTID(TID.TID_RESOURCE_KART, 1);
 		else
 			Debug.LogWarning("Cart Model not specified. Maybe has empty resource?");
