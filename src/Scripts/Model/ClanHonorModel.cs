@@ -32,10 +32,7 @@ public class ClanHonorModel : BaseModel<ClanHonorModel>
 		int i = 0;
 		for (; i < list.Count; i++) {
 			if (points < list [i].Points) {
-				if(i == 0)
-					return null;
-				else
-					return list [i];
+				return list [i];
 			}
 		}
 		return list [i-1];
