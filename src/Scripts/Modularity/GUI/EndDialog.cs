@@ -79,8 +79,8 @@ public class EndDialog : GUIBuildingDialog
         }
 
 
-        _loot.updateData(battleInfo);
-        _troop.updateData(attackManager);
+        if (_loot) _loot.updateData(battleInfo);
+        if (_troop) _troop.updateData(attackManager);
        
         // Update Next Step Info
         transform.Find("Dialog/Footer/Exit/Text").GetComponent<TextMeshProUGUI>().text = "Return Home";
