@@ -390,8 +390,8 @@ namespace GarnoVik.Replay
 
 			//IMPORTANT: these are differences (they can be negative, too. -1 for example means
 			//that attackr lost a crown)
-			atkCrownsDiff = afterAtkCrowns - prevAtkCrowns;
-			defCrownsDiff = afterDefCrowns - prevDefCrowns;
+			atkCrownsDiff = prevAtkCrowns - afterAtkCrowns;
+			defCrownsDiff = prevDefCrowns - afterDefCrowns;
 		}
 
 		/// <summary>
