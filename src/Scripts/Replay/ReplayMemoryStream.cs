@@ -35,6 +35,7 @@ namespace GarnoVik.Replay
 			MemoryStream m = new MemoryStream(bytesb64.Length);
 			BinaryWriter writer = new BinaryWriter(m);
 			writer.Write(bytesb64);
+			m.Position = 0;
 
 			this.memStream = m;
 			this.breader = new BinaryReader (m);
