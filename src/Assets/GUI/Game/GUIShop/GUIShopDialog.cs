@@ -216,7 +216,7 @@ public class GUIShopDialog : GUIElement {
         if (e1.getData().getReward() < e2.getData().getReward())
             return -1;
 
-        return 1;
+        return (e1.getData().getReward() > e2.getData().getReward()) ? 1 : 0;
 	}
 
     int checkOrder(GUIShopElement e1, GUIShopElement e2)

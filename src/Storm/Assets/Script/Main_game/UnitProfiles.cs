@@ -272,7 +272,7 @@ public class UnitProfiles
 	    public int Compare(UnitP x, UnitP y) {
             UnitModel umX = UnitModel.getByTID(x.tid, x.level);
             UnitModel umY = UnitModel.getByTID(y.tid, y.level);
-		    return (umX.HousingSpace >= umY.HousingSpace) ? 1 : -1;
+		    return umX.HousingSpace.CompareTo(umY.HousingSpace);
 	    }
     };
 

@@ -224,7 +224,7 @@ public class GUIMarchButton : MonoBehaviour
 		#region IComparer implementation
 		public int Compare (GUIMarchButton x, GUIMarchButton y)
 		{
-			return x.move.getMoveInfo().completeTime >= y.move.getMoveInfo().completeTime ? 1 : -1 ;
+			return x.move.getMoveInfo().completeTime.CompareTo(y.move.getMoveInfo().completeTime);
 		}
 		
 		#endregion
