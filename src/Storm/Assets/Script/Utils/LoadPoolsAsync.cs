@@ -62,14 +62,14 @@ public class LoadPoolsAsync : Singleton<LoadPoolsAsync>
                 if (pp.numStartObj-- > 0)
                 {
                     pp.prefPool.add(1);
-                    if (pp.prefPool.isFull() || pp.numStartObj == 0)
-                    {
-                        priorityQ.DeleteMax();
-                        if (priorityQ.Count == 0)
-                        {
-                            Destroy(gameObject);
-                        }
-                    }
+                }
+            }
+            if (pp.prefPool.isFull() || pp.numStartObj <= 0)
+            {
+                priorityQ.DeleteMax();
+                if (priorityQ.Count == 0)
+                {
+                    Destroy(gameObject);
                 }
             }
             yield return null;
