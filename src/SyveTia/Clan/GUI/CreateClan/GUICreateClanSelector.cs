@@ -13,6 +13,7 @@ public class GUICreateClanSelector : MonoBehaviour
 	private bool _moving = false;
 	private bool _toLeft = false;
 	private int _invokeId;
+	private Vector3 _startPosition;
 
 	protected int _totalElements;
 
@@ -37,6 +38,7 @@ public class GUICreateClanSelector : MonoBehaviour
 		if (_moving) return;
 
 		//start animation
+		_startPosition = _listObjects.position;
 		Singleton<CCActionManager>.Instance.AddAction(new CCMoveBy(_animDuration, Vector2.right * _distanceX * transform.lossyScale.x), _listObjects, false);
 
 		_moving = true;
@@ -56,6 +58,7 @@ public class GUICreateClanSelector : MonoBehaviour
 		if (_moving) return;
 
 		//start animation
+		_startPosition = _listObjects.position;
 		Singleton<CCActionManager>.Instance.AddAction(new CCMoveBy(_animDuration, Vector2.right * (-_distanceX) * transform.lossyScale.x), _listObjects, false);
 
 		_moving = true;
@@ -103,5 +106,10 @@ public class GUICreateClanSelector : MonoBehaviour
 	{
 		SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
 		Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(_listObjects);
+		if (_moving)
+		{
+			finishMove();
+			_listObjects.position = _startPosition;
+		}
 	}
 }
