@@ -266,6 +266,19 @@ public class TutorialBigMap : MonoBehaviour {
 
    void OnDestroy()
    {
+      SceneManager sceneMan = Singleton<SceneManager>.Instance;
+      if( sceneMan != null )
+      {
+         sceneMan.OnMapSceneWasLoaded -= onMapSceneWasLoaded;
+         sceneMan.OnMapSceneStartLoading -= onMapSceneStartLoading;
+         sceneMan.OnBattleMapSceneStartLoading -= HandleOnBattleMapSceneStartLoading;
+      }
+      BigMap bigMapInst = Singleton<BigMap>.Instance;
+      if( bigMapInst != null && bigMapInst.getBigMapRefresh() != null )
+      {
+         bigMapInst.getBigMapRefresh().OnCellLoaded -= onCellLoaded;
+      }
+
       if( GarnoVik.Loading.StartGameFlow.reLoading || GameApplication.quitting ) return;
 
       Singleton<BigMap>.Instance.getGraph().removeRepresentationOrDestroyNode( TutorialBattle.tutorialPlayerID, true );
