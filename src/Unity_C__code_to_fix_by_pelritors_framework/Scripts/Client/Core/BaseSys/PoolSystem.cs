@@ -54,6 +54,7 @@ public static class PoolSystem {
 
     //MapEditor
     public static PrefabPool movableItemLinePrefabPool;
+    public static PrefabPool animSysPrefabPool;
     public static PrefabPool audioSourcePrefabPool;
     public static PrefabPool buildingCellPrefabPool;
     public static PrefabPool buildingConstructionPolesPrefabPool;
@@ -139,8 +140,8 @@ public static class PoolSystem {
     }
 
     public static void initAnimSysPool(GameObject refPrefab, Transform container) {
-        movableItemLinePrefabPool = createPrefabPool(refPrefab, 20, 0, container);
-        Singleton<LoadPoolsAsync>.Instance.addPool(movableItemLinePrefabPool, 5, 0);
+        animSysPrefabPool = createPrefabPool(refPrefab, 20, 0, container);
+        Singleton<LoadPoolsAsync>.Instance.addPool(animSysPrefabPool, 5, 0);
     }
 
     public static void initAudioSourcePrefabPool(GameObject refPrefab, Transform container) {
@@ -241,6 +242,7 @@ public static class PoolSystem {
         if (imageFloatingElementPrefabPool != null) { imageFloatingElementPrefabPool.clear(); }
         if (criticalDamageFloatingNumberPrefabPool != null) { criticalDamageFloatingNumberPrefabPool.clear(); }
         if (movableItemLinePrefabPool != null) { movableItemLinePrefabPool.clear(); }
+        if (animSysPrefabPool != null) { animSysPrefabPool.clear(); }
         if (audioSourcePrefabPool != null) { audioSourcePrefabPool.clear(); }
         if (guiInventoryActiveItemPrefabPool != null) { guiInventoryActiveItemPrefabPool.clear(); }
         if (guiInventoryItemPrefabPool != null) { guiInventoryItemPrefabPool.clear(); }
