@@ -112,6 +112,10 @@ public class UIInfiniteScroll : ScrollRect
 			assingElements();
 		}
 		
+		if(_dragging) {
+			_lastVelocity = this.velocity;
+		}
+		
 		if(!_inertiaSetted && !isInAnyBorder() && !_dragging) {
 			if(_goingUp) {
 				
