@@ -80,7 +80,7 @@ public class UIList : MonoBehaviour {
 		
 		_setFirstPos = setFirstPos;
 		
-		Vector2 position = (_setFirstPos) ? firstPosition(transform.childCount) : _initialOffset;
+		Vector2 position = (_setFirstPos) ? firstPosition((_numPerColumns > 1) ? Mathf.Min(transform.childCount, _numPerColumns) : transform.childCount) : _initialOffset;
 		
 		_numElements = transform.childCount;
 		_indexElements = 0;
@@ -142,7 +142,7 @@ public class UIList : MonoBehaviour {
 	}
 	
 	public Vector2 changeRowPosition(Vector2 position) {
-		position = (_setFirstPos) ? firstPosition(_numElements) : Vector2.zero;
+		position = (_setFirstPos) ? firstPosition(Mathf.Min(_numPerColumns, _numElements - _indexElements)) : Vector2.zero;
 		if(_orientation == ElementsOrientation.Horizontal) {
 			Vector2 newPos = Vector2.up*(_sizeObject.y + _spaceBetween)*(_indexElements/_numPerColumns);
 			if(_columsToBot) {
