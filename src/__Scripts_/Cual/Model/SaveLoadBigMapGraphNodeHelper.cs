@@ -97,7 +97,18 @@ public class SaveLoadBigMapGraphNodeHelper {
     }
 
     public static void addGraphNode(int ID, float x, float y, BigMapNodeInfo info) {
-        BigMapInfoCtrl bigMapInfo = readBigMapFromFile();
+        string fileText = InputOutputString.readFile(NPCModel.getBigMapLevelFile());
+        BigMapInfoCtrl bigMapInfo;
+        if (string.Empty.Equals(fileText)) {
+            bigMapInfo = new BigMapInfoCtrl();
+        } else {
+            try {
+                bigMapInfo = parse(fileText);
+            } catch (Exception e) {
+                Debug.LogError("Error loading Big map file, node not saved: " + e);
+                return;
+            }
+        }
         addGraphNode(bigMapInfo.nodeInfos, info);
         saveBigMap(bigMapInfo);
     }
