@@ -316,6 +316,9 @@ public class BHUDLevel : BHUD {
             spellHouse.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
         } else if (tid == TID.TID_BUILDING_RESEARCH_LAB) {
             ResearchLab researchLab = (ResearchLab) _bmEntity;
+
+            onRemoveListenersHandler();
+
             researchLab.OnRegisterListenersHandler -= onRegisterListenersHandler;
             researchLab.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
         }

@@ -329,7 +329,7 @@ public class BHUDName : BHUD
 				return;
 			}
 		}
-		else if(UnitProductionManager.Instance.isProductionOn(_bmEntity.getID()))
+		else if(UnitProductionManager.Instance.isProductionOn(_bmEntity.getID()) && !UnitProductionManager.Instance.isProductionPaused(_bmEntity.getID()))
 		{
 			return;
 		}
@@ -388,6 +388,8 @@ public class BHUDName : BHUD
 		else if (tid == TID.TID_BUILDING_RESEARCH_LAB)
 		{
 			ResearchLab researchLaboratory		= _bmEntity as ResearchLab;
+			onRemoveListenersHandler();
+			
 			researchLaboratory.OnRegisterListenersHandler -= onRegisterListenersHandler;
 			researchLaboratory.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
 		}
