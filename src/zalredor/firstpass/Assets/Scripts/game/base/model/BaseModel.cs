@@ -255,7 +255,7 @@ public abstract class BaseModel<T> where T : BaseModel<T>
 			{
 				//Miramos si la fila sigueinte no es en la tabla Countries para interpretar bien las 2 o 3 primeras filas!
 				int posADefinition = data[j].IndexOf("Name");
-				if (posADefinition != -1 && data[posADefinition+1].Equals(DELIMITATOR))
+				if (posADefinition != -1 && posADefinition + "Name".Length < data[j].Length && data[j][posADefinition + "Name".Length].Equals(DELIMITATOR))
 				{
 					j++;
 					continue;
@@ -553,7 +553,7 @@ public abstract class BaseModel<T> where T : BaseModel<T>
 			
 			if (cacheNonSeqLevels.ContainsKey(prop))
 			{
-				IDictionary<int,T> dT = cacheNonSeqLevels[prop][value];
+				IDictionary<int,T> dT = cacheNonSeqLevels[prop].ContainsKey(value) ? cacheNonSeqLevels[prop][value] : new Dictionary<int,T>();
 				foreach (T xsl in dT.Values)
 				{
 					newItems.Add(xsl);
@@ -577,7 +577,7 @@ public abstract class BaseModel<T> where T : BaseModel<T>
 			{
 				List<T> d = null;//Ahora d tiene de respuesta una lista con los valores.
 				c.TryGetValue(value,out d);
-				return d;
+				return d ?? newItems;
 			}
 			
 			foreach(IList<T> lT in cacheSeqLevels["Name"].Values)
@@ -665,7 +665,7 @@ public abstract class BaseModel<T> where T : BaseModel<T>
 	public static int getLevelCount(TID TID)
 	{
 		int count = 0;
-		if (!typeLevelCount.TryGetValue(TID.ToString(), out count))
+		if (typeLevelCount == null || !typeLevelCount.TryGetValue(TID.ToString(), out count))
 		{
 			count = -1;
 		}
