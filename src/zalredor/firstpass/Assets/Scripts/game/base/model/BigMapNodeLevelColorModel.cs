@@ -25,7 +25,7 @@ public class BigMapNodeLevelColorModel : BaseModel<BigMapNodeLevelColorModel> {
 
 	public static Color getLevelBadgeColor(int playerLevel, int nodeLevel)
 	{
-		int dLevel = playerLevel + nodeLevel;
+		int dLevel = nodeLevel - playerLevel;
 		return getLevelBadgeColor(dLevel);
 	}
 	
