@@ -122,10 +122,12 @@ public class TutorialTests
         Village.Press(barrack + "Header/Exit");
         Host.RunFrames(90, StartRun.FrameTime);
 
-        // The shop's defences lead to the archer tower, placed, accepted and finished now for gems.
+        // The shop's defences lead to the archer tower (the list held still), placed, accepted and finished now for gems.
         Assert.Equal(says("TID_TUTORIAL_VILLAGE_BUILD_TOWER"), StartRun.TutorialText);
         Village.Press("GUIManager/HUD/Buttons/ShopButton");
         Village.Press("ShopCanvas/GUIShop/Dialog/Categories/DefenseCategory");
+        ScrollRect shopScroll = GameObject.Find("ShopCanvas/GUIShopDialog/Dialog/Categories").GetComponent<ScrollRect>();
+        Assert.False(shopScroll.horizontal);
         Village.Press("ShopCanvas/GUIShopDialog/Dialog/Categories/List/Archer Tower");
         Host.RunFrames(30, StartRun.FrameTime);
         Village.Press("GUIManager/Construction/ConstructionAcceptSprite");
@@ -149,6 +151,8 @@ public class TutorialTests
         Village.Press(Gui + "TextBox");
         Host.RunFrames(150, StartRun.FrameTime);
         Assert.Null(GameObject.Find("Tutorial"));
+        // The shop's list, held still while the arrow pointed at the tower, scrolls again.
+        Assert.True(shopScroll.horizontal);
         Assert.True(Village.Shown("GUIManager/HUD/Buttons/MapButton"));
         Assert.True(Village.Shown("GUIManager/HUD/Counters/ManaCounter"));
         Assert.Equal("Aldric", text("GUIManager/HUD/Counters/ExpCounter/PlayerName"));
