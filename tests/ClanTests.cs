@@ -34,7 +34,28 @@ public class ClanTests
         Assert.True(run(() => text(Members) == "1/50"), log());
         Assert.Contains("Wolves", text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName"));
 
+        // A player whose 300 gold (the server's) falls short buys the missing 200 with gems; the name, beyond ASCII, shows as typed.
         start();
+        string poor = Application.persistentDataPath, poorId = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        lock (GameServer.Server.CurrentWorld.Sync)
+        {
+            GameServer.Server.CurrentWorld.Find(poorId).State["pi"]["g"] = "300";
+        }
+        restart(poor);
+        rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        int gems = rm.getCurrentValue(EResource.GEMS);
+        openCreateDialog();
+        createClan("Lobos Ñandú", "LOB", true);
+        Assert.Equal(gems - rm.gemsForResource(EResource.GOLD, 200), rm.getCurrentValue(EResource.GEMS));
+        Assert.True(run(() => text(Members) == "1/50"), log());
+        Assert.EndsWith("</color> Lobos Ñandú", text("ClanDialog/Dialog/TabMyClan/Top/Data/ClanName"));
+
+        // Another player finds it in the search under that name.
+        start();
+        openClanDialog();
+        Assert.True(run(() => find("ClanDialog/Dialog/TabSearchClan/Bot/Scroll/Content").GetComponentsInChildren<GUIClanInfoElement>()
+            .Any(r => r.transform.Find("ClanData/ClanNameAndTag").GetComponent<TextMeshProUGUI>().text.EndsWith(" Lobos Ñandú"))), log());
+        press("ClanDialog/Dialog/Header/CloseButton");
         join("Wolves");
         Assert.Equal("WLF", clanSys().getClanInfo().tag);
         Assert.True(run(() => text(Members) == "2/50"), log());
@@ -155,8 +176,9 @@ public class ClanTests
         Assert.True(find("CreateClanDialog").activeSelf);
     }
 
-    // The name, tag and description typed, the flag's colour turned once, and the create button pressed.
-    internal static void createClan(string name, string tag)
+    // The name, tag and description typed, the flag's colour turned once, and the create button pressed (and, with buyGold, the offer to
+    // buy the missing gold with gems accepted).
+    internal static void createClan(string name, string tag, bool buyGold = false)
     {
         type("ClanNameInput", name);
         type("ClanTagInput", tag);
@@ -164,6 +186,10 @@ public class ClanTests
         Assert.True(run(() => text("CreateClanDialog/Dialog/Content/LeftContent/ClanTagCheck") == "Tag available"));
         press("CreateClanDialog/Dialog/Content/RightContent/IconSelector/FlagColorSelector/RightButton");
         press("CreateClanDialog/Dialog/Content/CreateClanButton");
+        if (buyGold)
+        {
+            Village.Press("BothGUIManager/GUIConfirmationDialog/Dialog/AcceptButton");
+        }
         Assert.True(run(() => !find("CreateClanDialog").activeSelf && clanSys().hasClan()));
     }
 
