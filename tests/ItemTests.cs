@@ -167,7 +167,10 @@ public class ItemTests
         string data = Village.TempDataDir();
         StartRun run = Village.Start(data);
         Host.RunFrames(120, StartRun.FrameTime);
-        Village.TapAt(Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans().Single(c => c._model.TID == TID.TID_CHEST_BUILDING_KART).transform.position);
+        foreach (Caravan cart in Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM().getCaravans())
+        {
+            Village.TapAt(cart.transform.position);
+        }
 
         // The chest selected, a press on a locked card's body unselects it.
         Village.Press(Inventory);
@@ -175,6 +178,13 @@ public class ItemTests
         press(inventorySlot(ItemInventory.INITIAL_OPEN_STORAGES)._lock.transform);
         Assert.False(Village.Shown(Selection + "TextName"));
         Assert.True(Village.Shown(Dialog + "Dialog/Content/SelectionPanel/NoSelection"));
+        // The troops chest, in the second slot, selected in the Units category and destroyed: the buildings chest stays.
+        Assert.Equal(TID.TID_ITEM_CHEST_UNITS, inventory().getItemByPos(1).getTID());
+        Village.Press(Dialog + "Dialog/Content/TopPanel/Units");
+        press(GameObject.Find(Dialog + "Dialog/Content/BotPanelFiltered/Scroll/List").transform.GetChild(0).Find("Normal"));
+        Village.Press(Selection + "DestroyButton");
+        Village.Press(Accept);
+        Assert.Equal(new[] { TID.TID_ITEM_CHEST_BUILDINGS }, inventory().getItems().Select(i => i.getTID()));
         Village.Press(Dialog + "Dialog/Header/CloseButton");
 
         Item boost = open(inventory().getItemByPos(0), "Buildings chest");
