@@ -390,8 +390,8 @@ namespace GarnoVik.Replay
 
 			//IMPORTANT: these are differences (they can be negative, too. -1 for example means
 			//that attackr lost a crown)
-			atkCrownsDiff = afterAtkCrowns - prevAtkCrowns;
-			defCrownsDiff = afterDefCrowns - prevDefCrowns;
+			atkCrownsDiff = prevAtkCrowns - afterAtkCrowns;
+			defCrownsDiff = prevDefCrowns - afterDefCrowns;
 		}
 
 		/// <summary>
@@ -569,7 +569,7 @@ namespace GarnoVik.Replay
 
 		public void savePercentageDestroyed(float percentage)
 		{
-			this.replayData ["bi"] ["d"] = percentage.ToString ("0.00");
+			this.replayData ["bi"] ["d"] = percentage.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public JSONNode getReplayData()
