@@ -110,7 +110,7 @@ public class GoalWorkOnEntity : GoalComposite {
 	
 	private void goHome() {
 		wState = WorkerState.GoHome;
-		Building townHall = owner.battleMap.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0] as Building;
+		Building townHall = owner.battleMap.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
 		Point newCell = (townHall.getCenterCell()) - new Point(0,  townHall.cellsCollH / 2 + 1);
 
 		TileUtils.fixCellGivenSize(ref newCell, 1, 1);

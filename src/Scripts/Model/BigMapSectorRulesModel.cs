@@ -18,7 +18,7 @@ public class BigMapSectorRulesModel : BaseModel<BigMapSectorRulesModel>
 	public static BigMapSectorRulesModel getSectorRuleModel(Point bmCell) {
         Point point = bmCell.gridSpaceToGridSpace(Constants.BIG_MAP_GRID_SPACE, Constants.BIG_MAP_SECTOR_GRID_SPACE);
         TID tid = (TID)Singleton<BigMap>.Instance.getScrollController().getBigMapAreaTmpl().getValue(point.x, point.y);
-        BigMapSectorRulesModel model = BigMapSectorRulesModel.getByTID((object)tid, 1);
+        BigMapSectorRulesModel model = BigMapSectorRulesModel.getByTID(tid, 1);
         return model;
 	}
 

@@ -225,7 +225,7 @@ public class EnvironmentModel : BaseModel<EnvironmentModel>, ICommonEffectModel,
 
     public string getPickUpEffect()
     {
-        return EnvironmentModel.getByTID((object)this.TID, 1).PickUpEffect;
+        return EnvironmentModel.getByTID(this.TID, 1).PickUpEffect;
     }
 
     public string getPlacingEffect()

@@ -176,11 +176,11 @@ public class DebugEntityStates : Singleton<DebugEntityStates>
   {
     Rect r = new Rect(0, 0, 700, 700);
     GUI.Box(r, "Hi there", myBox);
-    scrollPosition = GUILayout.BeginScrollView(scrollPosition, (GUILayoutOption[])new GUILayoutOption[0]);
+    scrollPosition = GUILayout.BeginScrollView(scrollPosition, new GUILayoutOption[0]);
     GUILayout.Label(label, new GUILayoutOption[0]);
     GUILayout.EndScrollView();
 
-    collapse = GUILayout.Toggle(collapse, collapseLabel, (GUILayoutOption[])new GUILayoutOption[]{
+    collapse = GUILayout.Toggle(collapse, collapseLabel, new GUILayoutOption[]{
       GUILayout.ExpandWidth(false)}
     );
 

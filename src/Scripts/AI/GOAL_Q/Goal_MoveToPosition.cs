@@ -26,7 +26,7 @@ public class GoalMoveToPosition : GoalComposite
 	
 		if(bSearchPath)
 		{
-			addSubgoal((Goal)PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
+			addSubgoal(PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
 		}
 		
 	}

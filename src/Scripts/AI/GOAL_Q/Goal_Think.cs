@@ -38,18 +38,18 @@ public class GoalThink : GoalComposite
 		{
 			if(teamAction== TeamAction.attack)
 			{
-				Evaluators.Add((GoalEvaluator)new MoveInsideArmyCampGoalEvaluator(rand2));
-				Evaluators.Add((GoalEvaluator)new MoveToArmyCampGoalEvaluator(rand2));
+				Evaluators.Add(new MoveInsideArmyCampGoalEvaluator(rand2));
+				Evaluators.Add(new MoveToArmyCampGoalEvaluator(rand2));
 			}
 			else if(teamAction == TeamAction.defense)
 			{
 				if(owner.unitModel.TID == TID.TID_WORKER)
 				{
-					Evaluators.Add((GoalEvaluator)new WorkingOnEntityGoalEvaluator(rand2));
+					Evaluators.Add(new WorkingOnEntityGoalEvaluator(rand2));
 				}
 				else
 				{
-					Evaluators.Add((GoalEvaluator)new WaitGoalEvaluator(0)); // stay there and do not do anything 				
+					Evaluators.Add(new WaitGoalEvaluator(0)); // stay there and do not do anything 				
 				}
 			}
 		}
@@ -57,16 +57,16 @@ public class GoalThink : GoalComposite
 		{
 			if(teamAction == TeamAction.attack)
 			{
-				Evaluators.Add((GoalEvaluator)new BuildingDetectionGoalEvaluator(rand1));
-				Evaluators.Add((GoalEvaluator)new AffectedByTriggerGoalEvaluator(rand1));
+				Evaluators.Add(new BuildingDetectionGoalEvaluator(rand1));
+				Evaluators.Add(new AffectedByTriggerGoalEvaluator(rand1));
 			}
 			else if(teamAction == TeamAction.defense)
 			{
-				Evaluators.Add((GoalEvaluator)new MoveToHouseBuildingGoalEvaluator(rand2));	
-				Evaluators.Add((GoalEvaluator)new WaitGoalEvaluator(rand1));
+				Evaluators.Add(new MoveToHouseBuildingGoalEvaluator(rand2));	
+				Evaluators.Add(new WaitGoalEvaluator(rand1));
 			}
-			Evaluators.Add((GoalEvaluator)new AttackTargetGoalEvaluator(rand2));		
-			Evaluators.Add((GoalEvaluator)new EndBattleGoalEvaluator(rand2));
+			Evaluators.Add(new AttackTargetGoalEvaluator(rand2));		
+			Evaluators.Add(new EndBattleGoalEvaluator(rand2));
 		}
 	}
 	//-----------------------------------------------------------------------------
@@ -233,7 +233,7 @@ public class GoalThink : GoalComposite
 		if(notPresent(GoalType.goal_wait))
 		{
 			removeAllSubgoals();
-			addSubgoal((Goal)PoolSystem.GoalWaitPool.newObject().init(owner, time));	
+			addSubgoal(PoolSystem.GoalWaitPool.newObject().init(owner, time));	
 		}
 	}
 	/////////////
@@ -242,7 +242,7 @@ public class GoalThink : GoalComposite
 		if(notPresent(GoalType.goal_end_battle))
 		{
 			removeAllSubgoals();
-			addSubgoal((Goal)new GoalEndBattle(owner));
+			addSubgoal(new GoalEndBattle(owner));
 		}
 	}
 	////////

@@ -112,7 +112,7 @@ public class GUIInfoDataDialog : GUIDialog {
   }
 
   public virtual void updateBot() {
-    string description = (_commonModel as ICommonModel).getDescription();
+    string description = _commonModel.getDescription();
     if (!string.IsNullOrEmpty(description)) {
       _description.transform.parent.gameObject.SetActive(true);
       _description.text = description;

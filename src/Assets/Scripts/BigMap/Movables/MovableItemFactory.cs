@@ -29,7 +29,7 @@ public class MovableItemFactory {
 		SquadRepresentation squad = this.setSpriteOrGetSquadRepresentation(nodeStruct, bigMapMoveInfo, movableItem);
 
 		movableItem.init(bigMap, bigMapMoveInfo, ID, squad);
-		var moveItemGUI = (movableItem as BaseGameEntity).GetComponent<MovableItemGUI>();
+		var moveItemGUI = movableItem.GetComponent<MovableItemGUI>();
 
 		moveItemGUI.init(bigMapMoveInfo.isMainPlayer());
 

@@ -160,7 +160,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
         ICommonModel newModel = null;
         foreach (BuildingModel buildingModel in BaseModel<BuildingModel>.getAllExcelRowsFirstLevel())
         {
-            newModel = (BuildingModel)buildingModel;
+            newModel = buildingModel;
 
             if (lastTID == newModel.getTID()) continue;
 
@@ -186,7 +186,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
             item.name = buildingModel.getName();
 
-            item.updateData((ICommonModel)buildingModel, amm);
+            item.updateData(buildingModel, amm);
         }
 
         reorderList();
@@ -213,7 +213,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
         ICommonModel newModel = null;
         foreach (TrapModel buildingModel in BaseModel<TrapModel>.getAllExcelRowsFirstLevel())
         {
-            newModel = (TrapModel)buildingModel;
+            newModel = buildingModel;
 
             if (lastTID == newModel.getTID()) continue;
 
@@ -239,7 +239,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
             item.name = buildingModel.getName();
 
-            item.updateData((ICommonModel)buildingModel, amm);
+            item.updateData(buildingModel, amm);
         }
 
         reorderList();
@@ -277,7 +277,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
                 item.name = model.Name;
 
-                item.updateData((ICommonModel)model, 0);
+                item.updateData(model, 0);
             }
         }
     }
@@ -301,7 +301,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
         foreach (UnitModel model in BaseModel<UnitModel>.getAllExcelRowsFirstLevel())
         {
-            unitModel = (UnitModel)model;
+            unitModel = model;
 
             if (((UnitModel)unitModel).UnitType != "Attack") continue;
 
@@ -318,7 +318,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
                 item.name = model.Name;
 
-                item.updateData((ICommonModel)model, 0);
+                item.updateData(model, 0);
             }
         }
     }
@@ -344,7 +344,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
         foreach (UnitModel model in BaseModel<UnitModel>.getAllExcelRowsFirstLevel())
         {
-            unitModel = (UnitModel)model;
+            unitModel = model;
 
             if (((UnitModel)unitModel).UnitType != "Defense") continue;
 
@@ -361,7 +361,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
                 item.name = model.Name;
 
-                item.updateData((ICommonModel)model, 0);
+                item.updateData(model, 0);
             }
         }
     }

@@ -37,7 +37,7 @@ public class GUIResearchLabDialog : GUIBuildingDialog
 
         foreach (UnitModel aux in BaseModel<UnitModel>.getAllExcelRowsFirstLevel())
         {
-            UnitModel unit = aux as UnitModel;
+            UnitModel unit = aux;
             if (unit.showInResearchLab())
             {
                 if (unit.UnitType != null)
@@ -63,12 +63,12 @@ public class GUIResearchLabDialog : GUIBuildingDialog
         }
         foreach (UnitModel defensiveUnit in defensiveUnits)
         {
-            UnitModel unit = defensiveUnit as UnitModel;
+            UnitModel unit = defensiveUnit;
             generateElement(unit);
         }
         foreach (SpellModel aux in BaseModel<SpellModel>.getAllExcelRowsFirstLevel())
         {
-            SpellModel spell = aux as SpellModel;
+            SpellModel spell = aux;
             if (spell.ShowInResearchLab)
             {
                 generateElement(spell);

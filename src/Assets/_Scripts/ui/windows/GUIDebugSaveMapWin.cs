@@ -134,7 +134,7 @@ public class GUIDebugSaveMapWin : MonoBehaviour
                 pvpLevels++;
         }
 
-        comboBoxList = new GUIContent[(int)bothTypesCount];
+        comboBoxList = new GUIContent[bothTypesCount];
 
         int countTypes = 0;
         for (int i = 0; i < bigMapNodes.Count; i++)
@@ -196,7 +196,7 @@ public class GUIDebugSaveMapWin : MonoBehaviour
     private void initNodeTypesList()
     {
         IList<BigMapNodeModel> typesNodes = BigMapNodeModel.getAllExcelRows();
-        nodeTypesBoxList = new GUIContent[(int)typesNodes.Count];
+        nodeTypesBoxList = new GUIContent[typesNodes.Count];
 
         for (int i = 0; i < typesNodes.Count; i++)
         {

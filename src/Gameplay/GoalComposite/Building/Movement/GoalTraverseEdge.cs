@@ -60,7 +60,7 @@ public class GoalTraverseEdge : Goal
         this.status = GoalResults.inactive;
         gridCollSwapped = false;
         jumpingEdge = false;
-        this.avoidTID = (TID)(owner.getTeamAction()==TeamAction.attack ? TID.BUILDING : TID.UNIT);
+        this.avoidTID = owner.getTeamAction()==TeamAction.attack ? TID.BUILDING : TID.UNIT;
         this.lastEdge=lastEdge;
     }
 

@@ -60,7 +60,7 @@ public class BuildingPositionSetup
 				// Find the first army camp available and spawn in the middle of that army camp
 				Transform acfLL = (GameObject.Find("ACFLowerLeft" + 
 				    Singleton<BattleMap>.Instance.getBuildingGroup(TID.TID_BUILDING_ARMY_CAMP).getNextAvaliable().ToString())).transform;
-				Vector2 worldACFLL = ((Transform)acfLL).getPosition();
+				Vector2 worldACFLL = acfLL.getPosition();
 				wallHrchyCell = GridExtensions.worldSpaceToGridSpace(worldACFLL, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
 				Point acfLLCellGrid = GridExtensions.gridSpaceToGridSpace(wallHrchyCell, Constants.BATTLE_MAP_HRCHY_GRID_SPACE, Constants.BATTLE_MAP_GRID_SPACE);
 				Vector2 acfLLWorldGrid = GridExtensions.gridSpaceToWorldSpace(acfLLCellGrid, Constants.BATTLE_MAP_GRID_SPACE);

@@ -151,7 +151,7 @@ public class BuildingFactory
         switch (buildingEntity.buildingModel.TID)
         {
             case TID.TID_BUILDING_WALL:
-                BuildingWallGraphic wallAnim = ((GameObject)spRenderer.gameObject).AddComponent<BuildingWallGraphic>() as BuildingWallGraphic;
+                BuildingWallGraphic wallAnim = spRenderer.gameObject.AddComponent<BuildingWallGraphic>();
                 ((Wall)buildingEntity).setGraphics(wallAnim);
                 graphic = wallAnim;
                 break;
@@ -337,7 +337,7 @@ public class BuildingFactory
 
 				boostSignal.name = "BoostSignalSprite";
 				signalPath = "gui/Signals/collector_boosted_effect";
-				spriteAux = (Sprite)Resources.Load<Sprite>(signalPath);
+				spriteAux = Resources.Load<Sprite>(signalPath);
 				boostSignal.GetComponent<Image>().sprite = spriteAux;
                 boostSignal.GetComponent<Image>().color = Color.white;
 

@@ -211,7 +211,7 @@ public class SpellModel : BaseModel<SpellModel>, ICommonModel, IUnitTransform
         if (!String.IsNullOrEmpty(Unit))
         {
             ICommonModel unitModel 
-                = BaseModel<UnitModel>.FindByName(Unit,UnitLevel) as ICommonModel;
+                = BaseModel<UnitModel>.FindByName(Unit,UnitLevel);
             if (unitModel != null)
             {
                 HP = unitModel.getHitPoints();
@@ -297,7 +297,7 @@ public class SpellModel : BaseModel<SpellModel>, ICommonModel, IUnitTransform
         if (!String.IsNullOrEmpty(Unit))
         {
             ICommonModel unitModel 
-                = BaseModel<UnitModel>.FindByName(Unit,UnitLevel) as ICommonModel;
+                = BaseModel<UnitModel>.FindByName(Unit,UnitLevel);
             if (unitModel != null)
             {
                 Damage = unitModel.getDamage();

@@ -297,7 +297,7 @@ public class BuildingResource : Building, HousingSpaceHolder
 	
 	public int getLootyCanBeStolen()
 	{
-		return (int)_lootCanBeStolen;
+		return _lootCanBeStolen;
 	}
 	
 	public double getTotalAcumulativeLooty()

@@ -61,11 +61,11 @@ public class BigMapTmplLoader
 				string[] cellValue = strCells [c].Split(';');
 				string tid 		= cellValue[0];
 				int tidValue 		= (int)ParseUtils.parseEnum<TID>(tid, TID.TID_NONE);
-				bmTmplSectorIDs [rows-1 - r, c-1] = (int)tidValue;
+				bmTmplSectorIDs [rows-1 - r, c-1] = tidValue;
 
 				string areaID 		= cellValue[2];
 				int areaIDValue 	= (int)ParseUtils.parseEnum<TID>(areaID, TID.TID_NONE);
-				bmTmplAreas [rows-1 - r, c-1] = (int)areaIDValue;
+				bmTmplAreas [rows-1 - r, c-1] = areaIDValue;
 			}
 		}
 

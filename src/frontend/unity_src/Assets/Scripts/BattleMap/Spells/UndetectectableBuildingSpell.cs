@@ -121,7 +121,7 @@ public class UndetectectableBuildingSpell : Spell
 
         if (_undetecBuildings != null)
         {
-            changeHrchCost(true, _undetecBuildings[0] as Building);
+            changeHrchCost(true, _undetecBuildings[0]);
         }
 	}
 	

@@ -111,7 +111,7 @@ public class TutorialBattle : MonoBehaviour {
                 BigMapMoveInfo.Action.SendInmediate, BigMapMoveInfo.Action.WaitThenReturn, SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + 
                 BaseModel<GlobalsModel>.FindByName( "BIG_MAP_MOVE_WAIT_SEC", 1 ).FloatValue + 
                 BigMapExtensions.getDuration( TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, origin, destination, unitProfiles.getHousingSpace() ), 
-                (IUnitProfiles)unitProfiles, null, 
+                unitProfiles, null, 
                 true
         );
 

@@ -152,7 +152,7 @@ public class BHUDManaProductionUnitImage : BHUD
 	{
 		Sprite sp				= SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite("gui_mana_bottle_icon");
 
-		Image _barIcon			= (Image)(base.transform.Find("UnitImage") as Transform).GetComponent<Image>();
+		Image _barIcon			= base.transform.Find("UnitImage").GetComponent<Image>();
 		_barIcon.sprite 			= sp;
 	}
 	protected override void OnDestroy()
