@@ -81,8 +81,8 @@ public class UnitFactory
 
     public Vector3 getSpriteLocalPosition(int cellWidth, int cellHeight, Sprite sprite, UnitModel unitModel)
     {
-        float width = cellWidth / 2f * 0.275f - 0.1375f;
-        float height = cellWidth / 2f * 0.16375f;
+        float width = cellWidth / 2f * Constants.BATTLE_MAP_TILE_SIZE_X - Constants.HALF_TILE_SIZE_X;
+        float height = cellWidth / 2f * Constants.BATTLE_MAP_TILE_SIZE_Y;
 
         Vector3 newPosition = new Vector3(width, -height, 0);
         return newPosition;

@@ -42,7 +42,7 @@ public class BHUDUpgradeBarTimeText : BHUD {
 
     public override void setPositionInMiddleTop() {
         Point bounds = _bmEntity.getCommonModel().getTotalSize();
-        transform.position = (bounds.y * 0.5f * Vector3.up * 0.16375f * 0.5f) + Vector3.up * _offsetYPosition;
+        transform.position = (bounds.y * 0.5f * Vector3.up * Constants.BATTLE_MAP_TILE_SIZE_Y * 0.5f) + Vector3.up * _offsetYPosition;
         float posX = _bmEntity.getCenter().x;
         float posY = _bmEntity.getCenter().y;
         transform.setPosition(posX, posY + transform.position.y);

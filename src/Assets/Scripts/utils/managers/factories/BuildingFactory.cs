@@ -134,7 +134,7 @@ public class BuildingFactory
         Point cell = buildingEntity.getBlockingPivotCell();
         cell = cell + new Point(buildingEntity.cellsCollW - 1, 0);
         Vector2 gridPos = cell.gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE);
-        Vector2 spriteOffset = gridPos - new Vector2(0f, 0.081875f);
+        Vector2 spriteOffset = gridPos - new Vector2(0f, Constants.HALF_TILE_SIZE_Y);
 
         spRenderer.transform.setPosition(spriteOffset);
     }

@@ -115,7 +115,7 @@ public class GUIBuildingButtonsManager : MonoBehaviour
 		_backGroundButton.GetComponent<Image> ().color = goalColor;
 		_backGroundButton.gameObject.SetActive (true);
 		Singleton<CCActionManager>.Instance.AddAction (new CCFadeIn (0.2f), _backGroundButton.GetComponent<Image> ());
-		vector -= Vector3.up * _currentEntity.getCommonModel ().getTotalSize ().x * 0.5f * 0.16375f;
+		vector -= Vector3.up * _currentEntity.getCommonModel ().getTotalSize ().x * 0.5f * Constants.BATTLE_MAP_TILE_SIZE_Y;
 		_backGroundButton.transform.position = vector;
 		originalPos = vector;
 		Vector2 sizeButton = _originalButtonSize * _modSize;

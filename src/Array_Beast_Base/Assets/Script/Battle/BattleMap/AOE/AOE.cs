@@ -78,7 +78,7 @@ public class AOE
 
         //add explostion animation
         Vector2 pos = projectile.impactCell.gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE);
-        pos += new Vector2(0.1375f, 0f);
+        pos += new Vector2(Constants.HALF_TILE_SIZE_X, 0f);
         projectile.world.addEffectAndPlay("AOE Projectile", 0.2f, pos.x, pos.y, projectile.damageRadius);
     }
 }

@@ -87,7 +87,7 @@ public class Building : BattleMapGameEntity {
 		setCell(cell);
 		updatePosFromCell(Constants.BATTLE_MAP_GRID_SPACE);
 		updateCenter();
-		boundingRadius = Mathf.Max(buildingModel.Width, buildingModel.Height) * 0.275f * 3;
+		boundingRadius = Mathf.Max(buildingModel.Width, buildingModel.Height) * Constants.BATTLE_MAP_TILE_SIZE_X * 3;
 		
 		animSys.init(this);
 		animSys.scheduleUpdate();

@@ -15,7 +15,7 @@ public class Trap : BattleMapGameEntity
         setCell(cell);
         updatePosFromCell(Constants.BATTLE_MAP_GRID_SPACE);
         updateCenter();
-        boundingRadius = Mathf.Max(trapModel.Width, trapModel.Height) * 0.275f;
+        boundingRadius = Mathf.Max(trapModel.Width, trapModel.Height) * Constants.BATTLE_MAP_TILE_SIZE_X;
         state = triggered ? Status.trapTriggered : Status.alive;
         if (!triggered && Singleton<SceneManager>.Instance.isAttackOrReplay())
         {
