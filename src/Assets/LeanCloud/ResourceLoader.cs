@@ -682,7 +682,7 @@ using UnityEngine.UI;
         {
             Point pi = _bmEntity.getCommonModel().getTotalSize();
             float xpos = _bmEntity.getCenter().x;
-            float ypos = _bmEntity.getCenter().y + (pi.y * 0.5f* (0.16375f * 0.5f)) + _offsetYPosition;
+            float ypos = _bmEntity.getCenter().y + (pi.y * 0.5f* (Constants.BATTLE_MAP_TILE_SIZE_Y * 0.5f)) + _offsetYPosition;
             CSTransform.setPosition(transform, xpos, ypos);
         }
 

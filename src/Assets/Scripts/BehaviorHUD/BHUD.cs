@@ -55,7 +55,7 @@ public abstract class BHUD : MonoBehaviour
             return;
         }
         Point total = _bmEntity.getCommonModel().getTotalSize();
-        float height = total.y * 0.5f * 0.16375f * 0.5f + _offsetYPosition;
+        float height = total.y * 0.5f * Constants.BATTLE_MAP_TILE_SIZE_Y * 0.5f + _offsetYPosition;
         Vector2 center = _bmEntity.getCenter();
         transform.position = new Vector3(center.x, center.y + height, transform.position.z);
     }

@@ -119,7 +119,7 @@ public class EnvironmentEntity : BattleMapGameEntity
         setCell(cell);
 		updatePosFromCell(Constants.BATTLE_MAP_GRID_SPACE);
 		updateCenter();
-		boundingRadius = Mathf.Max(envModel.Width, envModel.Height) * 0.275f * 0.25f;
+		boundingRadius = Mathf.Max(envModel.Width, envModel.Height) * Constants.BATTLE_MAP_TILE_SIZE_X * 0.25f;
         
         state = Status.alive;
 
