@@ -24,7 +24,7 @@ public class MoveBaseSys : UnitsSys
 		Point destCell = worldPos.worldSpaceToGridSpace(Constants.BIG_MAP_GRID_SPACE);
 		validCellToMove = !destCell.isThereAnyNeighbourNodeAt();
 		removeMoveBaseNode();
-		BigMapNodeInfo node = createNodeInfo((-1000).ToString(), TID.TID_BIG_MAP_NODE_MOVE_BASE, destCell);
+		BigMapNodeInfo node = createNodeInfo(AdminID.FixedID.BigMapMoveBaseNode.ToString(), TID.TID_BIG_MAP_NODE_MOVE_BASE, destCell);
 		BigMapGraphNode selectionNode = BigMap.Instance.createAndAddBigMapNode(node);
 		selectionNode.setSelected(true);	
 		return selectionNode;
@@ -32,14 +32,14 @@ public class MoveBaseSys : UnitsSys
 	
 	BigMapGraphNode createNodeFlag(Point destCell)
 	{
-		BigMapNodeInfo node = createNodeInfo((-1001).ToString(), TID.TID_BIG_MAP_NODE_FLAG, destCell);
+		BigMapNodeInfo node = createNodeInfo(AdminID.FixedID.BigMapFlagNode.ToString(), TID.TID_BIG_MAP_NODE_FLAG, destCell);
 		BigMapGraphNode selectionNode = BigMap.Instance.createAndAddBigMapNode(node);	
 		return selectionNode;
 	}
 	
 	public void removeMoveBaseNode()
 	{
-		BigMapNodeInfo node = BigMap.Instance.getGraph().getNodeInfo((-1000).ToString());
+		BigMapNodeInfo node = BigMap.Instance.getGraph().getNodeInfo(AdminID.FixedID.BigMapMoveBaseNode.ToString());
 			if(node != null)
 		{
 			BigMap.Instance.getGraph().removeRepresentationOrDestroyNode(node.ID);
@@ -79,7 +79,7 @@ public class MoveBaseSys : UnitsSys
 	public void tryToMove()
 	{
 		Player player = DataPersistent.Instance.getMainPlayer();
-		BigMapNodeInfo flagNode = BigMap.Instance.getGraph().getNodeInfo((-1000).ToString());
+		BigMapNodeInfo flagNode = BigMap.Instance.getGraph().getNodeInfo(AdminID.FixedID.BigMapMoveBaseNode.ToString());
 		bool canMove = ActionConstraints.checkCanSendMoveBaseInfo(flagNode, this, player.getScoutSys(), player.getAttackSys(), player.getSupportSys());
 		if(canMove)
 		{	
@@ -123,7 +123,7 @@ public class MoveBaseSys : UnitsSys
 	
 	void onAcceptCreateMove()
 	{
-		BigMapNodeInfo flagNode = BigMap.Instance.getGraph().getNodeInfo((-1000).ToString());
+		BigMapNodeInfo flagNode = BigMap.Instance.getGraph().getNodeInfo(AdminID.FixedID.BigMapMoveBaseNode.ToString());
 		if(flagNode == null){
 			string message = TextModel.findByNameAndReplaceLbs(TID.TID_TEXT_BIG_MAP_CELL_OCCUPIED);
 			BothGUIManager.Instance.showMessage(message, Color.red);
@@ -159,7 +159,7 @@ public class MoveBaseSys : UnitsSys
 	{
 		return new BigMapNodeInfo()
 		{
-			ID = (-1000).ToString(),
+			ID = AdminID.FixedID.BigMapMoveBaseNode.ToString(),
 			model = BaseModel<BigMapNodeModel>.getByTID(TID.TID_BIG_MAP_NODE_MOVE_BASE),
 			cell = destCell,
 			playerName = "(" + destCell.x + " , " + destCell.y + ")"

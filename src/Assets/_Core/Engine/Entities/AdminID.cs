@@ -19,8 +19,8 @@ public static class AdminID {
 	}
 
 	private static int nextValidID = 0;
-	private static int nextNegValidID 		= -5000;
-	private static int nextNegValidUnitID 	= -4000;
+	private static int nextNegValidID 		= FixedID.InternalGameId;
+	private static int nextNegValidUnitID 	= FixedID.UnitBattleGameId;
 
 	private static IDictionary<int, int> realIDToTempID = new Dictionary<int, int>();
 	private static IDictionary<int, int> tmpIDToRealID = new Dictionary<int, int>();
@@ -62,7 +62,7 @@ public static class AdminID {
 	public static void resetNextValidID() 
 	{
 		nextValidID = 0;
-        nextNegValidID = -5000;
+        nextNegValidID = FixedID.InternalGameId;
 	}
 
 	public static void resetNextUnitValidID() 
