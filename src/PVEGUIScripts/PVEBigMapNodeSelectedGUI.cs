@@ -117,44 +117,44 @@ public class PVEBigMapNodeSelectedGUI : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = (Vector3)bigMapNodeSel.getPos();
-		Vector3 vector2 = (Vector3)bigMapNodeSel.getPos();
-		float x = vector2.x;
+		Vector3 nodePos = (Vector3)bigMapNodeSel.getPos();
+		Vector3 buttonPos = (Vector3)bigMapNodeSel.getPos();
+		float nodeX = buttonPos.x;
         this._backGroundButton.gameObject.SetActive(true);
 		Singleton<CCActionManager>.Instance.AddAction(new CCFadeIn(0.2f), this._backGroundButton.GetComponent<Image>(), false);
 		if (this._currentButtons.Count != 1)
 		{
-			vector2 -= Vector3.right * (this._buttonSize.x * 0.5f + this._distanceBetweenButtons * 0.5f * (1f / (float)(this._currentButtons.Count - 1))) * (float)(this._currentButtons.Count - 1);
+			buttonPos -= Vector3.right * (this._buttonSize.x * 0.5f + this._distanceBetweenButtons * 0.5f * (1f / (float)(this._currentButtons.Count - 1))) * (float)(this._currentButtons.Count - 1);
 		}
-		this._backGroundButton.transform.position = vector2;
+		this._backGroundButton.transform.position = buttonPos;
 		this._backGroundButton.transform.localPosition = new Vector3(0f, this._backGroundButton.transform.localPosition.y, 0f);
 		this._backGroundButton.transform.position -= Vector3.up * this._offsetYBase;
-		float num = vector2.y - this._buttonSize.y * 0.5f;
-		vector2.Set(vector2.x, num, vector2.z);
-		vector2 += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(x - vector2.x) + this._offsetYButton);
+		float buttonsY = buttonPos.y - this._buttonSize.y * 0.5f;
+		buttonPos.Set(buttonPos.x, buttonsY, buttonPos.z);
+		buttonPos += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(nodeX - buttonPos.x) + this._offsetYButton);
         GUIBigMapNodeButton button;
-		Vector3 vector3 = vector;
+		Vector3 buttonOffset = nodePos;
 		for (int i = 0; i < this._currentButtons.Count; i++)
 		{
             button = this._buttons[this._currentButtons[i]];
-			vector3 = vector;
-            button.transform.position = vector3;
-			vector3.Set(vector3.x - vector2.x, vector3.y - vector2.y, 0f);
-			vector3.Set(vector3.x, vector3.y, 0f);
+			buttonOffset = nodePos;
+            button.transform.position = buttonOffset;
+			buttonOffset.Set(buttonOffset.x - buttonPos.x, buttonOffset.y - buttonPos.y, 0f);
+			buttonOffset.Set(buttonOffset.x, buttonOffset.y, 0f);
 			button.show(bigMapNodeSel);
 
             if (button.getTypeButton() == TypeButton.MOVE_BASE)
             {
                 updateMoveBaseButton(button);
             }
-			Vector3 v = vector2;
+			Vector3 v = buttonPos;
 			v.Set(v.x, v.y, v.z);
-            v = button.transform.position - vector3 * button.transform.lossyScale.x;
+            v = button.transform.position - buttonOffset * button.transform.lossyScale.x;
 			Singleton<CCActionManager>.Instance.AddAction(new CCMoveTo(0.1f, (Vector2)v), button.transform, false);
 			Singleton<CCActionManager>.Instance.AddAction(new CCActionFadeInCanvasGroup(0.1f, 0f, 1f), button.GetComponent<CanvasGroup>(), false);
-			vector2 += Vector3.right * (this._buttonSize.x + this._distanceBetweenButtons / (float)(this._currentButtons.Count - 1));
-			vector2.Set(vector2.x, num, vector2.z);
-			vector2 += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(x - vector2.x) + this._offsetYButton);
+			buttonPos += Vector3.right * (this._buttonSize.x + this._distanceBetweenButtons / (float)(this._currentButtons.Count - 1));
+			buttonPos.Set(buttonPos.x, buttonsY, buttonPos.z);
+			buttonPos += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(nodeX - buttonPos.x) + this._offsetYButton);
 		}
 	}
 
