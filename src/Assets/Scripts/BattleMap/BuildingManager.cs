@@ -514,10 +514,10 @@ public class BuildingManager : Singleton<BuildingManager> {
         if(entityToCheck != null && entityToCheck.getCommonModel().getTID() == TID.TID_BUILDING_ARMY_CAMP)
             return true;
         
-        if(cellBuildSel.x < 8 || cellBuildSel.y < 28)
+        if(cellBuildSel.x < Constants.LIMIT_LEFT_BUILDING_PER_COL || cellBuildSel.y < Constants.LIMIT_LEFT_BUILDING_PER_ROW)
 			return false;
 		
-		if(cellBuildSel.x > 160 -buildSelecSize.x - 8 || cellBuildSel.y > 180- buildSelecSize.y - 8)
+		if(cellBuildSel.x > Constants.BATTLE_MAP_TILES_PER_COL -buildSelecSize.x - Constants.LIMIT_RIGHT_BUILDING_PER_COL || cellBuildSel.y > Constants.BATTLE_MAP_TILES_PER_ROW- buildSelecSize.y - Constants.LIMIT_RIGHT_BUILDING_PER_ROW)
 			return false;
 
         IList <BattleMapGameEntity> entities = BattleMapGameEntity.getAllEntities ();
