@@ -376,7 +376,7 @@ public class GUIItemDialog : GUIElement
 	}
 
 	private void openChest(Item item){
-		Client.sendCmd (CMD.OpenItem, (ClientAction.ActionComplete)delegate (ClientAction action) { onChestOpened (item, action); }, item.getID ().ToString ());
+		Client.sendCmd (CMD.OpenItem, delegate (ClientAction action) { onChestOpened (item, action); }, item.getID ().ToString ());
 	}
 
 	// The server opens the chest: its answer names the item the chest holds, on which the roulette stops.

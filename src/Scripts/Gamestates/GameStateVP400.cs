@@ -243,7 +243,7 @@ public class GameStateVP400
             JSONNode build = buildings[i].AsObject;
 
             b = (TID)build["t"].AsInt;
-            pos = new Point((int)build["x"].AsInt, (int)build["y"].AsInt);
+            pos = new Point(build["x"].AsInt, build["y"].AsInt);
             int id = int.Parse(build["i"]);
             int lvl = build["l"].AsInt;
             bool upgraded = build["u"].AsInt == 1;

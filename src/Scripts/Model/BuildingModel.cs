@@ -159,19 +159,19 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, IComm
 
     public BuildingModel getBMNextLevel()
     {
-        BuildingModel model = BuildingModel.getByTID((object)this.TID, this.Level + 1);
+        BuildingModel model = BuildingModel.getByTID(this.TID, this.Level + 1);
         return model;
     }
 
     public BuildingModel getBMFirstLevel()
     {
-        BuildingModel model = BuildingModel.getByTID((object)this.TID, 1);
+        BuildingModel model = BuildingModel.getByTID(this.TID, 1);
         return model;
     }
 
     public BuildingModel getBMLastLevel()
     {
-        BuildingModel model = BuildingModel.getByTID((object)this.TID, BuildingModel.getLevelCount(this.TID) - 1);
+        BuildingModel model = BuildingModel.getByTID(this.TID, BuildingModel.getLevelCount(this.TID) - 1);
         return model;
     }
 
@@ -209,7 +209,7 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, IComm
 
     public string getDescription()
     {
-        string infoTid = BuildingModel.getByTID((object)this.getTID(), 1).InfoTID;
+        string infoTid = BuildingModel.getByTID(this.getTID(), 1).InfoTID;
         KeyValuePair<string, string>[] keyValuePairArray = new KeyValuePair<string, string>[0];
         return TextModel.findByNameAndReplaceLbs(infoTid, keyValuePairArray);
     }
@@ -316,7 +316,7 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, IComm
 
     public int getTotalUpgradeInSec(int level)
     {
-        BuildingModel byTid = BuildingModel.getByTID((object)this.TID, level);
+        BuildingModel byTid = BuildingModel.getByTID(this.TID, level);
         int totalUpgradeInSec = byTid.getTotalUpgradeInSec();
         return totalUpgradeInSec;
     }
@@ -401,12 +401,12 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, IComm
 
     public string getAttackEffect()
     {
-        return BuildingModel.getByTID((object)this.TID, 1).AttackEffect;
+        return BuildingModel.getByTID(this.TID, 1).AttackEffect;
     }
 
     public string getHitEffect()
     {
-        return BuildingModel.getByTID((object)this.TID, 1).HitEffect;
+        return BuildingModel.getByTID(this.TID, 1).HitEffect;
     }
 
     public string getDieEffect()
@@ -416,12 +416,12 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, IComm
 
     public string getPickUpEffect()
     {
-        return BuildingModel.getByTID((object)this.TID, 1).PickUpEffect;
+        return BuildingModel.getByTID(this.TID, 1).PickUpEffect;
     }
 
     public string getPlacingEffect()
     {
-        return BuildingModel.getByTID((object)this.TID, 1).PlacingEffect;
+        return BuildingModel.getByTID(this.TID, 1).PlacingEffect;
     }
 
     public string getAppearEffect()
@@ -431,7 +431,7 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, IComm
 
     public string getDestroyEffect()
     {
-        return BuildingModel.getByTID((object)this.TID, 1).DestroyEffect;
+        return BuildingModel.getByTID(this.TID, 1).DestroyEffect;
     }
 
     public string getTravelingEffect()

@@ -140,7 +140,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
 
 		}
 
-		thereIsRoomForUnits = ((int)Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION) < (int)Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION));
+		thereIsRoomForUnits = (Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION) < Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION));
 
 
         if (_barrack != null) {
@@ -166,7 +166,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
                 workloadUnitProduction = unitProduction.getUnitPrototypes()[0].count;
             }
 
-            thereIsRoomForUnitsOnDialog = ((workloadUnitProduction + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION)) >= (int)Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION));
+            thereIsRoomForUnitsOnDialog = ((workloadUnitProduction + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION)) >= Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION));
         } else {
             IList<Building> barracks = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK);
             if (barracks.Count > 0) {
@@ -656,7 +656,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
         }
 
         int currentOccupationUnitsBarrack = workloadUnitProduction + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION);
-        int maxOccupationUnitsBarrack = (int)Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION);
+        int maxOccupationUnitsBarrack = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION);
 
         KeyValuePair<string, string> pair1 = new KeyValuePair<string, string>("<current>", currentOccupationUnitsBarrack.ToString());
         KeyValuePair<string, string> pair2 = new KeyValuePair<string, string>("<count>", maxOccupationUnitsBarrack.ToString());

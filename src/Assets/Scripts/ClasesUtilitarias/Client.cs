@@ -374,7 +374,7 @@ namespace GarnoVik.Game
 
 		public string getVersion ()
 		{
-			return (string)response ["v"].Value;
+			return response ["v"].Value;
 		}
 	}
 
@@ -396,7 +396,7 @@ namespace GarnoVik.Game
 
 		public string getGameVersion ()
 		{
-			return (string)response ["v"].Value;
+			return response ["v"].Value;
 		}
 
 		public int getServerMaintenanceCT ()
@@ -411,7 +411,7 @@ namespace GarnoVik.Game
 
 		public string getBigMapVersion()
 		{
-			return (string)response["tplv"].Value;
+			return response["tplv"].Value;
 		}
     }
 

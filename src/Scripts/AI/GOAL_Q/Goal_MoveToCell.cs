@@ -165,7 +165,7 @@ public class GoalMoveToCell : GoalComposite
 			if(state != STATE_PATH_HAS_BEEN_CANCELLED)
 			{
 				removeAllSubgoals();
-				addSubgoal((Goal)PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
+				addSubgoal(PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
 			}
 			state=STATE_CALCULATING_PATH_TO_CELL; 
 		}
@@ -181,7 +181,7 @@ public class GoalMoveToCell : GoalComposite
 		{
 			state=STATE_CALCULATING_PATH_TO_HRCH_CELL; 
 			removeAllSubgoals();
-			addSubgoal((Goal)PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
+			addSubgoal(PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
 		}
 	}
 	//////////////////////
@@ -233,7 +233,7 @@ public class GoalMoveToCell : GoalComposite
 		if(bSearchPath)
 		{
 			removeAllSubgoals();
-			addSubgoal((Goal)PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));		
+			addSubgoal(PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));		
 			state = STATE_CALCULATING_HRCH_PATH_TO_TARGET; 
 		}
 	}
@@ -268,7 +268,7 @@ public class GoalMoveToCell : GoalComposite
 	void waitToFreeAdjNeighbour()
 	{
 		removeAllSubgoals();
-		addSubgoal((Goal)PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
+		addSubgoal(PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
 		state=STATE_WAIT_FOR_FREE_ADJ_NEIGHBOUR;
 	}
 	void recalculatePath()
@@ -594,7 +594,7 @@ public class GoalMoveToCell : GoalComposite
 						state = STATE_ANALYSING_WALLS;
 						doStupid = 0;
 						removeAllSubgoals();
-						addSubgoal((Goal)PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
+						addSubgoal(PoolSystem.GoalWaitPool.newObject().init( owner, float.MaxValue));
 					}
 					else if(doStupid>3&&!exceeded)
 					{
@@ -617,7 +617,7 @@ public class GoalMoveToCell : GoalComposite
 							//i have to go there and destroy it.
 
 							removeAllSubgoals();
-							addSubgoal((Goal)new GoalWaitUntilWallDestroyed(owner));
+							addSubgoal(new GoalWaitUntilWallDestroyed(owner));
 							state = STATE_WAIT_UNTIL_WALL_IS_DESTROYED;
 							owner.setSleep();
 						}

@@ -21,7 +21,7 @@ public class GoalMoveToHouseBuilding : GoalComposite
 	{
 		status=GoalResults.active;
 		removeAllSubgoals();
-		addSubgoal((Goal)new GoalMoveToCell(owner,houseBuilding.getMyCell(owner.getID())));
+		addSubgoal(new GoalMoveToCell(owner,houseBuilding.getMyCell(owner.getID())));
 	}
 	/////////////////////////////////////
 	public override GoalResults process()

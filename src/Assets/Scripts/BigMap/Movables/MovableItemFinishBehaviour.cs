@@ -71,7 +71,7 @@ public class MovableItemFinishBehaviour {
 
                 case TID.TID_BIG_MAP_MOVABLE_UNIT_SUPPORT:
                     var supportMoveInfo = (BigMapUnitMoveInfo) moveInfo;
-                    updateUnitsForSupportFrom((BigMapUnitMoveInfo) supportMoveInfo);
+                    updateUnitsForSupportFrom(supportMoveInfo);
                     break;
 
                 case TID.TID_BIG_MAP_MOVABLE_BASE:

@@ -106,7 +106,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 	{
 		init (id, world);
 
-		((ICollection<BattleMapGameEntity>)unitAttackingMe).Clear ();
+		unitAttackingMe.Clear ();
 		targetedTimes = 0;
 		speed = unitModel.Speed;
 		setBounds(unitModel.Width, unitModel.Height, unitModel.Width, unitModel.Height);

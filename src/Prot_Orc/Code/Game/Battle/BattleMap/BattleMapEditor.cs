@@ -525,7 +525,7 @@ public class BattleMapEditor : MonoBehaviour
 			}
 			else if (world.isBuildingAtCell (smallTile)) 
 			{
-				building = (Building)world.getBuildingAtCell (smallTile);
+				building = world.getBuildingAtCell (smallTile);
 				setItemSelectedSpritePositionAndScale (building, itemSelectedSprite);
 				if (building is DefenseArmy) 
 				{
@@ -893,8 +893,8 @@ public class BattleMapEditor : MonoBehaviour
 		if (building is DefenseArmy) {
 			DefenseArmy defenseArmy = (DefenseArmy)building;
 			IList<Unit> sqaud = defenseArmy.getSquad ();
-			Unit unit = (Unit)sqaud [buildingInfoItemIndx];
-			mapGameEntitySelected = (BattleMapGameEntity)unit;
+			Unit unit = sqaud [buildingInfoItemIndx];
+			mapGameEntitySelected = unit;
 			setItemSelectedSpritePositionAndScale (unit.cell, unit.cellsCollW, itemSelectedSprite);
 		}
 	}
