@@ -190,14 +190,14 @@ public class Map
 
     private bool loadMap()
     {
-      navGrid = new NavGrid(180, 160);
-      hrchyNavGrid = new NavGrid(45, 40);
-      hrchyRangeGrid = new NavGrid(45, 40);
-      spawnProtecAreaGrid = new SpawnProtectionAreaGrid(45, 40);
-      hrchyDensityGrid = new DensityGrid(45, 40);
+      navGrid = new NavGrid(Constants.BATTLE_MAP_TILES_PER_ROW, Constants.BATTLE_MAP_TILES_PER_COL);
+      hrchyNavGrid = new NavGrid(Constants.BATTLE_MAP_HRCHY_TILES_PER_ROW, Constants.BATTLE_MAP_HRCHY_TILES_PER_COL);
+      hrchyRangeGrid = new NavGrid(Constants.BATTLE_MAP_HRCHY_TILES_PER_ROW, Constants.BATTLE_MAP_HRCHY_TILES_PER_COL);
+      spawnProtecAreaGrid = new SpawnProtectionAreaGrid(Constants.BATTLE_MAP_HRCHY_TILES_PER_ROW, Constants.BATTLE_MAP_HRCHY_TILES_PER_COL);
+      hrchyDensityGrid = new DensityGrid(Constants.BATTLE_MAP_HRCHY_TILES_PER_ROW, Constants.BATTLE_MAP_HRCHY_TILES_PER_COL);
       hrchCellToBuilding = new Dictionary<Point, Building>();
       rangeHrchCellToBuildings = new Dictionary<Point, List<Building>>();
-      for (float i = 0; i < 180; ++i)
+      for (float i = 0; i < Constants.BATTLE_MAP_TILES_PER_ROW; ++i)
       {
         int xRow = 140;
         spawnPoints.Add(new Point(xRow, i));

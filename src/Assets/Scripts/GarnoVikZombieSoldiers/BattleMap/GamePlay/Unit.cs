@@ -1251,7 +1251,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 	{
 		return position + 
 			TileUtils.convertCellInUnitDist(cellsCollH, cellsCollW)
-				/ 2.0f - new Vector2(0.275f, 0.16375f) / 2.0f;
+				/ 2.0f - new Vector2(Constants.BATTLE_MAP_TILE_SIZE_X, Constants.BATTLE_MAP_TILE_SIZE_Y) / 2.0f;
 	}
 	
 	public override Point getCenterCell()

@@ -49,7 +49,7 @@ public class BHUDLevel : BHUD {
 
     public override void setPositionInMiddleTop(){
 		Point size = _bmEntity.getCommonModel().getTotalSize();
-		transform.position = ( size.y    *  0.5f  * Vector3.up   * 0.16375f * 0.5f) + Vector3.up * _offsetYPosition;
+		transform.position = ( size.y    *  0.5f  * Vector3.up   * Constants.BATTLE_MAP_TILE_SIZE_Y * 0.5f) + Vector3.up * _offsetYPosition;
 		
 		float centerX = _bmEntity.getCenter().x;
 		float centerY = _bmEntity.getCenter().y;

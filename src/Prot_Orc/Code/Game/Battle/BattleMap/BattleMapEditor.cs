@@ -1046,14 +1046,14 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			Building selectedBuilding = (Building)mapGameEntity;
 			int buildingWidth = selectedBuilding.buildingModel.Width;
-			scale = buildingWidth * 0.275f;
+			scale = buildingWidth * Constants.BATTLE_MAP_TILE_SIZE_X;
 			transform.setPosition (building.getCenter ());
 		} 
 		else if (mapGameEntity.getCommonModel().getTID().isUnitTid ())
 		{
 			Unit unit = (Unit)mapGameEntity;
 			int unitWidth = unit.unitModel.Width;
-			scale = unitWidth * 0.275f;
+			scale = unitWidth * Constants.BATTLE_MAP_TILE_SIZE_X;
 			transform.setPosition (mapGameEntity.getCenter ());
 		}
 		transform.setScale (scale, scale);
@@ -1068,7 +1068,7 @@ public class BattleMapEditor : MonoBehaviour
 		Transform transform = selectionSprite.transform;
 		transform.setPosition(GridExtensions.gridSpaceToWorldSpace (cell, Constants.BATTLE_MAP_GRID_SPACE) + new Vector2 (0f, 0.1f));
 		float scale = 0;
-		scale = width * 0.275f + 0.02f;
+		scale = width * Constants.BATTLE_MAP_TILE_SIZE_X + 0.02f;
 		transform.setScale (scale, scale);
 		if(!selectionSprite.activeSelf)
 		{

@@ -20,7 +20,7 @@ public class GridExtensions
 	}
     public static bool validSpawnCell(int x, int y, int numCellsX, int numCellsY)
     {//we dont allow the player to spawn its base within the battle map hierarchy resctriction space
-        return (x >= 0 && x < numCellsX && y > 19 && y < numCellsY);
+        return (x >= 0 && x < numCellsX && y > Constants.LIMIT_LEFT_SPAWN_UNIT_PER_ROW && y < numCellsY);
     }
     public static int cellToIndx(Point cell, int numCellsX, int numCellsY)
 	{

@@ -56,7 +56,7 @@ public class BHUDName : BHUD
 	{
 		Point total 				= _bmEntity.getCommonModel().getTotalSize();
 		//get only the y because is isometric
-		transform.position			= ( ((16 * 3) + 16) / 48 * (total.y * 1/2f * Vector3.up * 0.16375f * 0.5f)) + ( Vector3.up * _offsetYPosition );
+		transform.position			= ( ((16 * 3) + 16) / 48 * (total.y * 1/2f * Vector3.up * Constants.BATTLE_MAP_TILE_SIZE_Y * 0.5f)) + ( Vector3.up * _offsetYPosition );
 		
 		float xpos					= _bmEntity.getCenter().x;
 		float ypos					= _bmEntity.getCenter().y;
