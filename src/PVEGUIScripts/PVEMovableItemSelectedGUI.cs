@@ -143,36 +143,36 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour
 		}
 		this._showingButtons = true;
 		this.enabled = true;
-		Vector3 vector = (Vector3)item.getPos();
-		Vector3 vector2 = (Vector3)item.getPos();
-		float x = vector2.x;
+		Vector3 itemPos = (Vector3)item.getPos();
+		Vector3 buttonPos = (Vector3)item.getPos();
+		float itemX = buttonPos.x;
         this._backGroundButton.gameObject.SetActive(true);
 		Singleton<CCActionManager>.Instance.AddAction(new CCFadeIn(0.2f), this._backGroundButton.GetComponent<Image>(), false);
 		if (this._currentButtons.Count != 1)
 		{
-			vector2 -= Vector3.right * (this._buttonSize.x * 0.5f + this._distanceBetweenButtons * 0.5f * (1f / (float)(this._currentButtons.Count - 1))) * (float)(this._currentButtons.Count - 1);
+			buttonPos -= Vector3.right * (this._buttonSize.x * 0.5f + this._distanceBetweenButtons * 0.5f * (1f / (float)(this._currentButtons.Count - 1))) * (float)(this._currentButtons.Count - 1);
 		}
-		this._backGroundButton.transform.position = vector2;
+		this._backGroundButton.transform.position = buttonPos;
 		this._backGroundButton.transform.position -= Vector3.up * this._offsetYBase;
 		this._backGroundButton.transform.localPosition = new Vector3(0f, this._backGroundButton.transform.localPosition.y, 0f);
-		float num = vector2.y - this._buttonSize.y * 0.5f;
-		vector2.Set(vector2.x, num, vector2.z);
-		vector2 += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(x - vector2.x) + this._offsetYButton);
+		float buttonsY = buttonPos.y - this._buttonSize.y * 0.5f;
+		buttonPos.Set(buttonPos.x, buttonsY, buttonPos.z);
+		buttonPos += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(itemX - buttonPos.x) + this._offsetYButton);
 		GUIMovableItemButton button;
-		Vector3 vector3 = vector;
+		Vector3 buttonOffset = itemPos;
 		for (int i = 0; i < this._currentButtons.Count; i++)
 		{
 			PVEMovableItemSelectedGUI.TypeButton key = this._currentButtons[i];
 			button = this._buttons[key];
-			vector3 = vector;
-			button.transform.position = vector3;
-			vector3.Set(vector3.x - vector2.x, vector3.y - vector2.y, 0f);
+			buttonOffset = itemPos;
+			button.transform.position = buttonOffset;
+			buttonOffset.Set(buttonOffset.x - buttonPos.x, buttonOffset.y - buttonPos.y, 0f);
 			button.show(item);
-			Singleton<CCActionManager>.Instance.AddAction(new CCLocalMoveBy(0.1f, (Vector2)(-vector3)), button.transform, false);
+			Singleton<CCActionManager>.Instance.AddAction(new CCLocalMoveBy(0.1f, (Vector2)(-buttonOffset)), button.transform, false);
 			Singleton<CCActionManager>.Instance.AddAction(new CCActionFadeInCanvasGroup(0.1f, 0f, 1f), button.GetComponent<CanvasGroup>(), false);
-			vector2 += Vector3.right * (this._buttonSize.x + this._distanceBetweenButtons / (float)(this._currentButtons.Count - 1));
-			vector2.Set(vector2.x, num, vector2.z);
-			vector2 += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(x - vector2.x) + this._offsetYButton);
+			buttonPos += Vector3.right * (this._buttonSize.x + this._distanceBetweenButtons / (float)(this._currentButtons.Count - 1));
+			buttonPos.Set(buttonPos.x, buttonsY, buttonPos.z);
+			buttonPos += Vector3.up * this._offsetYButtonCurve * (Mathf.Abs(itemX - buttonPos.x) + this._offsetYButton);
 		}
 	}
 	
