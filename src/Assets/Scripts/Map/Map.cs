@@ -222,7 +222,7 @@ public class Map
       Point hrchyCell = entity.cell.gridSpaceToGridSpace(Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
       Point hrchySize = TileUtils.getHrchySize(new Point(entity.width, entity.height));
 
-      bool unblocked = entity.getCommonModel().getTID() == TID.TID_BUILDING_ARMY_CAMP;
+      bool unblocked = true;
       if (entity.getCommonModel().getTID() != TID.TID_BUILDING_ARMY_CAMP)
       {
         unblocked = opBuildingToHash(entity, hrchyCell, hrchySize, false);

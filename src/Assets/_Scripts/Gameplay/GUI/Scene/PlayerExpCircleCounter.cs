@@ -86,18 +86,6 @@ public class PlayerExpCircleCounter : ResourceCounter
         Singleton<CCActionManager>.Instance.AddAction(sc, _currentResourceText.transform, false);
     }
 
-    protected override void OnDestroy()
-    {
-        if (GarnoVik.Loading.StartGameFlow.reLoading || GameApplication.quitting)
-        {
-            return;
-        }
-        
-        SceneManager.Instance.OnBattleMapSceneWasLoaded -= sceneloaded;
-        CancelInvoke("updateValue");
-        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(_resource, changeValues);
-    }
-
     // Click-Methods
 
     public void clickInExp()
