@@ -256,7 +256,8 @@ public class ItemTests
         Village.Press("GUIManager/HUD/Buttons/MapButton");
         Host.PaceInRealTime = true;
         Assert.True(Host.RunUntil(() => scenes.isBigMapScene() && !scenes.isLoadingScene() && Singleton<BigMap>.Instance.getGraph().getNode(defenderID) != null, 900, StartRun.FrameTime));
-        // The game's test attack (GUIDebugMenu) on that village with twenty footmen, who bring its town hall and its chest down.
+        // The game's test attack (GUIDebugMenu) on that village with twenty footmen, who bring its town hall and its chest down; set down
+        // beyond the food storage, they bring the gold storage down last.
         Singleton<BigMap>.Instance.setLastVisitedNodeInfo(Singleton<BigMap>.Instance.getGraph().getNode(defenderID).getBigMapNodeInfo());
         var army = new UnitProfiles();
         army.addUnits(TID.TID_FOOTMAN, 1, 20);
@@ -266,13 +267,14 @@ public class ItemTests
         Host.RunFrames(60, StartRun.FrameTime);
         for (int i = 0; i < 20; i++)
         {
-            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(58, 60 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
+            Village.TapAt(GridExtensions.gridSpaceToWorldSpace(130, 60 + 2 * i, Constants.BATTLE_MAP_GRID_SPACE));
         }
         BattleMap map = Singleton<BattleMap>.Instance;
         Assert.True(Host.RunUntil(() => map.getAttackManager().getBattleController().isBattleEnded(), 240 * 30, StartRun.FrameTime));
         Assert.Equal(0, map.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL).Single().getHitPoints());
 
-        // The end dialog's button back to the world map, its home button: the chest is in the inventory.
+        // The end dialog's button back to the world map, its home button: the chest is in the inventory, the last one taken (the battle
+        // sends one), the gold storage's.
         Assert.True(Host.RunUntil(() => Village.Shown("AttackGUIManager/EndDialog/Dialog/Footer/Exit"), 300, StartRun.FrameTime));
         Village.Press("AttackGUIManager/EndDialog/Dialog/Footer/Exit");
         Host.PaceInRealTime = true;
@@ -281,6 +283,7 @@ public class ItemTests
         Assert.True(Host.RunUntil(() => scenes.isVillage() && !scenes.isLoadingScene(), 900, StartRun.FrameTime));
         Host.PaceInRealTime = false;
         Item chest = inventory().getItems().Single();
+        Assert.Equal(TID.TID_ITEM_CHEST_BUILDINGS, chest.getTID());
         Assert.True(chest.getModel().ContainsItem);
         Village.Press(Inventory);
         Assert.Equal(chest.getName(), text(Selection + "TextName"));

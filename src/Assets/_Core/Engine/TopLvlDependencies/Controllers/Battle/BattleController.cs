@@ -306,6 +306,14 @@ public class BattleController
 			}
 		}
 		
+		string chestJsonName = building.buildingModel.ChestStolen;
+		if (!string.IsNullOrEmpty(chestJsonName))
+		{
+			ChestModel chestModel = BaseModel<ChestModel>.FindByName(chestJsonName, building.buildingModel.ChestStolenLvl);
+			battleInfo.collectChest(chestModel);
+			onCurNumTreasuresChanged(chestModel, battleInfo.getCurTreasures()[chestModel]);
+		}
+
 		if (takeAccountPercentageDestroyedAndHP(tid) && --nBuildings <= 0)
 		{
 			if (OnAllBuildingsDestroyed != null)
@@ -318,15 +326,6 @@ public class BattleController
 		if (nBuildings == Singleton<BattleMap>.Instance.getBuildingIgnoredAmount())
 		{
 			Singleton<BattleMap>.Instance.makeAllBuildingsDetectable(); // Making all the ignored buildings detectable by the defense buildings.
-		}
-
-
-		string chestJsonName = building.buildingModel.ChestStolen;
-		if (!string.IsNullOrEmpty(chestJsonName))
-		{
-			ChestModel chestModel = BaseModel<ChestModel>.FindByName(chestJsonName, building.buildingModel.ChestStolenLvl);
-			battleInfo.collectChest(chestModel);
-			onCurNumTreasuresChanged(chestModel, battleInfo.getCurTreasures()[chestModel]);
 		}
 	}
 
