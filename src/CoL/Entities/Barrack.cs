@@ -62,8 +62,8 @@ namespace CoL.Entities
 				Singleton<UnitProductionManager>.Instance.OnProduceAUnit += this.onProduceAUnitHandler;
 				Singleton<UnitProductionManager>.Instance.OnProductionChanged -= this.onProductionChanged;
 				Singleton<UnitProductionManager>.Instance.OnProductionChanged += this.onProductionChanged;
+				checkCapacity();
 			}
-			checkCapacity();
 		}
 
 		private void onMapSceneStartLoading(IScene oldScene, IScene curScene)

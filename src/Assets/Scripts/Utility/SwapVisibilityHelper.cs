@@ -14,11 +14,11 @@ public class SwapVisibilityHelper
 	}
 	
 	public void setVisible(Transform target, bool visible) {
-		if (!visible) {
-			nonVisibleMem.Clear();
-		}
 		if (this.visible == visible) {
 			return;
+		}
+		if (!visible) {
+			nonVisibleMem.Clear();
 		}
 		this.visible = visible;
 		setVisibleRecurisveMemorizing(target, visible);

@@ -24,6 +24,20 @@ public class BHUDUnitCounter : BHUD {
         Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().addListener(EResource.POBLATION, poblationChange);
     }
 
+    public override void unRegisterAllListeners() {
+        base.unRegisterAllListeners();
+        _bmEntity.getListenersInterface().removeSelectedListener(selectedListener);
+        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(EResource.POBLATION, poblationChange);
+    }
+
+    protected override void OnDestroy() {
+        if (GarnoVik.Loading.StartGameFlow.reLoading || GameApplication.quitting) {
+            return;
+        }
+        unRegisterAllListeners();
+        base.OnDestroy();
+    }
+
     private void poblationChange(int currentValue, int maxValue) {
         checkName(currentValue, maxValue);
     }

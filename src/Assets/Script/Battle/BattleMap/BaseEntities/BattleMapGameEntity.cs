@@ -330,7 +330,10 @@ public class BattleMapGameEntity : MapGameEntity
 
     protected void sendDamageFloatingNumberMSG(bool criticalHit, int damageAsValue, int ownerID, int targetID)
 	{
-		Singleton<MessageDispatcher>.Instance.DispatchMsg(0, ownerID, targetID, MessageType.Msg_ShowDamageFloatingNumber, damageAsValue);
+		FloatingElementInfo floatingElementInfo = new FloatingElementInfo();
+		floatingElementInfo.criticalHit = criticalHit;
+		floatingElementInfo.text = damageAsValue.ToString();
+		Singleton<MessageDispatcher>.Instance.DispatchMsg(0, ownerID, targetID, MessageType.Msg_ShowDamageFloatingNumber, floatingElementInfo);
 	}
 
     public static BattleMapGameEntity findAtCell(Point cell, int collW, int collH)

@@ -29,12 +29,13 @@ public class BHUDManaProductionTimeBar : BHUD {
 		if (_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_SPELL_HOUSE){
 			bool productionOn = Singleton<UnitProductionManager>.Instance.isProductionOn (_idBuilding);
 			if (productionOn){
+				_manaProduction = (Productions.ResourceProduction) Singleton<UnitProductionManager>.Instance.getProduction (_idBuilding);
 				show ();
 			}else{
 				hide();
 			}
 		}	
-		enabled = false;
+		enabled = _manaProduction != null;
 	}
 
 	protected override void registerAllListeners (){

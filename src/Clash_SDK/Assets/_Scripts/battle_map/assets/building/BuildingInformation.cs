@@ -18,7 +18,7 @@ public class BuildingInformation {
 	}
 
 	public string getLevel() {
-		return building.buildingModel.Name;
+		return building.buildingModel.Level.ToString();
 	}
 	
 	public string getDescription() {
